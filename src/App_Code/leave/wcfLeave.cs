@@ -1,0 +1,1121 @@
+using Common;
+using DashBoards;
+using ErrorHandler;
+using FinalPayslip;
+using Jayrock.Json.Conversion;
+using Leaves;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using TimeManagerReport;
+using SPBVL;
+using ShowTime;
+namespace GaldaLia
+{
+    public class wcfLeave : IwcfLeave
+    {
+        private ErrorHandlerClass objWEL = new ErrorHandlerClass();
+        private int SAccountId = 0, SUserId = 0, SRoleId = 0;
+        private Varification ocVerification;
+        public string Holiday(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty;
+                ocVerification = new Varification(Convert.ToInt32(ObjMLR.AccountId));
+
+                if (System.Web.HttpContext.Current.Session["AccountId"] != null && System.Web.HttpContext.Current.Session["Emp_Id"] != null && System.Web.HttpContext.Current.Session["Role_Id"] != null && System.Web.HttpContext.Current.Session["Role_Id"] != null)
+                {
+                    SAccountId = Convert.ToInt32(System.Web.HttpContext.Current.Session["AccountId"]);
+                    SUserId = Convert.ToInt32(System.Web.HttpContext.Current.Session["Emp_Id"]);
+                    SRoleId = Convert.ToInt32(System.Web.HttpContext.Current.Session["Role_Id"]);
+                }
+                else
+                {
+                    return ocVerification.GetEncryptedJson("Invalid Session");
+                }
+
+                ocVerification = new Varification(Convert.ToInt32(SAccountId));
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                string ResultRetVal;
+                string deccharyptedResult = ocVerification.DecryptCipherText(ObjMLR.Encryptedjson);
+                if (deccharyptedResult == null)
+                {
+                    if (ocVerification.ErrorFlag)
+                    { throw new Exception("DecryptCipherText" + ocVerification.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in GetEncryptedJson"); }
+                }
+                bool retval = ocVerification.CheckAndValidateJson(deccharyptedResult);
+                if (!retval)
+                {
+                    if (ocVerification.ErrorFlag)
+                    { throw new Exception("CheckAndValidateJson" + ocVerification.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in CheckAndValidateJson"); }
+                }
+                switch (ocVerification.Func)
+                {
+                    case "FillLeaveSpiner":
+                        strResult = FillLeaveSpiner(ObjMLR);
+                        break;
+
+                    case "GetEmployeeHolidayGrid":
+                        strResult = GetEmployeeHolidayGrid(ObjMLR);
+                        break;
+
+                    case "GetAccessForFunctionArray":
+                        strResult = GetAccessForFunctionArray(ObjMLR);
+                        break;
+
+                    case "GetEmployeeLeave":
+                        strResult = GetEmployeeLeave(ObjMLR);
+                        break;
+
+                    case "GetHolidaySpinner":
+                        strResult = GetHolidaySpinner(ObjMLR);
+                        break;
+
+                    case "getJRLeaveDayHourStatus":
+                        strResult = getJRLeaveDayHourStatus(ObjMLR);
+                        break;
+
+                    case "ValidateLeaveHours":
+                        strResult = ValidateLeaveHours(ObjMLR);
+                        break;
+
+                    case "ValidateLeaveDays":
+                        strResult = ValidateLeaveDays(ObjMLR);
+                        break;
+
+                    case "AddLeaveRequest":
+                        strResult = AddLeaveRequest(ObjMLR);
+                        break;
+
+                    case "GetSpentLeave":
+                        strResult = GetSpentLeave(ObjMLR);
+                        break;
+
+                    case "DelAllocatedHoliday":
+                        strResult = DelAllocatedHoliday(ObjMLR);
+                        break;
+
+                    case "GetAccruedHoliday":
+                        strResult = GetAccruedHoliday(ObjMLR);
+                        break;
+
+                    case "CheckAdminOverRide":
+                        strResult = CheckAdminOverRide(ObjMLR);
+                        break;
+
+                    case "GetCalenderForHoliday":
+                        strResult = GetCalenderForHoliday(ObjMLR);
+                        break;
+
+                    case "GetHolidayHistory":
+                        strResult = GetHolidayHistory(ObjMLR);
+                        break;
+
+                    case "GetLeaveRequest":
+                        strResult = GetLeaveRequest(ObjMLR);
+                        break;
+
+                    case "GetLeaveRequestOfEmp":
+                        strResult = GetLeaveRequestOfEmp(ObjMLR);
+                        break;
+
+                    case "RequestAprroveOrDecline":
+                        strResult = RequestAprroveOrDecline(ObjMLR);
+                        break;
+                    case "GetJsonForEmployeeName":
+                        strResult = GetJsonForEmployeeName(ObjMLR);
+                        break;
+                }
+                ResultRetVal = ocVerification.GetEncryptedJson(strResult);
+                if (ResultRetVal == null)
+                {
+                    if (ocVerification.ErrorFlag)
+                    { throw new Exception("GetEncryptedJson" + ocVerification.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in GetEncryptedJson"); }
+                }
+                return ResultRetVal;
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return ocVerification.GetEncryptedJson(result);
+            }
+        }
+
+        public string MyLeaveJson(MyLeaveRecords ObjMLR)
+        {
+            try {
+                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
+                String strLeaveJson = ocLeave.GetEmpLeaveJson(Convert.ToInt32(ObjMLR.vUserId));
+
+                if (strLeaveJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strLeaveJson;
+            } catch (Exception ex) {
+                objWEL.GetErrorMessage("MyLeaveJson :" + ex.Message, "");
+                ObjMLR.ErrorLog = "MyLeaveJson :" + ex.Message;
+                return string.Empty;
+            }
+        }
+
+        public string GetEmpLeaveSpentDetails(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
+                String strLeaveJson = ocLeave.GetLeaveSpentJson(Convert.ToInt32(ObjMLR.vUserId), Convert.ToInt32(ObjMLR.LeaveId));
+
+                if (strLeaveJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strLeaveJson;
+            }
+            catch (Exception ex)
+            {
+                objWEL.GetErrorMessage("GetEmpLeaveSpentDetails :" + ex.Message, "");
+                ObjMLR.ErrorLog = "GetEmpLeaveSpentDEtails :" + ex.Message;
+                return string.Empty;
+            }
+        }
+
+        public string MyRequestJson(MyLeaveRecords ObjMLR)
+        {
+            try {
+                CreateJsonClass ocCmj = new CreateJsonClass(Convert.ToInt32(ObjMLR.AccountId));
+                string strMyRequestJson = ocCmj.PopulateLeaveRequestGrid(Convert.ToInt32(SUserId), 1, 0, 20, "First", "", "");
+                if (strMyRequestJson == string.Empty) { if (ocCmj.ErrorFlag) { throw new Exception(ocCmj.ErrorLog); } }
+                return strMyRequestJson;
+            } catch (Exception ex) {
+                objWEL.GetErrorMessage("MyRequestJson :" + ex.Message, "");
+                ObjMLR.ErrorLog = "MyRequestJson :" + ex.Message;
+                return string.Empty;
+            }
+        }
+
+        public string StoreLeaveRequest(MyLeaveRecords ObjMLR)
+        {
+            try {
+                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
+                string strVal = "";
+                if (strVal == "") { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strVal;
+            } catch (Exception ex) {
+                objWEL.GetErrorMessage("StoreLeaveRequest :" + ex.Message, "");
+                ObjMLR.ErrorLog = "StoreLeaveRequest :" + ex.Message;
+                return string.Empty;
+            }
+        }
+
+        public string StoreHolidayRequest(MyLeaveRecords ObjMLR)
+        {
+            try {
+                HolidayHours ocLeave = new HolidayHours(Convert.ToInt32(ObjMLR.AccountId));
+                string strVal = "";
+                if (strVal == "") { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+
+                return strVal;
+            } catch (Exception ex) {
+                objWEL.GetErrorMessage("StoreHolidayRequest :" + ex.Message, "");
+                ObjMLR.ErrorLog = "StoreHolidayRequest :" + ex.Message;
+                return string.Empty;
+            }
+        }
+
+        public string MyHolidayHoursJson(MyLeaveRecords ObjMLR)
+        {
+            try {
+                HolidayHours ocLeave = new HolidayHours(Convert.ToInt32(ObjMLR.AccountId));
+                string strHolidayHoursJson = ocLeave.GetHolidayHoursJson(Convert.ToInt32(ObjMLR.vUserId));
+                if (strHolidayHoursJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strHolidayHoursJson;
+            } catch (Exception ex) {
+                objWEL.GetErrorMessage("MyHolidayHoursJson :" + ex.Message, "");
+                ObjMLR.ErrorLog = "MyHolidayHoursJson :" + ex.Message;
+                return string.Empty;
+            }
+        }
+
+        public string GetEmpLeaveReqCountJson(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
+                string strLeaveJson = ocLeave.GetEmpLeaveReqCountJson(Convert.ToInt32(ObjMLR.BranchId), Convert.ToInt32(ObjMLR.EmpId), Convert.ToInt32(ObjMLR.Limit), ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, Convert.ToInt32(ObjMLR.vUserId));
+                if (strLeaveJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+
+                return strLeaveJson;
+            }
+            catch (Exception ex)
+            {
+                objWEL.GetErrorMessage("GetEmpLeaveReqCountJson :" + ex.Message, "");
+                ObjMLR.ErrorLog = "GetEmpLeaveReqCountJson :" + ex.Message;
+                return string.Empty;
+            }
+        }
+        public string GetEmpPendingRequest(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
+                string strTeamLeaveRequestJson = ocLeave.GetEmpPenddingRequest(Convert.ToInt32(ObjMLR.EmpId));
+
+                if (strTeamLeaveRequestJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strTeamLeaveRequestJson;
+            }
+            catch (Exception ex)
+            {
+                objWEL.GetErrorMessage("GetEmpPendingRequest :" + ex.Message, "");
+                ObjMLR.ErrorLog = "GetEmpPendingRequest :" + ex.Message;
+                return string.Empty;
+            }
+        }
+        public string LeaveActionRequest(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
+                string strVal = "";
+                if (strVal == "") { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strVal;
+            }
+            catch (Exception ex)
+            {
+                objWEL.GetErrorMessage("LeaveActionRequest :" + ex.Message, "");
+                ObjMLR.ErrorLog = "LeaveActionRequest :" + ex.Message;
+                return string.Empty;
+            }
+        }
+
+        public string HolidayActionRequest(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                HolidayHours ocLeave = new HolidayHours(Convert.ToInt32(ObjMLR.AccountId));
+                string strVal = "";
+                if (strVal == "") { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strVal;
+            }
+            catch (Exception ex)
+            {
+                objWEL.GetErrorMessage("HolidayActionRequest :" + ex.Message, "");
+                ObjMLR.ErrorLog = "HolidayActionRequest :" + ex.Message;
+                return string.Empty;
+            }
+        }
+
+        public string EmployeeSpentLeave(MyLeaveRecords ObjMLR)
+        {
+            try {
+                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
+                string strEmployeeSpentLeave = ocLeave.GetAllSpentLeaveJson(Convert.ToInt32(ObjMLR.EmpId));
+
+                if (strEmployeeSpentLeave == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strEmployeeSpentLeave;
+            } catch (Exception ex) {
+                objWEL.GetErrorMessage("EmployeeSpentLeave :" + ex.Message, "");
+                ObjMLR.ErrorLog = "EmployeeSpentLeave :" + ex.Message;
+                return string.Empty;
+            }
+        }
+        public string EmployeeLeaveDetails(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
+                string strEmployeeSpentLeave = ocLeave.GetEmpSpentLeaveByLId(Convert.ToInt32(ObjMLR.EmpId), Convert.ToInt32(ObjMLR.LeaveId));
+
+                if (strEmployeeSpentLeave == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strEmployeeSpentLeave;
+            }
+            catch (Exception ex)
+            {
+                objWEL.GetErrorMessage("EmployeeLeaveDetails :" + ex.Message, "");
+                ObjMLR.ErrorLog = "EmployeeLeaveDetails :" + ex.Message;
+                return string.Empty;
+            }
+        }
+        public string TeamLeaveRequestJson(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
+                string strTeamLeaveRequestJson = "";
+                if (strTeamLeaveRequestJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strTeamLeaveRequestJson;
+            }
+            catch (Exception ex)
+            {
+                objWEL.GetErrorMessage("TeamLeaveRequestJson :" + ex.Message, "");
+                ObjMLR.ErrorLog = "TeamLeaveRequestJson :" + ex.Message;
+                return string.Empty;
+            }
+        }
+
+
+        public string TeamLeaveReqStatusJson(MyLeaveRecords ObjMLR)
+        {
+            try {
+                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
+                string strTeamLeaveReqStatusJson = ocLeave.GetTeamLeaveReqStatusJson(Convert.ToInt32(ObjMLR.vUserId), Convert.ToInt32(""), Convert.ToInt32(ObjMLR.Limit), ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, ObjMLR.Status);
+                if (strTeamLeaveReqStatusJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strTeamLeaveReqStatusJson;
+            } catch (Exception ex) {
+                objWEL.GetErrorMessage("TeamLeaveReqStatusJson :" + ex.Message, "");
+                ObjMLR.ErrorLog = "TeamLeaveReqStatusJson :" + ex.Message;
+                return string.Empty;
+            }
+        }
+
+        public string RequestDetailForLeaveJson(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
+
+                string strRequestDetailForLeaveJson = ocLeave.RequestDetailForLeaveJson(Convert.ToInt32(""));
+                if (strRequestDetailForLeaveJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strRequestDetailForLeaveJson;
+            }
+            catch (Exception ex)
+            {
+                objWEL.GetErrorMessage("RequestDetailForLeaveJson :" + ex.Message, "");
+                ObjMLR.ErrorLog = "RequestDetailForLeaveJson :" + ex.Message;
+                return string.Empty;
+            }
+        }
+
+        public string RequestDetailForHolidayJson(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                HolidayHours ocLeave = new HolidayHours(Convert.ToInt32(ObjMLR.AccountId));
+
+                string strRequestDetailForHolidayJson = ocLeave.RequestDetailForHolidayJson(Convert.ToInt32(""), Convert.ToInt32(ObjMLR.EmpId));
+                if (strRequestDetailForHolidayJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strRequestDetailForHolidayJson; ;
+            }
+            catch (Exception ex)
+            {
+                objWEL.GetErrorMessage("RequestDetailForHolidayJson :" + ex.Message, "");
+                ObjMLR.ErrorLog = "RequestDetailForHolidayJson :" + ex.Message;
+                return string.Empty;
+            }
+        }
+        public string Top1EmpLeaveJson(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
+                string strTop1EmpLeaveJson = ocLeave.GetTop1EmpLeaveJson(Convert.ToInt32(ObjMLR.vUserId));
+
+                if (strTop1EmpLeaveJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strTop1EmpLeaveJson;
+            }
+            catch (Exception ex)
+            {
+                objWEL.GetErrorMessage("Top1EmpLeaveJson :" + ex.Message, "");
+                ObjMLR.ErrorLog = "Top1EmpLeaveJson :" + ex.Message;
+                return string.Empty;
+            }
+        }
+
+        public string Top1EmpHHJson(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                HolidayHours ocLeave = new HolidayHours(Convert.ToInt32(ObjMLR.AccountId));
+                string strTop1EmpHHJson = ocLeave.GetTop1EmpHHJson(Convert.ToInt32(ObjMLR.vUserId));
+
+                if (strTop1EmpHHJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strTop1EmpHHJson;
+            }
+            catch (Exception ex)
+            {
+                objWEL.GetErrorMessage("Top1EmpHHJson :" + ex.Message, "");
+                ObjMLR.ErrorLog = "Top1EmpHHJson :" + ex.Message;
+                return string.Empty;
+            }
+        }
+
+        public string GetTop1BrLeaveReqCount(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
+                string strLeaveJson = ocLeave.GetTop1BrEmpLeaveReqCount(Convert.ToInt32(ObjMLR.vUserId));
+
+                if (strLeaveJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strLeaveJson;
+            }
+            catch (Exception ex)
+            {
+                objWEL.GetErrorMessage("GetTop1BrLeaveReqCount :" + ex.Message, "");
+                ObjMLR.ErrorLog = "GetTop1BrLeaveReqCount :" + ex.Message;
+                return string.Empty;
+            }
+        }
+
+
+        public string GetRequestDetailByIdJSon(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
+                string strRequestDetailByIdJSon = ocLeave.GetRequestDetailByIdJSon(Convert.ToInt32(""));
+                if (strRequestDetailByIdJSon == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
+                return strRequestDetailByIdJSon;
+            }
+            catch (Exception ex)
+            {
+                objWEL.GetErrorMessage("GetRequestDetailByIdJSon :" + ex.Message, "");
+                ObjMLR.ErrorLog = "GetRequestDetailByIdJSon :" + ex.Message;
+                return string.Empty;
+            }
+        }
+
+        public bool DeleteAllocatedHoliday(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
+                bool retval = ocLeave.DeleteAllocatedHoliday(Convert.ToInt32(ObjMLR.LeaveId), Convert.ToInt32(""), Convert.ToInt32(ObjMLR.EmpId), Convert.ToInt32(ObjMLR.vUserId), Convert.ToInt32(ObjMLR.ModuleId), Convert.ToInt32(ObjMLR.RoleId), Convert.ToDouble(ObjMLR.Days));
+                if (!retval) { throw new Exception(ocLeave.ErrorLog); }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                objWEL.GetErrorMessage("StoreMobileLog :" + ex.Message, "");
+                ObjMLR.ErrorLog = "StoreMobileLog :" + ex.Message;
+                return false;
+            }
+        }
+        public string GetLeaveRequest(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty; string strRetval;
+                LeaveJson var = new LeaveJson(SAccountId);
+                strRetval = var.GetLeaveRequestXML(SAccountId, SUserId, ocVerification.LeaveId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, Convert.ToInt32(ocVerification.ReqStatus));
+                if (strRetval == string.Empty)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("GetLeaveRequestXML" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in GetLeaveRequestXML"); }
+                }
+                else
+                {
+                    strResult = strRetval;
+                }
+                return strResult;
+
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+        public string GetLeaveRequestOfEmp(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty; string strRetval;
+                LeaveJson var = new LeaveJson(SAccountId);
+                strRetval = var.GetLeaveRequestForEmployee(SAccountId, ocVerification.LRId, SUserId);
+                if (strRetval == string.Empty)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("GetLeaveRequestForEmployee" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in GetLeaveRequestForEmployee"); }
+                }
+                else
+                {
+                    strResult = strRetval;
+                }
+                return strResult;
+
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+        public string RequestAprroveOrDecline(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty; string strRetval;
+                LeaveJson var = new LeaveJson(SAccountId);
+                if (ocVerification.FromDate == Convert.ToDateTime("01-01-0001") || ocVerification.ToDate == Convert.ToDateTime("01-01-0001"))
+                {
+                    ocVerification.FromDate = new DateTime(1900, 01, 01);
+                    ocVerification.ToDate = new DateTime(1900, 01, 01);
+                    ocVerification.Days = 0;
+
+
+                }
+                strRetval = var.ActLeaveReq(SAccountId, ocVerification.Status, ocVerification.LRId, ocVerification.EmpId, SUserId, ocVerification.Remark, Convert.ToDateTime(ocVerification.FromDate), Convert.ToDateTime(ocVerification.ToDate), ocVerification.Days, ocVerification.LeaveId, SUserId, ocVerification.AdminStatus, 0);
+                if (strRetval == string.Empty)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("ActLeaveReq" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in ActLeaveReq"); }
+                }
+                else
+                {
+                    strResult = strRetval;
+                }
+                return strResult;
+
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                objWEL.GetErrorMessage("GetLeaveRequest:- " + ex.Message, Convert.ToString(SAccountId));
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+        private string FillLeaveSpiner(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+
+                string strResult = string.Empty; string strRetval;
+                LeaveJson var = new LeaveJson(SAccountId);
+                strRetval = var.FillLeaveDDHeader(SAccountId);
+                if (strRetval == string.Empty)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("FillLeaveDDHeader" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in FillLeaveDDHeader"); }
+                }
+                else
+                {
+                    strResult = strRetval;
+                }
+                return strResult;
+
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+
+
+
+
+        private string GetEmployeeHolidayGrid(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty; string strRetval;
+                LeaveJson var = new LeaveJson(SAccountId);
+
+                strRetval = var.GetEmployeesLeaveXml(SAccountId, Convert.ToInt32(ocVerification.Status), ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, SUserId, ocVerification.LeaveId, ocVerification.PageNo, SRoleId);
+                if (strRetval == string.Empty)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("GetEmployeesLeaveXml" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in GetEmployeesLeaveXml"); }
+                }
+                else
+                {
+                    strResult = strRetval;
+                }
+                return strResult;
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+
+        private string GetEmployeeLeave(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty; string strRetval;
+                LeaveJson var = new LeaveJson(SAccountId);
+                strRetval = var.GetEmpLeaveXMLNew(SAccountId, ocVerification.EmpId, SUserId, 0);
+
+                if (strRetval == string.Empty)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("GetEmpLeaveXMLNew" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in GetEmpLeaveXMLNew"); }
+                }
+                else
+                {
+                    strResult = strRetval;
+                }
+                return strResult;
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+
+        private string GetAccessForFunctionArray(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty; string strRetval;
+                LeaveJson var = new LeaveJson(SAccountId);
+
+                strRetval = var.GetAccesibleFunctionsByFuncNameMore(SRoleId, ocVerification.ModuleId, ocVerification.EmployeeHolidayTab);
+                if (strRetval == string.Empty)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("GetAccesibleFunctionsByFuncNameMore" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in GetAccesibleFunctionsByFuncNameMore"); }
+                }
+                else
+                {
+                    strResult = strRetval;
+                }
+                return strResult;
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+
+        private string GetHolidaySpinner(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty; string strRetval;
+
+                LeaveJson var = new LeaveJson(SAccountId);
+                strRetval = var.FillLeaveDD(SAccountId, ocVerification.EmpId, ocVerification.Flag);
+
+                if (strRetval == string.Empty)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("FillLeaveDD" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in FillLeaveDD"); }
+                }
+                else
+                {
+                    strResult = strRetval;
+                }
+                return strResult;
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+
+        private string ValidateLeaveHours(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty; string strRetval;
+
+                LeaveJson var = new LeaveJson(SAccountId);
+                strRetval = var.validateEmpLeaveHours(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, ocVerification.Hours, Convert.ToDateTime(ocVerification.FromDate), Convert.ToDateTime(ocVerification.ToDate));
+
+                if (strRetval == string.Empty)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("validateEmpLeaveHours" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in validateEmpLeaveHours"); }
+                }
+                else
+                {
+                    strResult = strRetval;
+                }
+                return strResult;
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+
+        private string ValidateLeaveDays(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty; string strRetval;
+                LeaveJson var = new LeaveJson(SAccountId);
+                strRetval = var.validateEmpLeaveDays(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, ocVerification.Hours);
+
+                if (strRetval == string.Empty)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("validateEmpLeaveDays" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in validateEmpLeaveDays"); }
+                }
+                else
+                {
+                    strResult = strRetval;
+                }
+                return strResult;
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+
+        private string AddLeaveRequest(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty;
+                Common.clsComman ocComman = new Common.clsComman(SAccountId);
+                int ApplicationStatus = ocComman.GetApprovalFlowStatus("HolidayApproval");
+                if (ApplicationStatus == -1)
+                {
+                    if (ocComman.ErrorFlag)
+                    { throw new Exception(ocComman.ErrorLog); }
+                }
+                Dictionary<string, string> resultjson = new Dictionary<string, string>();
+                Leave ocLeave = new Leave(SAccountId);
+                DateTime vDate = new DateTime(1900, 01, 01);
+                string strRetval = string.Empty;
+                if (SAccountId == 239 || SAccountId == 2390)
+                {
+                    DateTime TotalDays = DateTime.Now; TotalDays = TotalDays.Date; vDate = TotalDays.AddDays(20);
+                    if (Convert.ToDateTime(ocVerification.FromDate) < vDate)
+                    {
+                        resultjson.Add("Result", "Enter Valid Date");
+                        strResult = giveJson(resultjson);
+                    }
+                    else
+                    {
+                        strRetval = ocLeave.AddLeaveRequest1(Convert.ToDateTime(ocVerification.FromDate), ocVerification.LeaveId, ocVerification.EmpId, Convert.ToDateTime(ocVerification.ToDate), ocVerification.Days, ocVerification.Remark, Convert.ToInt32(SUserId), ocVerification.AdminStatus, ApplicationStatus);
+                        if (strRetval == string.Empty)
+                        {
+                            if (ocLeave.ErrorFlag)
+                            { throw new Exception("AddLeaveRequest1" + ocLeave.ErrorLog); }
+                            else
+                            { throw new Exception("Unknown Exception in AddLeaveRequest1"); }
+                        }
+                        else
+                        {
+                            resultjson.Add("Result", strRetval);
+                            strResult = giveJson(resultjson);
+                        }
+                    }
+                }
+                else
+                {
+                    strRetval = ocLeave.AddLeaveRequest1(Convert.ToDateTime(ocVerification.FromDate), ocVerification.LeaveId, ocVerification.EmpId, Convert.ToDateTime(ocVerification.ToDate), ocVerification.Days, ocVerification.Remark, Convert.ToInt32(SUserId), ocVerification.AdminStatus, ApplicationStatus);
+                    if (strRetval == string.Empty)
+                    {
+                        if (ocLeave.ErrorFlag)
+                        { throw new Exception("AddLeaveRequest1" + ocLeave.ErrorLog); }
+                        else
+                        { throw new Exception("Unknown Exception in AddLeaveRequest1"); }
+                    }
+                    else
+                    {
+                        resultjson.Add("Result", strRetval);
+                        strResult = giveJson(resultjson);
+                    }
+                }
+
+
+                return strResult;
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+
+        private string getJRLeaveDayHourStatus(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty;
+                Systems.System var = new Systems.System(SAccountId);
+                int retvaal = var.getJRLeaveDayHourStatus(Convert.ToInt32(ocVerification.EmpId));
+                if (retvaal == 0)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("getJRLeaveDayHourStatus" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in getJRLeaveDayHourStatus"); }
+                }
+                Dictionary<string, object> resultjson = new Dictionary<string, object>();
+                resultjson.Add("Result", retvaal.ToString());
+                resultjson.Add("ErrorMessage", "");
+                strResult = giveJson(resultjson);
+                return strResult;
+
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+
+        private string GetSpentLeave(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty; string strRetval;
+                LeaveJson var = new LeaveJson(SAccountId);
+
+                strRetval = var.GetLeaveSpentJson(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, SRoleId, ocVerification.ModuleId);
+                if (strRetval == string.Empty)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("GetLeaveSpentJson" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in GetLeaveSpentJson"); }
+                }
+                else
+                {
+                    strResult = strRetval;
+                }
+                return strResult;
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+
+        private string DelAllocatedHoliday(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty; string strRetval;
+                LeaveJson var = new LeaveJson(SAccountId);
+                strRetval = var.DeleteAllocatedHoliday(SAccountId, ocVerification.LeaveId, ocVerification.LRId, ocVerification.EmpId, SUserId, ocVerification.ModuleId, SRoleId, ocVerification.Days);
+                if (strRetval == string.Empty)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("DeleteAllocatedHoliday" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in DeleteAllocatedHoliday"); }
+                }
+                else
+                {
+                    strResult = strRetval;
+                }
+                return strResult;
+
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+
+        private string GetAccruedHoliday(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty; string strRetval;
+                LeaveJson var = new LeaveJson(SAccountId);
+                strRetval = var.GetEnTitleHolidayHours(SAccountId, ocVerification.EmpId, SRoleId, ocVerification.ModuleId);
+                if (strRetval == string.Empty)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("GetEnTitleHolidayHours" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in GetEnTitleHolidayHours"); }
+                }
+                else
+                {
+                    strResult = strRetval;
+                }
+                return strResult;
+
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+
+        private string CheckAdminOverRide(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty; string strRetval;
+                LeaveJson var = new LeaveJson(SAccountId);
+                strRetval = var.CheckUserPass(SAccountId.ToString(), SUserId, ocVerification.Password);
+                if (strRetval == string.Empty)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("CheckUserPass" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in CheckUserPass"); }
+                }
+                else
+                {
+                    strResult = strRetval;
+                }
+                return strResult;
+
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+
+        private string GetCalenderForHoliday(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty; string strRetval;
+                LeaveJson var = new LeaveJson(SAccountId);
+                strRetval = var.GetCalenderJson(SAccountId, ocVerification.EmpId, ocVerification.Month, ocVerification.Year, ocVerification.Flag);
+                if (strRetval == string.Empty)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("GetCalenderJson" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in GetCalenderJson"); }
+                }
+                else
+                {
+                    strResult = strRetval;
+                }
+                return strResult;
+            }
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+
+        private string GetHolidayHistory(MyLeaveRecords ObjMLR)
+        {
+            try
+            {
+                string strResult = string.Empty; string strRetval;
+                LeaveJson var = new LeaveJson(SAccountId);
+                strRetval = var.GetEmpLeaveHistoryJson(SAccountId, ocVerification.EmpId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, ocVerification.HistoryId);
+                if (strRetval == string.Empty)
+                {
+                    if (var.ErrorFlag)
+                    { throw new Exception("GetEmpLeaveHistoryJson" + var.ErrorLog); }
+                    else
+                    { throw new Exception("Unknown Exception in GetEmpLeaveHistoryJson"); }
+                }
+                else
+                {
+                    strResult = strRetval;
+                }
+                return strResult;
+            }
+
+            catch (Exception ex)
+            {
+                Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
+                result = giveJson(ex.Message);
+                return result;
+            }
+        }
+        private string GetJsonForEmployeeName(MyLeaveRecords ObjMLR)
+        {
+
+            string strResult = "";
+
+            DataTable tblEmpName = FillEmployeeCode(ocVerification.SearchString); ;
+            object[] objresult = CreateObjforEmployeeName(tblEmpName);
+            strResult += giveJson(objresult);
+            return strResult;
+        }
+        private DataTable FillEmployeeCode(string vLike)
+        {
+            DataTable dtblResult = new DataTable();
+            try
+            {
+                Employees.Employee var = new Employees.Employee(SAccountId);
+                dtblResult = var.GetEmpCodeFromName(vLike, SUserId);
+                if (dtblResult == null)
+                {
+                    throw new Exception(var.ErrorLog);
+                }
+                else
+                {
+                    return dtblResult;
+                }
+            }
+            catch (System.Exception ex)
+            {
+                objWEL.GetErrorMessage(ex.Message, Convert.ToString(SAccountId));
+                return dtblResult;
+            }
+        }
+        private object[] CreateObjforEmployeeName(DataTable tblEmpName)
+        {
+            object[] objresult = new object[tblEmpName.Rows.Count];
+            int count = 0;
+            foreach (DataRow dr in tblEmpName.Rows)
+            {
+                Dictionary<string, string> objresult2 = new Dictionary<string, string>();
+                objresult2.Add("value", dr["EmpId"].ToString() + "_" + dr["EmpCode"].ToString() + "_" + dr["EmpName"].ToString());
+                objresult2.Add("label", dr["EmpName"].ToString());
+                objresult[count] = objresult2;
+                count++;
+            }
+            return objresult;
+        }
+        private string giveJson(object convertme)
+        {
+            string strResult;
+            strResult = JsonConvert.ExportToString(convertme);
+            return strResult;
+        }
+    }
+}
