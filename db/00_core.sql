@@ -1,0 +1,82 @@
+-- Core tables shared by every part: accounts, users and roles, employees and the organisation.
+-- Other db/*.sql files add their own tables, and columns here with ALTER TABLE ... ADD COLUMN IF NOT EXISTS.
+CREATE TABLE tblAccount (
+  AccountId INT PRIMARY KEY,
+  AccountName NVARCHAR(200) NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE tblCompany (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  CompanyName NVARCHAR(200) NULL,
+  Address NVARCHAR(500) NULL,
+  PostCode NVARCHAR(20) NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE tblBranch (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  Company_Id INT NULL,
+  Branch_Name NVARCHAR(200) NULL,
+  Branch_Code NVARCHAR(50) NULL,
+  TimeZone NVARCHAR(100) NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE tblDepartment (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  Department NVARCHAR(200) NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE tblRole (
+  Role_Id INT AUTO_INCREMENT PRIMARY KEY,
+  RoleName NVARCHAR(100) NULL
+);
+
+CREATE TABLE tblJobRole (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  JobRoleName NVARCHAR(200) NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE tblEmployee (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  Emp_Code NVARCHAR(50) NULL,
+  FirstName NVARCHAR(100) NULL,
+  LastName NVARCHAR(100) NULL,
+  Gendar NVARCHAR(10) NULL,
+  DOB DATETIME NULL,
+  Email NVARCHAR(200) NULL,
+  Per_Address NVARCHAR(500) NULL,
+  PostCode NVARCHAR(20) NULL,
+  Telephone NVARCHAR(50) NULL,
+  Mobile NVARCHAR(50) NULL,
+  Nationality NVARCHAR(100) NULL,
+  Branch_Id INT NULL,
+  Dept_Id INT NULL,
+  Designation_Id INT NULL,
+  DOJ DATETIME NULL,
+  ImageName NVARCHAR(500) NULL,
+  Status INT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE tblEmpJobRole (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  Emp_Id INT NOT NULL,
+  JobRole_Id INT NOT NULL,
+  PayRate DECIMAL(18,2) NULL,
+  IsDefault BIT NOT NULL DEFAULT 1
+);
+
+CREATE TABLE tblUser (
+  UserId INT AUTO_INCREMENT PRIMARY KEY,
+  AccountId INT NOT NULL,
+  UserName NVARCHAR(100) NOT NULL,
+  Password NVARCHAR(200) NULL,
+  Emp_Id INT NULL,
+  Role_Id INT NULL,
+  Pin INT NULL,
+  Forgot_flag INT NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 1
+);

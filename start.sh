@@ -1,0 +1,53 @@
+#!/usr/bin/env bash
+# Starts GaldaLia here: MariaDB with db/ loaded, the SQL Server stand-in, fastcgi-mono-server4 and nginx.
+# ./start.sh         builds, (re)starts everything with a fresh database, prints the base URL
+# ./start.sh stop    stops what an earlier start left running
+set -euo pipefail
+ROOT=$(cd "$(dirname "$0")" && pwd)
+RUN="$ROOT/run"
+MYSQL_PORT=3307 TDS_PORT=14330 FCGI_PORT=9000 HTTP_PORT=8080
+
+stop() {
+  for p in nginx fastcgi tds mariadb; do
+    if [ -f "$RUN/$p.pid" ]; then kill "$(cat "$RUN/$p.pid")" 2>/dev/null || true; rm -f "$RUN/$p.pid"; fi
+  done
+  sleep 1
+}
+
+wait_port() {
+  for _ in $(seq 1 120); do (echo > "/dev/tcp/127.0.0.1/$1") 2>/dev/null && return 0; sleep 0.5; done
+  echo "nothing answers on port $1 (see $RUN/*.log)" >&2; exit 1
+}
+
+stop
+[ "${1:-}" = stop ] && exit 0
+mkdir -p "$RUN/tmp"
+
+dotnet build -v q -nologo "$ROOT/GaldaLia.csproj" >/dev/null
+dotnet build -v q -nologo -c Release "$ROOT/stubs/SqlServer/SqlServerStandIn.csproj" >/dev/null
+
+# MariaDB, a private instance under run/, with a fresh database from db/
+if [ ! -d "$RUN/mysql/mysql" ]; then
+  mariadb-install-db --no-defaults --datadir="$RUN/mysql" --user=root --auth-root-authentication-method=normal >"$RUN/mariadb-install.log" 2>&1
+fi
+mariadbd --no-defaults --datadir="$RUN/mysql" --socket="$RUN/mysql.sock" --port=$MYSQL_PORT --bind-address=127.0.0.1 \
+  --user=root --pid-file="$RUN/mariadb.pid" --log-error="$RUN/mariadb.log" --character-set-server=utf8mb4 &
+wait_port $MYSQL_PORT
+SQL="mariadb --no-defaults -uroot --socket=$RUN/mysql.sock"
+$SQL -e "DROP DATABASE IF EXISTS galdalia; CREATE DATABASE galdalia CHARACTER SET utf8mb4;"
+for f in "$ROOT"/db/*.sql; do $SQL galdalia < "$f"; done
+
+# the SQL Server stand-in (TDS on 127.0.0.1, handing on to MariaDB)
+nohup dotnet "$ROOT/stubs/SqlServer/bin/Release/net10.0/SqlServerStandIn.dll" --port $TDS_PORT \
+  --mysql "Server=127.0.0.1;Port=$MYSQL_PORT;User ID=root;Password=" >"$RUN/tds.log" 2>&1 &
+echo $! > "$RUN/tds.pid"
+wait_port $TDS_PORT
+
+# the ASP.NET host: fastcgi-mono-server4 (working folder run/, where the document store writes) behind nginx
+cd "$RUN"
+nohup fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:$FCGI_PORT >"$RUN/fastcgi.log" 2>&1 &
+echo $! > "$RUN/fastcgi.pid"
+wait_port $FCGI_PORT
+nginx -p "$RUN/" -c "$ROOT/conf/nginx.conf" -e "$RUN/nginx-error.log"
+wait_port $HTTP_PORT
+echo "GaldaLia is running at http://127.0.0.1:$HTTP_PORT/"
