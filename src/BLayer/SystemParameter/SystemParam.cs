@@ -1,0 +1,125 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.Globalization;
+using Core;
+
+namespace SystemParameter
+{
+    public class SystemParam
+    {
+        int vAccountId;
+        int vLocaleId;
+        bool vErrorFlag;
+        string vErrorLog = string.Empty;
+        ClsSQLHelper objSql;
+
+        public SystemParam(int AccountId)
+        {
+            vAccountId = AccountId;
+            objSql = new ClsSQLHelper(AccountId);
+        }
+
+        public bool ErrorFlag
+        {
+            get { return vErrorFlag; }
+            set { vErrorFlag = value; }
+        }
+
+        public string ErrorLog
+        {
+            get { return vErrorLog; }
+            set { vErrorLog = value; }
+        }
+
+        public int LocaleId
+        {
+            get { return vLocaleId; }
+            set { vLocaleId = value; }
+        }
+
+        public void ClearErrors()
+        {
+            vErrorFlag = false;
+            vErrorLog = string.Empty;
+        }
+
+        DataTable LoadTable(string SPQry)
+        {
+            SqlConnection oConn = null;
+            try
+            {
+                oConn = objSql.OpenDatabaseConnection();
+                DataTable dt = new DataTable();
+                dt.Load(objSql.ExecuteReader(oConn, CommandType.StoredProcedure, SPQry));
+                return dt;
+            }
+            finally
+            {
+                objSql.CloseDatabaseConncetion(oConn);
+            }
+        }
+
+        // columns as CreateJsonDataHelper.GetSysParameters names them
+        public DataTable GetSysParameters()
+        {
+            try
+            {
+                ClearErrors();
+                DataTable dt = LoadTable("spGetSystemParameters");
+                dt.Columns["ID"].ColumnName = "Id";
+                dt.Columns["OverTime_Status"].ColumnName = "OverTimeStatus";
+                dt.Columns["TotalWorking_Days"].ColumnName = "TotalWorkingDays";
+                dt.Columns["HolidayDayHoursStatus"].ColumnName = "HolDayHoursStatus";
+                dt.Columns["NightFromHours"].ColumnName = "NightInTime";
+                dt.Columns["NightToHours"].ColumnName = "NightOutTime";
+                return dt;
+            }
+            catch (Exception ex)
+            {
+                vErrorFlag = true;
+                vErrorLog = "GetSysParameters:- " + ex.Message;
+                return null;
+            }
+        }
+
+        public DataTable GetSysParamForSchedule()
+        {
+            try
+            {
+                ClearErrors();
+                return LoadTable("spGetSysParamForSchedule");
+            }
+            catch (Exception ex)
+            {
+                vErrorFlag = true;
+                vErrorLog = "GetSysParamForSchedule:- " + ex.Message;
+                return null;
+            }
+        }
+
+        // first day (dd/MM/yyyy) of the week holding FromDate, by the FirstDayOfWeek parameter; "InvalidDay" on error
+        public string GetStartDateOfSelectedWeek(DateTime FromDate)
+        {
+            try
+            {
+                ClearErrors();
+                string vDay = Convert.ToString(objSql.ExecuteScalar(objSql.connString(), CommandType.StoredProcedure, "spGetFirstDayOfWeek", null));
+                DayOfWeek vFirstDay = (DayOfWeek)Enum.Parse(typeof(DayOfWeek), vDay.Trim(), true);
+                int vDiff = ((int)FromDate.DayOfWeek - (int)vFirstDay + 7) % 7;
+                return FromDate.Date.AddDays(-vDiff).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+            }
+            catch (Exception ex)
+            {
+                vErrorFlag = true;
+                vErrorLog = "GetStartDateOfSelectedWeek:- " + ex.Message;
+                return "InvalidDay";
+            }
+        }
+
+        public string GetStartDateOfWeek()
+        {
+            return GetStartDateOfSelectedWeek(DateTime.Now);
+        }
+    }
+}
