@@ -4,8 +4,10 @@
 # ./start.sh stop    stops what an earlier start left running
 set -euo pipefail
 ROOT=$(cd "$(dirname "$0")" && pwd)
+# GALDALIA_PORT_OFFSET moves every port (to run a second copy beside this one)
 RUN="$ROOT/run"
-MYSQL_PORT=3307 TDS_PORT=14330 FCGI_PORT=9000 HTTP_PORT=8080
+OFF=${GALDALIA_PORT_OFFSET:-0}
+MYSQL_PORT=$((3307+OFF)) TDS_PORT=$((14330+OFF)) FCGI_PORT=$((9000+OFF)) HTTP_PORT=$((8080+OFF))
 
 stop() {
   for p in nginx fastcgi tds mariadb; do
@@ -44,10 +46,16 @@ echo $! > "$RUN/tds.pid"
 wait_port $TDS_PORT
 
 # the ASP.NET host: fastcgi-mono-server4 (working folder run/, where the document store writes) behind nginx
+WEB="$ROOT/web"
+if [ "$OFF" != 0 ]; then
+  WEB="$RUN/web"; rm -rf "$WEB"; cp -r "$ROOT/web" "$WEB"
+  sed -i "s/127.0.0.1,14330/127.0.0.1,$TDS_PORT/" "$WEB/Web.config"
+fi
 cd "$RUN"
-nohup fastcgi-mono-server4 /applications=/:"$ROOT/web" /socket=tcp:127.0.0.1:$FCGI_PORT >"$RUN/fastcgi.log" 2>&1 &
+nohup fastcgi-mono-server4 /applications=/:"$WEB" /socket=tcp:127.0.0.1:$FCGI_PORT >"$RUN/fastcgi.log" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
 wait_port $FCGI_PORT
-nginx -p "$RUN/" -c "$ROOT/conf/nginx.conf" -e "$RUN/nginx-error.log"
+sed "s/127.0.0.1:8080/127.0.0.1:$HTTP_PORT/; s/127.0.0.1:9000/127.0.0.1:$FCGI_PORT/" "$ROOT/conf/nginx.conf" > "$RUN/nginx.conf"
+nginx -p "$RUN/" -c "$RUN/nginx.conf" -e "$RUN/nginx-error.log"
 wait_port $HTTP_PORT
 echo "GaldaLia is running at http://127.0.0.1:$HTTP_PORT/"

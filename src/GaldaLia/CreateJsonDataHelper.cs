@@ -7,7 +7,7 @@ using Common;
 
 namespace GaldaLia
 {
-    public class CreateJsonDataHelper
+    public partial class CreateJsonDataHelper
     {
 
         #region Properties Block

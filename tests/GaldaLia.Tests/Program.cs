@@ -7,8 +7,9 @@ namespace GaldaLia.Tests;
 // What every test shares: the started program's address, its database and its working folder.
 public static class Host
 {
-    public const string BaseUrl = "http://127.0.0.1:8080/";
-    public const string Db = "Server=127.0.0.1;Port=3307;User ID=root;Password=;Database=galdalia;AllowUserVariables=true";
+    static readonly int Offset = int.Parse(Environment.GetEnvironmentVariable("GALDALIA_PORT_OFFSET") ?? "0");
+    public static readonly string BaseUrl = $"http://127.0.0.1:{8080 + Offset}/";
+    public static readonly string Db = $"Server=127.0.0.1;Port={3307 + Offset};User ID=root;Password=;Database=galdalia;AllowUserVariables=true";
 
     public static readonly string RunDir = Path.Combine(FindRoot(), "run");
 

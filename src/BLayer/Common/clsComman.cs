@@ -50,11 +50,8 @@ namespace Common
                 ClearErrors();
                 using (SHA256 sha = SHA256.Create())
                 {
-                    byte[] vHash = sha.ComputeHash(Encoding.UTF8.GetBytes(Password ?? string.Empty));
-                    StringBuilder sb = new StringBuilder();
-                    foreach (byte b in vHash)
-                        sb.Append(b.ToString("x2"));
-                    return sb.ToString();
+                    // base64 (44 characters): the procedures take the password as NVarChar(50)
+                    return Convert.ToBase64String(sha.ComputeHash(Encoding.UTF8.GetBytes(Password ?? string.Empty)));
                 }
             }
             catch (Exception ex)

@@ -1,0 +1,6 @@
+namespace Employees
+{
+    public class EmpJobRole
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Employees
+{
+    public class EmpMultiJobRole
+    {
+        public EmpSingleJobRole SingleJobRole { get; set; } = new EmpSingleJobRole();
+    }
+}

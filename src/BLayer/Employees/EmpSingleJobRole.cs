@@ -1,0 +1,7 @@
+namespace Employees
+{
+    public class EmpSingleJobRole
+    {
+        public EmpJobRolePay Pay { get; set; } = new EmpJobRolePay();
+    }
+}

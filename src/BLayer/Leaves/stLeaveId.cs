@@ -1,0 +1,7 @@
+namespace Leaves
+{
+    public struct stLeaveId
+    {
+        public object vValue { get; set; }
+    }
+}

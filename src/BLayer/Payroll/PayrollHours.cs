@@ -1,0 +1,6 @@
+namespace Payroll
+{
+    public class PayrollHours
+    {
+    }
+}
