@@ -1,6 +1,7 @@
 using System.Net;
 using System.Text;
 using MySqlConnector;
+using Xunit;
 
 namespace GaldaLia.Tests;
 
@@ -39,5 +40,74 @@ public static class Host
         var cmd = new MySqlCommand(sql, con);
         foreach (var (n, v) in args) cmd.Parameters.AddWithValue(n, v);
         return await cmd.ExecuteScalarAsync();
+    }
+}
+
+// How the app talks to the dispatchers: AES-128-CBC (key = IV = the Web.config key) over base64, in {"encryptedJson": ...}.
+public static class App
+{
+    static readonly byte[] Key = Encoding.UTF8.GetBytes("GaldaLiaKey2026!");
+
+    public static string Encrypt(string plain)
+    {
+        using var aes = System.Security.Cryptography.Aes.Create();
+        aes.Key = Key; aes.IV = Key;
+        var bytes = Encoding.UTF8.GetBytes(plain);
+        return Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(bytes, 0, bytes.Length));
+    }
+
+    public static string Decrypt(string cipher)
+    {
+        using var aes = System.Security.Cryptography.Aes.Create();
+        aes.Key = Key; aes.IV = Key;
+        var bytes = Convert.FromBase64String(cipher);
+        return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(bytes, 0, bytes.Length));
+    }
+
+    // Posts a DTO as JSON and returns the JSON string the operation answers (still encrypted for dispatchers).
+    public static async Task<string> PostAsync(HttpClient client, string path, object dto)
+    {
+        var res = await client.PostAsync(path, new StringContent(System.Text.Json.JsonSerializer.Serialize(dto), Encoding.UTF8, "application/json"));
+        var text = await res.Content.ReadAsStringAsync();
+        Assert.True(res.IsSuccessStatusCode, path + ": " + text);
+        return System.Text.Json.JsonSerializer.Deserialize<string>(text);
+    }
+
+    // Calls a dispatcher operation with an encrypted request and returns its decrypted answer.
+    public static async Task<string> CallAsync(HttpClient client, string path, object request, object dtoFields = null)
+    {
+        var dto = new Dictionary<string, object>();
+        if (dtoFields != null)
+            foreach (var p in dtoFields.GetType().GetProperties()) dto[p.Name] = p.GetValue(dtoFields);
+        dto["encryptedJson"] = Encrypt(System.Text.Json.JsonSerializer.Serialize(request));
+        return Decrypt(await PostAsync(client, path, dto));
+    }
+}
+
+// A user of account 1 with an employee record, made fresh for a test; LoginAsync opens its session.
+public record User(int EmpId, int UserId, string UserName, string Password, int Pin, int RoleId)
+{
+    static int next = Environment.ProcessId % 1000 * 1000;
+
+    public static async Task<User> NewAsync(int roleId = 1)
+    {
+        int n = Interlocked.Increment(ref next);
+        await Host.InsertAsync("INSERT IGNORE INTO tblAccount(AccountId, AccountName) VALUES (1, 'Test account')");
+        await Host.InsertAsync("INSERT IGNORE INTO tblBranch(Id, Branch_Name, Branch_Code) VALUES (1, 'Head office', 'HO')");
+        long empId = await Host.InsertAsync("INSERT INTO tblEmployee(Emp_Code, FirstName, LastName, Branch_Id, DOB, DOJ, Email) VALUES (@c, 'Test', @l, 1, '1990-05-01', '2020-01-06', 'test@example.com')",
+            ("@c", "E" + n), ("@l", "User" + n));
+        string password = "pw" + n;
+        long userId = await Host.InsertAsync("INSERT INTO tblUser(AccountId, UserName, Password, Emp_Id, Role_Id, Pin) VALUES (1, @u, TO_BASE64(UNHEX(SHA2(@p, 256))), @e, @r, 1234)",
+            ("@u", "user" + n), ("@p", password), ("@e", empId), ("@r", roleId));
+        return new User((int)empId, (int)userId, "user" + n, password, 1234, roleId);
+    }
+
+    // Logs in with the PIN the way the app does; the session cookie stays on the client.
+    public async Task<HttpClient> LoginAsync()
+    {
+        var client = Host.NewClient();
+        await App.CallAsync(client, "wcfLogin.svc/Login",
+            new { Func = "CheckUserMPinValid", AccountId = 1, UserId = EmpId.ToString(), Pin = Pin.ToString(), RoleId = RoleId });
+        return client;
     }
 }
