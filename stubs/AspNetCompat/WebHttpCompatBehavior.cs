@@ -35,6 +35,7 @@ namespace AspNetCompat
             base.ApplyDispatchBehavior(endpoint, dispatcher);
             var rt = dispatcher.DispatchRuntime;
             rt.MessageInspectors.Add(new HttpContextInspector());
+            rt.InstanceContextProvider = new PerCallInstanceContextProvider();
             foreach (var op in rt.Operations) Guard(op);
             Guard(rt.UnhandledDispatchOperation);
             dispatcher.ChannelDispatcher.ErrorHandlers.Add(new PlainErrorHandler()); // last: its reply wins
@@ -92,6 +93,15 @@ namespace AspNetCompat
                 f = o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
             return f?.GetValue(o);
         }
+    }
+
+    // A service instance for every call, as .NET gives a sessionless webHttp endpoint (Mono keeps one for all calls).
+    class PerCallInstanceContextProvider : IInstanceContextProvider
+    {
+        public InstanceContext GetExistingInstanceContext(Message message, IContextChannel channel) => null;
+        public void InitializeInstanceContext(InstanceContext instanceContext, Message message, IContextChannel channel) { }
+        public bool IsIdle(InstanceContext instanceContext) => true;
+        public void NotifyIdle(InstanceContextIdleCallback callback, InstanceContext instanceContext) { }
     }
 
     class GuardedInvoker : IOperationInvoker
