@@ -3,3 +3,5 @@ namespace Shifts { }
 namespace Leaves.Holiday { }
 namespace DashBoards { }
 namespace Notifications { }
+namespace MyAttendancesClass { }
+namespace Systems.BLL { }

@@ -1,0 +1,154 @@
+-- The employee records service (wcfEmployee): personal, work and device details, QR attendance,
+-- the attendance and schedule views and the payroll details it reads.
+ALTER TABLE tblEmployee ADD COLUMN IF NOT EXISTS DriverLicenseNo NVARCHAR(50) NULL;
+ALTER TABLE tblEmployee ADD COLUMN IF NOT EXISTS BloodGroup NVARCHAR(10) NULL;
+
+CREATE TABLE tblRelationship (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  Relationship NVARCHAR(100) NOT NULL
+);
+
+CREATE TABLE tblEmpEmergencyContact (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  Emp_Id INT NOT NULL,
+  ContactName NVARCHAR(200) NULL,
+  Relation_Id INT NULL,
+  Mobile NVARCHAR(50) NULL,
+  Telephone NVARCHAR(50) NULL,
+  Address NVARCHAR(500) NULL,
+  Postcode NVARCHAR(20) NULL
+);
+
+CREATE TABLE tblEmployeeSetting (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  CSPOn INT NOT NULL DEFAULT 0,
+  HolidayOn INT NOT NULL DEFAULT 0,
+  AutoDUIDOn INT NOT NULL DEFAULT 0,
+  AuxBranchOn INT NOT NULL DEFAULT 0,
+  MyDetails INT NOT NULL DEFAULT 0
+);
+
+-- HR line: manager, probation end, key holder
+CREATE TABLE tblEmpHrInfo (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  Emp_Id INT NOT NULL,
+  Manager_Id INT NULL,
+  ProbationEDate DATETIME NULL,
+  KeyHolder INT NOT NULL DEFAULT 0
+);
+
+-- Pay terms, employment type, contract and bank of an employee (NI number and account in tblEmpPayrollDetail)
+CREATE TABLE tblEmpWorkInfo (
+  Emp_Id INT PRIMARY KEY,
+  OTStatus INT NOT NULL DEFAULT 0,
+  OTPayRate DECIMAL(18,2) NOT NULL DEFAULT -1,
+  WeekEnd_PayRate DECIMAL(18,2) NOT NULL DEFAULT -1,
+  Holiday_PayRate DECIMAL(18,2) NOT NULL DEFAULT -1,
+  PayrollNo NVARCHAR(50) NULL,
+  TypeId INT NOT NULL DEFAULT 0,
+  TypeName NVARCHAR(100) NULL,
+  ContractId INT NOT NULL DEFAULT 0,
+  ContractName NVARCHAR(100) NULL,
+  ContractFrom DATETIME NULL,
+  BankName NVARCHAR(200) NULL,
+  BankAddress NVARCHAR(500) NULL
+);
+
+-- Clocking devices: the employee's device user id (DUID), card and password
+CREATE TABLE tblEmpBioDetails (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  Emp_Id INT NOT NULL,
+  DUID INT NOT NULL,
+  RFIDCard NVARCHAR(50) NULL,
+  DisplayName NVARCHAR(100) NULL,
+  Password NVARCHAR(50) NULL,
+  PasswordAppr INT NOT NULL DEFAULT 0
+);
+
+DELIMITER //
+-- ---------------------------------------------------------------- personal, work, device details
+CREATE PROCEDURE spEmpPersonalDetails(IN EmpId BIGINT)
+BEGIN
+  SELECT e.Id, e.FirstName, e.LastName, e.Gendar, e.Emp_Code, e.Per_Address, IFNULL(e.DOB, TIMESTAMP('1900-01-01')) AS DOB,
+         e.Email, e.PostCode, e.Telephone, e.Mobile, e.Nationality, e.DriverLicenseNo, e.BloodGroup,
+         c.ContactName, r.Relationship AS Relation, c.Mobile AS EmerMob, c.Telephone AS EmerTelephone, c.Address, c.Postcode,
+         e.Status, b.Branch_Name, e.ImageName
+  FROM tblEmployee e
+  LEFT JOIN tblBranch b ON b.Id = e.Branch_Id
+  LEFT JOIN tblEmpEmergencyContact c ON c.Id = (SELECT MIN(c2.Id) FROM tblEmpEmergencyContact c2 WHERE c2.Emp_Id = e.Id)
+  LEFT JOIN tblRelationship r ON r.Id = c.Relation_Id
+  WHERE e.Id = EmpId;
+END //
+
+CREATE PROCEDURE spGetRelationship()
+BEGIN
+  SELECT Id, Relationship FROM tblRelationship ORDER BY Id;
+END //
+
+-- access of the user's role to a tab of the employee screens (a function of that name)
+CREATE PROCEDURE spGetTabAccessDetails(IN TabName VARCHAR(100), IN UserId BIGINT)
+BEGIN
+  SELECT a.Access, a.cAdd AS cadd, a.Edit AS edit, a.cDelete AS cdelete, a.cView AS cview
+  FROM tblUser u
+  JOIN tblRoleAcl a ON a.Role_Id = u.Role_Id
+  JOIN tblFunction f ON f.FunctionId = a.FunctionId
+  WHERE u.Emp_Id = UserId AND f.FunctionName = TabName;
+END //
+
+CREATE PROCEDURE spGetEmployeeSetting()
+BEGIN
+  SELECT CSPOn, HolidayOn, AutoDUIDOn, AuxBranchOn, MyDetails FROM tblEmployeeSetting ORDER BY Id LIMIT 1;
+END //
+
+CREATE PROCEDURE spGetEmpWork(IN vEmpId BIGINT)
+BEGIN
+  SELECT e.Id AS EmpId, CONCAT(IFNULL(e.FirstName, ''), ' ', IFNULL(e.LastName, '')) AS EmpName, e.Emp_Code,
+         IFNULL(e.Branch_Id, 0) AS Branch_Id, b.Branch_Name, b.Branch_Code, IFNULL(e.Dept_Id, 0) AS DeptId, d.Department,
+         j.JobRoleName AS JobRole, IFNULL(e.DOJ, TIMESTAMP('1900-01-01')) AS DOJ, e.DOL,
+         e.Pay_Pattern_Id AS PayId, e.Pay_Pattern,
+         IFNULL((SELECT r.PayRate FROM tblEmpJobRole r WHERE r.Emp_Id = e.Id ORDER BY r.IsDefault DESC, r.Id LIMIT 1), 0) AS Pay_Rate,
+         pd.NINumber AS NINO, IFNULL(w.OTStatus, 0) AS OTStatus, IFNULL(w.OTPayRate, -1) AS OTPayRate,
+         IFNULL(w.WeekEnd_PayRate, -1) AS WeekEnd_PayRate, IFNULL(w.Holiday_PayRate, -1) AS Holiday_PayRate, w.PayrollNo,
+         IFNULL(w.TypeId, 0) AS TypeId, w.TypeName AS Type, IFNULL(w.ContractId, 0) AS ContractId, w.ContractName AS Contract,
+         COALESCE(w.ContractFrom, e.DOJ, TIMESTAMP('1900-01-01')) AS FromDate, w.BankName, w.BankAddress,
+         pd.AccountName, pd.AccountNo, pd.SortCode
+  FROM tblEmployee e
+  LEFT JOIN tblBranch b ON b.Id = e.Branch_Id
+  LEFT JOIN tblDepartment d ON d.Id = e.Dept_Id
+  LEFT JOIN tblJobRole j ON j.Id = e.Designation_Id
+  LEFT JOIN tblEmpPayrollDetail pd ON pd.EmpId = e.Id
+  LEFT JOIN tblEmpWorkInfo w ON w.Emp_Id = e.Id
+  WHERE e.Id = vEmpId;
+END //
+
+CREATE PROCEDURE spGetEmpHrInfo(IN EmpId BIGINT)
+BEGIN
+  SELECT h.Id, h.Emp_Id, IFNULL(h.Manager_Id, 0) AS Manager_Id,
+         CONCAT(IFNULL(m.FirstName, ''), ' ', IFNULL(m.LastName, '')) AS ManagerName,
+         IFNULL(h.ProbationEDate, TIMESTAMP('1900-01-01')) AS ProbationEDate, IFNULL(e.DOJ, TIMESTAMP('1900-01-01')) AS DOJ, h.KeyHolder
+  FROM tblEmpHrInfo h
+  JOIN tblEmployee e ON e.Id = h.Emp_Id
+  LEFT JOIN tblEmployee m ON m.Id = h.Manager_Id
+  WHERE h.Emp_Id = EmpId;
+END //
+
+CREATE PROCEDURE spGetEmpBioDetailsInfo(IN EmpId BIGINT)
+BEGIN
+  SELECT Id, Emp_Id, DUID, RFIDCard, IFNULL(Password, '0') AS Password, DisplayName, PasswordAppr
+  FROM tblEmpBioDetails WHERE tblEmpBioDetails.Emp_Id = EmpId;
+END //
+
+-- employees of a branch (0: the user's branches) with a status in vStatus, by name or code
+CREATE PROCEDURE spGetSearchEmpsManAtt(IN vStatus VARCHAR(100), IN vUserId INT, IN vBranchId BIGINT, IN vSearchString NVARCHAR(50))
+BEGIN
+  SELECT e.Id, e.Emp_Code, e.FirstName, e.LastName
+  FROM tblEmployee e
+  WHERE FIND_IN_SET(e.Status, vStatus) > 0
+    AND (e.Branch_Id = vBranchId OR (IFNULL(vBranchId, 0) = 0
+         AND (e.Branch_Id IN (SELECT ub.Branch_Id FROM tblUserBranch ub WHERE ub.Emp_Id = vUserId)
+              OR e.Branch_Id = (SELECT u.Branch_Id FROM tblEmployee u WHERE u.Id = vUserId))))
+    AND (IFNULL(vSearchString, '') = '' OR CONCAT(IFNULL(e.FirstName, ''), ' ', IFNULL(e.LastName, '')) LIKE CONCAT('%', vSearchString, '%')
+         OR e.Emp_Code LIKE CONCAT('%', vSearchString, '%'))
+  ORDER BY e.FirstName, e.LastName;
+END //
+DELIMITER ;

@@ -1,0 +1,176 @@
+using System.Text.Json;
+using Xunit;
+
+namespace GaldaLia.Tests;
+
+// wcfEmployee.svc/MyRecord: one test a Func, as the logged-in user of account 1.
+public class EmployeeTests
+{
+    static async Task<(User user, HttpClient client)> LoginAsync()
+    {
+        var user = await User.NewAsync();
+        return (user, await user.LoginAsync());
+    }
+
+    static Task<string> CallAsync(HttpClient client, object request) =>
+        App.CallAsync(client, "wcfEmployee.svc/MyRecord", request, new { AccountId = "1" });
+
+    static Task<long> InsertAsync(string sql, User user) => Host.InsertAsync(sql, ("@e", user.EmpId));
+
+    [Fact]
+    public async Task PersonalDetailsJson_GivesOwnDetailsAndEmergencyContact()
+    {
+        var (user, client) = await LoginAsync();
+        await InsertAsync("INSERT INTO tblEmpEmergencyContact(Emp_Id, ContactName, Mobile) VALUES (@e, 'Rita Moss', '07700900123')", user);
+
+        string answer = await CallAsync(client, new { Func = "PersonalDetailsJson" });
+
+        Assert.Contains($"\"EmpId\":\"{user.EmpId}\"", answer);
+        Assert.Contains($"\"EmpLName\":\"{user.UserName.Replace("user", "User")}\"", answer);
+        Assert.Contains("\"ContactName\":\"Rita Moss\"", answer);
+        Assert.Contains("\"MobileNum\":\"07700900123\"", answer);
+    }
+
+    [Fact]
+    public async Task WorkDetailsJson_GivesBranchPayrollAndContract()
+    {
+        var (user, client) = await LoginAsync();
+        await InsertAsync("INSERT INTO tblEmpPayrollDetail(EmpId, NINumber, AccountNo) VALUES (@e, 'QQ123456C', '31926819')", user);
+        await InsertAsync("INSERT INTO tblEmpWorkInfo(Emp_Id, PayrollNo, ContractName, ContractFrom) VALUES (@e, 'PR-77', 'Permanent', '2021-02-01')", user);
+
+        string answer = await CallAsync(client, new { Func = "WorkDetailsJson" });
+
+        Assert.Contains("\"Branch_Name\":\"Head office\"", answer);
+        Assert.Contains("\"NINo\":\"QQ123456C\"", answer);
+        Assert.Contains("\"AccNo\":\"31926819\"", answer);
+        Assert.Contains("\"PayrollNo\":\"PR-77\"", answer);
+        Assert.Contains("\"ContractStartDate\":\"01-02-2021\"", answer);
+    }
+
+    [Fact]
+    public async Task BranchesDetailsJson_ListsMainAndAuxiliaryBranches()
+    {
+        var (user, client) = await LoginAsync();
+        long branch = await Host.InsertAsync("INSERT INTO tblBranch(Branch_Name, Branch_Code) VALUES ('North yard', 'NY')");
+        await Host.InsertAsync("INSERT INTO tblEmpMultiBranch(Emp_Id, Branch_Id, FromDate) VALUES (@e, @b, '2024-01-01')", ("@e", user.EmpId), ("@b", branch));
+
+        string answer = await CallAsync(client, new { Func = "BranchesDetailsJson" });
+
+        Assert.Contains("\"BranchName\":\"Head office\",\"FromDate\":\"06-01-2020\",\"ToDate\":\"\",\"MainBranch\":\"1\"", answer);
+        Assert.Contains($"\"BranchId\":\"{branch}\",\"BranchCode\":\"NY\",\"BranchName\":\"North yard\",\"FromDate\":\"01-01-2024\"", answer);
+    }
+
+    [Fact]
+    public async Task EmpimmiDetailsGrp_GivesPassportDetails()
+    {
+        var (user, client) = await LoginAsync();
+        await InsertAsync("INSERT INTO tblEmpImmigration(Emp_Id, WorkPermit, PassNo, IssueCountry) VALUES (@e, 1, 'P998877', 'France')", user);
+
+        string answer = await CallAsync(client, new { Func = "EmpimmiDetailsGrp" });
+
+        Assert.Contains("\"WorkPermit\":\"1\"", answer);
+        Assert.Contains("\"PassNumber\":\"P998877\"", answer);
+        Assert.Contains("\"PassIssueCountry\":\"France\"", answer);
+    }
+
+    [Fact]
+    public async Task DeviceDetailsJson_GivesDeviceUserAndCard()
+    {
+        var (user, client) = await LoginAsync();
+        await InsertAsync("INSERT INTO tblEmpBioDetails(Emp_Id, DUID, RFIDCard, DisplayName) VALUES (@e, 4321, 'RF-55', 'Tess')", user);
+
+        string answer = await CallAsync(client, new { Func = "DeviceDetailsJson" });
+
+        Assert.Contains($"\"EmpId\":\"{user.EmpId}\",\"DuId\":\"4321\",\"RFId\":\"RF-55\"", answer);
+        Assert.Contains("\"DisplayName\":\"Tess\"", answer);
+    }
+
+    [Fact]
+    public async Task TransferDetailsJson_ListsTransfers()
+    {
+        var (user, client) = await LoginAsync();
+        long branch = await Host.InsertAsync("INSERT INTO tblBranch(Branch_Name, Branch_Code) VALUES ('Dock road', 'DR')");
+        await Host.InsertAsync("INSERT INTO tblEmpTransfer(Emp_Id, TransferDate, Old_BranchId, New_BranchId, New_DUID) VALUES (@e, '2025-03-01', 1, @b, 77)",
+            ("@e", user.EmpId), ("@b", branch));
+
+        string answer = await CallAsync(client, new { Func = "TransferDetailsJson" });
+
+        Assert.Contains("\"TransferDate\":\"01-03-2025\",\"FromBranch\":\"Head office\",\"ToBranch\":\"Dock road\"", answer);
+        Assert.Contains("\"NewDUID\":\"77\"", answer);
+    }
+
+    [Fact]
+    public async Task EmpComplienceDetailsGrp_GivesRightToWorkCheck()
+    {
+        var (user, client) = await LoginAsync();
+        long id = await InsertAsync("INSERT INTO tblEmpCompliance(Emp_Id, DOC, LAS3, S2CS1) VALUES (@e, '2025-01-01', 1, 1)", user);
+
+        string answer = await CallAsync(client, new { Func = "EmpComplienceDetailsGrp" });
+
+        Assert.Contains($"\"ComplianceId\":\"{id}\"", answer);
+        Assert.Contains("\"ListAQues3\":\"1\"", answer);
+        Assert.Contains("\"Step2Ques1\":\"1\"", answer);
+    }
+
+    [Fact]
+    public async Task GetEmployees_ListsEmployeesWithTheirBranch()
+    {
+        var (user, client) = await LoginAsync();
+
+        string answer = await CallAsync(client, new { Func = "GetEmployees" });
+
+        Assert.Contains($"\"EmpId\":\"{user.EmpId}\",\"EmpName\":\"Test User{user.UserName[4..]}\",\"EmpCode\":\"E{user.UserName[4..]}\",\"BranchId\":\"1\",\"BranchName\":\"Head office\"", answer);
+    }
+
+    [Fact]
+    public async Task GetJsonBranchName_FindsBranchesByName()
+    {
+        var (_, client) = await LoginAsync();
+        string name = "Quay " + Guid.NewGuid().ToString("N")[..6];
+        long branch = await Host.InsertAsync("INSERT INTO tblBranch(Branch_Name, Branch_Code) VALUES (@n, 'QY')", ("@n", name));
+
+        string answer = await CallAsync(client, new { Func = "GetJsonBranchName", SearchString = name[..8] });
+
+        Assert.Equal($"[{{\"value\":\"{branch}_QY\",\"label\":\"{name}\"}}]", answer);
+    }
+
+    [Fact]
+    public async Task GetJsonEmpName_FindsEmployeesOfBranchByCode()
+    {
+        var (user, client) = await LoginAsync();
+        string code = "E" + user.UserName[4..];
+
+        string answer = await CallAsync(client, new { Func = "GetJsonEmpName", SearchString = code, BranchId = 1 });
+
+        Assert.Contains($"{{\"EmpId\":\"{user.EmpId}\",\"EmpCode\":\"{code}\",\"EmpName\":\"Test User{user.UserName[4..]}\"}}", answer);
+    }
+
+    [Fact]
+    public async Task SaveEmployeeDetails_StoresPersonalDetails()
+    {
+        var (user, client) = await LoginAsync();
+        string json = JsonSerializer.Serialize(new { Personal = new { EmpFName = "Ann", EmpMob = "07700900456" } });
+
+        string answer = await CallAsync(client, new { Func = "SaveEmployeeDetails", CurrentJson = json, ModuleId = 1 });
+
+        Assert.Equal("{\"Result\":\"True\",\"ErrorMessage\":\"\"}", answer);
+        Assert.Equal("Ann", await Host.ScalarAsync("SELECT FirstName FROM tblEmployee WHERE Id=@e", ("@e", user.EmpId)));
+        Assert.Equal("07700900456", await Host.ScalarAsync("SELECT Mobile FROM tblEmployee WHERE Id=@e", ("@e", user.EmpId)));
+    }
+
+    [Fact]
+    public async Task MyRecord_WithoutSession_AnswersInvalidSession()
+    {
+        using var client = Host.NewClient();
+
+        Assert.Equal("Invalid Session", await CallAsync(client, new { Func = "PersonalDetailsJson" }));
+    }
+
+    [Fact]
+    public async Task MyRecord_FuncTheServiceLacks_AnswersEmpty()
+    {
+        var (_, client) = await LoginAsync();
+
+        Assert.Equal("", await CallAsync(client, new { Func = "NoSuchFunc" }));
+    }
+}
