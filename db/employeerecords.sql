@@ -152,3 +152,96 @@ BEGIN
   ORDER BY e.FirstName, e.LastName;
 END //
 DELIMITER ;
+
+DELIMITER //
+-- ---------------------------------------------------------------- own leave requests (first-commit CreateJsonDataHelper.PopulateTeamRequest)
+-- Requests of the employees in vManagerId (<Emp><id>..</id></Emp>), newest first, a page of vLimit:
+-- vDir First / Next (older than vLRId) / Prev (newer than vLRId) / Last; vReqStatus -1: every status but deleted.
+CREATE PROCEDURE spGetMyReqPage(IN vSearchString NVARCHAR(50), IN vLRId BIGINT, IN vLimit BIGINT, IN vManagerId NVARCHAR(4000),
+  IN vReqStatus BIGINT, IN vDir NVARCHAR(10))
+BEGIN
+  SELECT p.* FROM (
+    SELECT r.LeaveReqId, r.EmpId AS RequestBy, e.Emp_Code, e.FirstName, e.LastName, r.LeaveId, l.Code AS LeaveCode, l.Name AS NAME,
+           r.FromDate, r.ToDate AS Todate, r.Days, r.Remarks AS ActionRemarks, r.Status AS STATUS,
+           COALESCE(r.ApprovedOn, r.RequestOn) AS ActionDate, e.ImageName, IFNULL(e.DOJ, TIMESTAMP('1900-01-01')) AS DOJ,
+           r.AdminStatus, j.JobRoleName AS RoleName, b.Branch_Name, d.Department
+    FROM tblLeaveRequest r
+    JOIN tblEmployee e ON e.Id = r.EmpId
+    LEFT JOIN tblLeave l ON l.LeaveId = r.LeaveId
+    LEFT JOIN tblJobRole j ON j.Id = e.Designation_Id
+    LEFT JOIN tblBranch b ON b.Id = e.Branch_Id
+    LEFT JOIN tblDepartment d ON d.Id = e.Dept_Id
+    WHERE FIND_IN_SET(r.EmpId, REPLACE(TRIM(ExtractValue(vManagerId, '//id')), ' ', ',')) > 0
+      AND ((vReqStatus < 0 AND r.Status <> 8) OR r.Status = vReqStatus)
+      AND (IFNULL(vSearchString, '') = '' OR CONCAT(IFNULL(l.Name, ''), ' ', IFNULL(l.Code, ''), ' ', IFNULL(r.Remarks, '')) LIKE CONCAT('%', vSearchString, '%'))
+      AND (vDir NOT IN ('Next', 'Prev') OR (vDir = 'Next' AND r.LeaveReqId < vLRId) OR (vDir = 'Prev' AND r.LeaveReqId > vLRId))
+    ORDER BY CASE WHEN vDir IN ('Prev', 'Last') THEN r.LeaveReqId ELSE -r.LeaveReqId END
+    LIMIT vLimit
+  ) p ORDER BY p.LeaveReqId DESC;
+END //
+
+CREATE PROCEDURE spGetMyReqGrid(IN vOrderCol NVARCHAR(50), IN vLimit BIGINT, IN vManagerId NVARCHAR(4000), IN vReqStatus BIGINT)
+BEGIN
+  CALL spGetMyReqPage('', 0, vLimit, vManagerId, vReqStatus, 'First');
+END //
+
+CREATE PROCEDURE spGetMyReqGridNext(IN vLRId BIGINT, IN vOrderCol NVARCHAR(50), IN vLimit BIGINT, IN vManagerId NVARCHAR(4000), IN vReqStatus BIGINT)
+BEGIN
+  CALL spGetMyReqPage('', vLRId, vLimit, vManagerId, vReqStatus, 'Next');
+END //
+
+CREATE PROCEDURE spGetPrevTeamRequest(IN vLRId BIGINT, IN vOrderCol NVARCHAR(50), IN vLimit BIGINT, IN vManagerId NVARCHAR(4000), IN vReqStatus BIGINT)
+BEGIN
+  CALL spGetMyReqPage('', vLRId, vLimit, vManagerId, vReqStatus, 'Prev');
+END //
+
+CREATE PROCEDURE spGetLastTeamRequest(IN vOrderCol NVARCHAR(50), IN vLimit BIGINT, IN vManagerId NVARCHAR(4000), IN vReqStatus BIGINT)
+BEGIN
+  CALL spGetMyReqPage('', 0, vLimit, vManagerId, vReqStatus, 'Last');
+END //
+
+CREATE PROCEDURE spSearchFirstTeamRequest(IN vSearchString NVARCHAR(50), IN vOrderCol NVARCHAR(50), IN vLimit BIGINT,
+  IN vManagerId NVARCHAR(4000), IN vReqStatus BIGINT)
+BEGIN
+  CALL spGetMyReqPage(vSearchString, 0, vLimit, vManagerId, vReqStatus, 'First');
+END //
+
+CREATE PROCEDURE spSearchNextTeamRequest(IN vSearchString NVARCHAR(50), IN vLRId BIGINT, IN vOrderCol NVARCHAR(50), IN vLimit BIGINT,
+  IN vManagerId NVARCHAR(4000), IN vReqStatus BIGINT)
+BEGIN
+  CALL spGetMyReqPage(vSearchString, vLRId, vLimit, vManagerId, vReqStatus, 'Next');
+END //
+
+CREATE PROCEDURE spSearchPrevTeamRequest(IN vSearchString NVARCHAR(50), IN vLRId BIGINT, IN vOrderCol NVARCHAR(50), IN vLimit BIGINT,
+  IN vManagerId NVARCHAR(4000), IN vReqStatus BIGINT)
+BEGIN
+  CALL spGetMyReqPage(vSearchString, vLRId, vLimit, vManagerId, vReqStatus, 'Prev');
+END //
+
+CREATE PROCEDURE spSearchLastTeamRequest(IN vSearchString NVARCHAR(50), IN vOrderCol NVARCHAR(50), IN vLimit BIGINT,
+  IN vManagerId NVARCHAR(4000), IN vReqStatus BIGINT)
+BEGIN
+  CALL spGetMyReqPage(vSearchString, 0, vLimit, vManagerId, vReqStatus, 'Last');
+END //
+DELIMITER ;
+
+DELIMITER //
+-- ---------------------------------------------------------------- holiday hours (first-commit CreateJsonDataHelper.FindLeaveDate, getActiveHoliEarnLeaves)
+-- start of the leave year as "day,Month" and its year
+CREATE PROCEDURE spFindLeaveDate()
+BEGIN
+  DECLARE vStart DATE;
+  SET vStart = COALESCE((SELECT StartDate FROM tblLeaveRule ORDER BY Id LIMIT 1), MAKEDATE(YEAR(NOW()), 1));
+  SELECT CONCAT(DAY(vStart), ',', MONTHNAME(vStart)) AS StartDate, YEAR(vStart) AS LeaveYear;
+END //
+
+-- approved holiday (hours) requests of an employee starting between the two dates (the caller passes the later one first)
+CREATE PROCEDURE spgetEmployeeActiveEarnLeave(IN vEmpId BIGINT, IN vFromDate DATETIME, IN vToDate DATETIME)
+BEGIN
+  SELECT r.LeaveReqId AS id, r.FromDate, r.ToDate, r.Days AS Hours
+  FROM tblLeaveRequest r
+  WHERE r.EmpId = vEmpId AND r.LeaveId = 1 AND r.Status IN (1, 3)
+    AND DATE(r.FromDate) BETWEEN LEAST(DATE(vFromDate), DATE(vToDate)) AND GREATEST(DATE(vFromDate), DATE(vToDate))
+  ORDER BY r.FromDate;
+END //
+DELIMITER ;

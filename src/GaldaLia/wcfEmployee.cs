@@ -671,7 +671,7 @@ namespace GaldaLia
                 String JsonString = string.Empty;
 
                 CreateJsonClass ocJsonClass = new CreateJsonClass(Convert.ToInt32(SAccountId));
-                String Json = ocJsonClass.GetLeaveSpentAndBookSpent(Convert.ToInt32(SUserId), ocVerification.EmpId, ocVerification.LeaveId, SRoleId, ocVerification.ModuleId);
+                String Json = ocJsonClass.GetLeaveSpentAndBookSpent(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, SRoleId, ocVerification.ModuleId);
                 if (Json == "")
                 {
                     if (ocJsonClass.ErrorFlag)

@@ -159,6 +159,89 @@ public class EmployeeTests
     }
 
     [Fact]
+    public async Task MyRequestJson_ListsOwnRequestsOfAStatus()
+    {
+        var (user, client) = await LoginAsync();
+        await InsertAsync("INSERT INTO tblLeaveRequest(EmpId, LeaveId, FromDate, ToDate, Days, Remarks, Status, RequestOn) VALUES (@e, 1, '2026-08-03', '2026-08-04', 16, 'Beach', 0, NOW())", user);
+        long id = await InsertAsync("INSERT INTO tblLeaveRequest(EmpId, LeaveId, FromDate, ToDate, Days, Remarks, Status, RequestOn) VALUES (@e, 1, '2026-09-03', '2026-09-03', 8, 'Dentist', 1, NOW())", user);
+
+        string answer = await CallAsync(client, new { Func = "MyRequestJson", ReqStatus = 1, LRId = 0, Limit = 10, Mode = "First", SearchString = "", OrderCol = "" });
+
+        Assert.Contains($"\"EmpId\":{user.EmpId},", answer);
+        Assert.Contains($"\"FromDate\":\"03/09/2026\",\"ToDate\":\"03/09/2026\",\"Days/Hours\":\"8 Hours\",\"Status\":1,\"StrStatus\":\"Approved\",\"LeaveCode\":\"HOL\",\"Remark\":\"Dentist\",\"LeaveRequestId\":\"{id}\"", answer);
+        Assert.DoesNotContain("Beach", answer);
+    }
+
+    [Fact]
+    public async Task AddLeaveRequest_StoresTheRequest()
+    {
+        var (user, client) = await LoginAsync();
+
+        string answer = await CallAsync(client, new { Func = "AddLeaveRequest", FromDate = "2027-03-01", ToDate = "2027-03-02", LeaveId = 1, EmpId = user.EmpId, Days = 16, Remark = "Trip", AdminStatus = 0 });
+
+        Assert.Equal("{\"Result\":\"Leave approved.\"}", answer);
+        Assert.Equal("Trip", await Host.ScalarAsync("SELECT Remarks FROM tblLeaveRequest WHERE EmpId=@e AND FromDate='2027-03-01' AND Days=16 AND CreatedBy=@e", ("@e", user.EmpId)));
+    }
+
+    [Fact]
+    public async Task GetMyLeave_GivesOwnHolidayAllowance()
+    {
+        var (user, client) = await LoginAsync();
+        await InsertAsync("INSERT INTO tblEmpHolidayHours(EmpId, TotalEarnHour, SpentEarnHour) VALUES (@e, 120, 24)", user);
+
+        string answer = await CallAsync(client, new { Func = "GetMyLeave" });
+
+        Assert.Contains($"\"EmpId\":\"{user.EmpId}\"", answer);
+        Assert.Contains("\"LeaveId\":\"1\",\"LeaveName\":\"Holiday\",\"LeaveCode\":\"HOL\",\"AllocDay\":\"120\",\"SpentDays\":\"24\",\"Available\":\"96\"", answer);
+    }
+
+    [Fact]
+    public async Task GetJRLeaveDayHourStatus_GivesTheJobRoleSetting()
+    {
+        var (user, client) = await LoginAsync();
+        long role = await Host.InsertAsync("INSERT INTO tblJobRole(JobRoleName, LeaveDayHour) VALUES ('Driver', 2)");
+        await Host.InsertAsync("INSERT INTO tblEmpJobRole(Emp_Id, JobRole_Id) VALUES (@e, @r)", ("@e", user.EmpId), ("@r", role));
+
+        Assert.Equal("{\"Result\":\"2\",\"ErrorMessage\":\"\"}", await CallAsync(client, new { Func = "getJRLeaveDayHourStatus" }));
+    }
+
+    [Fact]
+    public async Task GetLeaveSpentAndBookSpent_GivesRequestsOfTheLeaveForTheAccount()
+    {
+        var (user, client) = await LoginAsync();
+        long id = await InsertAsync("INSERT INTO tblLeaveRequest(EmpId, LeaveId, FromDate, ToDate, Days, Remarks, Status, RequestOn) VALUES (@e, 1, '2026-02-03', '2026-02-04', 16, 'Ski', 1, NOW())", user);
+
+        string answer = await CallAsync(client, new { Func = "GetLeaveSpentAndBookSpent", EmpId = user.EmpId, LeaveId = 1, ModuleId = 1 });
+
+        Assert.StartsWith("{\"Result\":\"{\\\"AccountId\\\":1,", answer);
+        Assert.Contains($"{{\\\"FromDate\\\":\\\"03/02/2026\\\",\\\"ToDate\\\":\\\"04/02/2026\\\",\\\"Days/Hour\\\":16.0,\\\"LeaveRequestId\\\":{id},\\\"Note\\\":\\\"Ski\\\"}}", answer);
+    }
+
+    [Fact]
+    public async Task GetMyHolidayHourDetails_GivesAccruedAndSpentHours()
+    {
+        var (user, client) = await LoginAsync();
+        await InsertAsync("INSERT INTO tblEmpHolidayHours(EmpId, TotalEarnHour, SpentEarnHour, TotalConEarnHours) VALUES (@e, 120, 24, 56)", user);
+
+        string result = JsonDocument.Parse(await CallAsync(client, new { Func = "GetMyHolidayHourDetails" })).RootElement.GetProperty("Result").GetString();
+
+        Assert.Contains($"\"EmpId\":\"{user.EmpId}\"", result);
+        Assert.Contains("\"Accrued\":\"56\",\"Spent\":\"24\"", result);
+    }
+
+    [Fact]
+    public async Task DeletePenMyRequest_DeletesAPendingRequest()
+    {
+        var (user, client) = await LoginAsync();
+        long id = await InsertAsync("INSERT INTO tblLeaveRequest(EmpId, LeaveId, FromDate, ToDate, Days, Status, RequestOn) VALUES (@e, 1, '2027-05-03', '2027-05-03', 8, 0, NOW())", user);
+
+        string answer = await CallAsync(client, new { Func = "DeletePenMyRequest", LeaveReqId = id });
+
+        Assert.Equal("{\"Result\":\"True\",\"ErrorMessage\":\"\"}", answer);
+        Assert.Equal(8, Convert.ToInt32(await Host.ScalarAsync("SELECT Status FROM tblLeaveRequest WHERE LeaveReqId=@id", ("@id", id))));
+    }
+
+    [Fact]
     public async Task MyRecord_WithoutSession_AnswersInvalidSession()
     {
         using var client = Host.NewClient();
