@@ -245,3 +245,91 @@ BEGIN
   ORDER BY r.FromDate;
 END //
 DELIMITER ;
+
+-- PAYE details of the employer, one row a tax year (tblTaxYear.TaxYear)
+CREATE TABLE tblPayrollCompDetails (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  TaxYear INT NOT NULL,
+  CompanyName NVARCHAR(200) NULL,
+  Address NVARCHAR(500) NULL,
+  Ofc_NO NVARCHAR(20) NULL,
+  PayeRef NVARCHAR(50) NULL,
+  AORef NVARCHAR(50) NULL,
+  Acc_Name NVARCHAR(100) NULL,
+  Acc_No NVARCHAR(20) NULL,
+  SortCode NVARCHAR(20) NULL
+);
+
+DELIMITER //
+-- ---------------------------------------------------------------- payroll details and payslips
+CREATE PROCEDURE spGetEmployeesWithPayrollDetails(IN EmpId BIGINT)
+BEGIN
+  SELECT e.Id, e.Emp_Code, CONCAT(IFNULL(e.FirstName, ''), ' ', IFNULL(e.LastName, '')) AS EmpName, pd.NINumber, e.Email,
+         e.Mobile AS Telephone, e.Per_Address AS Address, pd.TaxCode, IFNULL(pd.PayFreq, 0) AS PayFreq,
+         IFNULL(e.DOB, TIMESTAMP('1900-01-01')) AS DOB, IFNULL(e.DOJ, TIMESTAMP('1900-01-01')) AS DOJ, pd.AccountNo, pd.AccountName, pd.SortCode
+  FROM tblEmployee e
+  LEFT JOIN tblEmpPayrollDetail pd ON pd.EmpId = e.Id
+  WHERE e.Id = EmpId;
+END //
+
+-- taxyear 0: the latest tax year
+CREATE PROCEDURE spGetPayrollCompDetailsByTaxYear(IN taxyear INT)
+BEGIN
+  SELECT Id, Ofc_NO, Address, PayeRef, AORef, TaxYear, CompanyName, Acc_Name, Acc_No, SortCode
+  FROM tblPayrollCompDetails
+  WHERE IFNULL(taxyear, 0) = 0 OR tblPayrollCompDetails.TaxYear = taxyear
+  ORDER BY tblPayrollCompDetails.TaxYear DESC LIMIT 1;
+END //
+
+CREATE PROCEDURE spUpdateEmpPersonalDetails_Payroll(IN EmpId BIGINT, IN telno NVARCHAR(50), IN DOB DATETIME, IN Email NVARCHAR(200), IN Addr NVARCHAR(500))
+BEGIN
+  UPDATE tblEmployee SET
+    tblEmployee.Mobile = telno,
+    tblEmployee.DOB = IF(DATE(DOB) = '1900-01-01', tblEmployee.DOB, DOB),
+    tblEmployee.Email = Email,
+    tblEmployee.Per_Address = Addr
+  WHERE tblEmployee.Id = EmpId;
+END //
+
+CREATE PROCEDURE spUpdateEmpBankDetails_Payroll(IN EmpId BIGINT, IN AccNo NVARCHAR(20), IN Sortcode NVARCHAR(20), IN AccName NVARCHAR(100))
+BEGIN
+  INSERT INTO tblEmpPayrollDetail (EmpId, AccountNo, SortCode, AccountName) VALUES (EmpId, AccNo, Sortcode, AccName)
+  ON DUPLICATE KEY UPDATE AccountNo = VALUES(AccountNo), SortCode = VALUES(SortCode), AccountName = VALUES(AccountName);
+END //
+
+CREATE PROCEDURE spGetEmpPayslipGrid(IN vEmpId BIGINT)
+BEGIN
+  SELECT s.Id, s.Emp_Id, CONCAT(IFNULL(e.FirstName, ''), ' ', IFNULL(e.LastName, '')) AS EmployeeName, s.PayslipDate, e.Emp_Code
+  FROM tblPayslip s JOIN tblEmployee e ON e.Id = s.Emp_Id
+  WHERE s.Emp_Id = vEmpId
+  ORDER BY s.PayslipDate DESC;
+END //
+
+-- payslips of a tax year (tblTaxYear.TaxYear) with their pay period
+CREATE PROCEDURE spGetEmpPayslipGridNew(IN vEmpId BIGINT, IN TaxYear BIGINT)
+BEGIN
+  SELECT s.Id, s.Emp_Id, CONCAT(IFNULL(e.FirstName, ''), ' ', IFNULL(e.LastName, '')) AS EmployeeName, s.PayslipDate, e.Emp_Code,
+         IFNULL(s.Period_Id, 0) AS period_Id
+  FROM tblPayslip s
+  JOIN tblEmployee e ON e.Id = s.Emp_Id
+  JOIN tblTaxYear t ON t.TaxYear = TaxYear AND s.PayslipDate BETWEEN t.FromDate AND t.ToDate
+  WHERE s.Emp_Id = vEmpId
+  ORDER BY s.PayslipDate DESC;
+END //
+
+-- P60 of the employees in pEmpXml (<Emp><id>1</id></Emp>): pay and tax in the last ended tax year they were paid in
+CREATE PROCEDURE spGetP60Details(IN pEmpXml NVARCHAR(4000))
+BEGIN
+  SELECT e.Id AS EmpId, e.Emp_Code AS EmpCode, CONCAT(IFNULL(e.FirstName, ''), ' ', IFNULL(e.LastName, '')) AS EmpName,
+         pd.NINumber, pd.TaxCode, t.TaxYear, IFNULL(SUM(s.GrossPay), 0) AS TotalPay, IFNULL(SUM(s.TaxPaid), 0) AS TotalTax
+  FROM tblEmployee e
+  LEFT JOIN tblEmpPayrollDetail pd ON pd.EmpId = e.Id
+  JOIN tblTaxYear t ON t.Id = (SELECT t2.Id FROM tblTaxYear t2 JOIN tblPayslip s2 ON s2.Emp_Id = e.Id
+                               AND s2.PayslipDate BETWEEN t2.FromDate AND t2.ToDate
+                               WHERE t2.ToDate < NOW() ORDER BY t2.ToDate DESC LIMIT 1)
+  LEFT JOIN tblPayslip s ON s.Emp_Id = e.Id AND s.PayslipDate BETWEEN t.FromDate AND t.ToDate
+  WHERE FIND_IN_SET(e.Id, REPLACE(TRIM(ExtractValue(pEmpXml, '//id')), ' ', ',')) > 0
+  GROUP BY e.Id, e.Emp_Code, e.FirstName, e.LastName, pd.NINumber, pd.TaxCode, t.TaxYear
+  ORDER BY e.Id;
+END //
+DELIMITER ;

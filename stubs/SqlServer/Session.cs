@@ -373,7 +373,7 @@ namespace SqlServerStandIn
             var outs = new List<(Param P, string Var)>();
             for (int i = 0; i < declared.Count; i++)
             {
-                var sent = ps.FirstOrDefault(p => p.Name.TrimStart('@').Equals(declared[i].Name, StringComparison.OrdinalIgnoreCase));
+                var sent = ps.FirstOrDefault(p => p.Name.TrimStart('@').TrimEnd().Equals(declared[i].Name, StringComparison.OrdinalIgnoreCase));
                 object value = sent == null ? DBNull.Value : ToMySql(sent.Value);
                 cmd.Parameters.AddWithValue("@p" + i, value);
                 if (declared[i].Mode == "IN") { args.Add("@p" + i); continue; }

@@ -17,6 +17,26 @@ public class EmployeeTests
 
     static Task<long> InsertAsync(string sql, User user) => Host.InsertAsync(sql, ("@e", user.EmpId));
 
+    static string Code(User user) => "E" + user.UserName[4..];
+
+    // the PDFs land in the application root the program runs from (run/web for a second copy)
+    static string WebPath(string relative) =>
+        Path.Combine(Environment.GetEnvironmentVariable("GALDALIA_PORT_OFFSET") is null or "0" ? Path.GetDirectoryName(Host.RunDir) : Host.RunDir, "web", relative);
+
+    static string PdfText(string path) => System.Text.Encoding.Latin1.GetString(File.ReadAllBytes(path));
+
+    // a payslip of 30-04-2025 (tax year 2025, ended) with a payment and a deduction line; returns its pay period
+    static async Task<long> PayslipAsync(User user)
+    {
+        await InsertAsync("INSERT INTO tblEmpPayrollDetail(EmpId, NINumber, TaxCode, AccountNo) VALUES (@e, 'QQ123456C', '1257L', '31926819')", user);
+        await Host.InsertAsync("INSERT INTO tblTaxYear(TaxYear, FromDate, ToDate) SELECT 2025, '2025-04-06', '2026-04-05' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM tblTaxYear WHERE TaxYear = 2025)");
+        long period = await Host.InsertAsync("INSERT INTO tblPayPeriod(TaxYear, WMNo, FromDate, ToDate) VALUES (2025, 1, '2025-04-06', '2025-05-05')");
+        long payslip = await Host.InsertAsync("INSERT INTO tblPayslip(Emp_Id, Period_Id, PayslipDate, TaxCode, GrossPay, TotalDeduction, NetPay, TaxPaid) VALUES (@e, @p, '2025-04-30', '1257L', 2000, 400, 1600, 300)",
+            ("@e", user.EmpId), ("@p", period));
+        await Host.InsertAsync("INSERT INTO tblPayslipLine(PayslipId, LineType, Description, Hours, Rate, Amount) VALUES (@s, 'P', 'Basic pay', 160, 12.5, 2000), (@s, 'D', 'PAYE tax', NULL, NULL, 300)", ("@s", payslip));
+        return period;
+    }
+
     [Fact]
     public async Task PersonalDetailsJson_GivesOwnDetailsAndEmergencyContact()
     {
@@ -239,6 +259,157 @@ public class EmployeeTests
 
         Assert.Equal("{\"Result\":\"True\",\"ErrorMessage\":\"\"}", answer);
         Assert.Equal(8, Convert.ToInt32(await Host.ScalarAsync("SELECT Status FROM tblLeaveRequest WHERE LeaveReqId=@id", ("@id", id))));
+    }
+
+    [Fact]
+    public async Task GetEmpDetails_GivesPayrollDetailsOfTheEmployee()
+    {
+        var (user, client) = await LoginAsync();
+        await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "GetEmpDetails", EmpId = user.EmpId });
+
+        Assert.Contains($"\"Id\":\"{user.EmpId}\",\"EmpCode\":\"{Code(user)}\"", answer);
+        Assert.Contains("\"NINO\":\"QQ123456C\"", answer);
+        Assert.Contains("\"TaxCode\":\"1257L\"", answer);
+        Assert.Contains("\"AccNO\":\"31926819\"", answer);
+    }
+
+    [Fact]
+    public async Task GetCompDetails_GivesEmployerOfTheLatestTaxYear()
+    {
+        var (_, client) = await LoginAsync();
+        await Host.InsertAsync("INSERT INTO tblPayrollCompDetails(TaxYear, CompanyName, PayeRef, Acc_No) VALUES (2090, 'Acme Ltd', '123/AB456', '55667788')");
+
+        string answer = await CallAsync(client, new { Func = "GetCompDetails" });
+
+        Assert.Equal("{\"CompanyName\":\"Acme Ltd\",\"Address\":\"\",\"PayeRef\":\"123/AB456\",\"AORef\":\"\",\"AccName\":\"\",\"AccNo\":\"55667788\",\"SortCode\":\"\"}", answer);
+    }
+
+    [Fact]
+    public async Task MyPaySlip_ListsOwnPayslips()
+    {
+        var (user, client) = await LoginAsync();
+        await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "MyPaySlip" });
+
+        Assert.Equal($"{{\"EmpId\":\"{user.EmpId}\",\"EmpCode\":\"{Code(user)}\",\"PaySlip\":[{{\"PaySlipDate\":\"30-04-2025\"}}]}}", answer);
+    }
+
+    [Fact]
+    public async Task MyPaySlipDownload_WritesThePayslipPdf()
+    {
+        var (user, client) = await LoginAsync();
+        await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "MyPaySlipDownload", FromDate = "2025-04-30", EmpCode = Code(user) });
+
+        Assert.Equal($"{{\"FolderName\":\"Payslip\",\"FileName\":\"{Code(user)}.pdf\"}}", answer);
+        string pdf = PdfText(WebPath($"Payslip/{Code(user)}.pdf"));
+        Assert.StartsWith("%PDF", pdf);
+        Assert.Contains($"EmpCode: {Code(user)}", pdf);
+        Assert.Contains("Description: Basic pay  Hours: 160.00  Rate: 12.50  Amount: 2000.00", pdf);
+        Assert.Contains("NetPay: 1600.00", pdf);
+    }
+
+    [Fact]
+    public async Task MyPayrollPaySlip_Flag1_ListsPayslipsOfTheTaxYear()
+    {
+        var (user, client) = await LoginAsync();
+        long period = await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "MyPayrollPaySlip", Flag = 1, EmpId = user.EmpId, TaxYear = 2025 });
+
+        Assert.Contains($"\"PaySlip\":[{{\"PaySlipDate\":\"30-04-2025\",\"PeriodId\":\"{period}\"}}],\"TaxYear\":2025", answer);
+        Assert.Contains($"\"EmpCode\":\"{Code(user)}\"", answer);
+    }
+
+    [Fact]
+    public async Task MyPayrollPaySlip_Flag2_WritesTheP45Pdf()
+    {
+        var (user, client) = await LoginAsync();
+        await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "MyPayrollPaySlip", Flag = 2, EmpId = user.EmpId });
+
+        string path = JsonDocument.Parse(answer).RootElement.GetProperty("FilePath").GetString();
+        Assert.EndsWith($"{user.EmpId}.pdf", path);
+        string pdf = PdfText(path);
+        Assert.Contains("(P45)", pdf);
+        Assert.Contains($"EmpCode: {Code(user)}", pdf);
+        Assert.Contains("TaxYear: 2025  TotalPay: 2000.00  TotalTax: 300.00", pdf);
+    }
+
+    [Fact]
+    public async Task MyPayrollPaySlip_Flag3_WritesTheP60Pdf()
+    {
+        var (user, client) = await LoginAsync();
+        await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "MyPayrollPaySlip", Flag = 3, EmpId = user.EmpId });
+
+        string path = JsonDocument.Parse(answer).RootElement.GetProperty("FilePath").GetString();
+        string pdf = PdfText(path);
+        Assert.Contains("(P60)", pdf);
+        Assert.Contains($"EmpCode: {Code(user)}  EmpName: Test User{user.UserName[4..]}  NINumber: QQ123456C", pdf);
+        Assert.Contains("TaxYear: 2025  TotalPay: 2000.00  TotalTax: 300.00", pdf);
+    }
+
+    [Fact]
+    public async Task MyPayrollPaySlipDownload_WritesThePeriodPayslipPdf()
+    {
+        var (user, client) = await LoginAsync();
+        long period = await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "MyPayrollPaySlipDownload", EmpId = user.EmpId, PeriodId = period });
+
+        string path = JsonDocument.Parse(answer).RootElement.GetProperty("FilePath").GetString();
+        Assert.EndsWith($"1/{user.EmpId}_{period}.pdf", path);
+        string pdf = PdfText(path);
+        Assert.Contains($"Payslips of period {period}", pdf);
+        Assert.Contains($"EmpCode: {Code(user)}", pdf);
+        Assert.Contains("Description: PAYE tax", pdf);
+    }
+
+    [Fact]
+    public async Task SaveEmpDetails_Payroll_StoresContactAndBankDetails()
+    {
+        var (user, client) = await LoginAsync();
+        string json = JsonSerializer.Serialize(new
+        {
+            BasicDetails = new { HomeAddress = "1 Mill Lane", Email = "ann@example.com", Mobile = "07700900789", Dob = "" },
+            BankDetails = new { AccNo = "12345678", AccName = "A Smith", SortCode = "11-22-33" },
+            PayDetails = new { PayFrequency = 1 }
+        });
+
+        Assert.Equal("Success", await CallAsync(client, new { Func = "SaveEmpDetails_Payroll", EmpId = user.EmpId, Json = json }));
+        Assert.Equal("1 Mill Lane", await Host.ScalarAsync("SELECT Per_Address FROM tblEmployee WHERE Id=@e AND Mobile='07700900789' AND Email='ann@example.com' AND DOB='1990-05-01'", ("@e", user.EmpId)));
+        Assert.Equal("11-22-33", await Host.ScalarAsync("SELECT SortCode FROM tblEmpPayrollDetail WHERE EmpId=@e AND AccountNo='12345678' AND AccountName='A Smith'", ("@e", user.EmpId)));
+    }
+
+    [Fact]
+    public async Task GeneratePayslipJson_ListsPayslipTotals()
+    {
+        var (user, client) = await LoginAsync();
+        long period = await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "GeneratePayslipJson", EmpId = user.EmpId });
+
+        Assert.Contains($"\"EmpId\":\"{user.EmpId}\",\"PeriodId\":\"{period}\",\"PayslipDate\":\"30-04-2025\",\"GrossPay\":\"2000.00\",\"TotalDeduction\":\"400.00\",\"NetPay\":\"1600.00\"", answer);
+    }
+
+    [Fact]
+    public async Task GeneratePayslipReport_GivesPayslipLines()
+    {
+        var (user, client) = await LoginAsync();
+        await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "GeneratePayslipReport", EmpId = user.EmpId, FromDate = "2025-04-30", DocName = "April" });
+
+        Assert.Contains($"\"DocName\":\"April\",\"EmpId\":\"{user.EmpId}\",\"EmpCode\":\"{Code(user)}\"", answer);
+        Assert.Contains("\"Payments\":[{\"Description\":\"Basic pay\",\"Hours\":\"160.00\",\"Rate\":\"12.50\",\"Amount\":\"2000.00\"}]", answer);
+        Assert.Contains("\"Deductions\":[{\"Description\":\"PAYE tax\",\"Hours\":\"\",\"Rate\":\"\",\"Amount\":\"300.00\"}]", answer);
     }
 
     [Fact]
