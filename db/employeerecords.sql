@@ -333,3 +333,143 @@ BEGIN
   ORDER BY e.Id;
 END //
 DELIMITER ;
+
+-- ---------------------------------------------------------------- QR and device attendance
+ALTER TABLE tblBranch ADD COLUMN IF NOT EXISTS QrHashKey NVARCHAR(50) NULL;
+-- attendance register rows built from raw punches by TimeManager.AttendanceProcess (rebuilt on every reprocess)
+ALTER TABLE tblAttendanceRegister ADD COLUMN IF NOT EXISTS Processed INT NOT NULL DEFAULT 0;
+
+-- scans of a branch QR code (or the mobile key) with where they were made
+CREATE TABLE tblQRRawAttend (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  EmpId INT NOT NULL,
+  BranchId INT NOT NULL,
+  `TimeStamp` DATETIME NOT NULL,
+  Logitude NVARCHAR(50) NULL,
+  Latitude NVARCHAR(50) NULL,
+  IOMode NVARCHAR(50) NULL,
+  CreatedOn DATETIME NULL
+);
+
+-- punches of clocking devices (and QR scans) by device user id (FID = DUID)
+CREATE TABLE Rawattendancelog (
+  Id INT AUTO_INCREMENT PRIMARY KEY,
+  Machine_num INT NULL,
+  FID INT NOT NULL,
+  Verification INT NULL,
+  `TimeStamp` DATETIME NOT NULL,
+  Branch_Id INT NOT NULL,
+  IOMode NVARCHAR(10) NULL
+);
+
+-- last punch downloaded and processed of a branch
+CREATE TABLE BranchTS (
+  BranchId INT PRIMARY KEY,
+  LastDownLoadTS DATETIME NOT NULL,
+  LastProcessTS DATETIME NOT NULL
+);
+
+-- v24Hours 1: the branch works round the clock (punches pair across midnight)
+CREATE TABLE Branch_Operation (
+  BranchId INT PRIMARY KEY,
+  v24Hours INT NOT NULL DEFAULT 0
+);
+
+DELIMITER //
+CREATE PROCEDURE spGetEmpBranchByEmpId(IN EmpId BIGINT)
+BEGIN
+  SELECT b.Id AS Branch_Id, b.Branch_Code, b.Branch_Name
+  FROM tblEmployee e JOIN tblBranch b ON b.Id = e.Branch_Id WHERE e.Id = EmpId;
+END //
+
+CREATE PROCEDURE spGetBranchIdByHashKey(IN QrHashKey NVARCHAR(50))
+BEGIN
+  SELECT b.Id AS Branch_Id, b.Branch_Code, b.Branch_Name FROM tblBranch b WHERE b.QrHashKey = QrHashKey AND b.Status = 1;
+END //
+
+CREATE PROCEDURE spGetEmpDUID(IN EmpId BIGINT)
+BEGIN
+  SELECT IFNULL((SELECT d.DUID FROM tblEmpBioDetails d WHERE d.Emp_Id = EmpId ORDER BY d.Id LIMIT 1), 0) AS DUID;
+END //
+
+-- a branch gets its download time stamp row with its first scan
+CREATE PROCEDURE spStoreQRRawAttend(IN EmpId BIGINT, IN BranchId BIGINT, IN `TimeStamp` DATETIME, IN Logitude NVARCHAR(50),
+  IN Latitude NVARCHAR(50), IN CreatedOn DATETIME, IN IOMode NVARCHAR(50))
+BEGIN
+  INSERT INTO tblQRRawAttend (EmpId, BranchId, `TimeStamp`, Logitude, Latitude, IOMode, CreatedOn)
+  VALUES (EmpId, BranchId, `TimeStamp`, Logitude, Latitude, IOMode, CreatedOn);
+  INSERT IGNORE INTO BranchTS (BranchId, LastDownLoadTS, LastProcessTS) VALUES (BranchId, '1900-01-01', '1900-01-01');
+END //
+
+CREATE PROCEDURE spGetLastDownloadTS(IN BranchId BIGINT)
+BEGIN
+  SELECT IFNULL((SELECT t.LastDownLoadTS FROM BranchTS t WHERE t.BranchId = BranchId), TIMESTAMP('1900-01-01')) AS LastDownLoadTS;
+END //
+
+-- employees with the device user id at the branch (their main branch)
+CREATE PROCEDURE spGetEmpIdByFID(IN FID BIGINT, IN BranchId BIGINT)
+BEGIN
+  SELECT e.Id, e.Branch_Id
+  FROM tblEmpBioDetails d JOIN tblEmployee e ON e.Id = d.Emp_Id
+  WHERE d.DUID = FID AND e.Branch_Id = BranchId AND e.Status <> 0;
+END //
+
+-- the same for employees working at the branch as an auxiliary branch (the name the code sends: GetAuxEmpIdByFID)
+CREATE PROCEDURE spspGetEmpIdByFID(IN FID BIGINT, IN BranchId BIGINT)
+BEGIN
+  SELECT e.Id, m.Branch_Id
+  FROM tblEmpBioDetails d
+  JOIN tblEmployee e ON e.Id = d.Emp_Id
+  JOIN tblEmpMultiBranch m ON m.Emp_Id = e.Id AND m.Branch_Id = BranchId AND m.Status = 1
+  WHERE d.DUID = FID AND e.Status <> 0;
+END //
+
+CREATE PROCEDURE spAddRawAttendanceLog(IN vMachine_num BIGINT, IN vFID BIGINT, IN vVerification BIGINT, IN vTimeStamp DATETIME,
+  IN BranchId BIGINT, IN IOMode NVARCHAR(10))
+BEGIN
+  INSERT INTO Rawattendancelog (Machine_num, FID, Verification, `TimeStamp`, Branch_Id, IOMode)
+  VALUES (vMachine_num, vFID, vVerification, vTimeStamp, BranchId, IOMode);
+END //
+
+-- TimeManager.AttendanceProcess: an employee's punches at a branch in [FromDate, ToDate), and the rows built from them
+CREATE PROCEDURE spGetEmpRawPunches(IN EmpId BIGINT, IN BranchId INT, IN FromDate DATETIME, IN ToDate DATETIME)
+BEGIN
+  SELECT r.`TimeStamp`
+  FROM Rawattendancelog r
+  JOIN tblEmpBioDetails d ON d.DUID = r.FID AND d.Emp_Id = EmpId
+  WHERE r.Branch_Id = BranchId AND r.`TimeStamp` >= FromDate AND r.`TimeStamp` < ToDate
+  ORDER BY r.`TimeStamp`;
+END //
+
+CREATE PROCEDURE spDeleteProcessedAttendance(IN EmpId BIGINT, IN BranchId INT, IN FromDate DATETIME, IN ToDate DATETIME)
+BEGIN
+  DELETE FROM tblAttendanceRegister
+  WHERE tblAttendanceRegister.Emp_Id = EmpId AND tblAttendanceRegister.Branch_Id = BranchId AND tblAttendanceRegister.Processed = 1
+    AND DATE(tblAttendanceRegister.Attendance_Date) BETWEEN DATE(FromDate) AND DATE(ToDate);
+END //
+
+CREATE PROCEDURE spAddProcessedAttendance(IN EmpId BIGINT, IN BranchId INT, IN AttDate DATETIME, IN InTime DATETIME, IN OutTime DATETIME)
+BEGIN
+  INSERT INTO tblAttendanceRegister (Emp_Id, Branch_Id, Attendance_Date, AttStatus, InTime, OutTime, CreatedOn, Processed)
+  VALUES (EmpId, BranchId, DATE(AttDate), 'P', InTime, OutTime, NOW(), 1);
+END //
+
+-- the day's attendance register rows of an employee, the latest last; AttStatus as its number (P 1, A 2, WO 3, H 4, L 5, POH 6)
+CREATE PROCEDURE spGetAttRegByEmpId(IN EmpId BIGINT, IN CurDate NVARCHAR(20))
+BEGIN
+  SELECT a.AttRegId AS id, a.Emp_Id AS Employee_ID, a.Attendance_Date,
+         CASE a.AttStatus WHEN 'P' THEN 1 WHEN 'A' THEN 2 WHEN 'WO' THEN 3 WHEN 'H' THEN 4 WHEN 'L' THEN 5 WHEN 'POH' THEN 6 ELSE 2 END AS AttStatus,
+         IFNULL(a.Branch_Id, 0) AS Branch_Id
+  FROM tblAttendanceRegister a
+  WHERE a.Emp_Id = EmpId AND DATE(a.Attendance_Date) = DATE(CurDate)
+  ORDER BY a.InTime, a.AttRegId;
+END //
+
+CREATE PROCEDURE spGetLastTRPair(IN EmpId BIGINT, IN AttRegId BIGINT, IN AttDate NVARCHAR(20))
+BEGIN
+  SELECT IFNULL(a.InTime, TIMESTAMP('1900-01-01')) AS InTime, IFNULL(a.OutTime, TIMESTAMP('1900-01-01')) AS OutTime,
+         IFNULL(a.Branch_Id, 0) AS Branch_Id, b.Branch_Code, b.Branch_Name
+  FROM tblAttendanceRegister a LEFT JOIN tblBranch b ON b.Id = a.Branch_Id
+  WHERE a.AttRegId = AttRegId AND a.Emp_Id = EmpId;
+END //
+DELIMITER ;

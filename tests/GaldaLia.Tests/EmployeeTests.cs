@@ -413,6 +413,99 @@ public class EmployeeTests
     }
 
     [Fact]
+    public async Task SaveShiftForAtt_StoresAttendanceOfTheShift()
+    {
+        var (user, client) = await LoginAsync();
+        string shift = JsonSerializer.Serialize(new { Date = "2026-12-01", InTime = "09:00", OutTime = "17:30", BranchId = 1 });
+
+        string answer = await CallAsync(client, new { Func = "SaveShiftForAtt", Shift = shift });
+
+        object id = await Host.ScalarAsync("SELECT AttRegId FROM tblAttendanceRegister WHERE Emp_Id=@e AND Attendance_Date='2026-12-01' AND InTime='2026-12-01 09:00' AND OutTime='2026-12-01 17:30'", ("@e", user.EmpId));
+        Assert.Equal($"{{\"Result\":\"{id}\",\"ErrorMessage\":\"\"}}", answer);
+    }
+
+    [Fact]
+    public async Task MyAttendance_ListsOwnAttendanceOfThePeriod()
+    {
+        var (user, client) = await LoginAsync();
+        long id = await InsertAsync("INSERT INTO tblAttendanceRegister(Emp_Id, Branch_Id, Attendance_Date, InTime, OutTime) VALUES (@e, 1, '2026-12-02', '2026-12-02 08:00', '2026-12-02 16:15')", user);
+
+        string answer = await CallAsync(client, new { Func = "MyAttendance", FromDate = "2026-12-01", ToDate = "2026-12-07" });
+
+        Assert.Contains("\"TotalHours\":\"08:15\"", answer);
+        Assert.Contains($"{{\"AttRegId\":\"{id}\",\"Date\":\"02-12-2026\",\"InTime\":\"08:00\",\"OutTime\":\"16:15\",\"Hours\":\"08:15\",\"AttStatus\":\"P\"", answer);
+    }
+
+    [Fact]
+    public async Task GetTotalHours_GivesDailyHoursOfBranchEmployees()
+    {
+        var (user, client) = await LoginAsync();
+        await InsertAsync("INSERT INTO tblAttendanceRegister(Emp_Id, Branch_Id, Attendance_Date, InTime, OutTime) VALUES (@e, 1, '2026-11-20', '2026-11-20 10:00', '2026-11-20 14:30')", user);
+
+        string result = JsonDocument.Parse(await CallAsync(client, new { Func = "GetTotalHours", FromDate = "2026-11-20", BranchId = 1, EmpId = user.EmpId - 1, Limit = 1, Mode = "Next" }))
+            .RootElement.GetProperty("Result").GetString();
+
+        Assert.Contains("\"Date\":\"20-11-2026\"", result);
+        Assert.Contains($"{{\"EmpId\":\"{user.EmpId}\",\"EmpCode\":\"{Code(user)}\"", result);
+        Assert.Contains("\"InTime\":\"10:00\",\"OutTime\":\"14:30\",\"Hours\":\"04:30\",\"AttStatus\":\"P\"", result);
+    }
+
+    [Fact]
+    public async Task LateEarlyAttendance_ApprovesTheAttendance()
+    {
+        var (user, client) = await LoginAsync();
+        long id = await InsertAsync("INSERT INTO tblAttendanceRegister(Emp_Id, Branch_Id, Attendance_Date, InTime, OutTime) VALUES (@e, 1, '2026-12-03', '2026-12-03 09:40', '2026-12-03 17:00')", user);
+
+        string answer = await CallAsync(client, new { Func = "LateEarlyAttendance", EmpId = user.EmpId, AttRegId = id, Status = 1 });
+
+        Assert.Equal("{\"Result\":\"True\",\"ErrorMessage\":\"\"}", answer);
+        Assert.Equal(user.EmpId, Convert.ToInt32(await Host.ScalarAsync("SELECT ApprovedBy FROM tblAttendanceRegister WHERE AttRegId=@id AND ApproveStatus=1", ("@id", id))));
+    }
+
+    [Fact]
+    public async Task ProcessQrAttendanceData_TwoScansMakeAnInOutPairAtTheQrBranch()
+    {
+        var (user, client) = await LoginAsync();
+        string key = "QR" + user.EmpId;
+        long branch = await Host.InsertAsync("INSERT INTO tblBranch(Branch_Name, Branch_Code, QrHashKey) VALUES ('Canal site', 'CS', @k)", ("@k", key));
+        await Host.InsertAsync("INSERT INTO tblEmpMultiBranch(Emp_Id, Branch_Id) VALUES (@e, @b)", ("@e", user.EmpId), ("@b", branch));
+        await InsertAsync("INSERT INTO tblEmpBioDetails(Emp_Id, DUID) VALUES (@e, @e + 100000)", user);
+        string day = DateTime.Now.ToString("yyyy-MM-dd");
+
+        string first = await CallAsync(client, new { Func = "ProcessQrAttendanceData", EmpId = user.EmpId, Hashkey = key, cTimeStamp = day + " 07:05:00", Logitude = "-0.12", Latitude = "51.50" });
+        string second = await CallAsync(client, new { Func = "ProcessQrAttendanceData", EmpId = user.EmpId, Hashkey = key, cTimeStamp = day + " 15:35:00", Logitude = "-0.12", Latitude = "51.50" });
+
+        Assert.Equal($"{{\"Result\":\"1\",\"ErrorMessage\":\"Canal site\",\"Timestamp\":\"{DateTime.Now:dd-MM-yyyy} 07:05\"}}", first);
+        Assert.Contains("15:35", second);
+        Assert.Equal(1L, await Host.ScalarAsync("SELECT COUNT(*) FROM tblAttendanceRegister WHERE Emp_Id=@e AND Branch_Id=@b AND InTime=@d + INTERVAL 425 MINUTE AND OutTime=@d + INTERVAL 935 MINUTE",
+            ("@e", user.EmpId), ("@b", branch), ("@d", day)));
+        Assert.Equal("51.50", await Host.ScalarAsync("SELECT Latitude FROM tblQRRawAttend WHERE EmpId=@e AND IOMode='QR' LIMIT 1", ("@e", user.EmpId)));
+    }
+
+    [Fact]
+    public async Task ProcessQrAttendanceData_UnknownQrCode_StoresNothing()
+    {
+        var (user, client) = await LoginAsync();
+
+        string answer = await CallAsync(client, new { Func = "ProcessQrAttendanceData", EmpId = user.EmpId, Hashkey = "no-such-key", cTimeStamp = "2026-12-01 09:00:00" });
+
+        Assert.Equal("{\"Result\":\"0\",\"ErrorMessage\":\"QrCode is invalid\",\"Timestamp\":\"\"}", answer);
+        Assert.Equal(0L, await Host.ScalarAsync("SELECT COUNT(*) FROM tblQRRawAttend WHERE EmpId=@e", ("@e", user.EmpId)));
+    }
+
+    [Fact]
+    public async Task EmpLastQrCodeScan_GivesTheLastScanOfToday()
+    {
+        var (user, client) = await LoginAsync();
+        string day = DateTime.Now.ToString("yyyy-MM-dd");
+        await InsertAsync($"INSERT INTO tblAttendanceRegister(Emp_Id, Branch_Id, Attendance_Date, InTime) VALUES (@e, 1, '{day}', '{day} 06:50')", user);
+
+        string answer = await CallAsync(client, new { Func = "EmpLastQrCodeScan", EmpId = user.EmpId });
+
+        Assert.Equal($"{{\"Result\":\"1\",\"ErrorMessage\":\"Head office\",\"TimeStamp\":\"{DateTime.Now:dd-MM-yyyy} 06:50\"}}", answer);
+    }
+
+    [Fact]
     public async Task MyRecord_WithoutSession_AnswersInvalidSession()
     {
         using var client = Host.NewClient();
