@@ -473,3 +473,66 @@ BEGIN
   WHERE a.AttRegId = AttRegId AND a.Emp_Id = EmpId;
 END //
 DELIMITER ;
+
+-- ---------------------------------------------------------------- branch and weekly attendance hours
+ALTER TABLE tblSystemParameter ADD COLUMN IF NOT EXISTS HolidayShowFlag INT NOT NULL DEFAULT 0;
+
+DELIMITER //
+-- attendance register rows of the employees in EmpIDs (<Emp><id>..</id></Emp>) in a period, AttStatus as its number
+CREATE PROCEDURE spRptAttendanceRegDataEmpXML(IN FromDate DATETIME, IN ToDate DATETIME, IN EmpIDs NVARCHAR(8000))
+BEGIN
+  SELECT CASE WHEN a.Shift_Id IS NULL OR a.InTime IS NULL THEN NULL
+              WHEN TIME(a.InTime) > TIME(s.StartTime) THEN 'Late'
+              WHEN a.OutTime IS NOT NULL AND TIME(a.OutTime) < TIME(s.EndTime) THEN 'Early' END AS Late_Early_Status,
+         a.Emp_Id AS Employee_ID, a.AttRegId AS id, a.Attendance_Date,
+         CASE a.AttStatus WHEN 'P' THEN 1 WHEN 'A' THEN 2 WHEN 'WO' THEN 3 WHEN 'H' THEN 4 WHEN 'L' THEN 5 WHEN 'POH' THEN 6 ELSE 2 END AS AttStatus,
+         IFNULL(a.Branch_Id, 0) AS Branch_Id
+  FROM tblAttendanceRegister a
+  LEFT JOIN tblShift s ON s.ShiftId = a.Shift_Id
+  WHERE FIND_IN_SET(a.Emp_Id, REPLACE(TRIM(ExtractValue(EmpIDs, '//id')), ' ', ',')) > 0
+    AND DATE(a.Attendance_Date) BETWEEN DATE(FromDate) AND DATE(ToDate)
+  ORDER BY a.Emp_Id, a.Attendance_Date, a.InTime;
+END //
+
+-- worked minutes of the register rows in vAttXml (<AttReg><id>..</id></AttReg>) worked without a shift
+CREATE PROCEDURE spRptGetEmployeeHours(IN vAttXml NVARCHAR(8000))
+BEGIN
+  SELECT a.AttRegId AS AttReg_Id, IFNULL(a.Branch_Id, 0) AS Branch_Id,
+         IFNULL(TIMESTAMPDIFF(MINUTE, a.InTime, a.OutTime), 0) AS TotalHours, 0 AS BreakHours
+  FROM tblAttendanceRegister a
+  WHERE FIND_IN_SET(a.AttRegId, REPLACE(TRIM(ExtractValue(vAttXml, '//id')), ' ', ',')) > 0 AND a.Shift_Id IS NULL;
+END //
+
+-- the same for rows worked on a shift: minutes worked, late/early minutes against the shift, and worked less the shift's break
+CREATE PROCEDURE spRptGetShiftTotalHours(IN vAttRegXml NVARCHAR(8000))
+BEGIN
+  SELECT a.AttRegId AS AttReg_Id, IFNULL(a.Branch_Id, 0) AS Branch_Id,
+         IFNULL(TIMESTAMPDIFF(MINUTE, a.InTime, a.OutTime), 0) AS ActualHours,
+         GREATEST(IFNULL(TIMESTAMPDIFF(MINUTE, a.OutTime, TIMESTAMP(DATE(a.OutTime), TIME(s.EndTime))), 0), 0) AS Early_DeHours,
+         GREATEST(IFNULL(TIMESTAMPDIFF(MINUTE, TIMESTAMP(DATE(a.InTime), TIME(s.StartTime)), a.InTime), 0), 0) AS Late_DeHours,
+         GREATEST(IFNULL(TIMESTAMPDIFF(MINUTE, a.InTime, a.OutTime), 0) - s.BreakMinutes, 0) AS DeductedHour,
+         s.BreakMinutes AS BreakHours, 0 AS IsDefault
+  FROM tblAttendanceRegister a
+  JOIN tblShift s ON s.ShiftId = a.Shift_Id
+  WHERE FIND_IN_SET(a.AttRegId, REPLACE(TRIM(ExtractValue(vAttRegXml, '//id')), ' ', ',')) > 0;
+END //
+
+-- leaves whose hours count as worked hours
+CREATE PROCEDURE spGetLeaveInclusion()
+BEGIN
+  SELECT LeaveId AS Leave_Id FROM tblLeave WHERE LeaveInclude = 1 AND Status = 1;
+END //
+
+CREATE PROCEDURE spGetHolidayShowFlag()
+BEGIN
+  SELECT IFNULL((SELECT HolidayShowFlag FROM tblSystemParameter ORDER BY ID LIMIT 1), 0) AS HolidayShowFlag;
+END //
+
+-- approved leave of an employee covering a day
+CREATE PROCEDURE spGetEmpLeaveDetailsDate(IN EmpId BIGINT, IN SelDate DATETIME)
+BEGIN
+  SELECT r.EmpId AS EmpID, r.LeaveId, l.Code, l.Name, r.FromDate, r.ToDate, r.Days
+  FROM tblLeaveRequest r LEFT JOIN tblLeave l ON l.LeaveId = r.LeaveId
+  WHERE r.EmpId = EmpId AND r.Status IN (1, 3) AND DATE(SelDate) BETWEEN DATE(r.FromDate) AND DATE(r.ToDate);
+END //
+DELIMITER ;

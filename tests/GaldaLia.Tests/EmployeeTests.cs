@@ -505,6 +505,45 @@ public class EmployeeTests
         Assert.Equal($"{{\"Result\":\"1\",\"ErrorMessage\":\"Head office\",\"TimeStamp\":\"{DateTime.Now:dd-MM-yyyy} 06:50\"}}", answer);
     }
 
+    // the user moved to a branch of its own, with 4h30 worked on 17-11-2026 (shift-less) and 6h on 18-11-2026 on a shift with a 30 minute break
+    static async Task<(long branch, string name)> BranchWeekAsync(User user)
+    {
+        string name = "Mill " + Guid.NewGuid().ToString("N")[..6];
+        long branch = await Host.InsertAsync("INSERT INTO tblBranch(Branch_Name, Branch_Code) VALUES (@n, 'ML')", ("@n", name));
+        await Host.InsertAsync("UPDATE tblEmployee SET Branch_Id=@b WHERE Id=@e", ("@b", branch), ("@e", user.EmpId));
+        long shift = await Host.InsertAsync("INSERT INTO tblShift(ShiftName, StartTime, EndTime, BreakMinutes) VALUES ('Early', '1900-01-01 08:00', '1900-01-01 14:00', 30)");
+        await Host.InsertAsync("INSERT INTO tblAttendanceRegister(Emp_Id, Branch_Id, Attendance_Date, InTime, OutTime) VALUES (@e, @b, '2026-11-17', '2026-11-17 09:00', '2026-11-17 13:30')",
+            ("@e", user.EmpId), ("@b", branch));
+        await Host.InsertAsync("INSERT INTO tblAttendanceRegister(Emp_Id, Branch_Id, Attendance_Date, Shift_Id, InTime, OutTime) VALUES (@e, @b, '2026-11-18', @s, '2026-11-18 08:00', '2026-11-18 14:00')",
+            ("@e", user.EmpId), ("@b", branch), ("@s", shift));
+        return (branch, name);
+    }
+
+    [Fact]
+    public async Task GetBranchAttendance_GivesTheBranchHoursOfTheWeek()
+    {
+        var (user, client) = await LoginAsync();
+        var (branch, name) = await BranchWeekAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "GetBranchAttendance", FromDate = "2026-11-16", ToDate = "2026-11-22", BranchId = 0, Limit = 10, Mode = "First", SearchString = name, OrderCol = "", IsFirst = 1 });
+
+        Assert.Equal($"{{\"FromDate\":\"16-11-2026\",\"ToDate\":\"22-11-2026\",\"Branch\":[{{\"BranchId\":\"{branch}\",\"BranchCode\":\"{name}\",\"BranchName\":\"ML\",\"DeptId\":\"0\",\"DeptName\":\"\",\"TotalHour\":\"10:00\"}}]}}", answer);
+    }
+
+    [Fact]
+    public async Task GetEmpAttJson_GivesTheEmployeeHoursDayByDay()
+    {
+        var (user, client) = await LoginAsync();
+        var (branch, name) = await BranchWeekAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "GetEmpAttJson", FromDate = "2026-11-16", ToDate = "2026-11-22", BranchId = branch, EmpId = user.EmpId, Limit = 10, Mode = "First", SearchString = "", OrderCol = "", IsFirst = 1 });
+
+        Assert.StartsWith($"{{\"FromDate\":\"16-11-2026\",\"ToDate\":\"22-11-2026\",\"BranchId\":\"{branch}\",\"BranchCode\":\"ML\",\"BranchName\":\"{name}\",\"Employee\":[{{\"EmpId\":\"{user.EmpId}\"", answer);
+        Assert.Contains("{\"Date\":\"17-11-2026\",\"Day\":\"Tuesday\",\"AttStatus\":\"P\",\"Hours\":\"04:30\"}", answer);
+        Assert.Contains("{\"Date\":\"18-11-2026\",\"Day\":\"Wednesday\",\"AttStatus\":\"P\",\"Hours\":\"05:30\"}", answer);
+        Assert.EndsWith("\"TotalHour\":\"10:00\"}]}", answer);
+    }
+
     [Fact]
     public async Task MyRecord_WithoutSession_AnswersInvalidSession()
     {
