@@ -475,8 +475,6 @@ END //
 DELIMITER ;
 
 -- ---------------------------------------------------------------- branch and weekly attendance hours
-ALTER TABLE tblSystemParameter ADD COLUMN IF NOT EXISTS HolidayShowFlag INT NOT NULL DEFAULT 0;
-
 DELIMITER //
 -- attendance register rows of the employees in EmpIDs (<Emp><id>..</id></Emp>) in a period, AttStatus as its number
 CREATE PROCEDURE spRptAttendanceRegDataEmpXML(IN FromDate DATETIME, IN ToDate DATETIME, IN EmpIDs NVARCHAR(8000))
