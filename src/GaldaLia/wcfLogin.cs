@@ -251,8 +251,8 @@ namespace GaldaLia
         {
             try
             {
-                Logins.Login obj = new Logins.Login(Convert.ToInt32(SAccountId));
-                bool res = obj.ForgetPasswordReset(ocVerification.EmpCode, ocVerification.IpAddress);
+                Logins.Login obj = new Logins.Login(Convert.ToInt32(objUser.AccountId));
+                bool res = obj.ForgetPasswordReset(objUser.vEmpCode, objUser.vIpAdd);
                 if (res == false)
                 {
                     if (obj.ErrorFlag)
@@ -846,6 +846,8 @@ namespace GaldaLia
             {
                 Dictionary<string, string> Dr = new Dictionary<string, string>();
                 string JsonResult = string.Empty;
+                SAccountId = Convert.ToInt32(HttpContext.Current.Session["AccountId"]);
+                SRoleId = Convert.ToInt32(HttpContext.Current.Session["Role_Id"]);
                 ShowTime.cShowTime obj = new ShowTime.cShowTime(Convert.ToInt32(SAccountId));
                 string[] Result = new string[10];
                 string Arr = ocVerification.FunctionArr;
