@@ -35,6 +35,7 @@ namespace AspNetCompat
             base.ApplyDispatchBehavior(endpoint, dispatcher);
             var rt = dispatcher.DispatchRuntime;
             rt.MessageInspectors.Add(new HttpContextInspector());
+            rt.InstanceContextProvider = new PerCallInstanceContextProvider();
             foreach (var op in rt.Operations) Guard(op);
             Guard(rt.UnhandledDispatchOperation);
             dispatcher.ChannelDispatcher.ErrorHandlers.Add(new PlainErrorHandler()); // last: its reply wins
@@ -92,6 +93,17 @@ namespace AspNetCompat
                 f = o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
             return f?.GetValue(o);
         }
+    }
+
+    // Mono keeps one instance context per channel, and ASP.NET hosting has a single reply channel:
+    // without this every call would reach the same service instance (its constructor's HttpContext
+    // and fields from the first request), as if InstanceContextMode were Single
+    class PerCallInstanceContextProvider : IInstanceContextProvider
+    {
+        public InstanceContext GetExistingInstanceContext(Message message, IContextChannel channel) => null;
+        public void InitializeInstanceContext(InstanceContext instanceContext, Message message, IContextChannel channel) { }
+        public bool IsIdle(InstanceContext instanceContext) => true;
+        public void NotifyIdle(InstanceContextIdleCallback callback, InstanceContext instanceContext) { }
     }
 
     class GuardedInvoker : IOperationInvoker
