@@ -412,7 +412,7 @@ END //
 -- Payroll.PayrollDBHelper
 CREATE PROCEDURE spGetPensionAccess(IN pUserId INT)
 BEGIN
-  SELECT IFNULL((SELECT PensionAccess FROM tblUser WHERE UserId = pUserId), 0);
+  SELECT IFNULL((SELECT PensionAccess FROM tblUser WHERE Emp_Id = pUserId LIMIT 1), 0);
 END //
 
 -- Payroll.QuickProcess: employees of a branch (-100 = all) with their pay details and the basic elements

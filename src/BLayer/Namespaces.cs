@@ -3,3 +3,4 @@ namespace Shifts { }
 namespace Leaves.Holiday { }
 namespace DashBoards { }
 namespace Notifications { }
+namespace Systems.BLL { }

@@ -26,6 +26,7 @@ namespace Jayrock.Json
         {
             foreach (JToken t in arr) yield return Conversion.JsonConvert.FromToken(t);
         }
+        public override string ToString() { return arr.ToString(Formatting.None); }
     }
 }
 

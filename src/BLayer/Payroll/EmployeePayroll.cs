@@ -111,6 +111,22 @@ namespace Payroll
                     cWeeklyTotalAmt += ocDay.cDailyAmt;
                     PayDay.Add(ocDay);
                 }
+
+                // weekly hours entered through manual attendance stand for the week's total
+                vSqlParams = new SqlParameter[2];
+                vSqlParams[0] = new SqlParameter("@pEmpId", SqlDbType.BigInt);
+                vSqlParams[0].Value = cEmpId;
+                vSqlParams[1] = new SqlParameter("@pFromDate", SqlDbType.DateTime);
+                vSqlParams[1].Value = pStartDate.Date;
+                DataTable dtWeek = new DataTable();
+                using (SqlDataReader objRead = objSql.ExecuteReader(objConn, CommandType.StoredProcedure, "spGetEmpWeeklyManualHours", vSqlParams))
+                    dtWeek.Load(objRead);
+                foreach (DataRow dr in dtWeek.Rows)
+                {
+                    double vRate = Convert.ToDouble(dr["BasicRate"]) > 0 ? Convert.ToDouble(dr["BasicRate"]) : vPayRate;
+                    cWeeklyTotalMinutes = Convert.ToDouble(dr["BasicHr"]) * 60;
+                    cWeeklyTotalAmt = Math.Round(Convert.ToDouble(dr["BasicHr"]) * vRate, 2);
+                }
                 return true;
             }
             catch (Exception ex)

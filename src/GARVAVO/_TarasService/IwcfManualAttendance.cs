@@ -1,4 +1,5 @@
 using System.ServiceModel;
+using System.ServiceModel.Web;
 using ErrorHandler;
 using Common;
 namespace GaldaLia
@@ -7,6 +8,7 @@ namespace GaldaLia
     public interface IwcfManualAttendance
     {
         [OperationContract]
+        [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json, BodyStyle = WebMessageBodyStyle.Bare, UriTemplate = "/ManualAttendance")]
         string ManualAttendance(cManualAttendance objER);
     }
 }
