@@ -95,7 +95,9 @@ namespace AspNetCompat
         }
     }
 
-    // A service instance for every call, as .NET gives a sessionless webHttp endpoint (Mono keeps one for all calls).
+    // Mono keeps one instance context per channel, and ASP.NET hosting has a single reply channel:
+    // without this every call would reach the same service instance (its constructor's HttpContext
+    // and fields from the first request), as if InstanceContextMode were Single
     class PerCallInstanceContextProvider : IInstanceContextProvider
     {
         public InstanceContext GetExistingInstanceContext(Message message, IContextChannel channel) => null;
