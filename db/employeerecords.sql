@@ -476,12 +476,11 @@ DELIMITER ;
 
 -- ---------------------------------------------------------------- branch and weekly attendance hours
 DELIMITER //
--- attendance register rows of the employees in EmpIDs (<Emp><id>..</id></Emp>) in a period, AttStatus as its number
+-- attendance register rows of the employees in EmpIDs (<Emp><id>..</id></Emp>) in a period, AttStatus as its number,
+-- Late_Early_Status as fnLateEarlyStatus (db/attendance.sql) gives it
 CREATE PROCEDURE spRptAttendanceRegDataEmpXML(IN FromDate DATETIME, IN ToDate DATETIME, IN EmpIDs NVARCHAR(8000))
 BEGIN
-  SELECT CASE WHEN a.Shift_Id IS NULL OR a.InTime IS NULL THEN NULL
-              WHEN TIME(a.InTime) > TIME(s.StartTime) THEN 'Late'
-              WHEN a.OutTime IS NOT NULL AND TIME(a.OutTime) < TIME(s.EndTime) THEN 'Early' END AS Late_Early_Status,
+  SELECT fnLateEarlyStatus(a.InTime, a.OutTime, s.StartTime, s.EndTime, a.ApproveStatus) AS Late_Early_Status,
          a.Emp_Id AS Employee_ID, a.AttRegId AS id, a.Attendance_Date,
          CASE a.AttStatus WHEN 'P' THEN 1 WHEN 'A' THEN 2 WHEN 'WO' THEN 3 WHEN 'H' THEN 4 WHEN 'L' THEN 5 WHEN 'POH' THEN 6 ELSE 2 END AS AttStatus,
          IFNULL(a.Branch_Id, 0) AS Branch_Id

@@ -24,6 +24,8 @@ namespace SqlServerStandIn
         static readonly Regex Literal = new Regex(@"'(?:[^']|'')*'");
         static readonly Regex Exec = new Regex(@"\bEXEC(?:UTE)?\s+([\w\.`]+)([^;\r\n]*)", RegexOptions.IgnoreCase);
         static readonly Regex Top = new Regex(@"^\s*SELECT\s+TOP\s*\(?\s*(\d+)\s*\)?\s", RegexOptions.IgnoreCase);
+        // MariaDB has no table-valued functions: the app's ones are procedures, called as such.
+        static readonly Regex TableFunction = new Regex(@"^\s*SELECT\s*\*\s*FROM\s+([\w`]+)\s*\(([^;]*)\)\s*;?\s*$", RegexOptions.IgnoreCase);
 
         /// <summary>
         /// Translates a batch. fmtOnly comes in as the session's SET FMTONLY state and goes out as the state after
@@ -44,6 +46,7 @@ namespace SqlServerStandIn
             sql = Exec.Replace(sql, m => "CALL " + m.Groups[1].Value + "(" + string.Join(", ",
                 Split(m.Groups[2].Value).Select(a => Regex.Replace(Regex.Replace(a, @"^@\w+\s*=\s*", ""), @"\s+OUT(PUT)?$", "",
                     RegexOptions.IgnoreCase))) + ")");
+            sql = TableFunction.Replace(sql, "CALL $1($2)");
             var top = Top.Match(sql);
             if (top.Success && sql.TrimEnd().TrimEnd(';').IndexOf(';') < 0)
                 sql = "SELECT " + sql.Substring(top.Length).TrimEnd().TrimEnd(';') + " LIMIT " + top.Groups[1].Value;

@@ -544,6 +544,85 @@ public class EmployeeTests
         Assert.EndsWith("\"TotalHour\":\"10:00\"}]}", answer);
     }
 
+    // the user moved to a branch of its own as a cook (12.00 an hour), on the early shift (08:00-16:00, 30 minute break) of 08-12-2026,
+    // worked 08:10-16:00 with a 30 minute break taken
+    static async Task<long> ShiftDayAsync(User user)
+    {
+        long branch = await Host.InsertAsync("INSERT INTO tblBranch(Branch_Name, Branch_Code) VALUES ('Quay kitchen', 'QK')");
+        await Host.InsertAsync("UPDATE tblEmployee SET Branch_Id=@b WHERE Id=@e", ("@b", branch), ("@e", user.EmpId));
+        long role = await Host.InsertAsync("INSERT INTO tblJobRole(JobRoleName) VALUES ('Cook')");
+        await Host.InsertAsync("INSERT INTO tblEmpJobRole(Emp_Id, JobRole_Id, PayRate) VALUES (@e, @r, 12)", ("@e", user.EmpId), ("@r", role));
+        long shift = await Host.InsertAsync("INSERT INTO tblShift(ShiftName, StartTime, EndTime, BreakMinutes) VALUES ('Early', '1900-01-01 08:00', '1900-01-01 16:00', 30)");
+        await Host.InsertAsync("INSERT INTO tblEmpShift(EmpId, ShiftDate, ShiftId, JobRoleId, BranchId) VALUES (@e, '2026-12-08', @s, @r, @b)",
+            ("@e", user.EmpId), ("@s", shift), ("@r", role), ("@b", branch));
+        long att = await Host.InsertAsync("INSERT INTO tblAttendanceRegister(Emp_Id, Branch_Id, Attendance_Date, Shift_Id, InTime, OutTime) VALUES (@e, @b, '2026-12-08', @s, '2026-12-08 08:10', '2026-12-08 16:00')",
+            ("@e", user.EmpId), ("@b", branch), ("@s", shift));
+        await Host.InsertAsync("INSERT INTO tblBreakRecord(AttRegId, BreakOut, BreakIn) VALUES (@a, '2026-12-08 12:00', '2026-12-08 12:30')", ("@a", att));
+        return branch;
+    }
+
+    [Fact]
+    public async Task MySchedule_GivesTheWeekScheduleOfTheBranch()
+    {
+        long role = await Host.InsertAsync("INSERT INTO tblRole(RoleName) VALUES ('Scheduler')");
+        await Host.InsertAsync("INSERT IGNORE INTO tblModule(ModuleId, ModuleName) VALUES (0, 'Schedule')");
+        await Host.InsertAsync("INSERT IGNORE INTO tblFunction(FunctionId, ModuleId, FunctionName) VALUES (0, 0, 'My schedule')");
+        await Host.InsertAsync("INSERT INTO tblRoleAcl(Role_Id, FunctionId, Access) VALUES (@r, 0, 1)", ("@r", role));
+        var user = await User.NewAsync((int)role);
+        var client = await user.LoginAsync();
+        long branch = await ShiftDayAsync(user);
+        await InsertAsync($"INSERT INTO tblUserBranch(Emp_Id, Branch_Id) VALUES (@e, {branch})", user);
+
+        string answer = await CallAsync(client, new { Func = "MySchedule", IsFirst = 1, FromDate = "2026-12-08", OffSet = 0, ModuleId = 0 });
+
+        Assert.Contains("\"Scheduled\":{\"Hours\":\"07:30\",\"Cost\":\"90.00\"", answer);
+        Assert.Contains($"\"EmpId\":\"{user.EmpId}\"", answer);
+        Assert.Contains("\"Date\":\"08-12-2026\",\"DisplayDate600\":\"08-12-2026\",\"EmpDayStatus\":\"6\",\"Shift\":[{", answer);
+        Assert.Contains($"\"Branch\":{{\"BranchId\":\"{branch}\",\"BranchName\":\"Quay kitchen\",\"BranchCode\":\"QK\"}}", answer);
+    }
+
+    [Fact]
+    public async Task EmpDailyWeeklyAttendanceJson_GivesTheDayHoursOfTheBranchEmployees()
+    {
+        var (user, client) = await LoginAsync();
+        long branch = await ShiftDayAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "EmpDailyWeeklyAttendanceJson", FromDate = "2026-12-08", ToDate = "2026-12-08", BranchId = branch, EmpId = 0, LastRecId = 0, Limit = 10, Mode = "First", AttMOde = "DMA" });
+
+        Assert.StartsWith("{\"FromDate\":\"08-12-2026\",\"ToDate\":\"08-12-2026\",", answer);
+        Assert.EndsWith($"\"Branch\":[{{\"EmpId\":\"{user.EmpId}\",\"EmpCode\":\"{Code(user)}\",\"RecId\":\"{user.EmpId}\"," +
+            $"\"EmpName\":\"Test {user.UserName.Replace("user", "User")}\",\"EmpBranchId\":\"{branch}\",\"BranchName\":\"Quay kitchen\",\"BranchCode\":\"QK\",\"DeptID\":\"\",\"DeptName\":\"\"," +
+            "\"DOJ\":\"2020-01-06\",\"TotalHour\":\"07:20\",\"WeekDetails\":[{\"Date\":\"08-12-2026\",\"Day\":\"Tuesday\",\"Hours\":\"07:20\"}]}]}", answer);
+    }
+
+    [Fact]
+    public async Task GetSchForAtt_GivesTheShiftsOfTheDayWithTheirCost()
+    {
+        var (user, client) = await LoginAsync();
+        long branch = await ShiftDayAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "GetSchForAtt", FromDate = "2026-12-08", EmpId = user.EmpId, EmpName = "", BranchId = branch });
+
+        Assert.StartsWith($"{{\"StartDate\":\"08-12-2026\",\"SLock\":\"0\",\"EmpId\":\"{user.EmpId}\"", answer);
+        Assert.Contains("\"ShiftJobRoleName\":\"Cook\",\"ShiftPayRate\":\"12\",\"In\":\"08:00\",\"Out\":\"16:00\"}],\"DayHours\":\"08:00\",\"DayCost\":\"96.00\"", answer);
+        Assert.Contains($"\"BranchId\":\"{branch}\",\"BranchName\":\"Quay kitchen\"", answer);
+    }
+
+    [Fact]
+    public async Task DailyAdjustmentToatlHours_GivesTheWeekTimeRecordsOfTheEmployee()
+    {
+        var (user, client) = await LoginAsync();
+        long branch = await ShiftDayAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "DailyAdjustmentToatlHours", FromDate = "2026-12-07", ToDate = "2026-12-13", BranchId = branch, EmpId = user.EmpId, Limit = 10, Mode = "First", AttMOde = "WMA" });
+
+        Assert.Contains($"\"Employee\":{{\"EmpId\":\"{user.EmpId}\"", answer);
+        Assert.Contains("\"DisplayDate\":\"08-12-2026\",\"DayName\":\"Tuesday\"", answer);
+        Assert.Contains("\"status\":\"P\",\"LateEarlyStatus\":\"1\"", answer);
+        Assert.Contains("\"EmpHour\":\"07:50\",\"EmpRoundedHour\":\"07:20\",\"EmpRoundedBreakHour\":\"00:30\"", answer);
+        Assert.Contains("\"JobRoleName\":\"Cook\",\"Transfer\":\"\",\"AuxBranch\":\"\",\"IN\":{\"TS\":\"08:10\"", answer);
+    }
+
     [Fact]
     public async Task MyRecord_WithoutSession_AnswersInvalidSession()
     {
