@@ -177,6 +177,11 @@ BEGIN
   ORDER BY es.ShiftDate, s.StartTime;
 END //
 
+CREATE PROCEDURE spGetAllEmpShifts(IN Emp_Id BIGINT, IN StartDate DATETIME, IN EndDate DATETIME)
+BEGIN
+  CALL spGetAllShiftsOfspecificEmp(StartDate, EndDate, Emp_Id);
+END //
+
 CREATE PROCEDURE spGetEmployeeContract(IN EmpId BIGINT)
 BEGIN
   SELECT IFNULL((SELECT e.ContractHours FROM tblEmployee e WHERE e.Id = EmpId), 0) AS ContractHours;
@@ -370,6 +375,11 @@ BEGIN
   ORDER BY a.Emp_Id, a.Attendance_Date, a.InTime;
 END //
 
+CREATE PROCEDURE spGetEmpShiftTimeRecordDataForWeekly(IN FromDate DATETIME, IN ToDate DATETIME, IN EmpID BIGINT)
+BEGIN
+  CALL spGetEmpShiftTimeRecordData(FromDate, ToDate, CONCAT('<Emp><id>', EmpID, '</id></Emp>'));
+END //
+
 -- register rows with a punch missing, of the employees in EmpIDs
 CREATE PROCEDURE spRptAttRegTRDefaulterEmpXML(IN FromDate DATETIME, IN ToDate DATETIME, IN EmpIDs NVARCHAR(8000))
 BEGIN
@@ -381,6 +391,20 @@ BEGIN
     AND DATE(a.Attendance_Date) BETWEEN DATE(FromDate) AND DATE(ToDate) AND a.AttStatus IN ('P', 'POH')
     AND (a.InTime IS NULL OR a.OutTime IS NULL)
   ORDER BY a.Emp_Id, a.Attendance_Date;
+END //
+
+CREATE PROCEDURE spGetEmpAttRegData(IN EmpId BIGINT, IN FromDate DATETIME, IN ToDate DATETIME)
+BEGIN
+  SELECT a.Emp_Id, e.FirstName, e.LastName, e.Emp_Code AS Reference, IFNULL(e.Dept_Id, 0) AS Department_Id, d.Department,
+         a.AttRegId, a.Attendance_Date,
+         CASE a.AttStatus WHEN 'P' THEN 1 WHEN 'A' THEN 2 WHEN 'WO' THEN 3 WHEN 'H' THEN 4 WHEN 'L' THEN 5 WHEN 'POH' THEN 6 ELSE 2 END AS AttStatus,
+         fnLateEarlyStatus(a.InTime, a.OutTime, s.StartTime, s.EndTime, a.ApproveStatus) AS Late_Early_Status
+  FROM tblAttendanceRegister a
+  JOIN tblEmployee e ON e.Id = a.Emp_Id
+  LEFT JOIN tblDepartment d ON d.Id = e.Dept_Id
+  LEFT JOIN tblShift s ON s.ShiftId = a.Shift_Id
+  WHERE a.Emp_Id = EmpId AND DATE(a.Attendance_Date) BETWEEN DATE(FromDate) AND DATE(ToDate)
+  ORDER BY a.Attendance_Date, a.InTime;
 END //
 
 CREATE PROCEDURE spGetEmployeeTimeRecord(IN EmpId BIGINT, IN FromDate DATETIME, IN ToDate DATETIME)
@@ -424,11 +448,208 @@ BEGIN
 END //
 
 -- ---------------------------------------------------------------- transfers
+CREATE PROCEDURE spIsEmpTransfer(IN vEmpId BIGINT)
+BEGIN
+  SELECT t.Id FROM tblEmpTransfer t WHERE t.Emp_Id = vEmpId;
+END //
+
 -- the first transfer of an employee on or after a day: the branch left then
 CREATE PROCEDURE spGetTransferEmpDetail(IN vEmpId BIGINT, IN vFromDate DATETIME)
 BEGIN
   SELECT t.Emp_Id AS EmpId, t.TransferDate AS Transfer_Date, IFNULL(t.Old_BranchId, 0) AS Old_BranchId
   FROM tblEmpTransfer t WHERE t.Emp_Id = vEmpId AND DATE(t.TransferDate) >= DATE(vFromDate)
   ORDER BY t.TransferDate, t.Id LIMIT 1;
+END //
+
+CREATE PROCEDURE spGetEmployeeTransferDetails(IN EmpId BIGINT)
+BEGIN
+  SELECT t.Id AS ID, t.TransferDate AS Transfer_Date, ob.Branch_Name AS OldBranch, nb.Branch_Name AS NewBranch,
+         t.Old_DUID AS OldDUID, t.New_DUID AS DUID, IFNULL(u.UserName, '') AS Username,
+         t.TransferDate AS RequsetDate, t.New_BranchId, IFNULL(t.ApprovedOn, t.TransferDate) AS RequestCompleted,
+         IFNULL(t.ApprovedOn, t.TransferDate) AS DeviceRequest
+  FROM tblEmpTransfer t
+  LEFT JOIN tblBranch ob ON ob.Id = t.Old_BranchId
+  LEFT JOIN tblBranch nb ON nb.Id = t.New_BranchId
+  LEFT JOIN tblUser u ON u.UserId = t.TransferBy
+  WHERE t.Emp_Id = EmpId
+  ORDER BY t.TransferDate DESC, t.Id DESC;
+END //
+
+-- ---------------------------------------------------------------- employees' attendance hours, by branch (pages of Limit)
+CREATE PROCEDURE spGetAttendanceHoursEmpMixPage(IN vBranchId INT, IN JobRoleXML NVARCHAR(4000), IN vLimit INT, IN vStartDate DATETIME,
+  IN vEndDate DATETIME, IN vEmpId BIGINT, IN vSearchString NVARCHAR(50))
+BEGIN
+  DECLARE vRoles NVARCHAR(4000) DEFAULT REPLACE(TRIM(ExtractValue(IFNULL(JobRoleXML, ''), '//id')), ' ', ',');
+  SELECT e.Id, e.FirstName, e.LastName, e.Emp_Code, IFNULL(e.Branch_Id, 0) AS BranchId, b.Branch_Name, IFNULL(b.Region_Id, 0) AS Region_Id,
+         rg.Region AS RegionName, b.Branch_Code, e.DOJ, e.ImageName, j.JobRoleName AS RoleName, IFNULL(e.Designation_Id, 0) AS Designation_Id,
+         d.Department, IFNULL(e.Dept_Id, 0) AS DepartmentId
+  FROM tblEmployee e
+  LEFT JOIN tblBranch b ON b.Id = e.Branch_Id
+  LEFT JOIN tblBranchRegion rg ON rg.Id = b.Region_Id
+  LEFT JOIN tblJobRole j ON j.Id = e.Designation_Id
+  LEFT JOIN tblDepartment d ON d.Id = e.Dept_Id
+  WHERE (IFNULL(vBranchId, 0) = 0 OR e.Branch_Id = vBranchId) AND e.Id > IFNULL(vEmpId, 0)
+    AND (e.DOJ IS NULL OR DATE(e.DOJ) <= DATE(vEndDate)) AND (e.Status <> 0 OR DATE(e.DOL) >= DATE(vStartDate))
+    AND (vRoles = '' OR FIND_IN_SET(e.Designation_Id, vRoles) > 0)
+    AND (IFNULL(vSearchString, '') = '' OR CONCAT(IFNULL(e.FirstName, ''), ' ', IFNULL(e.LastName, '')) LIKE CONCAT('%', vSearchString, '%')
+         OR e.Emp_Code LIKE CONCAT('%', vSearchString, '%'))
+  ORDER BY e.Id
+  LIMIT vLimit;
+END //
+
+CREATE PROCEDURE spGetFirstAttendanceHoursEmpMix_Mob(IN vBranchId INT, IN JobRoleXML NVARCHAR(4000), IN vLimit INT, IN vStartDate DATETIME, IN vEndDate DATETIME)
+BEGIN
+  CALL spGetAttendanceHoursEmpMixPage(vBranchId, JobRoleXML, vLimit, vStartDate, vEndDate, 0, '');
+END //
+
+CREATE PROCEDURE spGetNextAttendanceHoursEmpMix_Mob(IN vBranchId INT, IN JobRoleXML NVARCHAR(4000), IN vLimit INT, IN vStartDate DATETIME,
+  IN vEndDate DATETIME, IN vEmpId BIGINT)
+BEGIN
+  CALL spGetAttendanceHoursEmpMixPage(vBranchId, JobRoleXML, vLimit, vStartDate, vEndDate, vEmpId, '');
+END //
+
+CREATE PROCEDURE spGetSearchFirstAttendanceHoursEmpMix_Mob(IN vBranchId INT, IN JobRoleXML NVARCHAR(4000), IN vLimit INT, IN vStartDate DATETIME,
+  IN vEndDate DATETIME, IN vSearchString NVARCHAR(50))
+BEGIN
+  CALL spGetAttendanceHoursEmpMixPage(vBranchId, JobRoleXML, vLimit, vStartDate, vEndDate, 0, vSearchString);
+END //
+
+CREATE PROCEDURE spGetSearchNextAttendanceHoursEmpMix_Mob(IN vBranchId INT, IN JobRoleXML NVARCHAR(4000), IN vLimit INT, IN vStartDate DATETIME,
+  IN vEndDate DATETIME, IN vEmpId BIGINT, IN vSearchString NVARCHAR(50))
+BEGIN
+  CALL spGetAttendanceHoursEmpMixPage(vBranchId, JobRoleXML, vLimit, vStartDate, vEndDate, vEmpId, vSearchString);
+END //
+
+-- ---------------------------------------------------------------- menus and branches
+-- the modules in which a role may open at least one function
+CREATE PROCEDURE spGetAclFIXModules(IN vRoleId BIGINT)
+BEGIN
+  SELECT m.ModuleId, m.ModuleName AS Name
+  FROM tblModule m
+  WHERE EXISTS (SELECT 1 FROM tblFunction f JOIN tblRoleAcl a ON a.FunctionId = f.FunctionId
+                WHERE f.ModuleId = m.ModuleId AND a.Role_Id = vRoleId AND a.Access = 1)
+  ORDER BY m.SortOrder, m.ModuleId;
+END //
+
+CREATE PROCEDURE spGetBranchOfEmployee(IN vEmpId BIGINT)
+BEGIN
+  SELECT IFNULL((SELECT e.Branch_Id FROM tblEmployee e WHERE e.Id = vEmpId), 0) AS Branch_Id;
+END //
+
+-- ---------------------------------------------------------------- employee details
+CREATE PROCEDURE spGetEmpContractDetails(IN EmpId BIGINT)
+BEGIN
+  SELECT w.ContractId AS OldContract_Id, w.ContractName AS Description, w.ContractFrom AS FromDate, e.ContractHours AS Hours
+  FROM tblEmpWorkInfo w JOIN tblEmployee e ON e.Id = w.Emp_Id
+  WHERE w.Emp_Id = EmpId AND w.ContractFrom IS NOT NULL;
+END //
+
+CREATE PROCEDURE spGetEmpDOJDOL(IN vEmpId BIGINT)
+BEGIN
+  SELECT IFNULL(e.DOJ, TIMESTAMP('1900-01-01')) AS DOJ, e.DOL FROM tblEmployee e WHERE e.Id = vEmpId;
+END //
+
+-- passport and visa, with the latest right-to-work check (ECS)
+CREATE PROCEDURE spGetEmpPassVisaInfo(IN EmpId BIGINT)
+BEGIN
+  SELECT i.Id, i.Emp_Id, IFNULL(i.VisaType, '') AS VisaType, IFNULL(i.VisaExpireDate, TIMESTAMP('1900-01-01')) AS VisaExpiryDate,
+         IFNULL(i.PassExpireDate, TIMESTAMP('1900-01-01')) AS PassportExpiryDate, IFNULL(i.PassNo, '') AS PassportNumber,
+         IFNULL(i.IssueCountry, '') AS IssuingCountry, IFNULL(i.IssueCountry, '') AS CountryName,
+         IFNULL(i.VisaIssueDate, TIMESTAMP('1900-01-01')) AS VisaIssueDate, IFNULL(i.PassIssueDate, TIMESTAMP('1900-01-01')) AS PassportIssueDate,
+         IFNULL(i.VisaNum, '') AS VisaNumber, IFNULL(c.CheckType, 0) AS ECSStatus, IFNULL(c.DOC, TIMESTAMP('1900-01-01')) AS ECSDate
+  FROM tblEmpImmigration i
+  LEFT JOIN tblEmpCompliance c ON c.Id = (SELECT x.Id FROM tblEmpCompliance x WHERE x.Emp_Id = i.Emp_Id ORDER BY x.Id DESC LIMIT 1)
+  WHERE i.Emp_Id = EmpId
+  ORDER BY i.Id DESC LIMIT 1;
+END //
+
+CREATE PROCEDURE spGetEmpPayDetailInfo(IN EmpId BIGINT)
+BEGIN
+  SELECT e.Id, e.Id AS Emp_Id, e.Pay_Pattern, IFNULL(p.NINumber, '') AS NINumber, IFNULL(w.OTStatus, 0) AS OTStatus,
+         IFNULL(w.OTPayRate, -1) AS OTPayRate, IFNULL(w.WeekEnd_PayRate, -1) AS WeekEnd_PayRate, IFNULL(w.Holiday_PayRate, -1) AS Holiday_PayRate,
+         IFNULL(w.PayrollNo, '') AS PayrollNo
+  FROM tblEmployee e
+  LEFT JOIN tblEmpWorkInfo w ON w.Emp_Id = e.Id
+  LEFT JOIN tblEmpPayrollDetail p ON p.EmpId = e.Id
+  WHERE e.Id = EmpId;
+END //
+
+-- employment type; FullPartTime 1 = full time, 0 = part time (by the type's name)
+CREATE PROCEDURE spGetEmpType(IN EmpId BIGINT)
+BEGIN
+  SELECT w.Emp_Id AS EmpId, w.TypeId, IFNULL(w.TypeName, '') AS `Type`, IF(w.TypeName LIKE 'Part%', 0, 1) AS FullPartTime
+  FROM tblEmpWorkInfo w WHERE w.Emp_Id = EmpId;
+END //
+
+-- right to work: the citizenship status and the documents held (DetailsType 1 birth certificate, 2 naturalisation,
+-- 3 leave to remain indefinitely, 4 a second identity document)
+CREATE PROCEDURE spGetEmpWorkPermit(IN EmpId BIGINT)
+BEGIN
+  SELECT i.Emp_Id, i.WorkPermit, i.CitizenshipStatus AS CitizenshipStatusID,
+         CASE i.CitizenshipStatus WHEN 1 THEN 'British citizen' WHEN 2 THEN 'EEA national' WHEN 3 THEN 'Other' ELSE '' END AS CitizenshipStatusName,
+         IF(EXISTS (SELECT 1 FROM tblEmpWorkPermitDetails w WHERE w.Emp_Id = i.Emp_Id AND w.DetailsType = 1), 1, 0) AS BirthCertificate,
+         IF(EXISTS (SELECT 1 FROM tblEmpWorkPermitDetails w WHERE w.Emp_Id = i.Emp_Id AND w.DetailsType = 2), 1, 0) AS Naturalization,
+         IF(EXISTS (SELECT 1 FROM tblEmpWorkPermitDetails w WHERE w.Emp_Id = i.Emp_Id AND w.DetailsType = 3), 1, 0) AS Indefinitely,
+         IFNULL((SELECT w.DocNo FROM tblEmpWorkPermitDetails w WHERE w.Emp_Id = i.Emp_Id AND w.DetailsType IN (1, 2, 3) ORDER BY w.Id LIMIT 1), '') AS Details,
+         IF(EXISTS (SELECT 1 FROM tblEmpWorkPermitDetails w WHERE w.Emp_Id = i.Emp_Id AND w.DetailsType = 4), 1, 0) AS ID2,
+         IFNULL((SELECT w.DocNo FROM tblEmpWorkPermitDetails w WHERE w.Emp_Id = i.Emp_Id AND w.DetailsType = 4 ORDER BY w.Id LIMIT 1), '') AS ID2Details
+  FROM tblEmpImmigration i WHERE i.Emp_Id = EmpId
+  ORDER BY i.Id DESC LIMIT 1;
+END //
+
+-- the employee's job roles (designations) with their department, start and pay
+CREATE PROCEDURE spgetEmpDesignationInfo(IN EmpId BIGINT)
+BEGIN
+  SELECT r.Id, r.Emp_Id, r.JobRole_Id AS Designation_Id, IFNULL(e.Dept_Id, 0) AS Dept_Id, j.JobRoleName AS RoleName, d.Department,
+         IFNULL(r.FromDate, IFNULL(e.DOJ, TIMESTAMP('1900-01-01'))) AS FromDate, IFNULL(r.PayRate, 0) AS PayRate, e.Pay_Pattern
+  FROM tblEmpJobRole r
+  JOIN tblEmployee e ON e.Id = r.Emp_Id
+  JOIN tblJobRole j ON j.Id = r.JobRole_Id
+  LEFT JOIN tblDepartment d ON d.Id = e.Dept_Id
+  WHERE r.Emp_Id = EmpId
+  ORDER BY r.IsDefault DESC, r.Id;
+END //
+
+-- bank details (SocRollNo, AccType and PayMethod are not kept: empty)
+CREATE PROCEDURE T_spGetEmpBankMasterByID(IN EmpID BIGINT)
+BEGIN
+  SELECT e.Id AS EmpID, IFNULL(w.BankName, '') AS BankName, IFNULL(p.AccountName, '') AS AccountName, IFNULL(p.AccountNo, '') AS AccountNo,
+         IFNULL(p.SortCode, '') AS SortCode, IFNULL(w.BankAddress, '') AS BankAddress, '' AS SocRollNo, '' AS AccType, '' AS PayMethod
+  FROM tblEmployee e
+  LEFT JOIN tblEmpWorkInfo w ON w.Emp_Id = e.Id
+  LEFT JOIN tblEmpPayrollDetail p ON p.EmpId = e.Id
+  WHERE e.Id = EmpID AND (w.Emp_Id IS NOT NULL OR p.EmpId IS NOT NULL);
+END //
+
+-- ---------------------------------------------------------------- payroll
+-- payroll submissions of an employee for a period (pFlag 1 = adjustments)
+CREATE PROCEDURE spGetEmpProcessStatus(IN pEmpId BIGINT, IN pPeriodId INT, IN pFlag INT)
+BEGIN
+  SELECT COUNT(*) AS Status FROM tblPayrollSubmission s
+  WHERE s.Emp_Id = pEmpId AND s.Period_Id = pPeriodId AND s.IsAdjust = IFNULL(pFlag, 0);
+END //
+
+CREATE PROCEDURE spGetIdFromElement(IN pElement NVARCHAR(100))
+BEGIN
+  SELECT IFNULL((SELECT p.Id FROM tblPayElement p WHERE p.Element = pElement AND p.Status = 1 ORDER BY p.Id LIMIT 1), 0) AS Id;
+END //
+
+-- employer NI thresholds in force during a period, with the employer's NI rate of the schedule settings
+CREATE PROCEDURE spGetNICalculationsPeriodWise(IN vStartDate DATETIME, IN vEndDate DATETIME)
+BEGIN
+  SELECT l.Id, l.ST AS NIThreshold, IFNULL((SELECT s.EmployerNIPercent FROM tblScheduleSetting s ORDER BY s.Id LIMIT 1), 0) AS NIPercent,
+         l.FromDate AS EffectiveFrom, l.ToDate, l.Status
+  FROM tblNIEarningLimit l
+  WHERE DATE(l.FromDate) <= DATE(vEndDate) AND DATE(l.ToDate) >= DATE(vStartDate)
+  ORDER BY l.FromDate;
+END //
+
+-- pay frequency (its id or name), tax code and NI number of an employee
+CREATE PROCEDURE spUpdateEmpPayDetails_Payroll(IN EmpId BIGINT, IN PayFreq NVARCHAR(50), IN taxcode NVARCHAR(20), IN NINO NVARCHAR(20), IN UserId BIGINT)
+BEGIN
+  DECLARE vFreq INT;
+  SET vFreq = IFNULL((SELECT f.PayFreqId FROM tblPayFrequency f WHERE f.FreqName = PayFreq OR CAST(f.PayFreqId AS CHAR) = PayFreq LIMIT 1), 1);
+  INSERT INTO tblEmpPayrollDetail (EmpId, PayFreq, TaxCode, NINumber) VALUES (EmpId, vFreq, taxcode, NINO)
+  ON DUPLICATE KEY UPDATE PayFreq = vFreq, TaxCode = taxcode, NINumber = NINO;
 END //
 DELIMITER ;
