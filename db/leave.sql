@@ -230,15 +230,15 @@ END //
 
 CREATE PROCEDURE spGetLeaveApprovalRemarks(IN LeaveReqId INT)
 BEGIN
-  SELECT a.Id, a.LeaveReqId, a.UserId, u.UserName, a.ActStatus, a.Remarks, a.ActionDate
-  FROM tblLeaveApproval a LEFT JOIN tblUser u ON u.UserId = a.UserId
+  SELECT a.Id, a.LeaveReqId, a.UserId, CONCAT(COALESCE(u.FirstName, ''), ' ', COALESCE(u.LastName, '')) AS UserName, a.ActStatus, a.Remarks, a.ActionDate
+  FROM tblLeaveApproval a LEFT JOIN tblEmployee u ON u.Id = a.UserId
   WHERE a.LeaveReqId = LeaveReqId ORDER BY a.ActionDate, a.Id;
 END //
 
 CREATE PROCEDURE spGetLeaveRequestRemarks(IN LeaveReqId INT)
 BEGIN
-  SELECT r.LeaveReqId, r.Remarks, r.RequestOn, r.CreatedBy, u.UserName AS CreatedByName
-  FROM tblLeaveRequest r LEFT JOIN tblUser u ON u.UserId = r.CreatedBy
+  SELECT r.LeaveReqId, r.Remarks, r.RequestOn, r.CreatedBy, CONCAT(COALESCE(u.FirstName, ''), ' ', COALESCE(u.LastName, '')) AS CreatedByName
+  FROM tblLeaveRequest r LEFT JOIN tblEmployee u ON u.Id = r.CreatedBy
   WHERE r.LeaveReqId = LeaveReqId;
 END //
 
@@ -266,12 +266,12 @@ END //
 CREATE PROCEDURE spGetLeaveSpentDetails(IN EmpId BIGINT, IN LeaveId BIGINT)
 BEGIN
   SELECT r.LeaveReqId, r.LeaveId, l.Code, l.Name AS LeaveName, r.FromDate, r.ToDate, r.Days,
-         COALESCE(ua.UserName, '') AS AllocatedBy, COALESCE(r.ApprovedOn, r.RequestOn) AS ActionDate,
-         COALESCE(r.CreatedBy, 0) AS CreatedBy, COALESCE(uc.UserName, '') AS Created
+         CONCAT(COALESCE(ua.FirstName, ''), ' ', COALESCE(ua.LastName, '')) AS AllocatedBy, COALESCE(r.ApprovedOn, r.RequestOn) AS ActionDate,
+         COALESCE(r.CreatedBy, 0) AS CreatedBy, CONCAT(COALESCE(uc.FirstName, ''), ' ', COALESCE(uc.LastName, '')) AS Created
   FROM tblLeaveRequest r
   LEFT JOIN tblLeave l ON l.LeaveId = r.LeaveId
-  LEFT JOIN tblUser ua ON ua.UserId = r.ApprovedBy
-  LEFT JOIN tblUser uc ON uc.UserId = r.CreatedBy
+  LEFT JOIN tblEmployee ua ON ua.Id = r.ApprovedBy
+  LEFT JOIN tblEmployee uc ON uc.Id = r.CreatedBy
   WHERE r.EmpId = EmpId AND r.LeaveId = LeaveId AND r.Status IN (1, 3)
   ORDER BY r.FromDate;
 END //
@@ -298,29 +298,29 @@ BEGIN
   CALL spLeaveAddSpent(EmpId, LeaveId, -Days);
 END //
 
--- Leave requests of one employee (EmpId), or of the employee behind a user (UserId), filtered by leave type and statuses.
+-- Leave requests of one employee (EmpId or UserId, the app's user = the employee), filtered by leave type and statuses.
 CREATE PROCEDURE spGetEmpLeaveRequests(IN EmpId INT, IN UserId INT, IN LeaveId INT, IN Statuses NVARCHAR(50), IN LeaveReqId INT)
 BEGIN
   SELECT r.LeaveReqId, r.EmpId, e.Emp_Code AS EmpCode, CONCAT(COALESCE(e.FirstName, ''), ' ', COALESCE(e.LastName, '')) AS EmpName,
          r.LeaveId, l.Code AS LeaveCode, l.Name AS LeaveName, l.ColorCode, r.FromDate, r.ToDate, r.Days, r.Remarks, r.Status,
-         r.RequestOn, r.ApprovedOn, COALESCE(u.UserName, '') AS ApprovedBy, r.CreatedBy
+         r.RequestOn, r.ApprovedOn, CONCAT(COALESCE(u.FirstName, ''), ' ', COALESCE(u.LastName, '')) AS ApprovedBy, r.CreatedBy
   FROM tblLeaveRequest r
   JOIN tblEmployee e ON e.Id = r.EmpId
   LEFT JOIN tblLeave l ON l.LeaveId = r.LeaveId
-  LEFT JOIN tblUser u ON u.UserId = r.ApprovedBy
+  LEFT JOIN tblEmployee u ON u.Id = r.ApprovedBy
   WHERE (COALESCE(EmpId, 0) = 0 OR r.EmpId = EmpId)
-    AND (COALESCE(UserId, 0) = 0 OR r.EmpId = (SELECT us.Emp_Id FROM tblUser us WHERE us.UserId = UserId))
+    AND (COALESCE(UserId, 0) = 0 OR r.EmpId = UserId)
     AND (COALESCE(LeaveId, 0) = 0 OR r.LeaveId = LeaveId)
     AND (COALESCE(LeaveReqId, 0) = 0 OR r.LeaveReqId = LeaveReqId)
     AND (COALESCE(Statuses, '') = '' OR FIND_IN_SET(r.Status, Statuses) > 0)
   ORDER BY r.FromDate DESC, r.LeaveReqId DESC;
 END //
 
--- Allocation summary of the employee behind a user (UserId) or of an employee (EmpId).
+-- Allocation summary of the user's employee (UserId) or of an employee (EmpId).
 CREATE PROCEDURE spGetEmpLeaveSummary(IN EmpId INT, IN UserId INT)
 BEGIN
   DECLARE vEmpId INT;
-  SET vEmpId = IF(COALESCE(UserId, 0) = 0, EmpId, (SELECT us.Emp_Id FROM tblUser us WHERE us.UserId = UserId));
+  SET vEmpId = IF(COALESCE(UserId, 0) = 0, EmpId, UserId);
   SELECT l.LeaveId, l.Name AS LeaveName, l.Code, l.ColorCode, a.AllocatedDays, a.SpentDays,
          a.AllocatedDays - a.SpentDays AS AvailableDays,
          (SELECT COALESCE(SUM(r.Days), 0) FROM tblLeaveRequest r WHERE r.EmpId = vEmpId AND r.LeaveId = l.LeaveId
@@ -347,16 +347,16 @@ BEGIN
   LIMIT RowLimit;
 END //
 
--- Team requests: requests of the employees of the user's branch.
-CREATE PROCEDURE spGetTeamLeaveReqStatus(IN UserId INT, IN BranchId INT, IN RowLimit INT, IN SearchString NVARCHAR(200), IN Statuses NVARCHAR(50))
+-- Team requests: requests of the employees of the user's branch; Mode 'Next' pages on below LeaveReqId.
+CREATE PROCEDURE spGetTeamLeaveReqStatus(IN UserId INT, IN LeaveReqId INT, IN RowLimit INT, IN Mode NVARCHAR(20), IN SearchString NVARCHAR(200), IN Statuses NVARCHAR(50))
 BEGIN
   SELECT r.LeaveReqId, r.EmpId, e.Emp_Code AS EmpCode, CONCAT(COALESCE(e.FirstName, ''), ' ', COALESCE(e.LastName, '')) AS EmpName,
          r.LeaveId, l.Code AS LeaveCode, l.Name AS LeaveName, l.ColorCode, r.FromDate, r.ToDate, r.Days, r.Remarks, r.Status, r.RequestOn
   FROM tblLeaveRequest r
   JOIN tblEmployee e ON e.Id = r.EmpId
   LEFT JOIN tblLeave l ON l.LeaveId = r.LeaveId
-  WHERE e.Branch_Id = IF(COALESCE(BranchId, 0) = 0,
-          (SELECT me.Branch_Id FROM tblUser us JOIN tblEmployee me ON me.Id = us.Emp_Id WHERE us.UserId = UserId), BranchId)
+  WHERE e.Branch_Id = (SELECT me.Branch_Id FROM tblEmployee me WHERE me.Id = UserId)
+    AND (Mode <> 'Next' OR r.LeaveReqId < LeaveReqId)
     AND (COALESCE(Statuses, '') = '' OR FIND_IN_SET(r.Status, Statuses) > 0)
     AND (COALESCE(SearchString, '') = '' OR CONCAT(COALESCE(e.FirstName, ''), ' ', COALESCE(e.LastName, ''), ' ', COALESCE(e.Emp_Code, ''))
          LIKE CONCAT('%', SearchString, '%'))
@@ -364,17 +364,16 @@ BEGIN
   LIMIT RowLimit;
 END //
 
--- Pending request counts of the branch of the user's employee.
+-- Request counts of the branch of the user's employee.
 CREATE PROCEDURE spGetTop1BrEmpLeaveReqCount(IN UserId INT)
 BEGIN
   SELECT b.Id AS BranchId, b.Branch_Name AS BranchName, COALESCE(SUM(r.Status = 0), 0) AS Pending,
          COALESCE(SUM(r.Status IN (1, 3)), 0) AS Approved, COALESCE(SUM(r.Status = 2), 0) AS Declined
-  FROM tblUser us
-  JOIN tblEmployee me ON me.Id = us.Emp_Id
+  FROM tblEmployee me
   JOIN tblBranch b ON b.Id = me.Branch_Id
   LEFT JOIN tblEmployee e ON e.Branch_Id = b.Id
   LEFT JOIN tblLeaveRequest r ON r.EmpId = e.Id
-  WHERE us.UserId = UserId
+  WHERE me.Id = UserId
   GROUP BY b.Id, b.Branch_Name;
 END //
 
@@ -405,8 +404,8 @@ BEGIN
   SELECT e.Id AS EmpId, e.Emp_Code AS EmpCode, CONCAT(COALESCE(e.FirstName, ''), ' ', COALESCE(e.LastName, '')) AS EmpName,
          COALESCE(h.TotalEarnHour, 0) AS TotalEarnHour, COALESCE(h.SpentEarnHour, 0) AS SpentEarnHour,
          COALESCE(h.TotalConEarnHours, 0) AS TotalConEarnHours
-  FROM tblUser us JOIN tblEmployee e ON e.Id = us.Emp_Id LEFT JOIN tblEmpHolidayHours h ON h.EmpId = e.Id
-  WHERE us.UserId = UserId;
+  FROM tblEmployee e LEFT JOIN tblEmpHolidayHours h ON h.EmpId = e.Id
+  WHERE e.Id = UserId;
 END //
 
 CREATE PROCEDURE spStoreHolidaysEntitle(IN EmpId INT, IN CurrentHours DECIMAL(10,2), IN NewHours DECIMAL(10,2), IN EffFrom DATETIME, IN CreatedBy INT)
@@ -485,7 +484,7 @@ BEGIN
   SET vMessage = CONCAT('Your ', COALESCE((SELECT l.Name FROM tblLeave l WHERE l.LeaveId = LeaveId), 'leave'), ' request from ',
     DATE_FORMAT(FromDate, '%d-%m-%Y'), ' to ', DATE_FORMAT(ToDate, '%d-%m-%Y'), ' has been ',
     CASE MessageType WHEN 3 THEN 'approved' WHEN 4 THEN 'declined' ELSE 'updated' END, ' by ',
-    COALESCE((SELECT u.UserName FROM tblUser u WHERE u.UserId = UserId), 'the manager'), '.');
+    COALESCE((SELECT CONCAT(u.FirstName, ' ', u.LastName) FROM tblEmployee u WHERE u.Id = UserId), 'the manager'), '.');
   INSERT INTO tblLeaveNotification (LeaveId, UserId, EmpId, ToEmpId, FromDate, ToDate, MessageType, Message, CreatedOn)
   VALUES (LeaveId, UserId, EmpId, ToEmpId, FromDate, ToDate, MessageType, vMessage, NOW());
   SELECT vMessage AS Message;

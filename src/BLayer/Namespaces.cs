@@ -3,3 +3,5 @@ namespace Shifts { }
 namespace Leaves.Holiday { }
 namespace DashBoards { }
 namespace Notifications { }
+namespace FinalPayslip { }
+namespace SPBVL { }

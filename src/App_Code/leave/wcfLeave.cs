@@ -186,7 +186,7 @@ namespace GaldaLia
         {
             try {
                 CreateJsonClass ocCmj = new CreateJsonClass(Convert.ToInt32(ObjMLR.AccountId));
-                string strMyRequestJson = ocCmj.PopulateLeaveRequestGrid(Convert.ToInt32(SUserId), 1, 0, 20, "First", "", "");
+                string strMyRequestJson = ocCmj.PopulateLeaveRequestGrid(Convert.ToInt32(ObjMLR.vUserId), 1, 0, 20, "First", "", "");
                 if (strMyRequestJson == string.Empty) { if (ocCmj.ErrorFlag) { throw new Exception(ocCmj.ErrorLog); } }
                 return strMyRequestJson;
             } catch (Exception ex) {
@@ -200,7 +200,7 @@ namespace GaldaLia
         {
             try {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strVal = "";
+                string strVal = ocLeave.AddLeaveRequest1(Convert.ToDateTime(ObjMLR.FromDate), ObjMLR.LeaveId, ObjMLR.EmpId, Convert.ToDateTime(ObjMLR.ToDate), ObjMLR.Days, ObjMLR.Remark, Convert.ToInt32(ObjMLR.vUserId), 0, new Common.clsComman(Convert.ToInt32(ObjMLR.AccountId)).GetApprovalFlowStatus("HolidayApproval"));
                 if (strVal == "") { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strVal;
             } catch (Exception ex) {
@@ -213,8 +213,8 @@ namespace GaldaLia
         public string StoreHolidayRequest(MyLeaveRecords ObjMLR)
         {
             try {
-                HolidayHours ocLeave = new HolidayHours(Convert.ToInt32(ObjMLR.AccountId));
-                string strVal = "";
+                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
+                string strVal = ocLeave.AddLeaveRequest1(Convert.ToDateTime(ObjMLR.FromDate), 1, ObjMLR.EmpId, Convert.ToDateTime(ObjMLR.ToDate), ObjMLR.Hours, ObjMLR.Remark, Convert.ToInt32(ObjMLR.vUserId), 0, new Common.clsComman(Convert.ToInt32(ObjMLR.AccountId)).GetApprovalFlowStatus("HolidayApproval"));
                 if (strVal == "") { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
 
                 return strVal;
@@ -277,8 +277,8 @@ namespace GaldaLia
         {
             try
             {
-                Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strVal = "";
+                LeaveJson ocLeave = new LeaveJson(Convert.ToInt32(ObjMLR.AccountId));
+                string strVal = ocLeave.ActLeaveReq(Convert.ToInt32(ObjMLR.AccountId), Convert.ToInt32(ObjMLR.Status), ObjMLR.LRId, ObjMLR.EmpId, Convert.ToInt32(ObjMLR.vUserId), ObjMLR.Remark, new DateTime(1900, 01, 01), new DateTime(1900, 01, 01), 0, ObjMLR.LeaveId, Convert.ToInt32(ObjMLR.vUserId), 0, 0);
                 if (strVal == "") { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strVal;
             }
@@ -294,8 +294,8 @@ namespace GaldaLia
         {
             try
             {
-                HolidayHours ocLeave = new HolidayHours(Convert.ToInt32(ObjMLR.AccountId));
-                string strVal = "";
+                LeaveJson ocLeave = new LeaveJson(Convert.ToInt32(ObjMLR.AccountId));
+                string strVal = ocLeave.ActLeaveReq(Convert.ToInt32(ObjMLR.AccountId), Convert.ToInt32(ObjMLR.Status), ObjMLR.LRId, ObjMLR.EmpId, Convert.ToInt32(ObjMLR.vUserId), ObjMLR.Remark, new DateTime(1900, 01, 01), new DateTime(1900, 01, 01), 0, ObjMLR.LeaveId, Convert.ToInt32(ObjMLR.vUserId), 0, 0);
                 if (strVal == "") { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strVal;
             }
@@ -343,7 +343,7 @@ namespace GaldaLia
             try
             {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strTeamLeaveRequestJson = "";
+                string strTeamLeaveRequestJson = ocLeave.GetTeamLeaveReqStatusJson(Convert.ToInt32(ObjMLR.vUserId), ObjMLR.LRId, Convert.ToInt32(ObjMLR.Limit), ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, "Pending");
                 if (strTeamLeaveRequestJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strTeamLeaveRequestJson;
             }
@@ -360,7 +360,7 @@ namespace GaldaLia
         {
             try {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strTeamLeaveReqStatusJson = ocLeave.GetTeamLeaveReqStatusJson(Convert.ToInt32(ObjMLR.vUserId), Convert.ToInt32(""), Convert.ToInt32(ObjMLR.Limit), ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, ObjMLR.Status);
+                string strTeamLeaveReqStatusJson = ocLeave.GetTeamLeaveReqStatusJson(Convert.ToInt32(ObjMLR.vUserId), ObjMLR.LRId, Convert.ToInt32(ObjMLR.Limit), ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, ObjMLR.Status);
                 if (strTeamLeaveReqStatusJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strTeamLeaveReqStatusJson;
             } catch (Exception ex) {
@@ -376,7 +376,7 @@ namespace GaldaLia
             {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
 
-                string strRequestDetailForLeaveJson = ocLeave.RequestDetailForLeaveJson(Convert.ToInt32(""));
+                string strRequestDetailForLeaveJson = ocLeave.RequestDetailForLeaveJson(ObjMLR.LRId);
                 if (strRequestDetailForLeaveJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strRequestDetailForLeaveJson;
             }
@@ -394,7 +394,7 @@ namespace GaldaLia
             {
                 HolidayHours ocLeave = new HolidayHours(Convert.ToInt32(ObjMLR.AccountId));
 
-                string strRequestDetailForHolidayJson = ocLeave.RequestDetailForHolidayJson(Convert.ToInt32(""), Convert.ToInt32(ObjMLR.EmpId));
+                string strRequestDetailForHolidayJson = ocLeave.RequestDetailForHolidayJson(ObjMLR.LRId, Convert.ToInt32(ObjMLR.EmpId));
                 if (strRequestDetailForHolidayJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strRequestDetailForHolidayJson; ;
             }
@@ -465,7 +465,7 @@ namespace GaldaLia
             try
             {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strRequestDetailByIdJSon = ocLeave.GetRequestDetailByIdJSon(Convert.ToInt32(""));
+                string strRequestDetailByIdJSon = ocLeave.GetRequestDetailByIdJSon(ObjMLR.LRId);
                 if (strRequestDetailByIdJSon == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strRequestDetailByIdJSon;
             }
@@ -482,7 +482,7 @@ namespace GaldaLia
             try
             {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                bool retval = ocLeave.DeleteAllocatedHoliday(Convert.ToInt32(ObjMLR.LeaveId), Convert.ToInt32(""), Convert.ToInt32(ObjMLR.EmpId), Convert.ToInt32(ObjMLR.vUserId), Convert.ToInt32(ObjMLR.ModuleId), Convert.ToInt32(ObjMLR.RoleId), Convert.ToDouble(ObjMLR.Days));
+                bool retval = ocLeave.DeleteAllocatedHoliday(Convert.ToInt32(ObjMLR.LeaveId), ObjMLR.LRId, Convert.ToInt32(ObjMLR.EmpId), Convert.ToInt32(ObjMLR.vUserId), Convert.ToInt32(ObjMLR.ModuleId), Convert.ToInt32(ObjMLR.RoleId), Convert.ToDouble(ObjMLR.Days));
                 if (!retval) { throw new Exception(ocLeave.ErrorLog); }
                 return true;
             }

@@ -439,7 +439,7 @@ namespace Leaves
             }
         }
 
-        public string GetTeamLeaveReqStatusJson(int vUserId, int BranchId, int Limit, string Mode, string SearchString, string OrderCol, string Status)
+        public string GetTeamLeaveReqStatusJson(int vUserId, int vLRId, int Limit, string Mode, string SearchString, string OrderCol, string Status)
         {
             try
             {
@@ -455,8 +455,9 @@ namespace Leaves
                 }
                 DataTable dt = objData.Table("spGetTeamLeaveReqStatus",
                     LeaveData.Param("@UserId", SqlDbType.Int, vUserId),
-                    LeaveData.Param("@BranchId", SqlDbType.Int, BranchId),
+                    LeaveData.Param("@LeaveReqId", SqlDbType.Int, vLRId),
                     LeaveData.Param("@RowLimit", SqlDbType.Int, Limit > 0 ? Limit : int.MaxValue),
+                    LeaveData.Param("@Mode", SqlDbType.NVarChar, Mode ?? ""),
                     LeaveData.Param("@SearchString", SqlDbType.NVarChar, SearchString ?? ""),
                     LeaveData.Param("@Statuses", SqlDbType.NVarChar, vStatuses));
                 dt = LeaveData.Sorted(dt, OrderCol);

@@ -621,6 +621,9 @@ namespace GaldaLia
         [System.Runtime.Serialization.DataMember(Order = 14, Name = "Status", IsRequired = false)]
         public string Status { get; set; }
 
+        [System.Runtime.Serialization.DataMember(Order = 15, Name = "LRId", IsRequired = false)]
+        public int LRId { get; set; }
+
         [System.Runtime.Serialization.DataMember(Order = 16, Name = "RoleId", IsRequired = false)]
         public int RoleId { get; set; }
 
