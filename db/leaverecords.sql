@@ -1,5 +1,6 @@
 -- Leave records: the procedures the first-commit helpers (CreateJsonDataHelper, LeaveJson) call directly for leave and
 -- holidays: request lists with paging, request details, holiday history, calendar, allocations, holiday locks.
+-- (The own-request pages, spGetMyReq*/*TeamRequest, and the attendance-side leave procedures are in employeerecords.sql.)
 
 -- Locks of a branch for a period; LockType 1 = holiday, 2 = attendance; Status 1 = locked.
 CREATE TABLE tblHolidayLock (
@@ -28,8 +29,7 @@ LEFT JOIN tblBranch b ON b.Id = e.Branch_Id
 LEFT JOIN tblDepartment d ON d.Id = e.Dept_Id;
 
 DELIMITER //
--- spGetBranchOfEmployee is also a CreateJsonDataHelper procedure of the employee records: defined only when not there yet.
-CREATE PROCEDURE IF NOT EXISTS spGetBranchOfEmployee(IN vEmpId BIGINT)
+CREATE PROCEDURE spGetBranchOfEmployee(IN vEmpId BIGINT)
 BEGIN
   SELECT COALESCE(e.Branch_Id, 0) AS BranchId FROM tblEmployee e WHERE e.Id = vEmpId;
 END //
@@ -170,77 +170,6 @@ BEGIN
   ORDER BY ej.IsDefault, ej.Id;
 END //
 
--- Requests of the employees in vManagerId (<Emp><id>..</id></Emp>) by status, paged like the leave requests.
-CREATE PROCEDURE spGetMyReqGrid(IN vOrderCol NVARCHAR(50), IN vLimit BIGINT, IN vManagerId LONGTEXT, IN vReqStatus BIGINT)
-BEGIN
-  SELECT v.* FROM vwLeaveRequest v
-  WHERE LOCATE(CONCAT('<id>', v.EmpId, '</id>'), vManagerId) > 0
-    AND (v.STATUS = vReqStatus OR (vReqStatus = 1 AND v.STATUS = 3))
-  ORDER BY v.LeaveReqId DESC LIMIT vLimit;
-END //
-
-CREATE PROCEDURE spGetMyReqGridNext(IN vLRId BIGINT, IN vOrderCol NVARCHAR(50), IN vLimit BIGINT, IN vManagerId LONGTEXT, IN vReqStatus BIGINT)
-BEGIN
-  SELECT v.* FROM vwLeaveRequest v
-  WHERE LOCATE(CONCAT('<id>', v.EmpId, '</id>'), vManagerId) > 0
-    AND (v.STATUS = vReqStatus OR (vReqStatus = 1 AND v.STATUS = 3)) AND v.LeaveReqId < vLRId
-  ORDER BY v.LeaveReqId DESC LIMIT vLimit;
-END //
-
-CREATE PROCEDURE spGetPrevTeamRequest(IN vLRId BIGINT, IN vOrderCol NVARCHAR(50), IN vLimit BIGINT, IN vManagerId LONGTEXT, IN vReqStatus BIGINT)
-BEGIN
-  SELECT v.* FROM vwLeaveRequest v
-  WHERE LOCATE(CONCAT('<id>', v.EmpId, '</id>'), vManagerId) > 0
-    AND (v.STATUS = vReqStatus OR (vReqStatus = 1 AND v.STATUS = 3)) AND v.LeaveReqId > vLRId
-  ORDER BY v.LeaveReqId LIMIT vLimit;
-END //
-
-CREATE PROCEDURE spGetLastTeamRequest(IN vOrderCol NVARCHAR(50), IN vLimit BIGINT, IN vManagerId LONGTEXT, IN vReqStatus BIGINT)
-BEGIN
-  SELECT v.* FROM vwLeaveRequest v
-  WHERE LOCATE(CONCAT('<id>', v.EmpId, '</id>'), vManagerId) > 0
-    AND (v.STATUS = vReqStatus OR (vReqStatus = 1 AND v.STATUS = 3))
-  ORDER BY v.LeaveReqId LIMIT vLimit;
-END //
-
-CREATE PROCEDURE spSearchFirstTeamRequest(IN vSearchString NVARCHAR(50), IN vOrderCol NVARCHAR(50), IN vLimit BIGINT, IN vManagerId LONGTEXT,
-  IN vReqStatus BIGINT)
-BEGIN
-  SELECT v.* FROM vwLeaveRequest v
-  WHERE LOCATE(CONCAT('<id>', v.EmpId, '</id>'), vManagerId) > 0
-    AND (v.STATUS = vReqStatus OR (vReqStatus = 1 AND v.STATUS = 3)) AND v.SearchText LIKE CONCAT('%', vSearchString, '%')
-  ORDER BY v.LeaveReqId DESC LIMIT vLimit;
-END //
-
-CREATE PROCEDURE spSearchNextTeamRequest(IN vSearchString NVARCHAR(50), IN vLRId BIGINT, IN vOrderCol NVARCHAR(50), IN vLimit BIGINT,
-  IN vManagerId LONGTEXT, IN vReqStatus BIGINT)
-BEGIN
-  SELECT v.* FROM vwLeaveRequest v
-  WHERE LOCATE(CONCAT('<id>', v.EmpId, '</id>'), vManagerId) > 0
-    AND (v.STATUS = vReqStatus OR (vReqStatus = 1 AND v.STATUS = 3)) AND v.SearchText LIKE CONCAT('%', vSearchString, '%')
-    AND v.LeaveReqId < vLRId
-  ORDER BY v.LeaveReqId DESC LIMIT vLimit;
-END //
-
-CREATE PROCEDURE spSearchPrevTeamRequest(IN vSearchString NVARCHAR(50), IN vLRId BIGINT, IN vOrderCol NVARCHAR(50), IN vLimit BIGINT,
-  IN vManagerId LONGTEXT, IN vReqStatus BIGINT)
-BEGIN
-  SELECT v.* FROM vwLeaveRequest v
-  WHERE LOCATE(CONCAT('<id>', v.EmpId, '</id>'), vManagerId) > 0
-    AND (v.STATUS = vReqStatus OR (vReqStatus = 1 AND v.STATUS = 3)) AND v.SearchText LIKE CONCAT('%', vSearchString, '%')
-    AND v.LeaveReqId > vLRId
-  ORDER BY v.LeaveReqId LIMIT vLimit;
-END //
-
-CREATE PROCEDURE spSearchLastTeamRequest(IN vSearchString NVARCHAR(50), IN vOrderCol NVARCHAR(50), IN vLimit BIGINT, IN vManagerId LONGTEXT,
-  IN vReqStatus BIGINT)
-BEGIN
-  SELECT v.* FROM vwLeaveRequest v
-  WHERE LOCATE(CONCAT('<id>', v.EmpId, '</id>'), vManagerId) > 0
-    AND (v.STATUS = vReqStatus OR (vReqStatus = 1 AND v.STATUS = 3)) AND v.SearchText LIKE CONCAT('%', vSearchString, '%')
-  ORDER BY v.LeaveReqId LIMIT vLimit;
-END //
-
 -- An employee's requests by status (1 = approved, with approved-with-changes).
 CREATE PROCEDURE spGetMyRequest(IN vEmpId BIGINT, IN Flag BIGINT)
 BEGIN
@@ -292,11 +221,6 @@ BEGIN
   SELECT k.BranchId, k.FromDate, k.ToDate, k.LockType, k.Status FROM tblHolidayLock k
   WHERE k.BranchId = (SELECT e.Branch_Id FROM tblEmployee e WHERE e.Id = EmpId) AND k.Status = 1
     AND DATE(k.FromDate) <= DATE(ToDate) AND DATE(k.ToDate) >= DATE(FromDate);
-END //
-
-CREATE PROCEDURE spGetHolidayShowFlag()
-BEGIN
-  SELECT COALESCE((SELECT s.HolidayShowFlag FROM tblSystemParameter s ORDER BY s.ID LIMIT 1), 0) AS HolidayShowFlag;
 END //
 
 -- Approved requests of an employee overlapping a period, for the calendar.
@@ -378,34 +302,5 @@ BEGIN
   JOIN tblEmployee e ON e.Id = a.EmpId
   JOIN tblLeave l ON l.LeaveId = a.LeaveId
   WHERE a.EmpId = EmpId AND a.LeaveId = LeaveId;
-END //
-
-CREATE PROCEDURE spFindLeaveDate()
-BEGIN
-  SELECT COALESCE(StartDate, MAKEDATE(YEAR(NOW()), 1)) AS StartDate, COALESCE(LeaveYear, YEAR(NOW())) AS LeaveYear
-  FROM tblLeaveRule ORDER BY Id LIMIT 1;
-END //
-
--- Approved holiday (LeaveId 1) requests of an employee overlapping a period.
-CREATE PROCEDURE spgetEmployeeActiveEarnLeave(IN vEmpId BIGINT, IN vFromDate DATETIME, IN vToDate DATETIME)
-BEGIN
-  SELECT r.LeaveReqId AS id, r.FromDate, r.ToDate, r.Days AS Hours
-  FROM tblLeaveRequest r
-  WHERE r.EmpId = vEmpId AND r.LeaveId = 1 AND r.Status IN (1, 3) AND DATE(r.FromDate) <= DATE(vToDate) AND DATE(r.ToDate) >= DATE(vFromDate)
-  ORDER BY r.FromDate;
-END //
-
--- Leave types counted as worked time.
-CREATE PROCEDURE spGetLeaveInclusion()
-BEGIN
-  SELECT l.LeaveId AS Leave_Id FROM tblLeave l WHERE l.Status = 1 AND l.LeaveInclude = 1 ORDER BY l.LeaveId;
-END //
-
--- Approved leave of an employee on a day.
-CREATE PROCEDURE spGetEmpLeaveDetailsDate(IN EmpId BIGINT, IN SelDate DATETIME)
-BEGIN
-  SELECT r.EmpId AS EmpID, r.LeaveId, l.Code, l.Name, r.FromDate, r.ToDate, r.Days
-  FROM tblLeaveRequest r LEFT JOIN tblLeave l ON l.LeaveId = r.LeaveId
-  WHERE r.EmpId = EmpId AND r.Status IN (1, 3) AND DATE(SelDate) BETWEEN DATE(r.FromDate) AND DATE(r.ToDate);
 END //
 DELIMITER ;

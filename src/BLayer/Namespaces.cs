@@ -3,5 +3,7 @@ namespace Shifts { }
 namespace Leaves.Holiday { }
 namespace DashBoards { }
 namespace Notifications { }
+namespace MyAttendancesClass { }
+namespace Systems.BLL { }
 namespace FinalPayslip { }
 namespace SPBVL { }

@@ -1,0 +1,562 @@
+using System.Text.Json;
+using Xunit;
+
+namespace GaldaLia.Tests;
+
+// wcfEmployee.svc/MyRecord: one test a Func, as the logged-in user of account 1.
+public class EmployeeTests
+{
+    static async Task<(User user, HttpClient client)> LoginAsync()
+    {
+        var user = await User.NewAsync();
+        return (user, await user.LoginAsync());
+    }
+
+    static Task<string> CallAsync(HttpClient client, object request) =>
+        App.CallAsync(client, "wcfEmployee.svc/MyRecord", request, new { AccountId = "1" });
+
+    static Task<long> InsertAsync(string sql, User user) => Host.InsertAsync(sql, ("@e", user.EmpId));
+
+    static string Code(User user) => "E" + user.UserName[4..];
+
+    // the PDFs land in the application root the program runs from (run/web for a second copy)
+    static string WebPath(string relative) =>
+        Path.Combine(Environment.GetEnvironmentVariable("GALDALIA_PORT_OFFSET") is null or "0" ? Path.GetDirectoryName(Host.RunDir) : Host.RunDir, "web", relative);
+
+    static string PdfText(string path) => System.Text.Encoding.Latin1.GetString(File.ReadAllBytes(path));
+
+    // a payslip of 30-04-2025 (tax year 2025, ended) with a payment and a deduction line; returns its pay period
+    static async Task<long> PayslipAsync(User user)
+    {
+        await InsertAsync("INSERT INTO tblEmpPayrollDetail(EmpId, NINumber, TaxCode, AccountNo) VALUES (@e, 'QQ123456C', '1257L', '31926819')", user);
+        await Host.InsertAsync("INSERT INTO tblTaxYear(TaxYear, FromDate, ToDate) SELECT 2025, '2025-04-06', '2026-04-05' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM tblTaxYear WHERE TaxYear = 2025)");
+        long period = await Host.InsertAsync("INSERT INTO tblPayPeriod(TaxYear, WMNo, FromDate, ToDate) VALUES (2025, 1, '2025-04-06', '2025-05-05')");
+        long payslip = await Host.InsertAsync("INSERT INTO tblPayslip(Emp_Id, Period_Id, PayslipDate, TaxCode, GrossPay, TotalDeduction, NetPay, TaxPaid) VALUES (@e, @p, '2025-04-30', '1257L', 2000, 400, 1600, 300)",
+            ("@e", user.EmpId), ("@p", period));
+        await Host.InsertAsync("INSERT INTO tblPayslipLine(PayslipId, LineType, Description, Hours, Rate, Amount) VALUES (@s, 'P', 'Basic pay', 160, 12.5, 2000), (@s, 'D', 'PAYE tax', NULL, NULL, 300)", ("@s", payslip));
+        return period;
+    }
+
+    [Fact]
+    public async Task PersonalDetailsJson_GivesOwnDetailsAndEmergencyContact()
+    {
+        var (user, client) = await LoginAsync();
+        await InsertAsync("INSERT INTO tblEmpEmergencyContact(Emp_Id, ContactName, Mobile) VALUES (@e, 'Rita Moss', '07700900123')", user);
+
+        string answer = await CallAsync(client, new { Func = "PersonalDetailsJson" });
+
+        Assert.Contains($"\"EmpId\":\"{user.EmpId}\"", answer);
+        Assert.Contains($"\"EmpLName\":\"{user.UserName.Replace("user", "User")}\"", answer);
+        Assert.Contains("\"ContactName\":\"Rita Moss\"", answer);
+        Assert.Contains("\"MobileNum\":\"07700900123\"", answer);
+    }
+
+    [Fact]
+    public async Task WorkDetailsJson_GivesBranchPayrollAndContract()
+    {
+        var (user, client) = await LoginAsync();
+        await InsertAsync("INSERT INTO tblEmpPayrollDetail(EmpId, NINumber, AccountNo) VALUES (@e, 'QQ123456C', '31926819')", user);
+        await InsertAsync("INSERT INTO tblEmpWorkInfo(Emp_Id, PayrollNo, ContractName, ContractFrom) VALUES (@e, 'PR-77', 'Permanent', '2021-02-01')", user);
+
+        string answer = await CallAsync(client, new { Func = "WorkDetailsJson" });
+
+        Assert.Contains("\"Branch_Name\":\"Head office\"", answer);
+        Assert.Contains("\"NINo\":\"QQ123456C\"", answer);
+        Assert.Contains("\"AccNo\":\"31926819\"", answer);
+        Assert.Contains("\"PayrollNo\":\"PR-77\"", answer);
+        Assert.Contains("\"ContractStartDate\":\"01-02-2021\"", answer);
+    }
+
+    [Fact]
+    public async Task BranchesDetailsJson_ListsMainAndAuxiliaryBranches()
+    {
+        var (user, client) = await LoginAsync();
+        long branch = await Host.InsertAsync("INSERT INTO tblBranch(Branch_Name, Branch_Code) VALUES ('North yard', 'NY')");
+        await Host.InsertAsync("INSERT INTO tblEmpMultiBranch(Emp_Id, Branch_Id, FromDate) VALUES (@e, @b, '2024-01-01')", ("@e", user.EmpId), ("@b", branch));
+
+        string answer = await CallAsync(client, new { Func = "BranchesDetailsJson" });
+
+        Assert.Contains("\"BranchName\":\"Head office\",\"FromDate\":\"06-01-2020\",\"ToDate\":\"\",\"MainBranch\":\"1\"", answer);
+        Assert.Contains($"\"BranchId\":\"{branch}\",\"BranchCode\":\"NY\",\"BranchName\":\"North yard\",\"FromDate\":\"01-01-2024\"", answer);
+    }
+
+    [Fact]
+    public async Task EmpimmiDetailsGrp_GivesPassportDetails()
+    {
+        var (user, client) = await LoginAsync();
+        await InsertAsync("INSERT INTO tblEmpImmigration(Emp_Id, WorkPermit, PassNo, IssueCountry) VALUES (@e, 1, 'P998877', 'France')", user);
+
+        string answer = await CallAsync(client, new { Func = "EmpimmiDetailsGrp" });
+
+        Assert.Contains("\"WorkPermit\":\"1\"", answer);
+        Assert.Contains("\"PassNumber\":\"P998877\"", answer);
+        Assert.Contains("\"PassIssueCountry\":\"France\"", answer);
+    }
+
+    [Fact]
+    public async Task DeviceDetailsJson_GivesDeviceUserAndCard()
+    {
+        var (user, client) = await LoginAsync();
+        await InsertAsync("INSERT INTO tblEmpBioDetails(Emp_Id, DUID, RFIDCard, DisplayName) VALUES (@e, 4321, 'RF-55', 'Tess')", user);
+
+        string answer = await CallAsync(client, new { Func = "DeviceDetailsJson" });
+
+        Assert.Contains($"\"EmpId\":\"{user.EmpId}\",\"DuId\":\"4321\",\"RFId\":\"RF-55\"", answer);
+        Assert.Contains("\"DisplayName\":\"Tess\"", answer);
+    }
+
+    [Fact]
+    public async Task TransferDetailsJson_ListsTransfers()
+    {
+        var (user, client) = await LoginAsync();
+        long branch = await Host.InsertAsync("INSERT INTO tblBranch(Branch_Name, Branch_Code) VALUES ('Dock road', 'DR')");
+        await Host.InsertAsync("INSERT INTO tblEmpTransfer(Emp_Id, TransferDate, Old_BranchId, New_BranchId, New_DUID) VALUES (@e, '2025-03-01', 1, @b, 77)",
+            ("@e", user.EmpId), ("@b", branch));
+
+        string answer = await CallAsync(client, new { Func = "TransferDetailsJson" });
+
+        Assert.Contains("\"TransferDate\":\"01-03-2025\",\"FromBranch\":\"Head office\",\"ToBranch\":\"Dock road\"", answer);
+        Assert.Contains("\"NewDUID\":\"77\"", answer);
+    }
+
+    [Fact]
+    public async Task EmpComplienceDetailsGrp_GivesRightToWorkCheck()
+    {
+        var (user, client) = await LoginAsync();
+        long id = await InsertAsync("INSERT INTO tblEmpCompliance(Emp_Id, DOC, LAS3, S2CS1) VALUES (@e, '2025-01-01', 1, 1)", user);
+
+        string answer = await CallAsync(client, new { Func = "EmpComplienceDetailsGrp" });
+
+        Assert.Contains($"\"ComplianceId\":\"{id}\"", answer);
+        Assert.Contains("\"ListAQues3\":\"1\"", answer);
+        Assert.Contains("\"Step2Ques1\":\"1\"", answer);
+    }
+
+    [Fact]
+    public async Task GetEmployees_ListsEmployeesWithTheirBranch()
+    {
+        var (user, client) = await LoginAsync();
+
+        string answer = await CallAsync(client, new { Func = "GetEmployees" });
+
+        Assert.Contains($"\"EmpId\":\"{user.EmpId}\",\"EmpName\":\"Test User{user.UserName[4..]}\",\"EmpCode\":\"E{user.UserName[4..]}\",\"BranchId\":\"1\",\"BranchName\":\"Head office\"", answer);
+    }
+
+    [Fact]
+    public async Task GetJsonBranchName_FindsBranchesByName()
+    {
+        var (_, client) = await LoginAsync();
+        string name = "Quay " + Guid.NewGuid().ToString("N")[..6];
+        long branch = await Host.InsertAsync("INSERT INTO tblBranch(Branch_Name, Branch_Code) VALUES (@n, 'QY')", ("@n", name));
+
+        string answer = await CallAsync(client, new { Func = "GetJsonBranchName", SearchString = name[..8] });
+
+        Assert.Equal($"[{{\"value\":\"{branch}_QY\",\"label\":\"{name}\"}}]", answer);
+    }
+
+    [Fact]
+    public async Task GetJsonEmpName_FindsEmployeesOfBranchByCode()
+    {
+        var (user, client) = await LoginAsync();
+        string code = "E" + user.UserName[4..];
+
+        string answer = await CallAsync(client, new { Func = "GetJsonEmpName", SearchString = code, BranchId = 1 });
+
+        Assert.Contains($"{{\"EmpId\":\"{user.EmpId}\",\"EmpCode\":\"{code}\",\"EmpName\":\"Test User{user.UserName[4..]}\"}}", answer);
+    }
+
+    [Fact]
+    public async Task SaveEmployeeDetails_StoresPersonalDetails()
+    {
+        var (user, client) = await LoginAsync();
+        string json = JsonSerializer.Serialize(new { Personal = new { EmpFName = "Ann", EmpMob = "07700900456" } });
+
+        string answer = await CallAsync(client, new { Func = "SaveEmployeeDetails", CurrentJson = json, ModuleId = 1 });
+
+        Assert.Equal("{\"Result\":\"True\",\"ErrorMessage\":\"\"}", answer);
+        Assert.Equal("Ann", await Host.ScalarAsync("SELECT FirstName FROM tblEmployee WHERE Id=@e", ("@e", user.EmpId)));
+        Assert.Equal("07700900456", await Host.ScalarAsync("SELECT Mobile FROM tblEmployee WHERE Id=@e", ("@e", user.EmpId)));
+    }
+
+    [Fact]
+    public async Task MyRequestJson_ListsOwnRequestsOfAStatus()
+    {
+        var (user, client) = await LoginAsync();
+        await InsertAsync("INSERT INTO tblLeaveRequest(EmpId, LeaveId, FromDate, ToDate, Days, Remarks, Status, RequestOn) VALUES (@e, 1, '2026-08-03', '2026-08-04', 16, 'Beach', 0, NOW())", user);
+        long id = await InsertAsync("INSERT INTO tblLeaveRequest(EmpId, LeaveId, FromDate, ToDate, Days, Remarks, Status, RequestOn) VALUES (@e, 1, '2026-09-03', '2026-09-03', 8, 'Dentist', 1, NOW())", user);
+
+        string answer = await CallAsync(client, new { Func = "MyRequestJson", ReqStatus = 1, LRId = 0, Limit = 10, Mode = "First", SearchString = "", OrderCol = "" });
+
+        Assert.Contains($"\"EmpId\":{user.EmpId},", answer);
+        Assert.Contains($"\"FromDate\":\"03/09/2026\",\"ToDate\":\"03/09/2026\",\"Days/Hours\":\"8 Hours\",\"Status\":1,\"StrStatus\":\"Approved\",\"LeaveCode\":\"HOL\",\"Remark\":\"Dentist\",\"LeaveRequestId\":\"{id}\"", answer);
+        Assert.DoesNotContain("Beach", answer);
+    }
+
+    [Fact]
+    public async Task AddLeaveRequest_StoresTheRequest()
+    {
+        var (user, client) = await LoginAsync();
+
+        string answer = await CallAsync(client, new { Func = "AddLeaveRequest", FromDate = "2027-03-01", ToDate = "2027-03-02", LeaveId = 1, EmpId = user.EmpId, Days = 16, Remark = "Trip", AdminStatus = 0 });
+
+        Assert.Equal("{\"Result\":\"Leave approved.\"}", answer);
+        Assert.Equal("Trip", await Host.ScalarAsync("SELECT Remarks FROM tblLeaveRequest WHERE EmpId=@e AND FromDate='2027-03-01' AND Days=16 AND CreatedBy=@e", ("@e", user.EmpId)));
+    }
+
+    [Fact]
+    public async Task GetMyLeave_GivesOwnHolidayAllowance()
+    {
+        var (user, client) = await LoginAsync();
+        await InsertAsync("INSERT INTO tblEmpHolidayHours(EmpId, TotalEarnHour, SpentEarnHour) VALUES (@e, 120, 24)", user);
+
+        string answer = await CallAsync(client, new { Func = "GetMyLeave" });
+
+        Assert.Contains($"\"EmpId\":\"{user.EmpId}\"", answer);
+        Assert.Contains("\"LeaveId\":\"1\",\"LeaveName\":\"Holiday\",\"LeaveCode\":\"HOL\",\"AllocDay\":\"120\",\"SpentDays\":\"24\",\"Available\":\"96\"", answer);
+    }
+
+    [Fact]
+    public async Task GetJRLeaveDayHourStatus_GivesTheJobRoleSetting()
+    {
+        var (user, client) = await LoginAsync();
+        long role = await Host.InsertAsync("INSERT INTO tblJobRole(JobRoleName, LeaveDayHour) VALUES ('Driver', 2)");
+        await Host.InsertAsync("INSERT INTO tblEmpJobRole(Emp_Id, JobRole_Id) VALUES (@e, @r)", ("@e", user.EmpId), ("@r", role));
+
+        Assert.Equal("{\"Result\":\"2\",\"ErrorMessage\":\"\"}", await CallAsync(client, new { Func = "getJRLeaveDayHourStatus" }));
+    }
+
+    [Fact]
+    public async Task GetLeaveSpentAndBookSpent_GivesRequestsOfTheLeaveForTheAccount()
+    {
+        var (user, client) = await LoginAsync();
+        long id = await InsertAsync("INSERT INTO tblLeaveRequest(EmpId, LeaveId, FromDate, ToDate, Days, Remarks, Status, RequestOn) VALUES (@e, 1, '2026-02-03', '2026-02-04', 16, 'Ski', 1, NOW())", user);
+
+        string answer = await CallAsync(client, new { Func = "GetLeaveSpentAndBookSpent", EmpId = user.EmpId, LeaveId = 1, ModuleId = 1 });
+
+        Assert.StartsWith("{\"Result\":\"{\\\"AccountId\\\":1,", answer);
+        Assert.Contains($"{{\\\"FromDate\\\":\\\"03/02/2026\\\",\\\"ToDate\\\":\\\"04/02/2026\\\",\\\"Days/Hour\\\":16.0,\\\"LeaveRequestId\\\":{id},\\\"Note\\\":\\\"Ski\\\"}}", answer);
+    }
+
+    [Fact]
+    public async Task GetMyHolidayHourDetails_GivesAccruedAndSpentHours()
+    {
+        var (user, client) = await LoginAsync();
+        await InsertAsync("INSERT INTO tblEmpHolidayHours(EmpId, TotalEarnHour, SpentEarnHour, TotalConEarnHours) VALUES (@e, 120, 24, 56)", user);
+
+        string result = JsonDocument.Parse(await CallAsync(client, new { Func = "GetMyHolidayHourDetails" })).RootElement.GetProperty("Result").GetString();
+
+        Assert.Contains($"\"EmpId\":\"{user.EmpId}\"", result);
+        Assert.Contains("\"Accrued\":\"56\",\"Spent\":\"24\"", result);
+    }
+
+    [Fact]
+    public async Task DeletePenMyRequest_DeletesAPendingRequest()
+    {
+        var (user, client) = await LoginAsync();
+        long id = await InsertAsync("INSERT INTO tblLeaveRequest(EmpId, LeaveId, FromDate, ToDate, Days, Status, RequestOn) VALUES (@e, 1, '2027-05-03', '2027-05-03', 8, 0, NOW())", user);
+
+        string answer = await CallAsync(client, new { Func = "DeletePenMyRequest", LeaveReqId = id });
+
+        Assert.Equal("{\"Result\":\"True\",\"ErrorMessage\":\"\"}", answer);
+        Assert.Equal(8, Convert.ToInt32(await Host.ScalarAsync("SELECT Status FROM tblLeaveRequest WHERE LeaveReqId=@id", ("@id", id))));
+    }
+
+    [Fact]
+    public async Task GetEmpDetails_GivesPayrollDetailsOfTheEmployee()
+    {
+        var (user, client) = await LoginAsync();
+        await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "GetEmpDetails", EmpId = user.EmpId });
+
+        Assert.Contains($"\"Id\":\"{user.EmpId}\",\"EmpCode\":\"{Code(user)}\"", answer);
+        Assert.Contains("\"NINO\":\"QQ123456C\"", answer);
+        Assert.Contains("\"TaxCode\":\"1257L\"", answer);
+        Assert.Contains("\"AccNO\":\"31926819\"", answer);
+    }
+
+    [Fact]
+    public async Task GetCompDetails_GivesEmployerOfTheLatestTaxYear()
+    {
+        var (_, client) = await LoginAsync();
+        await Host.InsertAsync("INSERT INTO tblPayrollCompDetails(TaxYear, CompanyName, PayeRef, Acc_No) VALUES (2090, 'Acme Ltd', '123/AB456', '55667788')");
+
+        string answer = await CallAsync(client, new { Func = "GetCompDetails" });
+
+        Assert.Equal("{\"CompanyName\":\"Acme Ltd\",\"Address\":\"\",\"PayeRef\":\"123/AB456\",\"AORef\":\"\",\"AccName\":\"\",\"AccNo\":\"55667788\",\"SortCode\":\"\"}", answer);
+    }
+
+    [Fact]
+    public async Task MyPaySlip_ListsOwnPayslips()
+    {
+        var (user, client) = await LoginAsync();
+        await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "MyPaySlip" });
+
+        Assert.Equal($"{{\"EmpId\":\"{user.EmpId}\",\"EmpCode\":\"{Code(user)}\",\"PaySlip\":[{{\"PaySlipDate\":\"30-04-2025\"}}]}}", answer);
+    }
+
+    [Fact]
+    public async Task MyPaySlipDownload_WritesThePayslipPdf()
+    {
+        var (user, client) = await LoginAsync();
+        await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "MyPaySlipDownload", FromDate = "2025-04-30", EmpCode = Code(user) });
+
+        Assert.Equal($"{{\"FolderName\":\"Payslip\",\"FileName\":\"{Code(user)}.pdf\"}}", answer);
+        string pdf = PdfText(WebPath($"Payslip/{Code(user)}.pdf"));
+        Assert.StartsWith("%PDF", pdf);
+        Assert.Contains($"EmpCode: {Code(user)}", pdf);
+        Assert.Contains("Description: Basic pay  Hours: 160.00  Rate: 12.50  Amount: 2000.00", pdf);
+        Assert.Contains("NetPay: 1600.00", pdf);
+    }
+
+    [Fact]
+    public async Task MyPayrollPaySlip_Flag1_ListsPayslipsOfTheTaxYear()
+    {
+        var (user, client) = await LoginAsync();
+        long period = await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "MyPayrollPaySlip", Flag = 1, EmpId = user.EmpId, TaxYear = 2025 });
+
+        Assert.Contains($"\"PaySlip\":[{{\"PaySlipDate\":\"30-04-2025\",\"PeriodId\":\"{period}\"}}],\"TaxYear\":2025", answer);
+        Assert.Contains($"\"EmpCode\":\"{Code(user)}\"", answer);
+    }
+
+    [Fact]
+    public async Task MyPayrollPaySlip_Flag2_WritesTheP45Pdf()
+    {
+        var (user, client) = await LoginAsync();
+        await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "MyPayrollPaySlip", Flag = 2, EmpId = user.EmpId });
+
+        string path = JsonDocument.Parse(answer).RootElement.GetProperty("FilePath").GetString();
+        Assert.EndsWith($"{user.EmpId}.pdf", path);
+        string pdf = PdfText(path);
+        Assert.Contains("(P45)", pdf);
+        Assert.Contains($"EmpCode: {Code(user)}", pdf);
+        Assert.Contains("TaxYear: 2025  TotalPay: 2000.00  TotalTax: 300.00", pdf);
+    }
+
+    [Fact]
+    public async Task MyPayrollPaySlip_Flag3_WritesTheP60Pdf()
+    {
+        var (user, client) = await LoginAsync();
+        await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "MyPayrollPaySlip", Flag = 3, EmpId = user.EmpId });
+
+        string path = JsonDocument.Parse(answer).RootElement.GetProperty("FilePath").GetString();
+        string pdf = PdfText(path);
+        Assert.Contains("(P60)", pdf);
+        Assert.Contains($"EmpCode: {Code(user)}  EmpName: Test User{user.UserName[4..]}  NINumber: QQ123456C", pdf);
+        Assert.Contains("TaxYear: 2025  TotalPay: 2000.00  TotalTax: 300.00", pdf);
+    }
+
+    [Fact]
+    public async Task MyPayrollPaySlipDownload_WritesThePeriodPayslipPdf()
+    {
+        var (user, client) = await LoginAsync();
+        long period = await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "MyPayrollPaySlipDownload", EmpId = user.EmpId, PeriodId = period });
+
+        string path = JsonDocument.Parse(answer).RootElement.GetProperty("FilePath").GetString();
+        Assert.EndsWith($"1/{user.EmpId}_{period}.pdf", path);
+        string pdf = PdfText(path);
+        Assert.Contains($"Payslips of period {period}", pdf);
+        Assert.Contains($"EmpCode: {Code(user)}", pdf);
+        Assert.Contains("Description: PAYE tax", pdf);
+    }
+
+    [Fact]
+    public async Task SaveEmpDetails_Payroll_StoresContactAndBankDetails()
+    {
+        var (user, client) = await LoginAsync();
+        string json = JsonSerializer.Serialize(new
+        {
+            BasicDetails = new { HomeAddress = "1 Mill Lane", Email = "ann@example.com", Mobile = "07700900789", Dob = "" },
+            BankDetails = new { AccNo = "12345678", AccName = "A Smith", SortCode = "11-22-33" },
+            PayDetails = new { PayFrequency = 1 }
+        });
+
+        Assert.Equal("Success", await CallAsync(client, new { Func = "SaveEmpDetails_Payroll", EmpId = user.EmpId, Json = json }));
+        Assert.Equal("1 Mill Lane", await Host.ScalarAsync("SELECT Per_Address FROM tblEmployee WHERE Id=@e AND Mobile='07700900789' AND Email='ann@example.com' AND DOB='1990-05-01'", ("@e", user.EmpId)));
+        Assert.Equal("11-22-33", await Host.ScalarAsync("SELECT SortCode FROM tblEmpPayrollDetail WHERE EmpId=@e AND AccountNo='12345678' AND AccountName='A Smith'", ("@e", user.EmpId)));
+    }
+
+    [Fact]
+    public async Task GeneratePayslipJson_ListsPayslipTotals()
+    {
+        var (user, client) = await LoginAsync();
+        long period = await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "GeneratePayslipJson", EmpId = user.EmpId });
+
+        Assert.Contains($"\"EmpId\":\"{user.EmpId}\",\"PeriodId\":\"{period}\",\"PayslipDate\":\"30-04-2025\",\"GrossPay\":\"2000.00\",\"TotalDeduction\":\"400.00\",\"NetPay\":\"1600.00\"", answer);
+    }
+
+    [Fact]
+    public async Task GeneratePayslipReport_GivesPayslipLines()
+    {
+        var (user, client) = await LoginAsync();
+        await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "GeneratePayslipReport", EmpId = user.EmpId, FromDate = "2025-04-30", DocName = "April" });
+
+        Assert.Contains($"\"DocName\":\"April\",\"EmpId\":\"{user.EmpId}\",\"EmpCode\":\"{Code(user)}\"", answer);
+        Assert.Contains("\"Payments\":[{\"Description\":\"Basic pay\",\"Hours\":\"160.00\",\"Rate\":\"12.50\",\"Amount\":\"2000.00\"}]", answer);
+        Assert.Contains("\"Deductions\":[{\"Description\":\"PAYE tax\",\"Hours\":\"\",\"Rate\":\"\",\"Amount\":\"300.00\"}]", answer);
+    }
+
+    [Fact]
+    public async Task SaveShiftForAtt_StoresAttendanceOfTheShift()
+    {
+        var (user, client) = await LoginAsync();
+        string shift = JsonSerializer.Serialize(new { Date = "2026-12-01", InTime = "09:00", OutTime = "17:30", BranchId = 1 });
+
+        string answer = await CallAsync(client, new { Func = "SaveShiftForAtt", Shift = shift });
+
+        object id = await Host.ScalarAsync("SELECT AttRegId FROM tblAttendanceRegister WHERE Emp_Id=@e AND Attendance_Date='2026-12-01' AND InTime='2026-12-01 09:00' AND OutTime='2026-12-01 17:30'", ("@e", user.EmpId));
+        Assert.Equal($"{{\"Result\":\"{id}\",\"ErrorMessage\":\"\"}}", answer);
+    }
+
+    [Fact]
+    public async Task MyAttendance_ListsOwnAttendanceOfThePeriod()
+    {
+        var (user, client) = await LoginAsync();
+        long id = await InsertAsync("INSERT INTO tblAttendanceRegister(Emp_Id, Branch_Id, Attendance_Date, InTime, OutTime) VALUES (@e, 1, '2026-12-02', '2026-12-02 08:00', '2026-12-02 16:15')", user);
+
+        string answer = await CallAsync(client, new { Func = "MyAttendance", FromDate = "2026-12-01", ToDate = "2026-12-07" });
+
+        Assert.Contains("\"TotalHours\":\"08:15\"", answer);
+        Assert.Contains($"{{\"AttRegId\":\"{id}\",\"Date\":\"02-12-2026\",\"InTime\":\"08:00\",\"OutTime\":\"16:15\",\"Hours\":\"08:15\",\"AttStatus\":\"P\"", answer);
+    }
+
+    [Fact]
+    public async Task GetTotalHours_GivesDailyHoursOfBranchEmployees()
+    {
+        var (user, client) = await LoginAsync();
+        await InsertAsync("INSERT INTO tblAttendanceRegister(Emp_Id, Branch_Id, Attendance_Date, InTime, OutTime) VALUES (@e, 1, '2026-11-20', '2026-11-20 10:00', '2026-11-20 14:30')", user);
+
+        string result = JsonDocument.Parse(await CallAsync(client, new { Func = "GetTotalHours", FromDate = "2026-11-20", BranchId = 1, EmpId = user.EmpId - 1, Limit = 1, Mode = "Next" }))
+            .RootElement.GetProperty("Result").GetString();
+
+        Assert.Contains("\"Date\":\"20-11-2026\"", result);
+        Assert.Contains($"{{\"EmpId\":\"{user.EmpId}\",\"EmpCode\":\"{Code(user)}\"", result);
+        Assert.Contains("\"InTime\":\"10:00\",\"OutTime\":\"14:30\",\"Hours\":\"04:30\",\"AttStatus\":\"P\"", result);
+    }
+
+    [Fact]
+    public async Task LateEarlyAttendance_ApprovesTheAttendance()
+    {
+        var (user, client) = await LoginAsync();
+        long id = await InsertAsync("INSERT INTO tblAttendanceRegister(Emp_Id, Branch_Id, Attendance_Date, InTime, OutTime) VALUES (@e, 1, '2026-12-03', '2026-12-03 09:40', '2026-12-03 17:00')", user);
+
+        string answer = await CallAsync(client, new { Func = "LateEarlyAttendance", EmpId = user.EmpId, AttRegId = id, Status = 1 });
+
+        Assert.Equal("{\"Result\":\"True\",\"ErrorMessage\":\"\"}", answer);
+        Assert.Equal(user.EmpId, Convert.ToInt32(await Host.ScalarAsync("SELECT ApprovedBy FROM tblAttendanceRegister WHERE AttRegId=@id AND ApproveStatus=1", ("@id", id))));
+    }
+
+    [Fact]
+    public async Task ProcessQrAttendanceData_TwoScansMakeAnInOutPairAtTheQrBranch()
+    {
+        var (user, client) = await LoginAsync();
+        string key = "QR" + user.EmpId;
+        long branch = await Host.InsertAsync("INSERT INTO tblBranch(Branch_Name, Branch_Code, QrHashKey) VALUES ('Canal site', 'CS', @k)", ("@k", key));
+        await Host.InsertAsync("INSERT INTO tblEmpMultiBranch(Emp_Id, Branch_Id) VALUES (@e, @b)", ("@e", user.EmpId), ("@b", branch));
+        await InsertAsync("INSERT INTO tblEmpBioDetails(Emp_Id, DUID) VALUES (@e, @e + 100000)", user);
+        string day = DateTime.Now.ToString("yyyy-MM-dd");
+
+        string first = await CallAsync(client, new { Func = "ProcessQrAttendanceData", EmpId = user.EmpId, Hashkey = key, cTimeStamp = day + " 07:05:00", Logitude = "-0.12", Latitude = "51.50" });
+        string second = await CallAsync(client, new { Func = "ProcessQrAttendanceData", EmpId = user.EmpId, Hashkey = key, cTimeStamp = day + " 15:35:00", Logitude = "-0.12", Latitude = "51.50" });
+
+        Assert.Equal($"{{\"Result\":\"1\",\"ErrorMessage\":\"Canal site\",\"Timestamp\":\"{DateTime.Now:dd-MM-yyyy} 07:05\"}}", first);
+        Assert.Contains("15:35", second);
+        Assert.Equal(1L, await Host.ScalarAsync("SELECT COUNT(*) FROM tblAttendanceRegister WHERE Emp_Id=@e AND Branch_Id=@b AND InTime=@d + INTERVAL 425 MINUTE AND OutTime=@d + INTERVAL 935 MINUTE",
+            ("@e", user.EmpId), ("@b", branch), ("@d", day)));
+        Assert.Equal("51.50", await Host.ScalarAsync("SELECT Latitude FROM tblQRRawAttend WHERE EmpId=@e AND IOMode='QR' LIMIT 1", ("@e", user.EmpId)));
+    }
+
+    [Fact]
+    public async Task ProcessQrAttendanceData_UnknownQrCode_StoresNothing()
+    {
+        var (user, client) = await LoginAsync();
+
+        string answer = await CallAsync(client, new { Func = "ProcessQrAttendanceData", EmpId = user.EmpId, Hashkey = "no-such-key", cTimeStamp = "2026-12-01 09:00:00" });
+
+        Assert.Equal("{\"Result\":\"0\",\"ErrorMessage\":\"QrCode is invalid\",\"Timestamp\":\"\"}", answer);
+        Assert.Equal(0L, await Host.ScalarAsync("SELECT COUNT(*) FROM tblQRRawAttend WHERE EmpId=@e", ("@e", user.EmpId)));
+    }
+
+    [Fact]
+    public async Task EmpLastQrCodeScan_GivesTheLastScanOfToday()
+    {
+        var (user, client) = await LoginAsync();
+        string day = DateTime.Now.ToString("yyyy-MM-dd");
+        await InsertAsync($"INSERT INTO tblAttendanceRegister(Emp_Id, Branch_Id, Attendance_Date, InTime) VALUES (@e, 1, '{day}', '{day} 06:50')", user);
+
+        string answer = await CallAsync(client, new { Func = "EmpLastQrCodeScan", EmpId = user.EmpId });
+
+        Assert.Equal($"{{\"Result\":\"1\",\"ErrorMessage\":\"Head office\",\"TimeStamp\":\"{DateTime.Now:dd-MM-yyyy} 06:50\"}}", answer);
+    }
+
+    // the user moved to a branch of its own, with 4h30 worked on 17-11-2026 (shift-less) and 6h on 18-11-2026 on a shift with a 30 minute break
+    static async Task<(long branch, string name)> BranchWeekAsync(User user)
+    {
+        string name = "Mill " + Guid.NewGuid().ToString("N")[..6];
+        long branch = await Host.InsertAsync("INSERT INTO tblBranch(Branch_Name, Branch_Code) VALUES (@n, 'ML')", ("@n", name));
+        await Host.InsertAsync("UPDATE tblEmployee SET Branch_Id=@b WHERE Id=@e", ("@b", branch), ("@e", user.EmpId));
+        long shift = await Host.InsertAsync("INSERT INTO tblShift(ShiftName, StartTime, EndTime, BreakMinutes) VALUES ('Early', '1900-01-01 08:00', '1900-01-01 14:00', 30)");
+        await Host.InsertAsync("INSERT INTO tblAttendanceRegister(Emp_Id, Branch_Id, Attendance_Date, InTime, OutTime) VALUES (@e, @b, '2026-11-17', '2026-11-17 09:00', '2026-11-17 13:30')",
+            ("@e", user.EmpId), ("@b", branch));
+        await Host.InsertAsync("INSERT INTO tblAttendanceRegister(Emp_Id, Branch_Id, Attendance_Date, Shift_Id, InTime, OutTime) VALUES (@e, @b, '2026-11-18', @s, '2026-11-18 08:00', '2026-11-18 14:00')",
+            ("@e", user.EmpId), ("@b", branch), ("@s", shift));
+        return (branch, name);
+    }
+
+    [Fact]
+    public async Task GetBranchAttendance_GivesTheBranchHoursOfTheWeek()
+    {
+        var (user, client) = await LoginAsync();
+        var (branch, name) = await BranchWeekAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "GetBranchAttendance", FromDate = "2026-11-16", ToDate = "2026-11-22", BranchId = 0, Limit = 10, Mode = "First", SearchString = name, OrderCol = "", IsFirst = 1 });
+
+        Assert.Equal($"{{\"FromDate\":\"16-11-2026\",\"ToDate\":\"22-11-2026\",\"Branch\":[{{\"BranchId\":\"{branch}\",\"BranchCode\":\"{name}\",\"BranchName\":\"ML\",\"DeptId\":\"0\",\"DeptName\":\"\",\"TotalHour\":\"10:00\"}}]}}", answer);
+    }
+
+    [Fact]
+    public async Task GetEmpAttJson_GivesTheEmployeeHoursDayByDay()
+    {
+        var (user, client) = await LoginAsync();
+        var (branch, name) = await BranchWeekAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "GetEmpAttJson", FromDate = "2026-11-16", ToDate = "2026-11-22", BranchId = branch, EmpId = user.EmpId, Limit = 10, Mode = "First", SearchString = "", OrderCol = "", IsFirst = 1 });
+
+        Assert.StartsWith($"{{\"FromDate\":\"16-11-2026\",\"ToDate\":\"22-11-2026\",\"BranchId\":\"{branch}\",\"BranchCode\":\"ML\",\"BranchName\":\"{name}\",\"Employee\":[{{\"EmpId\":\"{user.EmpId}\"", answer);
+        Assert.Contains("{\"Date\":\"17-11-2026\",\"Day\":\"Tuesday\",\"AttStatus\":\"P\",\"Hours\":\"04:30\"}", answer);
+        Assert.Contains("{\"Date\":\"18-11-2026\",\"Day\":\"Wednesday\",\"AttStatus\":\"P\",\"Hours\":\"05:30\"}", answer);
+        Assert.EndsWith("\"TotalHour\":\"10:00\"}]}", answer);
+    }
+
+    [Fact]
+    public async Task MyRecord_WithoutSession_AnswersInvalidSession()
+    {
+        using var client = Host.NewClient();
+
+        Assert.Equal("Invalid Session", await CallAsync(client, new { Func = "PersonalDetailsJson" }));
+    }
+
+    [Fact]
+    public async Task MyRecord_FuncTheServiceLacks_AnswersEmpty()
+    {
+        var (_, client) = await LoginAsync();
+
+        Assert.Equal("", await CallAsync(client, new { Func = "NoSuchFunc" }));
+    }
+}
