@@ -303,7 +303,7 @@ CREATE PROCEDURE spGetEmpLeaveRequests(IN EmpId INT, IN UserId INT, IN LeaveId I
 BEGIN
   SELECT r.LeaveReqId, r.EmpId, e.Emp_Code AS EmpCode, CONCAT(COALESCE(e.FirstName, ''), ' ', COALESCE(e.LastName, '')) AS EmpName,
          r.LeaveId, l.Code AS LeaveCode, l.Name AS LeaveName, l.ColorCode, r.FromDate, r.ToDate, r.Days, r.Remarks, r.Status,
-         r.RequestOn, r.ApprovedOn, CONCAT(COALESCE(u.FirstName, ''), ' ', COALESCE(u.LastName, '')) AS ApprovedBy, r.CreatedBy
+         r.RequestOn, r.ApprovedOn, TRIM(CONCAT(COALESCE(u.FirstName, ''), ' ', COALESCE(u.LastName, ''))) AS ApprovedBy, r.CreatedBy
   FROM tblLeaveRequest r
   JOIN tblEmployee e ON e.Id = r.EmpId
   LEFT JOIN tblLeave l ON l.LeaveId = r.LeaveId

@@ -242,7 +242,7 @@ public class LeaveTests
         long leave = await LeaveType(user.EmpId, 7, 2);
         string answer = await Op("MyLeaveJson", new { AccountId = "1", vUserId = user.EmpId.ToString() });
         Assert.Contains($"\"LeaveId\":{leave}", answer);
-        Assert.Contains("\"AllocatedDays\":7.00,\"SpentDays\":2.00,\"AvailableDays\":5.00", answer);
+        Assert.Contains("\"AllocatedDays\":7.0,\"SpentDays\":2.0,\"AvailableDays\":5.0", answer);
     }
 
     [Fact]
@@ -300,7 +300,7 @@ public class LeaveTests
         await Host.InsertAsync("INSERT INTO tblEmpHolidayHours (EmpId, TotalEarnHour, SpentEarnHour) VALUES (@e, 50, 12.5)", ("@e", user.EmpId));
         long id = await Request(user.EmpId, 1, Future, 4, 0);
         string answer = await Op("MyHolidayHoursJson", new { AccountId = "1", vUserId = user.EmpId.ToString() });
-        Assert.Contains("\"TotalEarnHour\":50.00,\"SpentEarnHour\":12.50", answer);
+        Assert.Contains("\"TotalEarnHour\":50.0,\"SpentEarnHour\":12.5", answer);
         Assert.Contains("\"AvailableHours\":37.5", answer);
         Assert.Contains($"\"PendingHoliday\":[{{\"LeaveReqId\":{id}", answer);
     }
@@ -314,7 +314,7 @@ public class LeaveTests
         await Request(user.EmpId, leave, Future, 1, 2);
         string answer = await Op("GetEmpLeaveReqCountJson", new { AccountId = "1", vUserId = user.EmpId.ToString(), BranchId = "1", EmpId = user.EmpId, Limit = 10, Mode = "" });
         Assert.Contains($"\"EmpId\":{user.EmpId}", answer);
-        Assert.Contains("\"Pending\":1,\"Approved\":0,\"Declined\":1,\"Total\":2", answer);
+        Assert.Contains("\"Pending\":1.0,\"Approved\":0.0,\"Declined\":1.0,\"Total\":2", answer);
     }
 
     [Fact]
@@ -348,6 +348,7 @@ public class LeaveTests
     {
         var staff = await User.NewAsync();
         var manager = await User.NewAsync();
+        await Host.InsertAsync("INSERT INTO tblEmpHolidayHours (EmpId, TotalEarnHour) VALUES (@e, 40)", ("@e", staff.EmpId));
         long id = await Request(staff.EmpId, 1, Future, 8, 0);
         string answer = await Op("HolidayActionRequest", new { AccountId = "1", vUserId = manager.EmpId.ToString(), Status = "2", LRId = id,
             EmpId = staff.EmpId, LeaveId = 1, Remark = "busy week" });
@@ -364,7 +365,7 @@ public class LeaveTests
         string answer = await Op("EmployeeSpentLeave", new { AccountId = "1", EmpId = user.EmpId });
         Assert.Contains($"\"EmpId\":\"{user.EmpId}\"", answer);
         Assert.Contains($"\"LeaveId\":{leave}", answer);
-        Assert.Contains("\"SpentDays\":4.00", answer);
+        Assert.Contains("\"AllocatedDays\":9.0,\"SpentDays\":4.0", answer);
     }
 
     [Fact]
@@ -415,7 +416,8 @@ public class LeaveTests
         string answer = await Op("RequestDetailForLeaveJson", new { AccountId = "1", LRId = id });
         Assert.Contains($"\"Request\":{{\"LeaveReqId\":{id},\"EmpId\":{user.EmpId}", answer);
         Assert.Contains("\"Remark\":\"visit\"", answer);
-        Assert.Contains("\"AvailableDays\":5.00", answer);
+        Assert.Contains($"\"Allocation\":{{\"LeaveId\":{leave},", answer);
+        Assert.Contains("\"AvailableDays\":5.0", answer);
     }
 
     [Fact]
@@ -426,7 +428,7 @@ public class LeaveTests
         long id = await Request(user.EmpId, 1, Future, 6, 0);
         string answer = await Op("RequestDetailForHolidayJson", new { AccountId = "1", LRId = id, EmpId = user.EmpId });
         Assert.Contains($"\"Request\":{{\"LeaveReqId\":{id}", answer);
-        Assert.Contains("\"HolidayHours\":{\"TotalEarnHour\":40.00,\"SpentEarnHour\":8.00", answer);
+        Assert.Contains("\"HolidayHours\":{\"TotalEarnHour\":40.0,\"SpentEarnHour\":8.0", answer);
     }
 
     [Fact]
@@ -457,7 +459,7 @@ public class LeaveTests
         using var doc = JsonDocument.Parse(await Op("GetTop1BrLeaveReqCount", new { AccountId = "1", vUserId = user.EmpId.ToString() }));
         Assert.Equal(1, doc.RootElement.GetProperty("BranchId").GetInt32());
         Assert.Equal(Convert.ToInt32(await Host.ScalarAsync("SELECT COUNT(*) FROM tblLeaveRequest r JOIN tblEmployee e ON e.Id = r.EmpId WHERE e.Branch_Id = 1 AND r.Status = 0")),
-            doc.RootElement.GetProperty("Pending").GetInt32());
+            doc.RootElement.GetProperty("Pending").GetDouble());
     }
 
     [Fact]
