@@ -3,6 +3,11 @@ using Xunit;
 
 namespace GaldaLia.Tests;
 
+// Alone: some tests switch the holiday approval flow on (requests then wait for a manager), a setting every account shares.
+[CollectionDefinition("Leave", DisableParallelization = true)]
+public class LeaveCollection { }
+
+[Collection("Leave")]
 public class LeaveTests
 {
     static int next = Environment.ProcessId % 1000 * 1000;
@@ -22,6 +27,13 @@ public class LeaveTests
             await Host.InsertAsync("INSERT INTO tblLeaveAllocation (EmpId, LeaveId, AllocatedDays, SpentDays) VALUES (@e, @l, @a, @s)",
                 ("@e", emp), ("@l", id), ("@a", allocated), ("@s", spent));
         return id;
+    }
+
+    static async Task WithApprovalFlow(Func<Task> test)
+    {
+        await Host.InsertAsync("INSERT INTO tblApprovalFlow (FlowName, Status) VALUES ('HolidayApproval', 1)");
+        try { await test(); }
+        finally { await Host.ScalarAsync("DELETE FROM tblApprovalFlow WHERE FlowName = 'HolidayApproval'"); }
     }
 
     static Task<long> Request(int emp, long leaveId, string from, double days, int status, string remark = "trip") =>
@@ -128,9 +140,8 @@ public class LeaveTests
 
     // AddLeaveRequest, RequestAprroveOrDecline, GetLeaveRequest and GetSpentLeave: the request's way through.
     [Fact]
-    public async Task AddLeaveRequest_ThenApproved_IsListedAndSpent()
+    public Task AddLeaveRequest_ThenApproved_IsListedAndSpent() => WithApprovalFlow(async () =>
     {
-        await Host.InsertAsync("INSERT IGNORE INTO tblApprovalFlow (FlowName, Status) VALUES ('HolidayApproval', 1)");
         var staff = await User.NewAsync();
         var manager = await User.NewAsync();
         long leave = await LeaveType(staff.EmpId, 10, 0);
@@ -152,7 +163,7 @@ public class LeaveTests
         Assert.Contains($"\"LRId\":\"{id}\"", await Holiday(managerClient, new { Func = "GetLeaveRequest", Limit = 1000, Mode = "First", ReqStatus = 1 }));
         string spent = await Holiday(managerClient, new { Func = "GetSpentLeave", EmpId = staff.EmpId, LeaveId = leave, ModuleId = 1 });
         Assert.Contains($"\"LeaveReqId\":\"{id}\",\"Notes\":\"dentist, ok\"", spent);
-    }
+    });
 
     [Fact]
     public async Task DelAllocatedHoliday_DeletesApprovedLeaveAndGivesDaysBack()
@@ -270,9 +281,8 @@ public class LeaveTests
     }
 
     [Fact]
-    public async Task StoreLeaveRequest_StoresAPendingRequest()
+    public Task StoreLeaveRequest_StoresAPendingRequest() => WithApprovalFlow(async () =>
     {
-        await Host.InsertAsync("INSERT IGNORE INTO tblApprovalFlow (FlowName, Status) VALUES ('HolidayApproval', 1)");
         var user = await User.NewAsync();
         long leave = await LeaveType(user.EmpId, 5, 0);
         string answer = await Op("StoreLeaveRequest", new { AccountId = "1", vUserId = user.EmpId.ToString(), EmpId = user.EmpId, LeaveId = leave,
@@ -280,18 +290,17 @@ public class LeaveTests
         Assert.Equal("Leave request sent.", answer);
         Assert.Equal("course", await Host.ScalarAsync("SELECT Remarks FROM tblLeaveRequest WHERE EmpId = @e AND LeaveId = @l AND Status = 0",
             ("@e", user.EmpId), ("@l", leave)));
-    }
+    });
 
     [Fact]
-    public async Task StoreHolidayRequest_StoresHolidayHours()
+    public Task StoreHolidayRequest_StoresHolidayHours() => WithApprovalFlow(async () =>
     {
-        await Host.InsertAsync("INSERT IGNORE INTO tblApprovalFlow (FlowName, Status) VALUES ('HolidayApproval', 1)");
         var user = await User.NewAsync();
         string answer = await Op("StoreHolidayRequest", new { AccountId = "1", vUserId = user.EmpId.ToString(), EmpId = user.EmpId,
             FromDate = Future, ToDate = Future, Hours = 7.5, Remark = "beach" });
         Assert.Equal("Leave request sent.", answer);
         Assert.Equal(7.5m, await Host.ScalarAsync("SELECT Days FROM tblLeaveRequest WHERE EmpId = @e AND LeaveId = 1 AND Status = 0", ("@e", user.EmpId)));
-    }
+    });
 
     [Fact]
     public async Task MyHolidayHoursJson_GivesHoursAndHolidays()
