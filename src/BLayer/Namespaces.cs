@@ -5,3 +5,5 @@ namespace DashBoards { }
 namespace Notifications { }
 namespace MyAttendancesClass { }
 namespace Systems.BLL { }
+namespace FinalPayslip { }
+namespace SPBVL { }
