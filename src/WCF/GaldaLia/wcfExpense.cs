@@ -214,7 +214,7 @@ namespace GaldaLia
                 string result = ocExpMn.AddFuelItemsDetails(ocVerification.CurrentJson, ocVerification.EmpId, Convert.ToInt32(SUserId));
                 if (result == string.Empty)
                 {
-                    throw new Exception(ocExpFuel.ErrorLog);
+                    throw new Exception(ocExpMn.ErrorLog);
                 }
                 return result;
             }
@@ -254,7 +254,7 @@ namespace GaldaLia
                 string result = ocExpMn.AddCreditCard(ocVerification.CurrentJson, ocVerification.EmpId, Convert.ToInt32(SUserId), "", "", Convert.ToInt32(ocVerification.ReqType),1);
                 if (result == string.Empty)
                 {
-                    throw new Exception(ocExpFuel.ErrorLog);
+                    throw new Exception(ocExpMn.ErrorLog);
                 }
                 return result;
             }
@@ -294,7 +294,7 @@ namespace GaldaLia
                 string result = ocExpMn.GetExpApprovalFlag(ocVerification.EmpId, Convert.ToInt32(SUserId), Convert.ToInt32(ocVerification.ReqType));
                 if (result == string.Empty)
                 {
-                    throw new Exception(ocExpFuel.ErrorLog);
+                    throw new Exception(ocExpMn.ErrorLog);
                 }
                 return result;
             }
@@ -335,7 +335,7 @@ namespace GaldaLia
                 string result = ocExpMn.GetBPNEmpBankData(ocVerification.EmpId); 
                 if (result == string.Empty)
                 {
-                    throw new Exception(ocExpFuel.ErrorLog);
+                    throw new Exception(ocExpMn.ErrorLog);
                 }
                 return result;
             }
@@ -355,7 +355,7 @@ namespace GaldaLia
                 string result = ocExpMn.GetEmpBankData(ocVerification.EmpId);
                 if (result == string.Empty)
                 {
-                    throw new Exception(ocExpFuel.ErrorLog);
+                    throw new Exception(ocExpMn.ErrorLog);
                 }
                 return result;
             }
@@ -375,7 +375,7 @@ namespace GaldaLia
                 string result = ocExpMn.AddBPNumber(ocVerification.CurrentJson, Convert.ToInt32(SUserId), ocVerification.EmpId);
                 if (result == string.Empty)
                 {
-                    throw new Exception(ocExpFuel.ErrorLog);
+                    throw new Exception(ocExpMn.ErrorLog);
                 }
                 return result;
             }
@@ -453,7 +453,7 @@ namespace GaldaLia
                 string result = ocExpMn.DeleteExpItemDetais(ocVerification.ExpId,ocVerification.ExpItemDetId);
                 if (result == string.Empty)
                 {
-                    throw new Exception(ocExpFuel.ErrorLog);
+                    throw new Exception(ocExpMn.ErrorLog);
                 } 
                 return result;
             }
@@ -473,7 +473,7 @@ namespace GaldaLia
                 string result = ocExpMn.AddExpItemDetails(ocVerification.CurrentJson, Convert.ToInt32(SUserId), ocVerification.ExpId);
                 if (result == string.Empty)
                 {
-                    throw new Exception(ocExpFuel.ErrorLog);
+                    throw new Exception(ocExpMn.ErrorLog);
                 }
                 return result;
             }
@@ -495,7 +495,7 @@ namespace GaldaLia
                 string result = ocExpMn.AddCarDetails(ocVerification.CurrentJson, Convert.ToInt32(SUserId), ocVerification.EmpId, "", "", ocVerification.ModuleId);
                 if (result == string.Empty)
                 {
-                    throw new Exception(ocExpFuel.ErrorLog);
+                    throw new Exception(ocExpMn.ErrorLog);
                 }
                 return result;
             }
@@ -514,7 +514,7 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpFuel.AddExpense(ocVerification.CurrentJson, Convert.ToInt32(SUserId) , ocVerification.EmpId,ocVerification.ModulId,Convert.ToInt32(ocVerification.ReqType));
+                string result = ocExpFuel.AddExpense(ocVerification.CurrentJson, Convert.ToInt32(SUserId) , ocVerification.EmpId,ocVerification.ModuleId,Convert.ToInt32(ocVerification.ReqType));
                 if (result == string.Empty)
                 {
                     throw new Exception(ocExpFuel.ErrorLog);
@@ -534,10 +534,10 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpMn.AddFuel(ocVerification.CurrentJson, Convert.ToInt32(SUserId), ocVerification.EmpId, "", "", ocVerification.ModulId,1);
+                string result = ocExpMn.AddFuel(ocVerification.CurrentJson, Convert.ToInt32(SUserId), ocVerification.EmpId, "", "", ocVerification.ModuleId,1);
                 if (result == string.Empty)
                 {
-                    throw new Exception(ocExpFuel.ErrorLog);
+                    throw new Exception(ocExpMn.ErrorLog);
                 }
                 return result;
             }
