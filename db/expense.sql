@@ -181,7 +181,7 @@ CREATE PROCEDURE spAddExpense(IN EmpId INT, IN ReqType INT, IN ModuleId INT, IN 
 BEGIN
   INSERT INTO tblExpense (EmpId, ReqType, ModuleId, CreditCardId, Title, ClaimDate, Remark, CreatedBy)
   VALUES (EmpId, ReqType, IFNULL(ModuleId, 0), CreditCardId, Title, IFNULL(ClaimDate, CURDATE()), Remark, UserId);
-  SELECT LAST_INSERT_ID() AS ExpId;
+  SELECT CAST(LAST_INSERT_ID() AS SIGNED) AS ExpId;
 END //
 
 -- Items can change while the claim is pending or returned for correction; the claim's Amount is their sum.
@@ -223,7 +223,7 @@ BEGIN
   END IF;
   INSERT INTO tblFuel (EmpId, CarId, ModuleId, CreditCardId, Title, ClaimDate, Amount, Remark, FileName, IsActive, CreatedBy)
   VALUES (EmpId, CarId, IFNULL(ModuleId, 0), CreditCardId, Title, IFNULL(ClaimDate, CURDATE()), 0, Remark, NULLIF(FileName, ''), IsActive, UserId);
-  SELECT LAST_INSERT_ID() AS FuelId;
+  SELECT CAST(LAST_INSERT_ID() AS SIGNED) AS FuelId;
 END //
 
 -- A journey priced at the claim's car rate; the claim's Miles and Amount are the journeys' sums.
@@ -361,7 +361,7 @@ BEGIN
     UPDATE tblExpense x SET x.Status = Status, x.Remark = Remark, x.ActionBy = UserId, x.ActionOn = NOW() WHERE x.ExpId = ReqId;
   END IF;
   INSERT INTO tblExpFuelCorrection (ReqType, ReqId, Status, Remark, ActionBy, ActionOn) VALUES (ReqType, ReqId, Status, Remark, UserId, NOW());
-  SELECT LAST_INSERT_ID() AS ExpFuelReqId;
+  SELECT CAST(LAST_INSERT_ID() AS SIGNED) AS ExpFuelReqId;
 END //
 
 CREATE PROCEDURE spGetExpFuelCorrection(IN ExpFuelReqId BIGINT)
@@ -387,7 +387,7 @@ BEGIN
   IF IFNULL(CarId, 0) = 0 THEN
     INSERT INTO tblCar (EmpId, ModuleId, RegNo, Make, Model, FuelType, EngineCC, RatePerMile, Remark, FileName, CreatedBy)
     VALUES (EmpId, IFNULL(ModuleId, 0), RegNo, Make, Model, FuelType, EngineCC, IFNULL(RatePerMile, 0.45), Remark, NULLIF(FileName, ''), UserId);
-    SELECT LAST_INSERT_ID() AS CarId;
+    SELECT CAST(LAST_INSERT_ID() AS SIGNED) AS CarId;
   ELSE
     UPDATE tblCar c SET c.RegNo = IFNULL(RegNo, c.RegNo), c.Make = IFNULL(Make, c.Make), c.Model = IFNULL(Model, c.Model),
       c.FuelType = IFNULL(FuelType, c.FuelType), c.EngineCC = IFNULL(EngineCC, c.EngineCC),
@@ -426,7 +426,7 @@ BEGIN
   END IF;
   INSERT INTO tblCreditCard (EmpId, CardNo, CardName, ExpiryDate, CardLimit, ReqType, Remark, FileName, IsActive, CreatedBy)
   VALUES (EmpId, CardNo, CardName, ExpiryDate, CardLimit, ReqType, Remark, NULLIF(FileName, ''), IsActive, UserId);
-  SELECT LAST_INSERT_ID() AS CreditCardId;
+  SELECT CAST(LAST_INSERT_ID() AS SIGNED) AS CreditCardId;
 END //
 
 CREATE PROCEDURE spGetEmpCreditCardData(IN EmpId INT, IN Status INT)

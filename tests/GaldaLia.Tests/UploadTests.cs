@@ -36,7 +36,7 @@ public class UploadTests
     [Fact]
     public async Task UploadExpDoc_WritesFileAndStoresNameOnItem()
     {
-        long id = await Host.InsertAsync("INSERT INTO tblExpItemDetails(ExpId, ItemName, Amount) VALUES (1, 'Taxi', 12.5)");
+        long id = await Host.InsertAsync("INSERT INTO tblExpense(EmpId) VALUES (0); INSERT INTO tblExpItemDetails(ExpId, ItemName, Amount) VALUES (LAST_INSERT_ID(), 'Taxi', 12.5)");
         string answer = await PostAsync($"UploadExpDoc?UserId=1&EmpId=7&AccountId=1&ExpItemDetId={id}", Body(($"taxi{id}.png", "taxi receipt")));
 
         Assert.Contains("\"Success\":\"1\"", answer);
@@ -48,7 +48,7 @@ public class UploadTests
     [Fact]
     public async Task UploadFuelDoc_TwoFilesInOneBody_WritesBoth()
     {
-        long id = await Host.InsertAsync("INSERT INTO tblFuel(EmpId, Amount) VALUES (8, 40)");
+        long id = await Host.InsertAsync("INSERT INTO tblFuel(Amount) VALUES (40)");
         string answer = await PostAsync($"UploadFuelDoc?UserId=1&EmpId=8&AccountId=1&FuelId={id}",
             Body(($"pump{id}.png", "first"), ($"mile{id}.png", "second file")));
 
@@ -62,7 +62,7 @@ public class UploadTests
     [Fact]
     public async Task UploadCrediCardDoc_WritesFileAndStoresNameOnCard()
     {
-        long id = await Host.InsertAsync("INSERT INTO tblCreditCard(EmpId, CardNo) VALUES (9, '4111')");
+        long id = await Host.InsertAsync("INSERT INTO tblCreditCard(CardNo) VALUES ('4111')");
         string answer = await PostAsync($"UploadCrediCardDoc?UserId=1&EmpId=9&AccountId=1&CreditCard={id}", Body(($"card{id}.png", "statement")));
 
         Assert.Contains($"CreditCard//1//9//card{id}.png", answer);
@@ -73,7 +73,7 @@ public class UploadTests
     [Fact]
     public async Task UploadExpDoc_BodyWithoutDelimiterLine_StoresNothing()
     {
-        long id = await Host.InsertAsync("INSERT INTO tblExpItemDetails(ExpId, ItemName) VALUES (2, 'Hotel')");
+        long id = await Host.InsertAsync("INSERT INTO tblExpense(EmpId) VALUES (0); INSERT INTO tblExpItemDetails(ExpId, ItemName) VALUES (LAST_INSERT_ID(), 'Hotel')");
         string answer = await PostAsync($"UploadExpDoc?UserId=1&EmpId=7&AccountId=1&ExpItemDetId={id}", Encoding.UTF8.GetBytes("no delimiter line here"));
 
         Assert.DoesNotContain("Success", answer);
