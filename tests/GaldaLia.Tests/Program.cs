@@ -111,3 +111,6 @@ public record User(int EmpId, int UserId, string UserName, string Password, int 
         return client;
     }
 }
+
+// One program serves every test: the classes run one after another (shared settings, no races on its locks).
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
