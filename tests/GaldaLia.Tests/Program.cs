@@ -3,6 +3,9 @@ using System.Text;
 using MySqlConnector;
 using Xunit;
 
+// One program serves every test: the classes run one after another (shared settings, no races on its locks).
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace GaldaLia.Tests;
 
 // What every test shares: the started program's address, its database and its working folder.
@@ -111,6 +114,3 @@ public record User(int EmpId, int UserId, string UserName, string Password, int 
         return client;
     }
 }
-
-// One program serves every test: the classes run one after another (shared settings, no races on its locks).
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
