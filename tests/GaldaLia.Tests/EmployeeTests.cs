@@ -21,7 +21,7 @@ public class EmployeeTests
 
     // the PDFs land in the application root the program runs from (run/web for a second copy)
     static string WebPath(string relative) =>
-        Path.Combine(Environment.GetEnvironmentVariable("GALDALIA_PORT_OFFSET") is null or "0" ? Path.GetDirectoryName(Host.RunDir) : Host.RunDir, "web", relative);
+        Path.Combine(Host.WebDir, relative);
 
     static string PdfText(string path) => System.Text.Encoding.Latin1.GetString(File.ReadAllBytes(path));
 

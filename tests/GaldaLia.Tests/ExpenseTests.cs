@@ -375,7 +375,7 @@ public class ExpenseTests
 
         Assert.Equal(2, first.GetProperty("Parts").GetInt32());
         Assert.Equal(1, last.GetProperty("Items").GetInt32());
-        string file = Path.Combine(Host.RunDir, "web", "ExpFuelDoc", "1", u.EmpId.ToString(), $"hotel{expId}.png");
+        string file = Path.Combine(Host.WebDir, "ExpFuelDoc", "1", u.EmpId.ToString(), $"hotel{expId}.png");
         Assert.Equal("hotel receipt", File.ReadAllText(file));
         Assert.Equal($"hotel{expId}.png", await Db("SELECT FileName FROM tblExpItemDetails WHERE ExpItemDetId=@id", itemId));
     }

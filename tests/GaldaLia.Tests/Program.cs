@@ -16,6 +16,8 @@ public static class Host
     public static readonly string Db = $"Server=127.0.0.1;Port={3307 + Offset};User ID=root;Password=;Database=galdalia;AllowUserVariables=true";
 
     public static readonly string RunDir = Path.Combine(FindRoot(), "run");
+    // the application root the program runs from (a second copy runs from its own copy in run/web)
+    public static readonly string WebDir = Offset == 0 ? Path.Combine(FindRoot(), "web") : Path.Combine(RunDir, "web");
 
     static string FindRoot()
     {
