@@ -15,6 +15,7 @@
 //   With the operation in the contract Mono's own formatter hands the raw body (any content
 //   type but application/json and application/xml, e.g. multipart/form-data) to the Stream
 //   parameter and the query values to the others.
+// - one service instance per call, and no stale ambient transaction (see AfterReceiveRequest).
 using System;
 using System.Reflection;
 using System.Runtime.Serialization.Json;
@@ -73,6 +74,12 @@ namespace AspNetCompat
         {
             var ctx = Find(OperationContext.Current?.RequestContext);
             if (ctx != null) HttpContext.Current = ctx;
+            // Mono keeps one service instance for all calls (its constructor would see only the first request's
+            // HttpContext); .NET makes one per call here (webHttp has no session)
+            instanceContext?.ReleaseServiceInstance();
+            // Mono opens the service's channel listener inside a TransactionScope it never disposes: its ambient
+            // transaction stays on the pool thread and SqlClient would enlist later calls in it (never committed)
+            System.Transactions.Transaction.Current = null;
             return null;
         }
 
