@@ -1,5 +1,4 @@
 // Namespaces that first-commit files import (using) without using a type from them.
 namespace Shifts { }
 namespace Leaves.Holiday { }
-namespace DashBoards { }
-namespace Notifications { }
+namespace ErrorHandlerCLS { }

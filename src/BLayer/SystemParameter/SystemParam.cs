@@ -98,7 +98,7 @@ namespace SystemParameter
             }
         }
 
-        // first day (dd/MM/yyyy) of the week holding FromDate, by the FirstDayOfWeek parameter; "InvalidDay" on error
+        // first day (yyyy-MM-dd: read by Convert.ToDateTime and StoreDate alike) of the week holding FromDate, by the FirstDayOfWeek parameter; "InvalidDay" on error
         public string GetStartDateOfSelectedWeek(DateTime FromDate)
         {
             try
@@ -107,7 +107,7 @@ namespace SystemParameter
                 string vDay = Convert.ToString(objSql.ExecuteScalar(objSql.connString(), CommandType.StoredProcedure, "spGetFirstDayOfWeek", null));
                 DayOfWeek vFirstDay = (DayOfWeek)Enum.Parse(typeof(DayOfWeek), vDay.Trim(), true);
                 int vDiff = ((int)FromDate.DayOfWeek - (int)vFirstDay + 7) % 7;
-                return FromDate.Date.AddDays(-vDiff).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+                return FromDate.Date.AddDays(-vDiff).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {
