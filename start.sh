@@ -10,10 +10,13 @@ OFF=${GALDALIA_PORT_OFFSET:-0}
 MYSQL_PORT=$((3307+OFF)) TDS_PORT=$((14330+OFF)) FCGI_PORT=$((9000+OFF)) HTTP_PORT=$((8080+OFF))
 
 stop() {
+  local pids=""
   for p in nginx fastcgi tds mariadb; do
-    if [ -f "$RUN/$p.pid" ]; then kill "$(cat "$RUN/$p.pid")" 2>/dev/null || true; rm -f "$RUN/$p.pid"; fi
+    if [ -f "$RUN/$p.pid" ]; then pids="$pids $(cat "$RUN/$p.pid")"; kill "$(cat "$RUN/$p.pid")" 2>/dev/null || true; rm -f "$RUN/$p.pid"; fi
   done
-  sleep 1
+  for pid in $pids; do
+    for _ in $(seq 1 60); do kill -0 "$pid" 2>/dev/null || break; sleep 0.5; done
+  done
 }
 
 wait_port() {
@@ -33,7 +36,7 @@ if [ ! -d "$RUN/mysql/mysql" ]; then
   mariadb-install-db --no-defaults --datadir="$RUN/mysql" --user=root --auth-root-authentication-method=normal >"$RUN/mariadb-install.log" 2>&1
 fi
 mariadbd --no-defaults --datadir="$RUN/mysql" --socket="$RUN/mysql.sock" --port=$MYSQL_PORT --bind-address=127.0.0.1 \
-  --user=root --pid-file="$RUN/mariadb.pid" --log-error="$RUN/mariadb.log" --character-set-server=utf8mb4 &
+  --user=root --pid-file="$RUN/mariadb.pid" --log-error="$RUN/mariadb.log" --character-set-server=utf8mb4 >>"$RUN/mariadb.log" 2>&1 &
 wait_port $MYSQL_PORT
 SQL="mariadb --no-defaults -uroot --socket=$RUN/mysql.sock"
 $SQL -e "DROP DATABASE IF EXISTS galdalia; CREATE DATABASE galdalia CHARACTER SET utf8mb4;"
