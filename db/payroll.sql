@@ -439,14 +439,16 @@ BEGIN
   LIMIT vSkip, vRows;
 END //
 
--- Payroll.PaymentDeduction
-CREATE PROCEDURE spGetEmpPayments(IN pEmpId INT, IN pPeriodId INT)
+-- Payroll.PaymentDeduction, and first-commit CreateJsonDataHelper.GetEmpPayments (which also sends pMonthNo, pWeekNo, pFlag, TaxYear)
+CREATE PROCEDURE spGetEmpPayments(IN pEmpId INT, IN pPeriodId INT, IN pMonthNo INT, IN pWeekNo INT, IN pFlag INT, IN TaxYear NVARCHAR(20))
 BEGIN
   SELECT d.Id, d.Emp_Id, d.Period_Id, d.Element_Id, d.Amount, d.Hours, d.Rate, d.InUse, e.Element,
-         e.Element_Type, e.Expense_Type, e.NI_Type, pd.PayRate AS Pay_Rate, pd.PayPatternId, pd.PayFreq, e.GroupId AS groupid
+         e.Element_Type, e.Expense_Type, e.NI_Type, pd.PayRate AS Pay_Rate, pd.PayPatternId, pd.PayFreq, e.GroupId AS groupid,
+         IF(IFNULL(em.Pay_Pattern, 'Hourly') = 'Hourly', 0, 1) AS FixHour, e.IsHoliday AS Isholidayon
   FROM tblEmpPayDeduction d
   JOIN tblPayElement e ON e.Id = d.Element_Id AND e.Element_Type = 'P'
   LEFT JOIN tblEmpPayrollDetail pd ON pd.EmpId = d.Emp_Id
+  LEFT JOIN tblEmployee em ON em.Id = d.Emp_Id
   WHERE d.Emp_Id = pEmpId AND d.Period_Id = pPeriodId AND d.InUse = 1
   ORDER BY d.Id;
 END //

@@ -167,4 +167,58 @@ CREATE PROCEDURE spGetSearchFirstEmployeePayrollHours(IN vStatus NVARCHAR(50), I
 BEGIN
   CALL spGetEmpPayrollHoursPage(vStatus, vBranchId, vLimit, FromDate, ToDate, PeriodId, vPageNo, vSearchString);
 END //
+
+-- hourly rate of an employee's payments (first-commit CreateJsonDataHelper.GetEmpPayRate): the job role's or payroll pay rate,
+-- for fixed pay patterns spread over the contract hours of the pay frequency pFlag (1 weekly, 2 two-weekly, 3 four-weekly, 4 monthly)
+CREATE PROCEDURE spGetEmpPayRate(IN pEmpId INT, IN pPeriodId INT, IN pFlag INT, IN TaxYear NVARCHAR(20))
+BEGIN
+  DECLARE vFixed INT;
+  DECLARE vRate DECIMAL(18,4);
+  DECLARE vHours DECIMAL(18,4);
+  SELECT IF(e.Pay_Pattern = 'Hourly', 0, 1), IFNULL(ej.PayRate, pd.PayRate),
+         pd.ContractHours * CASE pFlag WHEN 2 THEN 2 WHEN 3 THEN 4 WHEN 4 THEN 4.3 ELSE 1 END
+    INTO vFixed, vRate, vHours
+  FROM tblEmployee e
+  JOIN tblEmpPayrollDetail pd ON pd.EmpId = e.Id
+  LEFT JOIN tblEmpJobRole ej ON ej.Id = (SELECT x.Id FROM tblEmpJobRole x WHERE x.Emp_Id = e.Id ORDER BY x.IsDefault DESC, x.Id LIMIT 1)
+  WHERE e.Id = pEmpId;
+  SELECT IFNULL(ROUND(IF(vFixed = 1 AND vHours <> 0, vRate / vHours, vRate), 4), 0) AS PayRate;
+END //
+
+-- contract hours, pay rate and whether the pay is fixed (FixHour 1) of an employee (first-commit CreateJsonDataHelper.GetEmployeeRate)
+CREATE PROCEDURE spGetRateForPayment(IN PeriodId INT, IN pPayPatternId INT, IN pEmp_Id INT, IN TaxYear NVARCHAR(20))
+BEGIN
+  SELECT e.Id, pd.ContractHours AS Hours, IFNULL(ej.PayRate, pd.PayRate) AS Pay_Rate, IF(e.Pay_Pattern = 'Hourly', 0, 1) AS FixHour
+  FROM tblEmployee e
+  JOIN tblEmpPayrollDetail pd ON pd.EmpId = e.Id
+  LEFT JOIN tblEmpJobRole ej ON ej.Id = (SELECT x.Id FROM tblEmpJobRole x WHERE x.Emp_Id = e.Id ORDER BY x.IsDefault DESC, x.Id LIMIT 1)
+  WHERE e.Id = pEmp_Id;
+END //
+
+-- one employee with branch, department and role (first-commit CreateJsonDataHelper.GetEmpDetails)
+CREATE PROCEDURE spGetEmpDetails(IN EmpId INT)
+BEGIN
+  SELECT e.Id, e.Emp_Code, e.FirstName, e.LastName, e.Branch_Id, b.Branch_Code, b.Branch_Name,
+         e.Dept_Id, d.Department, e.Designation_Id, j.JobRoleName AS RoleName, IFNULL(e.DOJ, '1900-01-01') AS DOJ, e.ImageName,
+         e.Status AS EmpStatus, COALESCE(pd.DOL, e.DOL, '1900-01-01') AS DOL, COALESCE(pd.DOL, e.DOL, '1900-01-01') AS EOLDate, e.Email
+  FROM tblEmployee e
+  LEFT JOIN tblBranch b ON b.Id = e.Branch_Id
+  LEFT JOIN tblDepartment d ON d.Id = e.Dept_Id
+  LEFT JOIN tblJobRole j ON j.Id = e.Designation_Id
+  LEFT JOIN tblEmpPayrollDetail pd ON pd.EmpId = e.Id
+  WHERE e.Id = EmpId;
+END //
+
+-- payment elements in use (first-commit CreateJsonDataHelper.GetPaymentsElements)
+CREATE PROCEDURE spGetPaymentsElements()
+BEGIN
+  SELECT Id, Element, Element_Type, Expense_Type, NI_Type, IsAddPay, IsHoliday, IsAttach
+  FROM tblPayElement WHERE Element_Type = 'P' AND Status = 1 ORDER BY Id;
+END //
+
+-- removes a payment or deduction row of an employee (first-commit CreateJsonDataHelper.DeletePayDeduction)
+CREATE PROCEDURE spDeletePayDeduction(IN EmpId INT, IN RecId INT, IN UserId INT)
+BEGIN
+  DELETE FROM tblEmpPayDeduction WHERE tblEmpPayDeduction.Id = RecId AND tblEmpPayDeduction.Emp_Id = EmpId;
+END //
 DELIMITER ;
