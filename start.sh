@@ -48,14 +48,14 @@ nohup dotnet "$ROOT/stubs/SqlServer/bin/Release/net10.0/SqlServerStandIn.dll" --
 echo $! > "$RUN/tds.pid"
 wait_port $TDS_PORT
 
-# the ASP.NET host: fastcgi-mono-server4 (working folder run/, where the document store writes) behind nginx
+# the ASP.NET host: fastcgi-mono-server4 (working folder run/, where the document store writes; UK culture) behind nginx
 WEB="$ROOT/web"
 if [ "$OFF" != 0 ]; then
   WEB="$RUN/web"; rm -rf "$WEB"; cp -r "$ROOT/web" "$WEB"
   sed -i "s/127.0.0.1,14330/127.0.0.1,$TDS_PORT/" "$WEB/Web.config"
 fi
 cd "$RUN"
-nohup fastcgi-mono-server4 /applications=/:"$WEB" /socket=tcp:127.0.0.1:$FCGI_PORT >"$RUN/fastcgi.log" 2>&1 &
+LANG=en_GB.UTF-8 nohup fastcgi-mono-server4 /applications=/:"$WEB" /socket=tcp:127.0.0.1:$FCGI_PORT >"$RUN/fastcgi.log" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
 wait_port $FCGI_PORT
 sed "s/127.0.0.1:8080/127.0.0.1:$HTTP_PORT/; s/127.0.0.1:9000/127.0.0.1:$FCGI_PORT/" "$ROOT/conf/nginx.conf" > "$RUN/nginx.conf"

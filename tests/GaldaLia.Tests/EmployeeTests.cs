@@ -273,6 +273,7 @@ public class EmployeeTests
         Assert.Contains("\"NINO\":\"QQ123456C\"", answer);
         Assert.Contains("\"TaxCode\":\"1257L\"", answer);
         Assert.Contains("\"AccNO\":\"31926819\"", answer);
+        Assert.Contains("\"DOB\":\"01-05-1990\"", answer); // born 1 May 1990
     }
 
     [Fact]
