@@ -402,30 +402,6 @@ BEGIN
   ) p ORDER BY p.EmpId;
 END //
 
--- Employees working in a branch during a period, one page (PageNo from 1, Offset rows skipped within it).
-CREATE PROCEDURE spDeptGetEmpPeriodWise(IN BranchId INT, IN vLimit INT, IN Mode NVARCHAR(20), IN UserId INT, IN StartDate DATETIME,
-  IN EndDate DATETIME, IN Sort INT, IN PageNo INT, IN vOffset INT, IN Search NVARCHAR(200))
-BEGIN
-  DECLARE vSkip INT;
-  SET vSkip = (GREATEST(IFNULL(PageNo, 1), 1) - 1) * vLimit + IFNULL(vOffset, 0);
-  SELECT e.Id AS EmpId, e.Emp_Code AS EmpCode, e.FirstName, e.LastName, IFNULL(e.Branch_Id, 0) AS BranchId, b.Branch_Name AS BranchName,
-         IFNULL(e.DOB, TIMESTAMP('1900-01-01')) AS DOB, IFNULL(e.DOJ, TIMESTAMP('1900-01-01')) AS DOJ, IFNULL(e.ImageName, '') AS Photo,
-         IFNULL(TIMESTAMPDIFF(YEAR, e.DOB, StartDate), 0) AS Age, e.NI_CategoryLetter AS CategoryLetter, e.ContractHours,
-         IFNULL(j.JobRoleName, '') AS JobRoleName, IFNULL(r.PayRate, 0) AS PayRate, e.Pay_Pattern_Id AS PayFreq,
-         IFNULL(r.JobRole_Id, 0) AS JobroleId
-  FROM tblEmployee e
-  LEFT JOIN tblBranch b ON b.Id = e.Branch_Id
-  LEFT JOIN tblEmpJobRole r ON r.Id = (SELECT r2.Id FROM tblEmpJobRole r2 WHERE r2.Emp_Id = e.Id ORDER BY r2.IsDefault DESC, r2.Id LIMIT 1)
-  LEFT JOIN tblJobRole j ON j.Id = r.JobRole_Id
-  WHERE (IFNULL(BranchId, 0) = 0 OR e.Branch_Id = BranchId)
-    AND (e.DOJ IS NULL OR e.DOJ <= EndDate)
-    AND (e.Status <> 0 OR e.DOL >= StartDate)
-    AND (IFNULL(Search, '') = '' OR CONCAT(IFNULL(e.FirstName, ''), ' ', IFNULL(e.LastName, '')) LIKE CONCAT('%', Search, '%')
-         OR e.Emp_Code LIKE CONCAT('%', Search, '%'))
-  ORDER BY CASE WHEN Sort = 1 THEN e.Emp_Code ELSE CONCAT(IFNULL(e.FirstName, ''), ' ', IFNULL(e.LastName, '')) END, e.Id
-  LIMIT vSkip, vLimit;
-END //
-
 -- ---------------------------------------------------------------- Attendance.Att
 CREATE PROCEDURE spAttGetEmpDailyHours(IN AttDate DATETIME, IN BranchId INT, IN LastEmpId INT, IN vLimit INT, IN Mode NVARCHAR(20),
   IN Search NVARCHAR(200), IN OrderCol NVARCHAR(50), IN Status INT, IN UserId INT)

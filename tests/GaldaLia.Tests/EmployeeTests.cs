@@ -574,7 +574,7 @@ public class EmployeeTests
         long branch = await ShiftDayAsync(user);
         await InsertAsync($"INSERT INTO tblUserBranch(Emp_Id, Branch_Id) VALUES (@e, {branch})", user);
 
-        string answer = await CallAsync(client, new { Func = "MySchedule", IsFirst = 1, FromDate = "2026-12-08", OffSet = 0, ModuleId = 0 });
+        string answer = await CallAsync(client, new { Func = "MySchedule", IsFirst = 1, FromDate = "2026-12-08", OffSet = user.EmpId, ModuleId = 0 });
 
         Assert.Contains("\"Scheduled\":{\"Hours\":\"07:30\",\"Cost\":\"90.00\"", answer);
         Assert.Contains($"\"EmpId\":\"{user.EmpId}\"", answer);

@@ -85,41 +85,10 @@ namespace Organization
             try
             {
                 ClearErrors();
-                DataTable dt = LoadTable("spDeptGetEmpPeriodWise", new SqlParameter[] {
-                    Param("@BranchId", SqlDbType.Int, pBranchId), Param("@vLimit", SqlDbType.Int, pLimit),
-                    Param("@Mode", SqlDbType.NVarChar, pMode), Param("@UserId", SqlDbType.Int, pUserId),
-                    Param("@StartDate", SqlDbType.DateTime, pStartDate), Param("@EndDate", SqlDbType.DateTime, pEndDate),
-                    Param("@Sort", SqlDbType.Int, pSort), Param("@PageNo", SqlDbType.Int, pPageNo),
-                    Param("@vOffset", SqlDbType.Int, pOffset), Param("@Search", SqlDbType.NVarChar, pSearch) });
-                List<EmployeeI> listEmployee = new List<EmployeeI>();
-                foreach (DataRow dr in dt.Rows)
-                {
-                    EmployeeI ocEmployee = new EmployeeI(vAccountId);
-                    ocEmployee.SetWorkOn();
-                    ocEmployee.SetPersonalOn();
-                    ocEmployee.SetJobRoleOn();
-                    ocEmployee.SetLeaverOn();
-                    ocEmployee.SetEmpImageOn();
-                    ocEmployee.EmpId = Convert.ToInt32(dr["EmpId"]);
-                    ocEmployee.EmpWork.EmpCode.vValue = dr["EmpCode"].ToString();
-                    ocEmployee.Personal.FirstName.vValue = dr["FirstName"].ToString();
-                    ocEmployee.Personal.LastName.vValue = dr["LastName"].ToString();
-                    ocEmployee.BranchId = Convert.ToInt32(dr["BranchId"]);
-                    ocEmployee.BranchName = dr["BranchName"].ToString();
-                    ocEmployee.Personal.DOB.vValue = Convert.ToDateTime(dr["DOB"]);
-                    ocEmployee.EmpWork.DOJ.vValue = Convert.ToDateTime(dr["DOJ"]);
-                    ocEmployee.EmployeeImage.EmpImage.vValue = dr["Photo"].ToString();
-                    ocEmployee.Personal.Age.vValue = Convert.ToInt32(dr["Age"]);
-                    ocEmployee.CategoryLetter = dr["CategoryLetter"].ToString();
-                    ocEmployee.ContractMinutes = Convert.ToDouble(dr["ContractHours"]) * 60;
-                    ocEmployee.ContractHours = Convert.ToDouble(dr["ContractHours"]);
-                    ocEmployee.EndTime = dr["JobRoleName"].ToString();
-                    ocEmployee.EmpWork.ocMultiJobRole.SingleJobRole.Pay.PayRate.vValue = Convert.ToDouble(dr["PayRate"]);
-                    ocEmployee.EmpWork.ocMultiJobRole.SingleJobRole.Pay.PayPatternId.vValue = Convert.ToInt32(dr["PayFreq"]);
-                    // the job role id travels in MiddleName, as the payroll code reads it back from there
-                    ocEmployee.Personal.MiddleName.vValue = dr["JobroleId"].ToString();
-                    listEmployee.Add(ocEmployee);
-                }
+                GaldaLia.Man_Att_Json ocManAtt = new GaldaLia.Man_Att_Json(vAccountId);
+                List<EmployeeI> listEmployee = ocManAtt.GetEmpPeriodWiseDetails(pBranchId, pLimit, pMode, pUserId, pStartDate, pEndDate, pSort, pPageNo, pOffset, pSearch);
+                if (listEmployee == null)
+                    throw new Exception(ocManAtt.ErrorLog);
                 return listEmployee;
             }
             catch (Exception ex)
