@@ -284,28 +284,16 @@ BEGIN
   SELECT IFNULL((SELECT PayHourAmtFlag FROM tblPayrollSetting ORDER BY Id LIMIT 1), 0);
 END //
 
-CREATE PROCEDURE spGetPayrollEmpDetails(IN EmpId INT)
-BEGIN
-  SELECT e.Id, e.Emp_Code, e.FirstName, e.LastName, e.Branch_Id, b.Branch_Code, b.Branch_Name,
-         e.Dept_Id, d.Department, e.Designation_Id, j.JobRoleName AS RoleName, e.DOJ, e.ImageName,
-         e.Status AS EmpStatus, IFNULL(pd.DOL, '1900-01-01') AS DOL, IFNULL(pd.DOL, '1900-01-01') AS EOLDate, e.Email
-  FROM tblEmployee e
-  LEFT JOIN tblBranch b ON b.Id = e.Branch_Id
-  LEFT JOIN tblDepartment d ON d.Id = e.Dept_Id
-  LEFT JOIN tblJobRole j ON j.Id = e.Designation_Id
-  LEFT JOIN tblEmpPayrollDetail pd ON pd.EmpId = e.Id
-  WHERE e.Id = EmpId;
-END //
-
 CREATE PROCEDURE spGetPaymentsElementsByEmpId(IN pEmpId INT, IN pPeriodId INT)
 BEGIN
   SELECT Id, Element, Element_Type, Expense_Type, NI_Type, GroupId
   FROM tblPayElement WHERE Element_Type = 'P' AND Status = 1 ORDER BY Id;
 END //
 
+-- dates as text: the first-commit GetWeekMonthNo hands them on as read into the payment answer
 CREATE PROCEDURE spWeekMonthNo(IN pId INT)
 BEGIN
-  SELECT p.Id, p.FromDate, p.ToDate,
+  SELECT p.Id, DATE_FORMAT(p.FromDate, '%d/%m/%Y') AS FromDate, DATE_FORMAT(p.ToDate, '%d/%m/%Y') AS ToDate,
          CASE WHEN p.PayFreqId = 4 THEN 0 ELSE p.WMNo END AS WeekNo,
          CASE WHEN p.PayFreqId = 4 THEN p.WMNo ELSE 0 END AS MonthNo,
          p.TaxYear AS taxyear
@@ -361,11 +349,6 @@ BEGIN
   INSERT INTO tblEmpSalaryElement (Emp_Id, Period_Id, PeriodNo, SalaryHrs, SalaryRate, SalaryAmt, CreatedBy)
   VALUES (EmpId, PeriodId, IFNULL(PeriodNo, 0), vHrs, vRate, vAmt, CreatedBy);
   SELECT vHrs AS SalaryHrs, vRate AS SalaryRate, vAmt AS SalaryAmt;
-END //
-
-CREATE PROCEDURE spGetPayrollBranchInfo(IN BranchId INT)
-BEGIN
-  SELECT Id, Branch_Name, Branch_Code FROM tblBranch WHERE tblBranch.Id = BranchId;
 END //
 
 CREATE PROCEDURE spGetOldEmpCodeFromEmpCodeChangeLog(IN vEmpId INT)

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using System.Globalization;
 using Core;
 
 namespace Payroll
@@ -59,11 +58,6 @@ namespace Payroll
             {
                 objSql.CloseDatabaseConncetion(objConn);
             }
-        }
-
-        static string FormatDate(object vValue, string vFormat)
-        {
-            return vValue == DBNull.Value ? string.Empty : Convert.ToDateTime(vValue).ToString(vFormat, CultureInfo.InvariantCulture);
         }
 
         public DataTable GetPaymentFrequency()
@@ -183,7 +177,11 @@ namespace Payroll
             try
             {
                 ClearErrors();
-                return Convert.ToInt32(objSql.ExecuteScalar(objSql.connString(), CommandType.StoredProcedure, "spGetPayHourAmtFlag", null));
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                int vFlag = objDataHelper.GetPayHourAmtFlag();
+                if (objDataHelper.ErrorFlag)
+                    throw new Exception(objDataHelper.ErrorLog);
+                return vFlag;
             }
             catch (Exception ex)
             {
@@ -198,16 +196,10 @@ namespace Payroll
             try
             {
                 ClearErrors();
-                DataTable tblRead = ReadTable("spGetPayrollEmpDetails", new[] { Param("@EmpId", SqlDbType.BigInt, pEmpId) });
-                DataTable dt = new DataTable();
-                foreach (string vCol in new[] { "EmpId", "EmpCode", "EmpName", "BranchId", "BranchCode", "BranchName", "DeptId", "DeptName",
-                    "DesId", "DesName", "DOJ", "EmpImg", "EmpStatus", "DOL", "EOLDate", "Email" })
-                    dt.Columns.Add(vCol);
-                foreach (DataRow dr in tblRead.Rows)
-                    dt.Rows.Add(dr["Id"], dr["Emp_Code"], dr["FirstName"] + " " + dr["LastName"], dr["Branch_Id"], dr["Branch_Code"],
-                        dr["Branch_Name"], dr["Dept_Id"], dr["Department"], dr["Designation_Id"], dr["RoleName"],
-                        FormatDate(dr["DOJ"], "dd-MM-yyyy"), dr["ImageName"], dr["EmpStatus"], FormatDate(dr["DOL"], "dd-MM-yyyy"),
-                        FormatDate(dr["EOLDate"], "dd-MM-yyyy"), dr["Email"]);
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetEmpDetails(pEmpId);
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
@@ -223,13 +215,10 @@ namespace Payroll
             try
             {
                 ClearErrors();
-                DataTable tblRead = ReadTable("spGetPaymentsElementsByEmpId", new[] {
-                    Param("@pEmpId", SqlDbType.BigInt, pEmpId), Param("@pPeriodId", SqlDbType.BigInt, pPeriodId) });
-                DataTable dt = new DataTable();
-                foreach (string vCol in new[] { "Id", "Element", "ElementType", "ExpenseType", "NIType", "GroupId" })
-                    dt.Columns.Add(vCol);
-                foreach (DataRow dr in tblRead.Rows)
-                    dt.Rows.Add(dr["Id"], dr["Element"], dr["Element_Type"], dr["Expense_Type"], dr["NI_Type"], dr["GroupId"]);
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetPaymentsElements(pEmpId, pPeriodId);
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
@@ -245,13 +234,10 @@ namespace Payroll
             try
             {
                 ClearErrors();
-                DataTable tblRead = ReadTable("spWeekMonthNo", new[] { Param("@pId", SqlDbType.BigInt, pPeriodId) });
-                DataTable dt = new DataTable();
-                foreach (string vCol in new[] { "PeriodId", "FromDate", "ToDate", "WeekNo", "MonthNo", "TaxYear" })
-                    dt.Columns.Add(vCol);
-                foreach (DataRow dr in tblRead.Rows)
-                    dt.Rows.Add(dr["Id"], FormatDate(dr["FromDate"], "dd/MM/yyyy"), FormatDate(dr["ToDate"], "dd/MM/yyyy"),
-                        dr["WeekNo"], dr["MonthNo"], dr["taxyear"]);
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetWeekMonthNo(pPeriodId);
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
@@ -267,13 +253,10 @@ namespace Payroll
             try
             {
                 ClearErrors();
-                DataTable tblRead = ReadTable("spGetWeeklyPayDate", new[] { Param("@pId", SqlDbType.BigInt, pPeriodId) });
-                DataTable dt = new DataTable();
-                foreach (string vCol in new[] { "PayDate", "DurFlag", "FromDate", "ToDate", "PeriodId" })
-                    dt.Columns.Add(vCol);
-                foreach (DataRow dr in tblRead.Rows)
-                    dt.Rows.Add(FormatDate(dr["PayDate"], "dd/MM/yyyy"), dr["DurFlag"], FormatDate(dr["FromDate"], "dd/MM/yyyy"),
-                        FormatDate(dr["ToDate"], "dd/MM/yyyy"), dr["PeriodId"]);
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetWeeklyPayDate(pPeriodId);
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
@@ -304,12 +287,10 @@ namespace Payroll
             try
             {
                 ClearErrors();
-                DataTable tblRead = ReadTable("spGetPayrollBranchInfo", new[] { Param("@BranchId", SqlDbType.BigInt, vBranchId) });
-                DataTable dt = new DataTable();
-                foreach (string vCol in new[] { "BranchId", "BranchName", "BranchCode" })
-                    dt.Columns.Add(vCol);
-                foreach (DataRow dr in tblRead.Rows)
-                    dt.Rows.Add(dr["Id"], dr["Branch_Name"], dr["Branch_Code"]);
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetInfoByBranchId(vBranchId);
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
@@ -325,22 +306,10 @@ namespace Payroll
             try
             {
                 ClearErrors();
-                SqlParameter[] vSqlParams = {
-                    Param("@EmpId", SqlDbType.BigInt, pEmpId),
-                    Param("@PayFreq", SqlDbType.BigInt, PayFreq),
-                    Param("@PayPattern", SqlDbType.BigInt, PPayPattern),
-                    Param("@PayRate", SqlDbType.Decimal, pPayRate),
-                    Param("@CTHrs", SqlDbType.Decimal, CtHrs),
-                    Param("@HrlyRate", SqlDbType.Decimal, HrRate),
-                    Param("@PeriodId", SqlDbType.BigInt, pperiodid),
-                    Param("@PeriodNo", SqlDbType.BigInt, pperiodno),
-                    Param("@CreatedBy", SqlDbType.BigInt, pUserId) };
-                DataTable tblRead = ReadTable("spAddUpdateSalaryElement", vSqlParams);
-                DataTable dt = new DataTable();
-                foreach (string vCol in new[] { "Sal_Hrs", "Sal_Rate", "Sal_Amt" })
-                    dt.Columns.Add(vCol);
-                foreach (DataRow dr in tblRead.Rows)
-                    dt.Rows.Add(dr["SalaryHrs"], dr["SalaryRate"], dr["SalaryAmt"]);
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetEmpSalaryElement(pEmpId, PayFreq, PPayPattern, pPayRate, CtHrs, HrRate, pperiodid, pperiodno, pUserId);
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
@@ -356,16 +325,10 @@ namespace Payroll
             try
             {
                 ClearErrors();
-                DataTable tblRead = ReadTable("spGetEmpDeduction", new[] {
-                    Param("@pEmpId", SqlDbType.BigInt, pEmpId), Param("@pPeriodId", SqlDbType.Int, pPeriodId) });
-                DataTable dt = new DataTable();
-                foreach (string vCol in new[] { "Id", "EmpId", "PeriodId", "ElementId", "Amount", "Hours", "Rate", "InUse", "Element",
-                    "ElementType", "ExpenseType", "NIType", "PayRate", "PayPatternId", "GroupId" })
-                    dt.Columns.Add(vCol);
-                foreach (DataRow dr in tblRead.Rows)
-                    dt.Rows.Add(dr["Id"], dr["Emp_Id"], dr["Period_Id"], dr["Element_Id"], dr["Amount"], dr["Hours"], dr["Rate"],
-                        dr["InUse"], dr["Element"], dr["Element_Type"], dr["Expense_Type"], dr["NI_Type"], dr["Pay_Rate"],
-                        dr["PayPatternId"], dr["GroupId"]);
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetEmpDeductions(pEmpId, pPeriodId);
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
@@ -381,13 +344,10 @@ namespace Payroll
             try
             {
                 ClearErrors();
-                DataTable tblRead = ReadTable("spGetDeductionElements", null);
-                DataTable dt = new DataTable();
-                foreach (string vCol in new[] { "Id", "Element", "ElementType", "ExpenseType", "NIType", "IsAddPay", "IsHoliday", "IsAttach" })
-                    dt.Columns.Add(vCol);
-                foreach (DataRow dr in tblRead.Rows)
-                    dt.Rows.Add(dr["Id"], dr["Element"], dr["Element_Type"], dr["Expense_Type"], dr["NI_Type"], dr["IsAddPay"],
-                        dr["IsHoliday"], dr["IsAttach"]);
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetDeductionElements();
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
@@ -418,10 +378,10 @@ namespace Payroll
             try
             {
                 ClearErrors();
-                DataTable tblRead = ReadTable("spGetOldEmpCodeFromEmpCodeChangeLog", new[] { Param("@vEmpId", SqlDbType.BigInt, pEmpId) });
-                string vCode = string.Empty;
-                foreach (DataRow dr in tblRead.Rows)
-                    vCode = Convert.ToString(dr["Old_Emp_Code"]);
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                string vCode = objDataHelper.GetOldEmpCodeFromEmpDeActiveChangeLog(pEmpId);
+                if (vCode == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return vCode;
             }
             catch (Exception ex)
