@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using System.Data.SqlClient;
-using Core;
 
 namespace Payroll
 {
@@ -10,12 +8,10 @@ namespace Payroll
         int vAccountId;
         bool vErrorFlag;
         string vErrorLog = string.Empty;
-        ClsSQLHelper objSql;
 
         public PayDedDBHelper(int AccountId)
         {
             vAccountId = AccountId;
-            objSql = new ClsSQLHelper(AccountId);
         }
 
         public bool ErrorFlag
@@ -36,39 +32,15 @@ namespace Payroll
             vErrorLog = string.Empty;
         }
 
-        DataTable ReadTable(string vSqlStr, string vPeriodParam, int pEmpId, int pPeriodId)
-        {
-            SqlConnection objConn = null;
-            try
-            {
-                SqlParameter[] vSqlParams = new SqlParameter[2];
-                vSqlParams[0] = new SqlParameter("@pEmpId", SqlDbType.BigInt);
-                vSqlParams[0].Value = pEmpId;
-                vSqlParams[1] = new SqlParameter(vPeriodParam, SqlDbType.BigInt);
-                vSqlParams[1].Value = pPeriodId;
-                objConn = objSql.OpenDatabaseConnection();
-                DataTable dt = new DataTable();
-                using (SqlDataReader objRead = objSql.ExecuteReader(objConn, CommandType.StoredProcedure, vSqlStr, vSqlParams))
-                    dt.Load(objRead);
-                return dt;
-            }
-            finally
-            {
-                objSql.CloseDatabaseConncetion(objConn);
-            }
-        }
-
         public DataTable GetEmpPayDeducsCommonData(int pEmpId, int pPeriodId)
         {
             try
             {
                 ClearErrors();
-                DataTable tblRead = ReadTable("spGetEmpPayDedCommonData", "@pPeriodId", pEmpId, pPeriodId);
-                DataTable dt = new DataTable();
-                foreach (string vCol in new[] { "PayHrAmtFlag", "LeaveDayHrFlag", "PaymentRate" })
-                    dt.Columns.Add(vCol);
-                foreach (DataRow dr in tblRead.Rows)
-                    dt.Rows.Add(dr["hrAmtFlag"], dr["DayHrFlag"], dr["HrlyRate"]);
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetEmpPayDeducsCommonData(pEmpId, pPeriodId);
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
@@ -84,12 +56,10 @@ namespace Payroll
             try
             {
                 ClearErrors();
-                DataTable tblRead = ReadTable("spGetEmpAttachmentMaster", "@PeriodId", pEmpId, pPeriodId);
-                DataTable dt = new DataTable();
-                foreach (string vCol in new[] { "id", "Attid", "Element", "Deduction" })
-                    dt.Columns.Add(vCol);
-                foreach (DataRow dr in tblRead.Rows)
-                    dt.Rows.Add(dr["id"], dr["AttId"], dr["Element"], dr["Deducted_Amt"]);
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetEmpAttachmentMaster(pEmpId, pPeriodId);
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
@@ -105,12 +75,10 @@ namespace Payroll
             try
             {
                 ClearErrors();
-                DataTable tblRead = ReadTable("spGetEmpAttachments", "@pPeriodId", pEmpId, pPeriodId);
-                DataTable dt = new DataTable();
-                foreach (string vCol in new[] { "id", "AttachmentId", "From_Range", "To_Range", "Rate" })
-                    dt.Columns.Add(vCol);
-                foreach (DataRow dr in tblRead.Rows)
-                    dt.Rows.Add(dr["id"], dr["AttachmentId"], dr["From_Range"], dr["To_Range"], dr["Rate"]);
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetAttachmentDeductions(pEmpId, pPeriodId);
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
