@@ -76,7 +76,11 @@ namespace Leaves
             try
             {
                 ClearErrors();
-                return Convert.ToString(objData.Scalar("spGetDayOfWeek", null));
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                string vDay = objDataHelper.GetDayOfWeek();
+                if (objDataHelper.ErrorFlag)
+                    throw new Exception(objDataHelper.ErrorLog);
+                return vDay;
             }
             catch (Exception ex)
             {
@@ -158,14 +162,21 @@ namespace Leaves
 
         public DataTable GetRegionELPByBranch(int vEmpBranchId)
         {
-            Leave objLeave = new Leave(vAccountId);
-            DataTable dt = objLeave.GetRegionELPByBranch(vEmpBranchId);
-            if (dt == null)
+            try
+            {
+                ClearErrors();
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetRegionELPByBranch(vEmpBranchId);
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
+                return dt;
+            }
+            catch (Exception ex)
             {
                 vErrorFlag = true;
-                vErrorLog = objLeave.ErrorLog;
+                vErrorLog = "GetRegionELPByBranch:- " + ex.Message;
+                return null;
             }
-            return dt;
         }
 
         public string GetTop1EmpHHJson(int vUserId)

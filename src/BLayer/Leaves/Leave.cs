@@ -291,23 +291,10 @@ namespace Leaves
             try
             {
                 ClearErrors();
-                DataTable dtSp = objData.Table("spGetLeaveAllocationDetails",
-                    LeaveData.Param("@EmpId", SqlDbType.BigInt, vTeamEmpId),
-                    LeaveData.Param("@Flag", SqlDbType.BigInt, Flag));
-                DataTable dt = new DataTable();
-                dt.Columns.Add("Leave_Id");
-                dt.Columns.Add("Name");
-                dt.Columns.Add("Allocated_Days");
-                dt.Columns.Add("Spent_Days");
-                dt.Columns.Add("AvailableDays");
-                dt.Columns.Add("Code");
-                dt.Columns.Add("ColorCode");
-                dt.Columns.Add("MyHoliday_Flag");
-                dt.Columns.Add("Show_Allocated");
-                foreach (DataRow dr in dtSp.Rows)
-                    dt.Rows.Add(dr["Leave_id"], dr["Name"], dr["Allocated_Days"], dr["Spent_Days"],
-                        Convert.ToDouble(dr["Allocated_Days"]) - Convert.ToDouble(dr["Spent_Days"]),
-                        dr["Code"], dr["ColorCode"], dr["LeaveIncude"], dr["Show_Allocated"]);
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetLeaveAllocationDetails(vTeamEmpId, Flag);
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
@@ -323,7 +310,11 @@ namespace Leaves
             try
             {
                 ClearErrors();
-                return objData.Table("spGetLeaveRules", null);
+                GaldaLia.LeaveJson objLeaveJson = new GaldaLia.LeaveJson(vAccountId);
+                DataTable dt = objLeaveJson.GetLeaveRule();
+                if (dt == null)
+                    throw new Exception(objLeaveJson.ErrorLog);
+                return dt;
             }
             catch (Exception ex)
             {
@@ -338,25 +329,10 @@ namespace Leaves
             try
             {
                 ClearErrors();
-                DataTable dtSp = objData.Table("spGetLeaveSpentDetails",
-                    LeaveData.Param("@EmpId", SqlDbType.BigInt, vEmpId),
-                    LeaveData.Param("@LeaveId", SqlDbType.BigInt, vLeaveId));
-                DataTable dt = new DataTable();
-                dt.Columns.Add("LeaveReqId");
-                dt.Columns.Add("LeaveId");
-                dt.Columns.Add("Code");
-                dt.Columns.Add("LeaveName");
-                dt.Columns.Add("FromDate", typeof(DateTime));
-                dt.Columns.Add("ToDate", typeof(DateTime));
-                dt.Columns.Add("Days");
-                dt.Columns.Add("AllocatedBy");
-                dt.Columns.Add("RequestOn");
-                dt.Columns.Add("CreatedById");
-                dt.Columns.Add("CreatedByName");
-                foreach (DataRow dr in dtSp.Rows)
-                    dt.Rows.Add(dr["LeaveReqId"], dr["LeaveId"], dr["Code"], dr["LeaveName"],
-                        Convert.ToDateTime(dr["FromDate"]).Date, Convert.ToDateTime(dr["ToDate"]).Date, dr["Days"], dr["AllocatedBy"],
-                        Convert.ToDateTime(dr["ActionDate"]).ToString("dd-MM-yyyy HH:mm:ss"), dr["CreatedBy"], dr["Created"]);
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetLeaveSpentDetails(vEmpId, vLeaveId);
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
@@ -388,13 +364,10 @@ namespace Leaves
             try
             {
                 ClearErrors();
-                DataTable dtSp = objData.Table("spGetRegionELPByBranch", LeaveData.Param("@BranchId", SqlDbType.BigInt, vBranchId));
-                DataTable dt = new DataTable();
-                dt.Columns.Add("EarnLeavePersentage");
-                dt.Columns.Add("WorkingHours", typeof(double));
-                dt.Columns.Add("FromDate", typeof(DateTime));
-                foreach (DataRow dr in dtSp.Rows)
-                    dt.Rows.Add(dr["EarnLeave_Percentage"], Convert.ToDouble(dr["Working_Hour"]), Convert.ToDateTime(dr["FromDate"]).Date);
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetRegionELPByBranch(vBranchId);
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
