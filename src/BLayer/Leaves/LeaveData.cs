@@ -6,7 +6,7 @@ using Core;
 
 namespace Leaves
 {
-    // Stored procedure calls and JSON shaping shared by the leave and shift classes.
+    // Stored procedure calls and JSON shaping shared by the leave classes.
     internal class LeaveData
     {
         ClsSQLHelper objSql;
