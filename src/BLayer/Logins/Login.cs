@@ -41,7 +41,6 @@ namespace Logins
         // the callers (wcfLogin.CheckUserPass) send the plain password: hash it as CheckLogin does
         public DataTable GetEmpRole(string UserId, string Password)
         {
-            SqlConnection oConn = null;
             try
             {
                 ClearErrors();
@@ -49,14 +48,10 @@ namespace Logins
                 string vHash = objCommon.CreateHash(Password);
                 if (vHash == null)
                     throw new Exception(objCommon.ErrorLog);
-                SqlParameter[] spars = new SqlParameter[2];
-                spars[0] = new SqlParameter("@EmpCode", SqlDbType.NVarChar, 50);
-                spars[0].Value = UserId;
-                spars[1] = new SqlParameter("@Password", SqlDbType.NVarChar, 200);
-                spars[1].Value = vHash;
-                oConn = objSql.OpenDatabaseConnection();
-                DataTable dt = new DataTable();
-                dt.Load(objSql.ExecuteReader(oConn, CommandType.StoredProcedure, "GetEmpRoleAndDetails", spars));
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetEmpRole(UserId, vHash);
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
@@ -64,10 +59,6 @@ namespace Logins
                 vErrorFlag = true;
                 vErrorLog = "GetEmpRole:- " + ex.Message;
                 return null;
-            }
-            finally
-            {
-                objSql.CloseDatabaseConncetion(oConn);
             }
         }
 
