@@ -98,16 +98,15 @@ namespace ShowTime
             }
         }
 
-        // same shape as CreateJsonDataHelper.GetShowTimeFunctions: FunctionId at index 3, FunctionName at 4
         public DataTable GetShowTimeFunctions(int vRoleId, int vOMId)
         {
             try
             {
                 ClearErrors();
-                DataTable dt = LoadTable("spGetShowRoleFunction", RoleModuleParams("@vRoleId", vRoleId, "@vModuleId", vOMId, SqlDbType.BigInt));
-                dt.Columns["Name"].ColumnName = "FunctionName";
-                dt.Columns["cAdd"].ColumnName = "Add";
-                dt.Columns["cDelete"].ColumnName = "Delete";
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetShowTimeFunctions(vRoleId, vOMId);
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
