@@ -60,19 +60,15 @@ namespace SystemParameter
             }
         }
 
-        // columns as CreateJsonDataHelper.GetSysParameters names them
         public DataTable GetSysParameters()
         {
             try
             {
                 ClearErrors();
-                DataTable dt = LoadTable("spGetSystemParameters");
-                dt.Columns["ID"].ColumnName = "Id";
-                dt.Columns["OverTime_Status"].ColumnName = "OverTimeStatus";
-                dt.Columns["TotalWorking_Days"].ColumnName = "TotalWorkingDays";
-                dt.Columns["HolidayDayHoursStatus"].ColumnName = "HolDayHoursStatus";
-                dt.Columns["NightFromHours"].ColumnName = "NightInTime";
-                dt.Columns["NightToHours"].ColumnName = "NightOutTime";
+                GaldaLia.CreateJsonDataHelper objDataHelper = new GaldaLia.CreateJsonDataHelper(vAccountId);
+                DataTable dt = objDataHelper.GetSysParameters();
+                if (dt == null)
+                    throw new Exception(objDataHelper.ErrorLog);
                 return dt;
             }
             catch (Exception ex)
