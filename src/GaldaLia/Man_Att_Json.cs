@@ -1509,13 +1509,13 @@ namespace GaldaLia
                     {
                         pFlag = (jsondata["Flag"].ToString()) == "" ? 0 : Convert.ToInt32(jsondata["Flag"].ToString());
                     }
-                }
 
                 bool result = objdatahelper.AddUpdateWeeklyManualHours(pEmpId, pHours, pRate, pFlag, pJRId, pBranchId, pFromDate, pToDate, pUpdatedBy);
                 if (result == false)
                 {
                     if (objdatahelper.ErrorFlag) { throw new Exception(objdatahelper.ErrorLog); }
                     else { throw new Exception("Unknown Exception in AddUpdateWeeklyManualHours"); }
+                }
                 }
 
                 return true;
@@ -1574,12 +1574,12 @@ namespace GaldaLia
                     {
                         pFlag = (jsondata["Flag"].ToString()) == "" ? 0 : Convert.ToInt32(jsondata["Flag"].ToString());
                     }
-                }
                 bool result = objdatahelper.AddUpdateWeeklyManualHours(pEmpId, pHours, pRate, pFlag, pJRId, pBranchId, pFromDate, pToDate, pUserId);
                 if (result == false)
                 {
                     if (objdatahelper.ErrorFlag) { throw new Exception(objdatahelper.ErrorLog); }
                     else { throw new Exception("Unknown Exception in AddUpdateWeeklyManualHours"); }
+                }
                 }
 
                 return true;
