@@ -4,8 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using Core;
 using Employees;
-using Jayrock.Json;
-using Jayrock.Json.Conversion;
 
 namespace Payroll
 {
@@ -186,59 +184,16 @@ namespace Payroll
             }
         }
 
-        static string JsonText(JsonObject objJson, string vName)
-        {
-            return objJson.Contains(vName) ? Convert.ToString(objJson[vName], System.Globalization.CultureInfo.InvariantCulture) : string.Empty;
-        }
-
-        // one weekly hours entry of MAData's Add / Delete list: {EmpId, Hours, Rate, FromDate, ToDate, Flag}
-        void SaveWeeklyHours(JsonObject objJson, int pUserId, int pJRId, int pBranchId)
-        {
-            DateTime vNoDate = new DateTime(1900, 1, 1);
-            string vText;
-            SqlParameter[] vSqlParams = new SqlParameter[9];
-            vText = JsonText(objJson, "EmpId");
-            vSqlParams[0] = new SqlParameter("@EmpId", SqlDbType.BigInt) { Value = vText == string.Empty ? 0 : Convert.ToInt32(vText) };
-            vText = JsonText(objJson, "Hours");
-            vSqlParams[1] = new SqlParameter("@BasicHr", SqlDbType.Decimal) { Value = vText == string.Empty ? 0 : Convert.ToDouble(vText, System.Globalization.CultureInfo.InvariantCulture) };
-            vText = JsonText(objJson, "Rate");
-            vSqlParams[2] = new SqlParameter("@BasicRate", SqlDbType.Decimal) { Value = vText == string.Empty ? 0 : Convert.ToDouble(vText, System.Globalization.CultureInfo.InvariantCulture) };
-            vText = JsonText(objJson, "Flag");
-            vSqlParams[3] = new SqlParameter("@Status", SqlDbType.Int) { Value = vText == string.Empty ? 0 : Convert.ToInt32(vText) };
-            vSqlParams[4] = new SqlParameter("@JobRoleId", SqlDbType.BigInt) { Value = pJRId };
-            vSqlParams[5] = new SqlParameter("@BranchId", SqlDbType.BigInt) { Value = pBranchId };
-            vText = JsonText(objJson, "FromDate");
-            vSqlParams[6] = new SqlParameter("@FromDate", SqlDbType.DateTime) { Value = vText == string.Empty ? vNoDate : Convert.ToDateTime(vText) };
-            vText = JsonText(objJson, "ToDate");
-            vSqlParams[7] = new SqlParameter("@ToDate", SqlDbType.DateTime) { Value = vText == string.Empty ? vNoDate : Convert.ToDateTime(vText) };
-            vSqlParams[8] = new SqlParameter("@CreatedBy", SqlDbType.BigInt) { Value = pUserId };
-            objSql.ExecuteNonQuery(objSql.connString(), CommandType.StoredProcedure, "spAddUpdateEmpManualHours", vSqlParams);
-        }
-
-        // MAData: {"MAData": {"Delete": [...], "Add": [...]}, "LeaveData": ...}
         public string ProcessForSave(string MAData, int SUserId, int SRoleId, int ModuleId, string FunctionId, int BranchId)
         {
             try
             {
                 ClearErrors();
-                JsonObject importlogin = JsonConvert.Import<JsonObject>(MAData);
-                string vMAData = JsonText(importlogin, "MAData");
-                if (vMAData == string.Empty)
-                    return "No changes has been made";
-                JsonObject importchng = JsonConvert.Import<JsonObject>(vMAData);
-                int vCount = 0;
-                foreach (string vList in new[] { "Delete", "Add" })
-                {
-                    string vText = JsonText(importchng, vList);
-                    if (vText == string.Empty)
-                        continue;
-                    foreach (JsonObject objJson in JsonConvert.Import<JsonArray>(vText))
-                    {
-                        SaveWeeklyHours(objJson, SUserId, SRoleId, BranchId);
-                        vCount++;
-                    }
-                }
-                return vCount == 0 ? "No changes has been made" : "1";
+                GaldaLia.Man_Att_Json ocManAtt = new GaldaLia.Man_Att_Json(vAccountId);
+                string vResult = ocManAtt.ProcessForSave(MAData, SUserId, SRoleId, ModuleId, FunctionId, BranchId);
+                if (vResult == string.Empty)
+                    throw new Exception(ocManAtt.ErrorLog);
+                return vResult;
             }
             catch (Exception ex)
             {
