@@ -53,7 +53,8 @@ public class ManualAttendanceTests
     public async Task SaveManualAttendance_WeeklyHours_ReadBackByGetEmpsHrsManAtt()
     {
         var (user, client, branch, jobRole) = await SetupAsync();
-        string maData = $"{{\"MAData\":{{\"Delete\":[],\"Add\":[{{\"EmpId\":{user.EmpId},\"Hours\":37.5,\"Rate\":11,\"FromDate\":\"2026-03-02\",\"ToDate\":\"2026-03-08\",\"Flag\":1}}]}}}}";
+        string maData = $"{{\"MAData\":{{\"Delete\":[],\"Add\":[{{\"EmpId\":{user.EmpId},\"Hours\":37.5,\"Rate\":11,\"FromDate\":\"2026-03-02\",\"ToDate\":\"2026-03-08\",\"Flag\":1}},"
+            + $"{{\"EmpId\":{user.EmpId},\"Hours\":20,\"Rate\":11,\"FromDate\":\"2026-03-09\",\"ToDate\":\"2026-03-15\",\"Flag\":1}}]}}}}";
 
         string saved = await App.CallAsync(client, Svc, new { Func = "SaveManualAttendance", FlagHrs = 2, BranchId = branch, JobroleId = jobRole, MAData = maData });
         string answer = await App.CallAsync(client, Svc, new { Func = "GetEmpsHrsManAtt", FlagHrs = 2, EmpId = user.EmpId, FromDate = "02-03-2026", ToDate = "08-03-2026", BranchId = branch, UserId = user.EmpId.ToString() });
@@ -61,6 +62,7 @@ public class ManualAttendanceTests
         Assert.Equal("{\"Result\":\"True\",\"ErrorMessage\":\"\"}", saved);
         Assert.Contains($"\"JobRoleId\":\"{jobRole}\",\"ContractHrs\":\"30\",\"WeeklyHrs\":\"2250\",\"WeeklyAmt\":\"412.5\",\"PayRate\":\"11\",\"PrevWeeklyHrs\":\"0\"", answer);
         Assert.Equal(jobRole, Convert.ToInt64(await Host.ScalarAsync("SELECT JobRoleId FROM tblEmpWeeklyHours WHERE EmpId=@e AND BasicHr=37.5", ("@e", user.EmpId))));
+        Assert.Equal(20m, await Host.ScalarAsync("SELECT BasicHr FROM tblEmpWeeklyHours WHERE EmpId=@e AND FromDate='2026-03-09'", ("@e", user.EmpId))); // every entry of the list is saved
     }
 
     [Fact]
