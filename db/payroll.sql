@@ -324,10 +324,10 @@ BEGIN
   WHERE e.Id = pElementId ORDER BY g.Id;
 END //
 
-CREATE PROCEDURE spGetEmpDeduction(IN pEmpId INT, IN pPeriodId INT)
+CREATE PROCEDURE spGetEmpDeduction(IN pEmpId INT, IN pPeriodId INT, IN pMonthNo INT, IN pWeekNo INT, IN pFlag INT, IN TaxYear NVARCHAR(20))
 BEGIN
   SELECT d.Id, d.Emp_Id, d.Period_Id, d.Element_Id, d.Amount, d.Hours, d.Rate, d.InUse, e.Element,
-         e.Element_Type, e.Expense_Type, e.NI_Type, pd.PayRate AS Pay_Rate, pd.PayPatternId, e.GroupId
+         e.Element_Type, e.Expense_Type, e.NI_Type, pd.PayRate AS Pay_Rate, pd.PayPatternId, e.GroupId, e.IsHoliday AS isholidayon
   FROM tblEmpPayDeduction d
   JOIN tblPayElement e ON e.Id = d.Element_Id AND e.Element_Type = 'D'
   LEFT JOIN tblEmpPayrollDetail pd ON pd.EmpId = d.Emp_Id
