@@ -7,6 +7,7 @@ using System.Globalization;
 using Core;
 using Jayrock.Json;
 using Jayrock.Json.Conversion;
+using static Core.ClsSQLHelper;
 
 namespace Attendance
 {
@@ -43,27 +44,9 @@ namespace Attendance
             vErrorLog = string.Empty;
         }
 
-        static SqlParameter Param(string vName, SqlDbType vType, object vValue)
-        {
-            SqlParameter objPara = new SqlParameter(vName, vType);
-            objPara.Value = vValue;
-            return objPara;
-        }
-
         DataTable LoadTable(string SPName, SqlParameter[] spars)
         {
-            SqlConnection objSqlCon = null;
-            try
-            {
-                objSqlCon = objSql.OpenDatabaseConnection();
-                DataTable dt = new DataTable();
-                dt.Load(objSql.ExecuteReader(objSqlCon, CommandType.StoredProcedure, SPName, spars));
-                return dt;
-            }
-            finally
-            {
-                objSql.CloseDatabaseConncetion(objSqlCon);
-            }
+            return objSql.ExecuteDataTable(CommandType.StoredProcedure, SPName, spars);
         }
 
         static string HHmm(double vMinutes)

@@ -67,6 +67,31 @@ namespace Core
             return objCmd;
         }
 
+        public static SqlParameter Param(string vName, SqlDbType vType, object vValue)
+        {
+            SqlParameter objPara = new SqlParameter(vName, vType);
+            objPara.Value = vValue ?? DBNull.Value;
+            return objPara;
+        }
+
+        // the whole answer of a command, read into a table on a connection of its own
+        public DataTable ExecuteDataTable(CommandType commandType, string vSqlQuery, SqlParameter[] vSqlParameter)
+        {
+            SqlConnection objSqlCon = null;
+            try
+            {
+                objSqlCon = OpenDatabaseConnection();
+                DataTable dt = new DataTable();
+                using (SqlDataReader objRead = ExecuteReader(objSqlCon, commandType, vSqlQuery, vSqlParameter))
+                    dt.Load(objRead);
+                return dt;
+            }
+            finally
+            {
+                CloseDatabaseConncetion(objSqlCon);
+            }
+        }
+
         public SqlDataReader ExecuteReader(SqlConnection vCon, CommandType commandType, string vStrSql)
         {
             return ExecuteReader(vCon, commandType, vStrSql, null);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using Core;
+using static Core.ClsSQLHelper;
 
 namespace DashBoards
 {
@@ -37,33 +38,18 @@ namespace DashBoards
             vErrorLog = string.Empty;
         }
 
-        static SqlParameter Param(string vName, SqlDbType vType, object vValue)
-        {
-            SqlParameter objPara = new SqlParameter(vName, vType);
-            objPara.Value = vValue;
-            return objPara;
-        }
-
         DataTable LoadTable(string SPName, SqlParameter[] spars, string vName)
         {
-            SqlConnection objSqlCon = null;
             try
             {
                 ClearErrors();
-                objSqlCon = objSql.OpenDatabaseConnection();
-                DataTable dt = new DataTable();
-                dt.Load(objSql.ExecuteReader(objSqlCon, CommandType.StoredProcedure, SPName, spars));
-                return dt;
+                return objSql.ExecuteDataTable(CommandType.StoredProcedure, SPName, spars);
             }
             catch (Exception ex)
             {
                 vErrorFlag = true;
                 vErrorLog = vName + ":- " + ex.Message;
                 return null;
-            }
-            finally
-            {
-                objSql.CloseDatabaseConncetion(objSqlCon);
             }
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using Core;
+using static Core.ClsSQLHelper;
 
 namespace Employees
 {
@@ -37,27 +38,9 @@ namespace Employees
             vErrorLog = string.Empty;
         }
 
-        static SqlParameter Param(string vName, SqlDbType vType, object vValue)
-        {
-            SqlParameter objPara = new SqlParameter(vName, vType);
-            objPara.Value = vValue;
-            return objPara;
-        }
-
         DataTable LoadTable(string SPName, SqlParameter[] spars)
         {
-            SqlConnection objSqlCon = null;
-            try
-            {
-                objSqlCon = objSql.OpenDatabaseConnection();
-                DataTable dt = new DataTable();
-                dt.Load(objSql.ExecuteReader(objSqlCon, CommandType.StoredProcedure, SPName, spars));
-                return dt;
-            }
-            finally
-            {
-                objSql.CloseDatabaseConncetion(objSqlCon);
-            }
+            return objSql.ExecuteDataTable(CommandType.StoredProcedure, SPName, spars);
         }
 
         object Scalar(string SPName, SqlParameter[] spars)

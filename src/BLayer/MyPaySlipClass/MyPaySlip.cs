@@ -40,19 +40,7 @@ namespace MyPaySlipClass
 
         DataTable ReadTable(string vSqlStr, SqlParameter[] vSqlParams)
         {
-            SqlConnection objConn = null;
-            try
-            {
-                objConn = objSql.OpenDatabaseConnection();
-                DataTable dt = new DataTable();
-                using (SqlDataReader objRead = objSql.ExecuteReader(objConn, CommandType.StoredProcedure, vSqlStr, vSqlParams))
-                    dt.Load(objRead);
-                return dt;
-            }
-            finally
-            {
-                objSql.CloseDatabaseConncetion(objConn);
-            }
+            return objSql.ExecuteDataTable(CommandType.StoredProcedure, vSqlStr, vSqlParams);
         }
 
         static string Amount(object vValue)

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using Core;
+using static Core.ClsSQLHelper;
 
 namespace Notifications
 {
@@ -34,13 +35,6 @@ namespace Notifications
         {
             vErrorFlag = false;
             vErrorLog = string.Empty;
-        }
-
-        static SqlParameter Param(string vName, SqlDbType vType, object vValue)
-        {
-            SqlParameter objPara = new SqlParameter(vName, vType);
-            objPara.Value = vValue;
-            return objPara;
         }
 
         bool NonQuery(string SPName, SqlParameter[] spars, string vName)

@@ -22,28 +22,12 @@ namespace ObvoroExpense
 
         public static SqlParameter Param(string vName, SqlDbType vType, object vValue)
         {
-            SqlParameter objPara = new SqlParameter(vName, vType);
-            objPara.Value = vValue ?? DBNull.Value;
-            return objPara;
+            return ClsSQLHelper.Param(vName, vType, vValue);
         }
 
         public DataTable Table(string vSp, params SqlParameter[] vParams)
         {
-            SqlConnection vConnection = null;
-            try
-            {
-                vConnection = objSql.OpenDatabaseConnection();
-                DataTable dt = new DataTable();
-                using (SqlDataReader reader = objSql.ExecuteReader(vConnection, CommandType.StoredProcedure, vSp, vParams))
-                {
-                    dt.Load(reader);
-                }
-                return dt;
-            }
-            finally
-            {
-                objSql.CloseDatabaseConncetion(vConnection);
-            }
+            return objSql.ExecuteDataTable(CommandType.StoredProcedure, vSp, vParams);
         }
 
         public int NonQuery(string vSp, params SqlParameter[] vParams)

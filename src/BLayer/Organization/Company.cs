@@ -48,24 +48,16 @@ namespace Organization
 
         DataTable LoadTable(string SPName, string vName)
         {
-            SqlConnection objSqlCon = null;
             try
             {
                 ClearErrors();
-                objSqlCon = objSql.OpenDatabaseConnection();
-                DataTable dt = new DataTable();
-                dt.Load(objSql.ExecuteReader(objSqlCon, CommandType.StoredProcedure, SPName));
-                return dt;
+                return objSql.ExecuteDataTable(CommandType.StoredProcedure, SPName, null);
             }
             catch (Exception ex)
             {
                 vErrorFlag = true;
                 vErrorLog = vName + ":- " + ex.Message;
                 return null;
-            }
-            finally
-            {
-                objSql.CloseDatabaseConncetion(objSqlCon);
             }
         }
     }

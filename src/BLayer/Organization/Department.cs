@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using Core;
 using Employees;
+using static Core.ClsSQLHelper;
 
 namespace Organization
 {
@@ -38,27 +39,9 @@ namespace Organization
             vErrorLog = string.Empty;
         }
 
-        static SqlParameter Param(string vName, SqlDbType vType, object vValue)
-        {
-            SqlParameter objPara = new SqlParameter(vName, vType);
-            objPara.Value = vValue;
-            return objPara;
-        }
-
         DataTable LoadTable(string SPName, SqlParameter[] spars)
         {
-            SqlConnection objSqlCon = null;
-            try
-            {
-                objSqlCon = objSql.OpenDatabaseConnection();
-                DataTable dt = new DataTable();
-                dt.Load(objSql.ExecuteReader(objSqlCon, CommandType.StoredProcedure, SPName, spars));
-                return dt;
-            }
-            finally
-            {
-                objSql.CloseDatabaseConncetion(objSqlCon);
-            }
+            return objSql.ExecuteDataTable(CommandType.StoredProcedure, SPName, spars);
         }
 
         public DataTable GetEmployees(string vFuncId, int vLimit, string vMode, int vLastEmpId, int vUserId, int vBranchId, string vSearch)

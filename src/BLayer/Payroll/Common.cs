@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using Core;
+using static Core.ClsSQLHelper;
 
 namespace Payroll
 {
@@ -36,28 +37,9 @@ namespace Payroll
             vErrorLog = string.Empty;
         }
 
-        static SqlParameter Param(string vName, SqlDbType vType, object vValue)
-        {
-            SqlParameter objPara = new SqlParameter(vName, vType);
-            objPara.Value = vValue;
-            return objPara;
-        }
-
         DataTable ReadTable(string vSqlStr, SqlParameter[] vSqlParams)
         {
-            SqlConnection objConn = null;
-            try
-            {
-                objConn = objSql.OpenDatabaseConnection();
-                DataTable dt = new DataTable();
-                using (SqlDataReader objRead = objSql.ExecuteReader(objConn, CommandType.StoredProcedure, vSqlStr, vSqlParams))
-                    dt.Load(objRead);
-                return dt;
-            }
-            finally
-            {
-                objSql.CloseDatabaseConncetion(objConn);
-            }
+            return objSql.ExecuteDataTable(CommandType.StoredProcedure, vSqlStr, vSqlParams);
         }
 
         public DataTable GetPaymentFrequency()

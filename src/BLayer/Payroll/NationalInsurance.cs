@@ -55,19 +55,7 @@ namespace Payroll
 
         DataTable ReadTable(string vSqlStr)
         {
-            SqlConnection objConn = null;
-            try
-            {
-                objConn = objSql.OpenDatabaseConnection();
-                DataTable dt = new DataTable();
-                using (SqlDataReader objRead = objSql.ExecuteReader(objConn, CommandType.StoredProcedure, vSqlStr))
-                    dt.Load(objRead);
-                return dt;
-            }
-            finally
-            {
-                objSql.CloseDatabaseConncetion(objConn);
-            }
+            return objSql.ExecuteDataTable(CommandType.StoredProcedure, vSqlStr, null);
         }
 
         public List<NationalInsurance> SetEarningLimitsList()

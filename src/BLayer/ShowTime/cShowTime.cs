@@ -40,18 +40,7 @@ namespace ShowTime
 
         DataTable LoadTable(string SPQry, SqlParameter[] spars)
         {
-            SqlConnection oConn = null;
-            try
-            {
-                oConn = objSql.OpenDatabaseConnection();
-                DataTable dt = new DataTable();
-                dt.Load(objSql.ExecuteReader(oConn, CommandType.StoredProcedure, SPQry, spars));
-                return dt;
-            }
-            finally
-            {
-                objSql.CloseDatabaseConncetion(oConn);
-            }
+            return objSql.ExecuteDataTable(CommandType.StoredProcedure, SPQry, spars);
         }
 
         SqlParameter[] RoleModuleParams(string vRoleName, int vRoleId, string vModuleName, int vModuleId, SqlDbType vType)

@@ -46,18 +46,7 @@ namespace SystemParameter
 
         DataTable LoadTable(string SPQry)
         {
-            SqlConnection oConn = null;
-            try
-            {
-                oConn = objSql.OpenDatabaseConnection();
-                DataTable dt = new DataTable();
-                dt.Load(objSql.ExecuteReader(oConn, CommandType.StoredProcedure, SPQry));
-                return dt;
-            }
-            finally
-            {
-                objSql.CloseDatabaseConncetion(oConn);
-            }
+            return objSql.ExecuteDataTable(CommandType.StoredProcedure, SPQry, null);
         }
 
         public DataTable GetSysParameters()

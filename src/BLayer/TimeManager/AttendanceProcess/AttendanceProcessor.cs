@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using Core;
+using static Core.ClsSQLHelper;
 
 namespace TimeManager.AttendanceProcess
 {
@@ -37,13 +38,6 @@ namespace TimeManager.AttendanceProcess
         {
             vErrorFlag = false;
             vErrorLog = string.Empty;
-        }
-
-        static SqlParameter Param(string vName, SqlDbType vType, object vValue)
-        {
-            SqlParameter objPara = new SqlParameter(vName, vType);
-            objPara.Value = vValue;
-            return objPara;
         }
 
         DataTable GetRawPunches(uint EmployeeId, DateTime vFromDate, DateTime vToDate, int BranchId)
