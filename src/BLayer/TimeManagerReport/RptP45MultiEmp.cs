@@ -9,10 +9,19 @@ namespace TimeManagerReport
     public class RptP45MultiEmp : Telerik.Reporting.Report
     {
         ClsSQLHelper objSql;
+        string vProcedure;
+        string vName;
 
-        public RptP45MultiEmp(int VaccountId)
+        public RptP45MultiEmp(int VaccountId) : this(VaccountId, "spGetP45Details", "P45")
+        {
+        }
+
+        // the same form of another procedure (RptP60MultiEmp)
+        protected RptP45MultiEmp(int VaccountId, string Procedure, string Name)
         {
             objSql = new ClsSQLHelper(VaccountId);
+            vProcedure = Procedure;
+            vName = Name;
             NeedDataSource += LoadData;
         }
 
@@ -22,23 +31,12 @@ namespace TimeManagerReport
 
         void LoadData(object sender, EventArgs e)
         {
-            SqlConnection objConn = null;
-            try
-            {
-                SqlParameter[] vSqlParams = new SqlParameter[1];
-                vSqlParams[0] = new SqlParameter("@pEmpXml", SqlDbType.NVarChar, 4000);
-                vSqlParams[0].Value = EmpId;
-                objConn = objSql.OpenDatabaseConnection();
-                DataTable dt = new DataTable();
-                using (SqlDataReader objRead = objSql.ExecuteReader(objConn, CommandType.StoredProcedure, "spGetP45Details", vSqlParams))
-                    dt.Load(objRead);
-                DocumentName = "P45";
-                DataSource = dt;
-            }
-            finally
-            {
-                objSql.CloseDatabaseConncetion(objConn);
-            }
+            SqlParameter[] vSqlParams = new SqlParameter[1];
+            vSqlParams[0] = new SqlParameter("@pEmpXml", SqlDbType.NVarChar, 4000);
+            vSqlParams[0].Value = EmpId;
+            DataTable dt = objSql.ExecuteDataTable(CommandType.StoredProcedure, vProcedure, vSqlParams);
+            DocumentName = vName;
+            DataSource = dt;
         }
     }
 }

@@ -24,25 +24,14 @@ namespace TimeManagerReport
 
         void LoadData(object sender, EventArgs e)
         {
-            SqlConnection objConn = null;
-            try
-            {
-                SqlParameter[] vSqlParams = new SqlParameter[2];
-                vSqlParams[0] = new SqlParameter("@pEmpIds", SqlDbType.NVarChar, 4000);
-                vSqlParams[0].Value = EmpId;
-                vSqlParams[1] = new SqlParameter("@pPeriodId", SqlDbType.Int);
-                vSqlParams[1].Value = PeriodId;
-                objConn = objSql.OpenDatabaseConnection();
-                DataTable dt = new DataTable();
-                using (SqlDataReader objRead = objSql.ExecuteReader(objConn, CommandType.StoredProcedure, "spGetPeriodPayslips", vSqlParams))
-                    dt.Load(objRead);
-                DocumentName = "Payslips of period " + PeriodId;
-                DataSource = dt;
-            }
-            finally
-            {
-                objSql.CloseDatabaseConncetion(objConn);
-            }
+            SqlParameter[] vSqlParams = new SqlParameter[2];
+            vSqlParams[0] = new SqlParameter("@pEmpIds", SqlDbType.NVarChar, 4000);
+            vSqlParams[0].Value = EmpId;
+            vSqlParams[1] = new SqlParameter("@pPeriodId", SqlDbType.Int);
+            vSqlParams[1].Value = PeriodId;
+            DataTable dt = objSql.ExecuteDataTable(CommandType.StoredProcedure, "spGetPeriodPayslips", vSqlParams);
+            DocumentName = "Payslips of period " + PeriodId;
+            DataSource = dt;
         }
     }
 }

@@ -24,25 +24,14 @@ namespace TimeManagerReport
 
         void LoadData(object sender, EventArgs e)
         {
-            SqlConnection objConn = null;
-            try
-            {
-                SqlParameter[] vSqlParams = new SqlParameter[2];
-                vSqlParams[0] = new SqlParameter("@pEmpId", SqlDbType.BigInt);
-                vSqlParams[0].Value = EmpId;
-                vSqlParams[1] = new SqlParameter("@pPayslipDate", SqlDbType.DateTime);
-                vSqlParams[1].Value = PayslipDate;
-                objConn = objSql.OpenDatabaseConnection();
-                DataTable dt = new DataTable();
-                using (SqlDataReader objRead = objSql.ExecuteReader(objConn, CommandType.StoredProcedure, "spGetPayslipDetails", vSqlParams))
-                    dt.Load(objRead);
-                DocumentName = "Payslip " + PayslipDate.ToString("dd-MM-yyyy");
-                DataSource = dt;
-            }
-            finally
-            {
-                objSql.CloseDatabaseConncetion(objConn);
-            }
+            SqlParameter[] vSqlParams = new SqlParameter[2];
+            vSqlParams[0] = new SqlParameter("@pEmpId", SqlDbType.BigInt);
+            vSqlParams[0].Value = EmpId;
+            vSqlParams[1] = new SqlParameter("@pPayslipDate", SqlDbType.DateTime);
+            vSqlParams[1].Value = PayslipDate;
+            DataTable dt = objSql.ExecuteDataTable(CommandType.StoredProcedure, "spGetPayslipDetails", vSqlParams);
+            DocumentName = "Payslip " + PayslipDate.ToString("dd-MM-yyyy");
+            DataSource = dt;
         }
     }
 }
