@@ -78,6 +78,11 @@ public class LoginTests
     public async Task CheckUserMPinValid_RightPinGivesMenuAndSession_WrongPinRefused()
     {
         int role = await RoleWithMenuAsync();
+        // module 32 ("Rota", with the group "Shifts") and a module "Payroll" too: the menu puts module 32 second
+        await Host.InsertAsync("INSERT IGNORE INTO tblModule(ModuleId, ModuleName) VALUES (32, 'Rota')");
+        await Host.InsertAsync($"INSERT INTO tblModule(ModuleId, ModuleName, ParentModuleId) VALUES ({role * 10 + 3}, 'Shifts', 32), ({role * 10 + 5}, 'Payroll', NULL)");
+        await Host.InsertAsync($"INSERT INTO tblFunction(FunctionId, ModuleId, FunctionName) VALUES ({role * 10 + 4}, {role * 10 + 3}, 'Shift'), ({role * 10 + 6}, {role * 10 + 5}, 'Pay')");
+        await Host.InsertAsync($"INSERT INTO tblRoleAcl(Role_Id, FunctionId, Access) VALUES ({role}, {role * 10 + 4}, 1), ({role}, {role * 10 + 6}, 1)");
         var user = await User.NewAsync(role);
         using var client = Host.NewClient();
         var wrong = Json(await Login(client, new { Func = "CheckUserMPinValid", AccountId = 1, UserId = user.EmpId.ToString(), Pin = "1111", RoleId = role }));
@@ -86,6 +91,9 @@ public class LoginTests
         string menu = await Login(client, new { Func = "CheckUserMPinValid", AccountId = 1, UserId = user.EmpId.ToString(), Pin = "1234", RoleId = role });
         Assert.Contains($"\"ModuleId\":\"{role * 10}\"", menu);
         Assert.Contains("\"ModuleName\":\"Leave\"", menu);
+        var modules = Json(menu).GetProperty("Modules");
+        Assert.Equal(new[] { $"{role * 10}", "32", $"{role * 10 + 5}" }, modules.EnumerateArray().Select(m => m.GetProperty("ModuleId").GetString()));
+        Assert.Equal("Shifts", modules[1].GetProperty("Groups")[0].GetProperty("GroupName").GetString());
 
         // the session now holds the role: GetFunctionIdForTab finds the role's functions by name
         var tab = Json(await Login(client, new { Func = "GetFunctionIdForTab", FunctionArr = "[\"Holiday\",\"Payslip\"]", ModuleId = role * 10 }));

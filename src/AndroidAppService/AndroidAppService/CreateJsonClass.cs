@@ -694,8 +694,6 @@ namespace GaldaLia
                 Modules = new List<Dictionary<string, object>>();
                 foreach (DataRow drow in dtMyModules.Rows)
                 {
-                    vSModuleId = Convert.ToInt32(drow[0]);
-                    vSModuleName = Convert.ToString(drow[1]);
                     int vModuleId = Convert.ToInt32(drow["ModuleId"]);
                     arrayItemModules = new Dictionary<string, object>();
 
@@ -728,10 +726,12 @@ namespace GaldaLia
                                 arrayItemModules.Add("Groups", Groups);
                             }
                         }
+                        Modules.Add(arrayItemModules);
+                        arrayItemModules = new Dictionary<string, object>();
                     }
 
-                    arrayItemModules.Add("ModuleId", Convert.ToString(vSModuleId));
-                    arrayItemModules.Add("ModuleName", vSModuleName);
+                    arrayItemModules.Add("ModuleId", Convert.ToString(drow[0]));
+                    arrayItemModules.Add("ModuleName", Convert.ToString(drow[1]));
                     Modules.Add(arrayItemModules);
 
                     DataTable dtGroups1 = objShowTime.GetShowTimeGroup(vRoleId, vModuleId);
