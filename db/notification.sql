@@ -31,10 +31,11 @@ BEGIN
   ORDER BY n.RequestedOn DESC, n.Id DESC;
 END //
 
--- unread notifications not dismissed
+-- unread notifications not dismissed, of the user's role as spGetNotificationDetails lists them
 CREATE PROCEDURE spGetNotificationCount(IN UserId INT)
 BEGIN
-  SELECT COUNT(*) AS NotiCount FROM tblNotification n WHERE n.ToEmpId = UserId AND n.ReadFlag = 0 AND n.Dismissed = 0;
+  SELECT COUNT(*) AS NotiCount FROM tblNotification n WHERE n.ToEmpId = UserId AND n.ReadFlag = 0 AND n.Dismissed = 0
+    AND (n.ToRoleId IS NULL OR n.ToRoleId IN (SELECT u.Role_Id FROM tblUser u WHERE u.Emp_Id = UserId));
 END //
 
 CREATE PROCEDURE spDismissNotification(IN NotificationId INT)

@@ -1044,7 +1044,6 @@ namespace GaldaLia
                             {
                                 pFlag = (jsondata["Flag"].ToString()) == "" ? 0 : Convert.ToInt32(jsondata["Flag"].ToString());
                             }
-                        }
                         ocDepartment = new Department(cAccountId);
                         listEmployeeNew = GetEmpPeriodWiseDetails(pEmpId, Convert.ToInt32(pUserId), pFromDate, pToDate);
                         if (listEmployeeNew == null)
@@ -1092,6 +1091,7 @@ namespace GaldaLia
                             if (ocDailyEmpHours.ErrorFlag) { throw new Exception(ocDailyEmpHours.ErrorLog); }
                             else { throw new Exception("Unknown Exception in AddHours"); }
                         }
+                        }
                     }
 
                     return "1";
@@ -1132,7 +1132,7 @@ namespace GaldaLia
                 }
 
                 DateTime vPrevWeekStart = pStartDate.AddDays(-7);
-                DateTime vPrevWeekEnd = vPrevWeekStart.AddDays(7);
+                DateTime vPrevWeekEnd = vPrevWeekStart.AddDays(6);
                 listEmpPayrollPrev = ocDailyEmpHours.SetEmpPayStructure(listEmployeeNew, vPrevWeekStart, vPrevWeekEnd);
                 if (listEmpPayrollPrev == null)
                 {

@@ -53,6 +53,8 @@ public class ManualAttendanceTests
     public async Task SaveManualAttendance_WeeklyHours_ReadBackByGetEmpsHrsManAtt()
     {
         var (user, client, branch, jobRole) = await SetupAsync();
+        await DailyHoursAsync(user, branch, "2026-02-24", 8); // the previous week's hours; the Monday of the week shown is not of it
+        await DailyHoursAsync(user, branch, "2026-03-02", 2);
         string maData = $"{{\"MAData\":{{\"Delete\":[],\"Add\":[{{\"EmpId\":{user.EmpId},\"Hours\":37.5,\"Rate\":11,\"FromDate\":\"2026-03-02\",\"ToDate\":\"2026-03-08\",\"Flag\":1}},"
             + $"{{\"EmpId\":{user.EmpId},\"Hours\":20,\"Rate\":11,\"FromDate\":\"2026-03-09\",\"ToDate\":\"2026-03-15\",\"Flag\":1}}]}}}}";
 
@@ -60,7 +62,7 @@ public class ManualAttendanceTests
         string answer = await App.CallAsync(client, Svc, new { Func = "GetEmpsHrsManAtt", FlagHrs = 2, EmpId = user.EmpId, FromDate = "02-03-2026", ToDate = "08-03-2026", BranchId = branch, UserId = user.EmpId.ToString() });
 
         Assert.Equal("{\"Result\":\"True\",\"ErrorMessage\":\"\"}", saved);
-        Assert.Contains($"\"JobRoleId\":\"{jobRole}\",\"ContractHrs\":\"30\",\"WeeklyHrs\":\"2250\",\"WeeklyAmt\":\"412.5\",\"PayRate\":\"11\",\"PrevWeeklyHrs\":\"0\"", answer);
+        Assert.Contains($"\"JobRoleId\":\"{jobRole}\",\"ContractHrs\":\"30\",\"WeeklyHrs\":\"2250\",\"WeeklyAmt\":\"412.5\",\"PayRate\":\"11\",\"PrevWeeklyHrs\":\"480\"", answer);
         Assert.Equal(jobRole, Convert.ToInt64(await Host.ScalarAsync("SELECT JobRoleId FROM tblEmpWeeklyHours WHERE EmpId=@e AND BasicHr=37.5", ("@e", user.EmpId))));
         Assert.Equal(20m, await Host.ScalarAsync("SELECT BasicHr FROM tblEmpWeeklyHours WHERE EmpId=@e AND FromDate='2026-03-09'", ("@e", user.EmpId))); // every entry of the list is saved
     }
@@ -70,13 +72,18 @@ public class ManualAttendanceTests
     {
         var (user, client, branch, _) = await SetupAsync();
         await DailyHoursAsync(user, branch, "2026-02-24", 6);
-        string maData = $"{{\"MAData\":{{\"Delete\":[],\"Add\":[{{\"EmpId\":{user.EmpId},\"FromDate\":\"2026-03-02\",\"ToDate\":\"2026-03-08\"}}]}}}}";
+        var other = await User.NewAsync(); // a second employee of the branch: every entry of the list is copied
+        await Host.InsertAsync("UPDATE tblEmployee SET Branch_Id=@b WHERE Id=@e", ("@b", branch), ("@e", other.EmpId));
+        await DailyHoursAsync(other, branch, "2026-02-25", 4);
+        string maData = $"{{\"MAData\":{{\"Delete\":[],\"Add\":[{{\"EmpId\":{user.EmpId},\"FromDate\":\"2026-03-02\",\"ToDate\":\"2026-03-08\"}},"
+            + $"{{\"EmpId\":{other.EmpId},\"FromDate\":\"2026-03-02\",\"ToDate\":\"2026-03-08\"}}]}}}}";
 
         string saved = await App.CallAsync(client, Svc, new { Func = "SaveManualAttendance", FlagHrs = 1, BranchId = branch, MAData = maData });
 
         Assert.Equal("{\"Result\":\"True\",\"ErrorMessage\":\"\"}", saved);
         Assert.Equal(6m, await Host.ScalarAsync("SELECT Hours FROM tblEmpDailyHours WHERE EmpId=@e AND WorkDate='2026-03-03'", ("@e", user.EmpId)));
         Assert.Equal(6m, await Host.ScalarAsync("SELECT BasicHr FROM tblEmpWeeklyHours WHERE EmpId=@e AND FromDate='2026-03-02'", ("@e", user.EmpId)));
+        Assert.Equal(4m, await Host.ScalarAsync("SELECT Hours FROM tblEmpDailyHours WHERE EmpId=@e AND WorkDate='2026-03-04'", ("@e", other.EmpId)));
     }
 
     [Fact]

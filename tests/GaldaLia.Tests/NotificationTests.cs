@@ -46,10 +46,12 @@ public class NotificationTests
         await NotifyAsync(user.EmpId, "one");
         await NotifyAsync(user.EmpId, "two");
         await NotifyAsync(user.EmpId, "read", readFlag: 1);
+        // one for the user's role counts, one for another role does not (the list leaves it out)
+        await Host.InsertAsync("INSERT INTO tblNotification(ToEmpId, Message, ToRoleId) VALUES (@e, 'my role', @r), (@e, 'other role', 99)", ("@e", user.EmpId), ("@r", user.RoleId));
 
         string answer = await CallAsync(await user.LoginAsync(), new { Func = "GetNotificationCount" });
 
-        Assert.Equal("{\"Result\":\"True\",\"Count\":\"2\",\"ErrorMessage\":\"\"}", answer);
+        Assert.Equal("{\"Result\":\"True\",\"Count\":\"3\",\"ErrorMessage\":\"\"}", answer);
     }
 
     [Fact]
@@ -89,6 +91,7 @@ public class NotificationTests
         var user = await User.NewAsync();
         await NotifyAsync(user.EmpId, "x");
         await NotifyAsync(user.EmpId, "y");
+        await Host.InsertAsync("INSERT INTO tblNotification(ToEmpId, Message, ToRoleId) VALUES (@e, 'other role', 99)", ("@e", user.EmpId));
 
         Assert.Equal("2", await PostAsync("NotificationCount", new { AccountId = "1", vUserId = user.EmpId.ToString() }));
     }
