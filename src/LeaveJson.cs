@@ -1895,8 +1895,8 @@ namespace GaldaLia
                         DataDetails.Add(SpentHolidayJson);
                     }
                 }
-                employee.Add("SpentHoliday", Data1);
-                employee.Add("BookedHoliday", DataDetails);
+                employee.Add("SpentHoliday", DataDetails);
+                employee.Add("BookedHoliday", Data1);
                 return giveJson(employee);
             }
             catch (Exception ex)

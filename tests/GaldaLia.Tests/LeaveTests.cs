@@ -188,6 +188,7 @@ public class LeaveTests
         long id = await Request(user.EmpId, 1, Future, 8, 1);
         string answer = await Holiday(await user.LoginAsync(), new { Func = "GetAccruedHoliday", EmpId = user.EmpId, ModuleId = 1 });
         Assert.Contains("\"ActualHours\":\"100\",\"ActualAvailableHours\":\"80\",\"AccruedHours\":\"30\",\"SpentHours\":\"20\"", answer);
+        Assert.Contains($"\"SpentHoliday\":[],\"BookedHoliday\":[{{\"FromDate\":\"{DateTime.Today.AddDays(30):dd/MM/yyyy}\"", answer);
         Assert.Contains($"\"Hours\":\"8\",\"LRID\":\"{id}\"", answer);
     }
 
