@@ -455,6 +455,9 @@ END //
 
 CREATE PROCEDURE spUpdateLeaveRequestStatus(IN LeaveReqId INT, IN Status INT)
 BEGIN
+  IF Status = 4 AND NOT EXISTS (SELECT 1 FROM tblLeaveRequest r WHERE r.LeaveReqId = LeaveReqId AND r.Status IN (1, 3)) THEN
+    SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No approved leave found to delete.';
+  END IF;
   UPDATE tblLeaveRequest SET Status = Status WHERE tblLeaveRequest.LeaveReqId = LeaveReqId;
   IF ROW_COUNT() = 0 AND NOT EXISTS (SELECT 1 FROM tblLeaveRequest r WHERE r.LeaveReqId = LeaveReqId) THEN
     SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Leave request not found.';

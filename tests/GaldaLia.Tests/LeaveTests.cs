@@ -178,6 +178,10 @@ public class LeaveTests
         Assert.Equal("{\"Result\":\"True\",\"ErrorMessage\":\"\"}", answer);
         Assert.Equal(4, await Status(id));
         Assert.Equal(0, await Spent(user.EmpId, leave));
+        answer = await Holiday(await user.LoginAsync(),
+            new { Func = "DelAllocatedHoliday", LeaveId = leave, LRId = id, EmpId = user.EmpId, ModuleId = module, Days = 3 });
+        Assert.Contains("\"Result\":\"False\"", answer);
+        Assert.Equal(0, await Spent(user.EmpId, leave));
     }
 
     [Fact]
