@@ -194,17 +194,6 @@ BEGIN
   SELECT IF(Days <= vAvail, 1, 0) AS Result;
 END //
 
-CREATE PROCEDURE spDeleteAllocatedHoliday(IN LeaveId INT, IN LeaveReqId INT, IN EmpId INT, IN UserId INT, IN Days DECIMAL(10,2))
-BEGIN
-  UPDATE tblLeaveRequest SET Status = 4
-    WHERE tblLeaveRequest.LeaveReqId = LeaveReqId AND tblLeaveRequest.EmpId = EmpId AND tblLeaveRequest.Status IN (1, 3);
-  IF ROW_COUNT() = 0 THEN
-    SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No approved leave found to delete.';
-  END IF;
-  INSERT INTO tblLeaveApproval (LeaveReqId, UserId, ActStatus, ActionDate) VALUES (LeaveReqId, UserId, 4, NOW());
-  CALL spLeaveAddSpent(EmpId, LeaveId, -Days);
-END //
-
 CREATE PROCEDURE spDeletePenndingHolidayReq(IN LeaveReqId INT, IN UserId INT)
 BEGIN
   UPDATE tblLeaveRequest SET Status = 8 WHERE tblLeaveRequest.LeaveReqId = LeaveReqId AND tblLeaveRequest.Status = 0;

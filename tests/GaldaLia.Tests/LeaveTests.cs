@@ -491,12 +491,17 @@ public class LeaveTests
     [Fact]
     public async Task DeleteAllocatedHoliday_DeletesTheApprovedRequest()
     {
-        var user = await User.NewAsync();
+        int role = 500 + N() % 400;
+        var user = await User.NewAsync(role);
+        int module = await ModuleWithDeleteRight(role);
         long leave = await LeaveType(user.EmpId, 8, 2);
         long id = await Request(user.EmpId, leave, Future, 2, 1);
-        var res = await Host.NewClient().PostAsync("wcfLeave.svc/DeleteAllocatedHoliday", new StringContent(JsonSerializer.Serialize(
-            new { AccountId = "1", vUserId = user.EmpId.ToString(), LRId = id, EmpId = user.EmpId, LeaveId = leave, Day = 2 }), System.Text.Encoding.UTF8, "application/json"));
-        Assert.Equal("true", await res.Content.ReadAsStringAsync());
+        async Task<string> Delete(int roleId) => await (await Host.NewClient().PostAsync("wcfLeave.svc/DeleteAllocatedHoliday", new StringContent(JsonSerializer.Serialize(
+            new { AccountId = "1", vUserId = user.EmpId.ToString(), LRId = id, EmpId = user.EmpId, LeaveId = leave, Day = 2, RoleId = roleId, ModuleId = module }),
+            System.Text.Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+        Assert.Equal("false", await Delete(role + 1));
+        Assert.Equal(1, await Status(id));
+        Assert.Equal("true", await Delete(role));
         Assert.Equal(4, await Status(id));
         Assert.Equal(0, await Spent(user.EmpId, leave));
     }

@@ -108,12 +108,10 @@ namespace Leaves
             try
             {
                 ClearErrors();
-                objData.NonQuery("spDeleteAllocatedHoliday",
-                    LeaveData.Param("@LeaveId", SqlDbType.Int, LeaveId),
-                    LeaveData.Param("@LeaveReqId", SqlDbType.Int, LeaveReqId),
-                    LeaveData.Param("@EmpId", SqlDbType.Int, EmpId),
-                    LeaveData.Param("@UserId", SqlDbType.Int, vUserId),
-                    LeaveData.Param("@Days", SqlDbType.Decimal, Days));
+                GaldaLia.LeaveJson objLeaveJson = new GaldaLia.LeaveJson(vAccountId);
+                string vResult = objLeaveJson.DeleteAllocatedHoliday(vAccountId, LeaveId, LeaveReqId, EmpId, vUserId, ModuleId, RoleId, Days);
+                if (vResult == string.Empty || objLeaveJson.ErrorFlag)
+                    throw new Exception(objLeaveJson.ErrorLog);
                 return true;
             }
             catch (Exception ex)
