@@ -378,6 +378,8 @@ public class ExpenseTests
         string file = Path.Combine(Host.WebDir, "ExpFuelDoc", "1", u.EmpId.ToString(), $"hotel{expId}.png");
         Assert.Equal("hotel receipt", File.ReadAllText(file));
         Assert.Equal($"hotel{expId}.png", await Db("SELECT FileName FROM tblExpItemDetails WHERE ExpItemDetId=@id", itemId));
+        var fuel = await Call(c, new { Func = "StoreExpFuelDoc", EmpId = u.EmpId, ExpId = expId * 1000, ReqType = 2, FileType = "png", DocName = "fuel" + expId, ImagePart = "1/1", BaseImage = b64 });
+        Assert.Equal(0, fuel.GetProperty("Items").GetInt32());
     }
 
     [Fact]

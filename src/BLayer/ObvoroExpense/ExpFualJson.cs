@@ -372,9 +372,9 @@ namespace ObvoroExpense
                 }
                 File.WriteAllBytes(Path.Combine(vFolder, vFileName), Convert.FromBase64String(File.ReadAllText(vPartFile)));
                 File.Delete(vPartFile);
-                int vItems = 1;
+                int vItems;
                 if (ReqType == 2)
-                    objData.NonQuery("spUpdateFuelFileName", ExpData.Param("@FuelId", SqlDbType.BigInt, ExpId),
+                    vItems = objData.NonQuery("spUpdateFuelFileName", ExpData.Param("@FuelId", SqlDbType.BigInt, ExpId),
                         ExpData.Param("@FileName", SqlDbType.NVarChar, vFileName));
                 else
                     vItems = Convert.ToInt32(objData.First("spUpdateExpItemsFileName", ExpData.Param("@ExpId", SqlDbType.BigInt, ExpId),
