@@ -352,7 +352,7 @@ BEGIN
     SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Status must be 1 (approve), 2 (decline) or 3 (correction).';
   END IF;
   IF NOT EXISTS (SELECT 1 FROM vwExpFuelClaim c JOIN tblExpApprover a ON a.EmpId = c.EmpId AND a.ReqType = c.ReqType AND a.ApproverId = UserId
-                 WHERE c.ReqId = ReqId AND IF(ReqType = 2, c.ReqType = 2, c.ReqType <> 2) AND c.Status = 0) THEN
+                 WHERE c.ReqId = ReqId AND IF(ReqType = 2, c.ReqType = 2, c.ReqType <> 2) AND c.Status IN (0, 3)) THEN
     SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No pending claim found that you approve.';
   END IF;
   IF ReqType = 2 THEN

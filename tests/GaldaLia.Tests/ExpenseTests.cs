@@ -270,6 +270,8 @@ public class ExpenseTests
 
         Assert.Equal("1", answer);
         Assert.Equal($"3|Receipt missing|{boss.EmpId}", await Db("SELECT CONCAT_WS('|', Status, Remark, ActionBy) FROM tblExpense WHERE ExpId=@id", expId));
+        Assert.Equal("1", await App.CallAsync(bc, Svc, new { Func = "StoreExpFuelCorrection", CurrentJson = JsonSerializer.Serialize(new { ReqType = 1, ReqId = expId, Status = 1 }) }));
+        Assert.Equal(1, await Db("SELECT Status FROM tblExpense WHERE ExpId=@id", expId));
     }
 
     [Fact]
