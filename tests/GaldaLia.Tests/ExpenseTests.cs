@@ -270,6 +270,8 @@ public class ExpenseTests
 
         Assert.Equal("1", answer);
         Assert.Equal($"3|Receipt missing|{boss.EmpId}", await Db("SELECT CONCAT_WS('|', Status, Remark, ActionBy) FROM tblExpense WHERE ExpId=@id", expId));
+        Assert.Equal("1", await App.CallAsync(bc, Svc, new { Func = "StoreExpFuelCorrection", CurrentJson = JsonSerializer.Serialize(new { ReqType = 1, ReqId = expId, Status = 1 }) }));
+        Assert.Equal(1, await Db("SELECT Status FROM tblExpense WHERE ExpId=@id", expId));
     }
 
     [Fact]
@@ -378,6 +380,8 @@ public class ExpenseTests
         string file = Path.Combine(Host.WebDir, "ExpFuelDoc", "1", u.EmpId.ToString(), $"hotel{expId}.png");
         Assert.Equal("hotel receipt", File.ReadAllText(file));
         Assert.Equal($"hotel{expId}.png", await Db("SELECT FileName FROM tblExpItemDetails WHERE ExpItemDetId=@id", itemId));
+        var fuel = await Call(c, new { Func = "StoreExpFuelDoc", EmpId = u.EmpId, ExpId = expId * 1000, ReqType = 2, FileType = "png", DocName = "fuel" + expId, ImagePart = "1/1", BaseImage = b64 });
+        Assert.Equal(0, fuel.GetProperty("Items").GetInt32());
     }
 
     [Fact]

@@ -178,6 +178,10 @@ public class LeaveTests
         Assert.Equal("{\"Result\":\"True\",\"ErrorMessage\":\"\"}", answer);
         Assert.Equal(4, await Status(id));
         Assert.Equal(0, await Spent(user.EmpId, leave));
+        answer = await Holiday(await user.LoginAsync(),
+            new { Func = "DelAllocatedHoliday", LeaveId = leave, LRId = id, EmpId = user.EmpId, ModuleId = module, Days = 3 });
+        Assert.Contains("\"Result\":\"False\"", answer);
+        Assert.Equal(0, await Spent(user.EmpId, leave));
     }
 
     [Fact]
@@ -188,6 +192,7 @@ public class LeaveTests
         long id = await Request(user.EmpId, 1, Future, 8, 1);
         string answer = await Holiday(await user.LoginAsync(), new { Func = "GetAccruedHoliday", EmpId = user.EmpId, ModuleId = 1 });
         Assert.Contains("\"ActualHours\":\"100\",\"ActualAvailableHours\":\"80\",\"AccruedHours\":\"30\",\"SpentHours\":\"20\"", answer);
+        Assert.Contains($"\"SpentHoliday\":[],\"BookedHoliday\":[{{\"FromDate\":\"{DateTime.Today.AddDays(30):dd/MM/yyyy}\"", answer);
         Assert.Contains($"\"Hours\":\"8\",\"LRID\":\"{id}\"", answer);
     }
 
@@ -486,12 +491,17 @@ public class LeaveTests
     [Fact]
     public async Task DeleteAllocatedHoliday_DeletesTheApprovedRequest()
     {
-        var user = await User.NewAsync();
+        int role = 500 + N() % 400;
+        var user = await User.NewAsync(role);
+        int module = await ModuleWithDeleteRight(role);
         long leave = await LeaveType(user.EmpId, 8, 2);
         long id = await Request(user.EmpId, leave, Future, 2, 1);
-        var res = await Host.NewClient().PostAsync("wcfLeave.svc/DeleteAllocatedHoliday", new StringContent(JsonSerializer.Serialize(
-            new { AccountId = "1", vUserId = user.EmpId.ToString(), LRId = id, EmpId = user.EmpId, LeaveId = leave, Day = 2 }), System.Text.Encoding.UTF8, "application/json"));
-        Assert.Equal("true", await res.Content.ReadAsStringAsync());
+        async Task<string> Delete(int roleId) => await (await Host.NewClient().PostAsync("wcfLeave.svc/DeleteAllocatedHoliday", new StringContent(JsonSerializer.Serialize(
+            new { AccountId = "1", vUserId = user.EmpId.ToString(), LRId = id, EmpId = user.EmpId, LeaveId = leave, Day = 2, RoleId = roleId, ModuleId = module }),
+            System.Text.Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync();
+        Assert.Equal("false", await Delete(role + 1));
+        Assert.Equal(1, await Status(id));
+        Assert.Equal("true", await Delete(role));
         Assert.Equal(4, await Status(id));
         Assert.Equal(0, await Spent(user.EmpId, leave));
     }
