@@ -72,7 +72,7 @@ BEGIN
   SELECT e.Id, e.FirstName, e.LastName, e.Gendar, e.Emp_Code, e.Per_Address, IFNULL(e.DOB, TIMESTAMP('1900-01-01')) AS DOB,
          e.Email, e.PostCode, e.Telephone, e.Mobile, e.Nationality, e.DriverLicenseNo, e.BloodGroup,
          c.ContactName, r.Relationship AS Relation, c.Mobile AS EmerMob, c.Telephone AS EmerTelephone, c.Address, c.Postcode,
-         e.Status, b.Branch_Name, e.ImageName
+         e.Status, e.Branch_Id, b.Branch_Name, e.ImageName
   FROM tblEmployee e
   LEFT JOIN tblBranch b ON b.Id = e.Branch_Id
   LEFT JOIN tblEmpEmergencyContact c ON c.Id = (SELECT MIN(c2.Id) FROM tblEmpEmergencyContact c2 WHERE c2.Emp_Id = e.Id)

@@ -108,7 +108,7 @@ namespace GaldaLia
                         ObjRsEmpPersonal["Email"], ObjRsEmpPersonal["PostCode"], ObjRsEmpPersonal["Telephone"], ObjRsEmpPersonal["Mobile"], ObjRsEmpPersonal["Nationality"],
                         ObjRsEmpPersonal["DriverLicenseNo"], ObjRsEmpPersonal["BloodGroup"], ObjRsEmpPersonal["ContactName"], ObjRsEmpPersonal["Relation"],
                         ObjRsEmpPersonal["EmerMob"], ObjRsEmpPersonal["EmerTelephone"], ObjRsEmpPersonal["Address"], ObjRsEmpPersonal["Postcode"],
-                        ObjRsEmpPersonal["Status"], ObjRsEmpPersonal["Id"], ObjRsEmpPersonal["Branch_Name"], ObjRsEmpPersonal["ImageName"]);
+                        ObjRsEmpPersonal["Status"], ObjRsEmpPersonal["Branch_Id"], ObjRsEmpPersonal["Branch_Name"], ObjRsEmpPersonal["ImageName"]);
                 }
                 ObjRsEmpPersonal.Close();
 

@@ -49,6 +49,7 @@ public class EmployeeTests
         Assert.Contains($"\"EmpLName\":\"{user.UserName.Replace("user", "User")}\"", answer);
         Assert.Contains("\"ContactName\":\"Rita Moss\"", answer);
         Assert.Contains("\"MobileNum\":\"07700900123\"", answer);
+        Assert.Contains("\"Branch_Id\":\"1\",\"Branch_Name\":\"Head office\"", answer);
     }
 
     [Fact]
