@@ -468,7 +468,7 @@ namespace GaldaLia
                 ClearErrors();
                 DataTable vdt = new DataTable();
                 #region "Table Columns"
-                vdt.Columns.Add("LRID");
+                vdt.Columns.Add("LRID", typeof(int));
                 vdt.Columns.Add("ReqEmpId");
                 vdt.Columns.Add("EmpCode");
                 vdt.Columns.Add("EmpName");

@@ -185,12 +185,16 @@ public class EmployeeTests
         var (user, client) = await LoginAsync();
         await InsertAsync("INSERT INTO tblLeaveRequest(EmpId, LeaveId, FromDate, ToDate, Days, Remarks, Status, RequestOn) VALUES (@e, 1, '2026-08-03', '2026-08-04', 16, 'Beach', 0, NOW())", user);
         long id = await InsertAsync("INSERT INTO tblLeaveRequest(EmpId, LeaveId, FromDate, ToDate, Days, Remarks, Status, RequestOn) VALUES (@e, 1, '2026-09-03', '2026-09-03', 8, 'Dentist', 1, NOW())", user);
+        // a newer request whose id has a digit more (e.g. 57 then 100)
+        await Host.InsertAsync("INSERT INTO tblLeaveRequest(LeaveReqId, EmpId, LeaveId, FromDate, ToDate, Days, Remarks, Status, RequestOn) VALUES (@i, @e, 1, '2026-10-05', '2026-10-05', 8, 'Clinic', 1, NOW())",
+            ("@i", (long)Math.Pow(10, id.ToString().Length)), ("@e", user.EmpId));
 
         string answer = await CallAsync(client, new { Func = "MyRequestJson", ReqStatus = 1, LRId = 0, Limit = 10, Mode = "First", SearchString = "", OrderCol = "" });
 
         Assert.Contains($"\"EmpId\":{user.EmpId},", answer);
         Assert.Contains($"\"FromDate\":\"03/09/2026\",\"ToDate\":\"03/09/2026\",\"Days/Hours\":\"8 Hours\",\"Status\":1,\"StrStatus\":\"Approved\",\"LeaveCode\":\"HOL\",\"Remark\":\"Dentist\",\"LeaveRequestId\":\"{id}\"", answer);
         Assert.DoesNotContain("Beach", answer);
+        Assert.InRange(answer.IndexOf("Clinic"), 0, answer.IndexOf("Dentist"));
     }
 
     [Fact]
