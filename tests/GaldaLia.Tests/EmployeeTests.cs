@@ -533,7 +533,7 @@ public class EmployeeTests
 
         string answer = await CallAsync(client, new { Func = "GetBranchAttendance", FromDate = "2026-11-16", ToDate = "2026-11-22", BranchId = 0, Limit = 10, Mode = "First", SearchString = name, OrderCol = "", IsFirst = 1 });
 
-        Assert.Equal($"{{\"FromDate\":\"16-11-2026\",\"ToDate\":\"22-11-2026\",\"Branch\":[{{\"BranchId\":\"{branch}\",\"BranchCode\":\"{name}\",\"BranchName\":\"ML\",\"DeptId\":\"0\",\"DeptName\":\"\",\"TotalHour\":\"10:00\"}}]}}", answer);
+        Assert.Equal($"{{\"FromDate\":\"16-11-2026\",\"ToDate\":\"22-11-2026\",\"Branch\":[{{\"BranchId\":\"{branch}\",\"BranchCode\":\"ML\",\"BranchName\":\"{name}\",\"DeptId\":\"0\",\"DeptName\":\"\",\"TotalHour\":\"10:00\"}}]}}", answer);
     }
 
     [Fact]

@@ -880,8 +880,8 @@ namespace GaldaLia
                     Getdic = new Dictionary<string, object>();
 
                     Getdic.Add("BranchId", branchId.ToString());
-                    Getdic.Add("BranchCode", branchName.ToString());
-                    Getdic.Add("BranchName", pBranchCode.ToString());
+                    Getdic.Add("BranchCode", pBranchCode.ToString());
+                    Getdic.Add("BranchName", branchName.ToString());
                     Getdic.Add("DeptId", regionId.ToString());
                     Getdic.Add("DeptName", vRegion.ToString());
 
