@@ -223,6 +223,7 @@ namespace GaldaLia
                         while (vFromDate1.Date != vToDate1.Date)
                         {
                             jsonDatewise = new Dictionary<string, object>();
+                            jsonTRData = new Dictionary<string, object>();
                             int vLockFlag = objdatahelper.CheckAttLockStatus(vBranchId, vFromDate, vFromDate, 1);
                             if (vLockFlag == -1)
                             {

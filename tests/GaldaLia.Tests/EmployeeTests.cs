@@ -627,6 +627,7 @@ public class EmployeeTests
         Assert.Contains("\"status\":\"P\",\"LateEarlyStatus\":\"1\"", answer);
         Assert.Contains("\"EmpHour\":\"07:50\",\"EmpRoundedHour\":\"07:20\",\"EmpRoundedBreakHour\":\"00:30\"", answer);
         Assert.Contains("\"JobRoleName\":\"Cook\",\"Transfer\":\"\",\"AuxBranch\":\"\",\"IN\":{\"TS\":\"08:10\"", answer);
+        Assert.Contains("\"DisplayDate\":\"09-12-2026\",\"DayName\":\"Wednesday\",\"ATRId\":\"0\",\"status\":\"WO\",\"LateEarlyStatus\":\"0\",\"Comments\":\"\",\"EmpHour\":\"00:00\",\"EmpBreakHr\":\"00:00\",\"TimeRecord\":[]", answer);
     }
 
     [Fact]
