@@ -41,18 +41,12 @@ namespace GaldaLia
                     vBranchName = Convert.ToString(dr["BranchName"]);
                 }
 
-                objEmp = new Employees.Employee(vAccountId);
-                DataTable tblEmp = objEmp.GetEmployeeForBranchHours(Generate_BranchXml(vBranchId), vFromDate, vToDate, vUserId);
+                // Mode "Next": the employees after EmpId; otherwise from the first (EmpId 0) or EmpId alone
+                DataTable tblEmp = objdatahelper.GetAttDAEmpsJobRoleWiseMix(vMode == "Next" ? vEmpId : 0, vFromDate, vBranchId, vLimit, vMode,
+                    vSearchString, vOrderCol, 0, vUserId, string.Empty, vMode == "Next" ? 0 : vEmpId);
                 if (tblEmp == null)
                 {
-                    throw new Exception(objEmp.ErrorLog);
-                }
-                if (vEmpId != 0)
-                {
-                    foreach (DataRow dr in tblEmp.Select("EmpId <> " + vEmpId))
-                    {
-                        tblEmp.Rows.Remove(dr);
-                    }
+                    throw new Exception(objdatahelper.ErrorLog);
                 }
                 DataTable tblAtt = objdatahelper.AttendanceRegisterDataEmpXML(vFromDate, vToDate, GenerateEMP_Xml(tblEmp));
                 if (tblAtt == null)

@@ -548,6 +548,12 @@ public class EmployeeTests
         Assert.Contains("{\"Date\":\"17-11-2026\",\"Day\":\"Tuesday\",\"AttStatus\":\"P\",\"Hours\":\"04:30\"}", answer);
         Assert.Contains("{\"Date\":\"18-11-2026\",\"Day\":\"Wednesday\",\"AttStatus\":\"P\",\"Hours\":\"05:30\"}", answer);
         Assert.EndsWith("\"TotalHour\":\"10:00\"}]}", answer);
+
+        long other = await Host.InsertAsync("INSERT INTO tblEmployee(Emp_Code, FirstName, LastName, Branch_Id, DOJ) VALUES ('X1', 'Other', 'Cook', @b, '2020-01-06')", ("@b", branch));
+        answer = await CallAsync(client, new { Func = "GetEmpAttJson", FromDate = "2026-11-16", ToDate = "2026-11-22", BranchId = branch, EmpId = 0, Limit = 1, Mode = "First", SearchString = "Other", OrderCol = "", IsFirst = 1 });
+
+        Assert.Contains($"\"Employee\":[{{\"EmpId\":\"{other}\"", answer);
+        Assert.DoesNotContain($"\"EmpId\":\"{user.EmpId}\"", answer);
     }
 
     // the user moved to a branch of its own as a cook (12.00 an hour), on the early shift (08:00-16:00, 30 minute break) of 08-12-2026,
