@@ -219,19 +219,6 @@ BEGIN
   SELECT IFNULL(tblEmployee.Old_Emp_Code, '') AS OldEmpCode FROM tblEmployee WHERE tblEmployee.Id = EmpId;
 END //
 
-CREATE PROCEDURE spEmpGetEmployeeTransfer(IN EmpId INT)
-BEGIN
-  SELECT t.Id, t.TransferDate, ob.Branch_Name AS FromBranch, nb.Branch_Name AS ToBranch,
-         IFNULL(t.Old_DUID, 0) AS OldDUID, IFNULL(t.New_DUID, 0) AS NewDUID,
-         CONCAT(IFNULL(tb.FirstName, ''), ' ', IFNULL(tb.LastName, '')) AS TransferBy, t.ApprovedOn
-  FROM tblEmpTransfer t
-  LEFT JOIN tblBranch ob ON ob.Id = t.Old_BranchId
-  LEFT JOIN tblBranch nb ON nb.Id = t.New_BranchId
-  LEFT JOIN tblEmployee tb ON tb.Id = t.TransferBy
-  WHERE t.Emp_Id = EmpId
-  ORDER BY t.TransferDate DESC, t.Id DESC;
-END //
-
 -- Employees for the schedule/attendance week: BranchIds '0' = every branch, EmpId 0 = every employee,
 -- Status 0 = leavers, otherwise current employees.
 CREATE PROCEDURE spEmpGetScheduleEmployees(IN BranchIds NVARCHAR(4000), IN EmpId INT, IN Mode NVARCHAR(20), IN Search NVARCHAR(200),

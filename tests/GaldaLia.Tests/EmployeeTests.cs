@@ -111,13 +111,13 @@ public class EmployeeTests
     {
         var (user, client) = await LoginAsync();
         long branch = await Host.InsertAsync("INSERT INTO tblBranch(Branch_Name, Branch_Code) VALUES ('Dock road', 'DR')");
-        await Host.InsertAsync("INSERT INTO tblEmpTransfer(Emp_Id, TransferDate, Old_BranchId, New_BranchId, New_DUID) VALUES (@e, '2025-03-01', 1, @b, 77)",
-            ("@e", user.EmpId), ("@b", branch));
+        await Host.InsertAsync("INSERT INTO tblEmpTransfer(Emp_Id, TransferDate, Old_BranchId, New_BranchId, New_DUID, TransferBy) VALUES (@e, '2025-03-01', 1, @b, 77, @u)",
+            ("@e", user.EmpId), ("@b", branch), ("@u", user.UserId));
 
         string answer = await CallAsync(client, new { Func = "TransferDetailsJson" });
 
         Assert.Contains("\"TransferDate\":\"01-03-2025\",\"FromBranch\":\"Head office\",\"ToBranch\":\"Dock road\"", answer);
-        Assert.Contains("\"NewDUID\":\"77\"", answer);
+        Assert.Contains($"\"NewDUID\":\"77\",\"TransferBy\":\"{user.UserName}\"", answer);
     }
 
     [Fact]

@@ -249,23 +249,11 @@ namespace Employees
             try
             {
                 ClearErrors();
-                DataTable dt = LoadTable("spEmpGetEmployeeTransfer", new SqlParameter[] { Param("@EmpId", SqlDbType.Int, SUserId) });
-                List<Dictionary<string, object>> TransferList = new List<Dictionary<string, object>>();
-                foreach (DataRow dr in dt.Rows)
-                {
-                    Dictionary<string, object> TransferDic = new Dictionary<string, object>();
-                    TransferDic.Add("TransferDate", dr["TransferDate"] == DBNull.Value ? "" : Convert.ToDateTime(dr["TransferDate"]).ToString("dd-MM-yyyy"));
-                    TransferDic.Add("FromBranch", Convert.ToString(dr["FromBranch"]));
-                    TransferDic.Add("ToBranch", Convert.ToString(dr["ToBranch"]));
-                    TransferDic.Add("OldDUID", Convert.ToString(dr["OldDUID"]));
-                    TransferDic.Add("NewDUID", Convert.ToString(dr["NewDUID"]));
-                    TransferDic.Add("TransferBy", Convert.ToString(dr["TransferBy"]));
-                    TransferDic.Add("Status", dr["ApprovedOn"] == DBNull.Value ? "Pending" : Convert.ToDateTime(dr["ApprovedOn"]).ToString("dd/MM/yyyy"));
-                    TransferList.Add(TransferDic);
-                }
-                Dictionary<string, object> retValue = new Dictionary<string, object>();
-                retValue.Add("Transfer", TransferList);
-                return Jayrock.Json.Conversion.JsonConvert.ExportToString(retValue);
+                GaldaLia.CreateJsonClass ocJson = new GaldaLia.CreateJsonClass(vAccountId);
+                string vJson = ocJson.GetEmployeeTransferJson(SUserId);
+                if (ocJson.ErrorFlag)
+                    throw new Exception(ocJson.ErrorLog);
+                return vJson;
             }
             catch (Exception ex)
             {
