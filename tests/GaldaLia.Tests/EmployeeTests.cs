@@ -49,6 +49,7 @@ public class EmployeeTests
         Assert.Contains($"\"EmpLName\":\"{user.UserName.Replace("user", "User")}\"", answer);
         Assert.Contains("\"ContactName\":\"Rita Moss\"", answer);
         Assert.Contains("\"MobileNum\":\"07700900123\"", answer);
+        Assert.Contains("\"Branch_Id\":\"1\",\"Branch_Name\":\"Head office\"", answer);
     }
 
     [Fact]
@@ -110,13 +111,13 @@ public class EmployeeTests
     {
         var (user, client) = await LoginAsync();
         long branch = await Host.InsertAsync("INSERT INTO tblBranch(Branch_Name, Branch_Code) VALUES ('Dock road', 'DR')");
-        await Host.InsertAsync("INSERT INTO tblEmpTransfer(Emp_Id, TransferDate, Old_BranchId, New_BranchId, New_DUID) VALUES (@e, '2025-03-01', 1, @b, 77)",
-            ("@e", user.EmpId), ("@b", branch));
+        await Host.InsertAsync("INSERT INTO tblEmpTransfer(Emp_Id, TransferDate, Old_BranchId, New_BranchId, New_DUID, TransferBy) VALUES (@e, '2025-03-01', 1, @b, 77, @u)",
+            ("@e", user.EmpId), ("@b", branch), ("@u", user.UserId));
 
         string answer = await CallAsync(client, new { Func = "TransferDetailsJson" });
 
         Assert.Contains("\"TransferDate\":\"01-03-2025\",\"FromBranch\":\"Head office\",\"ToBranch\":\"Dock road\"", answer);
-        Assert.Contains("\"NewDUID\":\"77\"", answer);
+        Assert.Contains($"\"NewDUID\":\"77\",\"TransferBy\":\"{user.UserName}\"", answer);
     }
 
     [Fact]
@@ -184,12 +185,16 @@ public class EmployeeTests
         var (user, client) = await LoginAsync();
         await InsertAsync("INSERT INTO tblLeaveRequest(EmpId, LeaveId, FromDate, ToDate, Days, Remarks, Status, RequestOn) VALUES (@e, 1, '2026-08-03', '2026-08-04', 16, 'Beach', 0, NOW())", user);
         long id = await InsertAsync("INSERT INTO tblLeaveRequest(EmpId, LeaveId, FromDate, ToDate, Days, Remarks, Status, RequestOn) VALUES (@e, 1, '2026-09-03', '2026-09-03', 8, 'Dentist', 1, NOW())", user);
+        // a newer request whose id has a digit more (e.g. 57 then 100)
+        await Host.InsertAsync("INSERT INTO tblLeaveRequest(LeaveReqId, EmpId, LeaveId, FromDate, ToDate, Days, Remarks, Status, RequestOn) VALUES (@i, @e, 1, '2026-10-05', '2026-10-05', 8, 'Clinic', 1, NOW())",
+            ("@i", (long)Math.Pow(10, id.ToString().Length)), ("@e", user.EmpId));
 
         string answer = await CallAsync(client, new { Func = "MyRequestJson", ReqStatus = 1, LRId = 0, Limit = 10, Mode = "First", SearchString = "", OrderCol = "" });
 
         Assert.Contains($"\"EmpId\":{user.EmpId},", answer);
         Assert.Contains($"\"FromDate\":\"03/09/2026\",\"ToDate\":\"03/09/2026\",\"Days/Hours\":\"8 Hours\",\"Status\":1,\"StrStatus\":\"Approved\",\"LeaveCode\":\"HOL\",\"Remark\":\"Dentist\",\"LeaveRequestId\":\"{id}\"", answer);
         Assert.DoesNotContain("Beach", answer);
+        Assert.InRange(answer.IndexOf("Clinic"), 0, answer.IndexOf("Dentist"));
     }
 
     [Fact]
@@ -528,7 +533,7 @@ public class EmployeeTests
 
         string answer = await CallAsync(client, new { Func = "GetBranchAttendance", FromDate = "2026-11-16", ToDate = "2026-11-22", BranchId = 0, Limit = 10, Mode = "First", SearchString = name, OrderCol = "", IsFirst = 1 });
 
-        Assert.Equal($"{{\"FromDate\":\"16-11-2026\",\"ToDate\":\"22-11-2026\",\"Branch\":[{{\"BranchId\":\"{branch}\",\"BranchCode\":\"{name}\",\"BranchName\":\"ML\",\"DeptId\":\"0\",\"DeptName\":\"\",\"TotalHour\":\"10:00\"}}]}}", answer);
+        Assert.Equal($"{{\"FromDate\":\"16-11-2026\",\"ToDate\":\"22-11-2026\",\"Branch\":[{{\"BranchId\":\"{branch}\",\"BranchCode\":\"ML\",\"BranchName\":\"{name}\",\"DeptId\":\"0\",\"DeptName\":\"\",\"TotalHour\":\"10:00\"}}]}}", answer);
     }
 
     [Fact]
@@ -543,6 +548,12 @@ public class EmployeeTests
         Assert.Contains("{\"Date\":\"17-11-2026\",\"Day\":\"Tuesday\",\"AttStatus\":\"P\",\"Hours\":\"04:30\"}", answer);
         Assert.Contains("{\"Date\":\"18-11-2026\",\"Day\":\"Wednesday\",\"AttStatus\":\"P\",\"Hours\":\"05:30\"}", answer);
         Assert.EndsWith("\"TotalHour\":\"10:00\"}]}", answer);
+
+        long other = await Host.InsertAsync("INSERT INTO tblEmployee(Emp_Code, FirstName, LastName, Branch_Id, DOJ) VALUES ('X1', 'Other', 'Cook', @b, '2020-01-06')", ("@b", branch));
+        answer = await CallAsync(client, new { Func = "GetEmpAttJson", FromDate = "2026-11-16", ToDate = "2026-11-22", BranchId = branch, EmpId = 0, Limit = 1, Mode = "First", SearchString = "Other", OrderCol = "", IsFirst = 1 });
+
+        Assert.Contains($"\"Employee\":[{{\"EmpId\":\"{other}\"", answer);
+        Assert.DoesNotContain($"\"EmpId\":\"{user.EmpId}\"", answer);
     }
 
     // the user moved to a branch of its own as a cook (12.00 an hour), on the early shift (08:00-16:00, 30 minute break) of 08-12-2026,
@@ -622,6 +633,7 @@ public class EmployeeTests
         Assert.Contains("\"status\":\"P\",\"LateEarlyStatus\":\"1\"", answer);
         Assert.Contains("\"EmpHour\":\"07:50\",\"EmpRoundedHour\":\"07:20\",\"EmpRoundedBreakHour\":\"00:30\"", answer);
         Assert.Contains("\"JobRoleName\":\"Cook\",\"Transfer\":\"\",\"AuxBranch\":\"\",\"IN\":{\"TS\":\"08:10\"", answer);
+        Assert.Contains("\"DisplayDate\":\"09-12-2026\",\"DayName\":\"Wednesday\",\"ATRId\":\"0\",\"status\":\"WO\",\"LateEarlyStatus\":\"0\",\"Comments\":\"\",\"EmpHour\":\"00:00\",\"EmpBreakHr\":\"00:00\",\"TimeRecord\":[]", answer);
     }
 
     [Fact]
