@@ -465,7 +465,7 @@ CREATE PROCEDURE spGetEmployeeTransferDetails(IN EmpId BIGINT)
 BEGIN
   SELECT t.Id AS ID, t.TransferDate AS Transfer_Date, ob.Branch_Name AS OldBranch, nb.Branch_Name AS NewBranch,
          t.Old_DUID AS OldDUID, t.New_DUID AS DUID, IFNULL(u.UserName, '') AS Username,
-         t.TransferDate AS RequsetDate, t.New_BranchId, IFNULL(t.ApprovedOn, t.TransferDate) AS RequestCompleted,
+         IFNULL(t.ApprovedOn, '1900-01-01') AS RequsetDate, t.New_BranchId, IFNULL(t.ApprovedOn, t.TransferDate) AS RequestCompleted,
          IFNULL(t.ApprovedOn, t.TransferDate) AS DeviceRequest
   FROM tblEmpTransfer t
   LEFT JOIN tblBranch ob ON ob.Id = t.Old_BranchId

@@ -113,11 +113,15 @@ public class EmployeeTests
         long branch = await Host.InsertAsync("INSERT INTO tblBranch(Branch_Name, Branch_Code) VALUES ('Dock road', 'DR')");
         await Host.InsertAsync("INSERT INTO tblEmpTransfer(Emp_Id, TransferDate, Old_BranchId, New_BranchId, New_DUID, TransferBy) VALUES (@e, '2025-03-01', 1, @b, 77, @u)",
             ("@e", user.EmpId), ("@b", branch), ("@u", user.UserId));
+        await Host.InsertAsync("INSERT INTO tblEmpTransfer(Emp_Id, TransferDate, Old_BranchId, New_BranchId, TransferBy, ApprovedOn) VALUES (@e, '2024-07-01', @b, 1, @u, '2024-06-20')",
+            ("@e", user.EmpId), ("@b", branch), ("@u", user.UserId));
 
         string answer = await CallAsync(client, new { Func = "TransferDetailsJson" });
 
         Assert.Contains("\"TransferDate\":\"01-03-2025\",\"FromBranch\":\"Head office\",\"ToBranch\":\"Dock road\"", answer);
-        Assert.Contains($"\"NewDUID\":\"77\",\"TransferBy\":\"{user.UserName}\"", answer);
+        Assert.Contains($"\"NewDUID\":\"77\",\"TransferBy\":\"{user.UserName}\",\"Status\":\"Pending\"", answer);
+        Assert.Contains("\"TransferDate\":\"01-07-2024\",\"FromBranch\":\"Dock road\"", answer);
+        Assert.Contains("\"Status\":\"20/06/2024\"", answer);
     }
 
     [Fact]
