@@ -71,6 +71,22 @@ public class UploadTests
     }
 
     [Fact]
+    public async Task Uploads_NameWithClientFolder_WriteFileInEmployeeFolder()
+    {
+        long item = await Host.InsertAsync("INSERT INTO tblExpense(EmpId) VALUES (0); INSERT INTO tblExpItemDetails(ExpId, ItemName) VALUES (LAST_INSERT_ID(), 'Taxi')");
+        long fuel = await Host.InsertAsync("INSERT INTO tblFuel(Amount) VALUES (40)");
+        long card = await Host.InsertAsync("INSERT INTO tblCreditCard(CardNo) VALUES ('4111')");
+        await PostAsync($"UploadExpDoc?UserId=1&EmpId=7&AccountId=1&ExpItemDetId={item}", Body(($"/sdcard/DCIM/taxi{item}.png", "taxi")));
+        await PostAsync($"UploadFuelDoc?UserId=1&EmpId=8&AccountId=1&FuelId={fuel}", Body(($"/sdcard/DCIM/pump{fuel}.png", "pump")));
+        await PostAsync($"UploadCrediCardDoc?UserId=1&EmpId=9&AccountId=1&CreditCard={card}", Body(($"/sdcard/DCIM/card{card}.png", "card")));
+
+        Assert.Equal("taxi", File.ReadAllText(Stored("\\Expense", 1, 7, $"taxi{item}.png")));
+        Assert.Equal("pump", File.ReadAllText(Stored("Fuel\\", 1, 8, $"pump{fuel}.png")));
+        Assert.Equal("card", File.ReadAllText(Stored("CreditCard\\", 1, 9, $"card{card}.png")));
+        Assert.Equal($"taxi{item}.png", await Host.ScalarAsync("SELECT FileName FROM tblExpItemDetails WHERE ExpItemDetId=@id", ("@id", item)));
+    }
+
+    [Fact]
     public async Task UploadExpDoc_BodyWithoutDelimiterLine_StoresNothing()
     {
         long id = await Host.InsertAsync("INSERT INTO tblExpense(EmpId) VALUES (0); INSERT INTO tblExpItemDetails(ExpId, ItemName) VALUES (LAST_INSERT_ID(), 'Hotel')");

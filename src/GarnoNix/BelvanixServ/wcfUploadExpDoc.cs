@@ -255,7 +255,7 @@ namespace GaldaLia
                                 string valueStr = Encoding.UTF8.GetString(fileContent);
                                 MyContent ocData = new MyContent();
                                 ocData.Data = fileContent;
-                                ocData.PropertyName = ImgFileName.Trim().TrimEnd('"');
+                                ocData.PropertyName = Path.GetFileName(ImgFileName.Trim().TrimEnd('"'));
                                 ocData.StringData = valueStr;
                                 MyContents.Add(ocData);
 
