@@ -385,6 +385,19 @@ public class ExpenseTests
     }
 
     [Fact]
+    public async Task StoreExpFuelDoc_FileTypeAsMediaType_WritesFileInEmployeeFolder()
+    {
+        var (u, c) = await LoginAsync();
+        var claim = await AddExpenseAsync(c, u.EmpId);
+        long expId = claim.GetProperty("ExpId").GetInt64(), itemId = claim.GetProperty("ItemIds")[0].GetInt64();
+        var answer = await Call(c, new { Func = "StoreExpFuelDoc", EmpId = u.EmpId, ExpId = expId, ReqType = 1, FileType = "image/png", DocName = "taxi" + expId,
+            IdString = itemId.ToString(), ImagePart = "1/1", BaseImage = Convert.ToBase64String(Encoding.UTF8.GetBytes("taxi receipt")) });
+
+        Assert.Equal($"taxi{expId}.png", answer.GetProperty("FileName").GetString());
+        Assert.Equal("taxi receipt", File.ReadAllText(Path.Combine(Host.WebDir, "ExpFuelDoc", "1", u.EmpId.ToString(), $"taxi{expId}.png")));
+    }
+
+    [Fact]
     public async Task AddCreditCard_CreatesCard()
     {
         var (u, c) = await LoginAsync();

@@ -355,7 +355,7 @@ namespace ObvoroExpense
                 ClearErrors();
                 string[] vPart = (string.IsNullOrEmpty(ImagePart) ? "1/1" : ImagePart).Split('/');
                 int vPartNo = Convert.ToInt32(vPart[0]), vParts = vPart.Length > 1 ? Convert.ToInt32(vPart[1]) : 1;
-                string vFileName = Path.GetFileName(DocName) + "." + (FileType ?? "").TrimStart('.');
+                string vFileName = Path.GetFileName(DocName) + "." + Path.GetFileName((FileType ?? "").TrimStart('.'));
                 string vFolder = Path.Combine(vImgPath, vAccountId.ToString(), EmpId.ToString());
                 string vPartFile = Path.Combine(vFolder, vFileName + ".part");
                 Directory.CreateDirectory(vFolder);
