@@ -60,6 +60,16 @@ public class UploadTests
     }
 
     [Fact]
+    public async Task UploadFuelDoc_AccentedNameBeforeAPart_CutsBothFilesRight()
+    {
+        long id = await Host.InsertAsync("INSERT INTO tblFuel(Amount) VALUES (40)");
+        await PostAsync($"UploadFuelDoc?UserId=1&EmpId=8&AccountId=1&FuelId={id}", Body(($"reçu{id}.png", "first"), ($"péage{id}.png", "second file")));
+
+        Assert.Equal("first", File.ReadAllText(Stored("Fuel\\", 1, 8, $"reçu{id}.png")));
+        Assert.Equal("second file", File.ReadAllText(Stored("Fuel\\", 1, 8, $"péage{id}.png")));
+    }
+
+    [Fact]
     public async Task UploadCrediCardDoc_WritesFileAndStoresNameOnCard()
     {
         long id = await Host.InsertAsync("INSERT INTO tblCreditCard(CardNo) VALUES ('4111')");

@@ -245,9 +245,9 @@ namespace GaldaLia
                                 int endIndex = 0;
                                 int startIndex = 0;
 
-                                // Extract the file contents
-                                int offset = contentDispostionMatch.Index + contentDispostionMatch.Length + delimiter.Length + "\r\n\r\n".Length;
-                                startIndex = contentDispostionMatch.Index + contentDispostionMatch.Length + delimiter.Length + "\r\n\r\n".Length + x;
+                                // Extract the file contents: they start after the part's blank line, found in the bytes from x, where this part starts
+                                int offset = IndexOf(data, encoding.GetBytes("\r\n\r\n"), x) + "\r\n\r\n".Length - x;
+                                startIndex = offset + x;
                                 endIndex = IndexOf(data, delimiterBytes, startIndex);
                                 int contentLength = endIndex - startIndex;
                                 byte[] fileContent = new byte[contentLength];
