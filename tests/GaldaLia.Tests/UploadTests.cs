@@ -46,6 +46,18 @@ public class UploadTests
     }
 
     [Fact]
+    public async Task UploadExpDoc_FieldNameAndFilename_StoresFilename()
+    {
+        long id = await Host.InsertAsync("INSERT INTO tblExpense(EmpId) VALUES (0); INSERT INTO tblExpItemDetails(ExpId, ItemName) VALUES (LAST_INSERT_ID(), 'Taxi')");
+        string body = $"{Delimiter}\r\ncontent-type: image/png\r\ncontent-disposition: form-data; name=\"file\"; filename=\"bus{id}.png\"\r\n\r\nbus ticket\r\n{Delimiter}--\r\n";
+        string answer = await PostAsync($"UploadExpDoc?UserId=1&EmpId=7&AccountId=1&ExpItemDetId={id}", Encoding.UTF8.GetBytes(body));
+
+        Assert.Contains($"Expense//1//7//bus{id}.png\"", answer);
+        Assert.Equal("bus ticket", File.ReadAllText(Stored("\\Expense", 1, 7, $"bus{id}.png")));
+        Assert.Equal($"bus{id}.png", await Host.ScalarAsync("SELECT FileName FROM tblExpItemDetails WHERE ExpItemDetId=@id", ("@id", id)));
+    }
+
+    [Fact]
     public async Task UploadFuelDoc_TwoFilesInOneBody_WritesBoth()
     {
         long id = await Host.InsertAsync("INSERT INTO tblFuel(Amount) VALUES (40)");

@@ -235,7 +235,7 @@ namespace GaldaLia
                             if (contentTypeMatch.Success && nameMatch.Success)
                             {
                                 String[] ImgPathArr;
-                                ImgPathArr = nameMatch.Value.Split('\\');
+                                ImgPathArr = (filenameMatch.Success ? filenameMatch.Value : nameMatch.Value).Split('\\');
                                 var ImgFileName = ImgPathArr[ImgPathArr.Length - 1];
                                 // Set properties
                                 this.ContentType = contentTypeMatch.Value.Trim();
