@@ -45,16 +45,19 @@ public class UploadTests
         Assert.Equal($"taxi{id}.png", await Host.ScalarAsync("SELECT FileName FROM tblExpItemDetails WHERE ExpItemDetId=@id", ("@id", id)));
     }
 
-    [Fact]
-    public async Task UploadExpDoc_FieldNameAndFilename_StoresFilename()
+    // Parts as standard clients write them: a field name and the file's name in filename=, headers in either case and order.
+    [Theory]
+    [InlineData("content-type: image/png\r\ncontent-disposition: form-data; name=\"file\"; filename=\"{0}\"")]
+    [InlineData("Content-Disposition: form-data; name=\"file\"; filename=\"{0}\"\r\nContent-Type: image/png")]
+    public async Task UploadExpDoc_PartWithFilename_StoresFilename(string headers)
     {
         long id = await Host.InsertAsync("INSERT INTO tblExpense(EmpId) VALUES (0); INSERT INTO tblExpItemDetails(ExpId, ItemName) VALUES (LAST_INSERT_ID(), 'Taxi')");
-        string body = $"{Delimiter}\r\ncontent-type: image/png\r\ncontent-disposition: form-data; name=\"file\"; filename=\"bus{id}.png\"\r\n\r\nbus ticket\r\n{Delimiter}--\r\n";
+        string name = $"bus{id}.png", body = $"{Delimiter}\r\n{string.Format(headers, name)}\r\n\r\nbus ticket\r\n{Delimiter}--\r\n";
         string answer = await PostAsync($"UploadExpDoc?UserId=1&EmpId=7&AccountId=1&ExpItemDetId={id}", Encoding.UTF8.GetBytes(body));
 
-        Assert.Contains($"Expense//1//7//bus{id}.png\"", answer);
-        Assert.Equal("bus ticket", File.ReadAllText(Stored("\\Expense", 1, 7, $"bus{id}.png")));
-        Assert.Equal($"bus{id}.png", await Host.ScalarAsync("SELECT FileName FROM tblExpItemDetails WHERE ExpItemDetId=@id", ("@id", id)));
+        Assert.Contains($"Expense//1//7//{name}\"", answer);
+        Assert.Equal("bus ticket", File.ReadAllText(Stored("\\Expense", 1, 7, name)));
+        Assert.Equal(name, await Host.ScalarAsync("SELECT FileName FROM tblExpItemDetails WHERE ExpItemDetId=@id", ("@id", id)));
     }
 
     [Fact]

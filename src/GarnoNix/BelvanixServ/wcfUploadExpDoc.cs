@@ -222,11 +222,11 @@ namespace GaldaLia
                         String[] arry = asciiData.Split(new string[] { delimiter }, StringSplitOptions.RemoveEmptyEntries);
                         foreach (String str in arry)
                         {
-                            Regex re = new Regex(@"(?<=content\-type:)(.*?)(?=\r\n)");
+                            Regex re = new Regex(@"(?<=content\-type:)(.*?)(?=\r\n)", RegexOptions.IgnoreCase);
                             Match contentTypeMatch = re.Match(str);
-                            re = new Regex(@"(?<=filename\=\"")(.*?)(?=\"")");
+                            re = new Regex(@"(?<=filename\=\"")(.*?)(?=\"")", RegexOptions.IgnoreCase);
                             Match filenameMatch = re.Match(str);
-                            re = new Regex(@"(?<=name\=\"")(.*)");
+                            re = new Regex(@"(?<=name\=\"")(.*)", RegexOptions.IgnoreCase);
                             Match nameMatch = re.Match(str);
                             re = new Regex(@"(?<=content\-disposition:)(.*?)(?=\r\n\r\n)");
                             Match contentDispostionMatch = re.Match(str);
