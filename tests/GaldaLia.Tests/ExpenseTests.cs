@@ -514,6 +514,13 @@ public class ExpenseTests
     }
 
     [Fact]
+    public async Task ExpenseProcess_EmptyAccountId_AnswersError()
+    {
+        using var client = Host.NewClient();
+        Assert.Contains("correct format", await App.CallAsync(client, Svc, new { Func = "GetCarGridsJson" }, new { AccountId = "" }));
+    }
+
+    [Fact]
     public async Task ExpenseProcess_UnknownFunc_AnswersEmpty()
     {
         var (_, c) = await LoginAsync();

@@ -202,7 +202,7 @@ namespace GaldaLia
                 Dictionary<string, string> myDictionary = new Dictionary<string, string>();
                 string myfinalResult = string.Empty;
                 myfinalResult = giveJson(ex.Message);
-                return ocVerification.GetEncryptedJson(myfinalResult);
+                return (ocVerification ?? new Varification(SAccountId)).GetEncryptedJson(myfinalResult);
             }
         }
 
