@@ -1832,6 +1832,10 @@ namespace GaldaLia
               
 
                 bool basic = ocCreateJsonClass.StoreEmpBasicDetails(empid, Mobile, Dob, Email, HomeAddress);
+                if (!basic)
+                {
+                    throw new Exception(ocCreateJsonClass.ErrorLog);
+                }
 
                    
                 if (results2.Contains("AccNo"))
@@ -1844,6 +1848,10 @@ namespace GaldaLia
                     SortCode = Convert.ToString(results2["SortCode"]);
 
                 bool bank = ocCreateJsonClass.StoreEmpBankDetails(empid, AccNumber, SortCode, AccName);
+                if (!bank)
+                {
+                    throw new Exception(ocCreateJsonClass.ErrorLog);
+                }
                 
 
                 if (results3.Contains("PayFrequency"))

@@ -399,6 +399,16 @@ public class EmployeeTests
     }
 
     [Fact]
+    public async Task SaveEmpDetails_Payroll_BankDetailsNotStored_AnswersUnSuccess()
+    {
+        var (user, client) = await LoginAsync();
+        // an IBAN is longer than the account numbers the bank details hold
+        string iban = JsonSerializer.Serialize(new { BasicDetails = new { Mobile = "07700900789" }, BankDetails = new { AccNo = "GB29NWBK60161331926819", SortCode = "60-16-13" }, PayDetails = new { } });
+
+        Assert.Equal("UnSuccess", await CallAsync(client, new { Func = "SaveEmpDetails_Payroll", EmpId = user.EmpId, Json = iban }));
+    }
+
+    [Fact]
     public async Task GeneratePayslipJson_ListsPayslipTotals()
     {
         var (user, client) = await LoginAsync();
