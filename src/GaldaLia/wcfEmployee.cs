@@ -936,6 +936,7 @@ namespace GaldaLia
             {
                 Dictionary<string, string> dictInfo = new Dictionary<string, string>();
                 String JsonString = string.Empty;
+                CheckEmpAccess(ocVerification.EmpId, "View");
                 CreateJsonClass ocCreateJsonClass = new CreateJsonClass(Convert.ToInt32(SAccountId));
                 String Json = string.Empty;
                 int flag = 0;
@@ -994,6 +995,7 @@ namespace GaldaLia
                 String JsonString = string.Empty;
 
 
+                CheckEmpAccess(ocVerification.EmpId, "View");
                 CreateJsonClass ocCreateJsonClass = new CreateJsonClass(Convert.ToInt32(SAccountId));
                 String Json = ocCreateJsonClass.DownLoadPayrollPaySlip(Convert.ToInt32(ocVerification.EmpId), Convert.ToInt32(ocVerification.PeriodId), SAccountId);
                 if (Json == "")
@@ -1341,6 +1343,40 @@ namespace GaldaLia
 
             return strJSON;
         }
+        // a user acts on their own records; on another employee's only with the session role's right (pType) on the
+        // request's function and access to that employee's branch, as MySchedule and manual attendance check
+        private void CheckEmpAccess(int pEmpId, string pType)
+        {
+            if (pEmpId == SUserId)
+            {
+                return;
+            }
+            CheckACL.ACLCheck objACLCheck = new CheckACL.ACLCheck(SAccountId);
+            if (!objACLCheck.CheckRoleAcl(SRoleId, ocVerification.ModuleId, pType, Convert.ToString(ocVerification.FunctionId)))
+            {
+                if (objACLCheck.ErrorFlag)
+                {
+                    throw new Exception("CheckRoleAcl" + objACLCheck.ErrorLog);
+                }
+                throw new Exception("Access Denied");
+            }
+            Employee ocEmployee = new Employee(SAccountId);
+            int vBranchId = ocEmployee.GetBranchIdByEmpId(pEmpId);
+            if (vBranchId == 0 && ocEmployee.ErrorFlag)
+            {
+                throw new Exception("GetBranchIdByEmpId" + ocEmployee.ErrorLog);
+            }
+            ACLI.Acl aclObj = new ACLI.Acl(SAccountId);
+            int vUserBranchAccess = aclObj.CheckUserBranchAccess(SUserId, vBranchId);
+            if (vUserBranchAccess == -1)
+            {
+                throw new Exception("CheckUserBranchAccess" + aclObj.ErrorLog);
+            }
+            if (vUserBranchAccess == 0)
+            {
+                throw new Exception("Access Denied");
+            }
+        }
         private string GetJsonBranchName(EmployeeRecords objUser)
         {
             string JsonString = "";
@@ -1532,6 +1568,7 @@ namespace GaldaLia
                 String JsonString = string.Empty;
 
 
+                CheckEmpAccess(ocVerification.EmpId, "View");
                 CreateJsonClass ocCreateJsonClass = new CreateJsonClass(SAccountId);
 
                 String Json = ocCreateJsonClass.GetEmpPayrollDetails(ocVerification.EmpId);
@@ -1707,6 +1744,7 @@ namespace GaldaLia
         {
             try
             {
+                CheckEmpAccess(ocVerification.EmpId, "View");
                 objMPS = new MyPaySlip(SAccountId);
 
                 String Json = objMPS.GeneratePayslipJson(ocVerification.EmpId);
@@ -1734,6 +1772,7 @@ namespace GaldaLia
         {
             try
             {
+                CheckEmpAccess(ocVerification.EmpId, "View");
                 objMPS = new MyPaySlip(SAccountId);
 
                 String Json = objMPS.GeneratePayslipReport(ocVerification.FromDate, ocVerification.EmpId, ocVerification.DocName);
@@ -1782,7 +1821,7 @@ namespace GaldaLia
         {
             try
             {
-
+                CheckEmpAccess(empid, "Edit");
                 
                 CreateJsonClass ocCreateJsonClass = new CreateJsonClass(SAccountId);
                 string resultss = string.Empty;

@@ -382,6 +382,42 @@ public class EmployeeTests
         Assert.Contains("Description: PAYE tax", pdf);
     }
 
+    // another employee's payroll details and payslips: refused to an employee, given to a user whose role has
+    // the right on the screen's function and who has access to the employee's branch
+    [Fact]
+    public async Task PayrollCases_AnotherEmployee_NeedTheRoleRightAndBranchAccess()
+    {
+        var (_, client) = await LoginAsync();
+        var other = await User.NewAsync();
+        long period = await PayslipAsync(other);
+
+        foreach (object request in new object[] {
+            new { Func = "GetEmpDetails", EmpId = other.EmpId },
+            new { Func = "MyPayrollPaySlip", Flag = 1, EmpId = other.EmpId, TaxYear = 2025 },
+            new { Func = "MyPayrollPaySlip", Flag = 2, EmpId = other.EmpId },
+            new { Func = "MyPayrollPaySlip", Flag = 3, EmpId = other.EmpId },
+            new { Func = "MyPayrollPaySlipDownload", EmpId = other.EmpId, PeriodId = period },
+            new { Func = "GeneratePayslipJson", EmpId = other.EmpId },
+            new { Func = "GeneratePayslipReport", EmpId = other.EmpId, FromDate = "2025-04-30", DocName = "April" } })
+        {
+            string answer = await CallAsync(client, request);
+            Assert.Contains("Access Denied", answer);
+            Assert.DoesNotContain(other.EmpId + ".pdf", answer);
+        }
+
+        int role = (int)await Host.InsertAsync("INSERT INTO tblRole(RoleName) VALUES ('Payroll manager')");
+        int function = role * 10 + 8;
+        await Host.InsertAsync($"INSERT INTO tblModule(ModuleId, ModuleName) VALUES ({function}, 'Payroll')");
+        await Host.InsertAsync($"INSERT INTO tblFunction(FunctionId, ModuleId, FunctionName) VALUES ({function}, {function}, 'Payslips')");
+        await Host.InsertAsync($"INSERT INTO tblRoleAcl(Role_Id, FunctionId, Access, cView) VALUES ({role}, {function}, 1, 1)");
+        var manager = await User.NewAsync(role);
+        await InsertAsync("INSERT INTO tblUserBranch(Emp_Id, Branch_Id) VALUES (@e, 1)", manager);
+
+        string payslips = await CallAsync(await manager.LoginAsync(), new { Func = "MyPayrollPaySlip", Flag = 1, EmpId = other.EmpId, TaxYear = 2025, ModuleId = function, FunctionId = function });
+
+        Assert.Contains($"\"PaySlip\":[{{\"PaySlipDate\":\"30-04-2025\",\"PeriodId\":\"{period}\"}}]", payslips);
+    }
+
     [Fact]
     public async Task SaveEmpDetails_Payroll_StoresContactAndBankDetails()
     {
@@ -399,13 +435,18 @@ public class EmployeeTests
     }
 
     [Fact]
-    public async Task SaveEmpDetails_Payroll_BankDetailsNotStored_AnswersUnSuccess()
+    public async Task SaveEmpDetails_Payroll_BankDetailsNotStoredOrAnotherEmployee_AnswersUnSuccess()
     {
         var (user, client) = await LoginAsync();
+        var other = await User.NewAsync();
         // an IBAN is longer than the account numbers the bank details hold
         string iban = JsonSerializer.Serialize(new { BasicDetails = new { Mobile = "07700900789" }, BankDetails = new { AccNo = "GB29NWBK60161331926819", SortCode = "60-16-13" }, PayDetails = new { } });
+        string json = JsonSerializer.Serialize(new { BasicDetails = new { Mobile = "07700900111" }, BankDetails = new { AccNo = "87654321", SortCode = "11-22-33" }, PayDetails = new { } });
 
         Assert.Equal("UnSuccess", await CallAsync(client, new { Func = "SaveEmpDetails_Payroll", EmpId = user.EmpId, Json = iban }));
+        Assert.Equal("UnSuccess", await CallAsync(client, new { Func = "SaveEmpDetails_Payroll", EmpId = other.EmpId, Json = json }));
+        Assert.Null(await Host.ScalarAsync("SELECT Id FROM tblEmployee WHERE Id=@e AND Mobile='07700900111'", ("@e", other.EmpId)));
+        Assert.Null(await Host.ScalarAsync("SELECT AccountNo FROM tblEmpPayrollDetail WHERE EmpId=@e", ("@e", other.EmpId)));
     }
 
     [Fact]
