@@ -315,12 +315,25 @@ public class EmployeeTests
 
         string answer = await CallAsync(client, new { Func = "MyPaySlipDownload", FromDate = "2025-04-30", EmpCode = Code(user) });
 
-        Assert.Equal($"{{\"FolderName\":\"Payslip\",\"FileName\":\"{Code(user)}.pdf\"}}", answer);
-        string pdf = PdfText(WebPath($"Payslip/{Code(user)}.pdf"));
+        Assert.Equal($"{{\"FolderName\":\"Payslip/1\",\"FileName\":\"{Code(user)}.pdf\"}}", answer);
+        string pdf = PdfText(WebPath($"Payslip/1/{Code(user)}.pdf"));
         Assert.StartsWith("%PDF", pdf);
         Assert.Contains($"EmpCode: {Code(user)}", pdf);
         Assert.Contains("Description: Basic pay  Hours: 160.00  Rate: 12.50  Amount: 2000.00", pdf);
         Assert.Contains("NetPay: 1600.00", pdf);
+    }
+
+    [Fact]
+    public async Task MyPaySlipDownload_EmpCodeWithAFolder_WritesIntoThePayslipFolder()
+    {
+        var (user, client) = await LoginAsync();
+        await PayslipAsync(user);
+
+        string answer = await CallAsync(client, new { Func = "MyPaySlipDownload", FromDate = "2025-04-30", EmpCode = "../" + Code(user) });
+
+        Assert.Equal($"{{\"FolderName\":\"Payslip/1\",\"FileName\":\"{Code(user)}.pdf\"}}", answer);
+        Assert.True(File.Exists(WebPath($"Payslip/1/{Code(user)}.pdf")));
+        Assert.False(File.Exists(WebPath($"{Code(user)}.pdf")));
     }
 
     [Fact]

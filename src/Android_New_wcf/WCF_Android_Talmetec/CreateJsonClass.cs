@@ -721,7 +721,8 @@ namespace GaldaLia
                 Reports.EmpId = vEmpId;
                 Reports.CompanyLogoPath = (System.Web.Hosting.HostingEnvironment.MapPath("~\\Company\\"));
 
-                string filename = Path.Combine(System.Web.Hosting.HostingEnvironment.MapPath("~\\Payslip\\"), EmpCode + ".pdf");
+                EmpCode = Path.GetFileName(EmpCode);
+                string filename = Path.Combine(System.Web.Hosting.HostingEnvironment.MapPath("~\\Payslip\\"), VaccountId.ToString(), EmpCode + ".pdf");
                 ReportProcessor reportProcessor = new ReportProcessor();
                 Telerik.Reporting.Processing.RenderingResult result = reportProcessor.RenderReport("PDF", Reports, null);
                 MemoryStream memStream = new MemoryStream(result.DocumentBytes);
@@ -730,7 +731,7 @@ namespace GaldaLia
                 memStream.WriteTo(fs);
                 fs.Close();
                 memStream.Close();
-                string foldername = "Payslip";
+                string foldername = "Payslip/" + VaccountId;
                 string vFilename = EmpCode + ".pdf";
           
                 Dictionary<string, object> ResultList = new Dictionary<string, object>();
