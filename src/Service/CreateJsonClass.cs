@@ -336,7 +336,7 @@ namespace GaldaLia
                     DesignationJson.Add("DOJ", Convert.ToDateTime(dr["DOJ"]).ToString("dd-MM-yyyy"));
                     DesignationJson.Add("PayRate", Convert.ToString(dr["Pay_Rate"]));
                     DesignationJson.Add("PayPattern", Convert.ToString(dr["Pay_Pattern"]));
-                    if (dr["DOL"] == null)
+                    if (dr["DOL"] != DBNull.Value)
                     {
                         DesignationJson.Add("DOL", Convert.ToDateTime(dr["DOL"]).ToString("dd-MM-yyyy"));
                     }

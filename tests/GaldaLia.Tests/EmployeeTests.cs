@@ -58,6 +58,7 @@ public class EmployeeTests
         var (user, client) = await LoginAsync();
         await InsertAsync("INSERT INTO tblEmpPayrollDetail(EmpId, NINumber, AccountNo) VALUES (@e, 'QQ123456C', '31926819')", user);
         await InsertAsync("INSERT INTO tblEmpWorkInfo(Emp_Id, PayrollNo, ContractName, ContractFrom) VALUES (@e, 'PR-77', 'Permanent', '2021-02-01')", user);
+        await InsertAsync("UPDATE tblEmployee SET DOL='2026-03-31' WHERE Id=@e", user);
 
         string answer = await CallAsync(client, new { Func = "WorkDetailsJson" });
 
@@ -66,6 +67,7 @@ public class EmployeeTests
         Assert.Contains("\"AccNo\":\"31926819\"", answer);
         Assert.Contains("\"PayrollNo\":\"PR-77\"", answer);
         Assert.Contains("\"ContractStartDate\":\"01-02-2021\"", answer);
+        Assert.Contains("\"DOL\":\"31-03-2026\"", answer);
     }
 
     [Fact]
