@@ -515,7 +515,7 @@ namespace GaldaLia
                 bool stus = objImm.GetImmigrationDetails(vEmpId);
                 if (!stus)
                 {
-                    throw new Exception(objdatahelper.ErrorLog);
+                    throw new Exception(objImm.ErrorLog);
                 }
                 DataTable Passcombodt = objImm.GetEmpworkPermitDetailsDt(vEmpId);
                 string VPassType = string.Empty;
@@ -734,6 +734,7 @@ namespace GaldaLia
                     TransferDic.Add("NewDUID", "");
                     TransferDic.Add("TransferBy", "");
                     TransferDic.Add("Status", "");
+                    TransferList.Add(TransferDic);
                 }
                 Dictionary<string, object> retValue = new Dictionary<string, object>();
                 retValue.Add("Transfer", TransferList);
