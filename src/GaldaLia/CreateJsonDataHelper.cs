@@ -648,18 +648,18 @@ namespace GaldaLia
                     string vVisaIssueDate = (Convert.ToDateTime(ObjRsPassVisa["VisaIssueDate"]) == NulDate) ? "" : Convert.ToDateTime(ObjRsPassVisa["VisaIssueDate"]).ToString("dd/MM/yyyy");
                     string vPassIssueDate = (Convert.ToDateTime(ObjRsPassVisa["PassportIssueDate"]) == NulDate) ? "" : Convert.ToDateTime(ObjRsPassVisa["PassportIssueDate"]).ToString("dd/MM/yyyy");
                     int vECSStatus = (Convert.ToString(ObjRsPassVisa["ECSStatus"]) == "") ? 0 : Convert.ToInt32(ObjRsPassVisa["ECSStatus"]);
-                    string vECSDate = Convert.ToDateTime(ObjRsPassVisa["ECSDate"]).ToString("dd/MM/yyyy");
+                    string vECSDate = (Convert.ToDateTime(ObjRsPassVisa["ECSDate"]) == NulDate) ? "" : Convert.ToDateTime(ObjRsPassVisa["ECSDate"]).ToString("dd/MM/yyyy");
 
                     if (vVisaExpireDate != "")
-                    { vVisaExpireDate = ObjComm.DisplayDateFormate(vLocaleId, vDateFormate, Convert.ToDateTime(vVisaExpireDate)); }
+                    { vVisaExpireDate = ObjComm.DisplayDateFormate(vLocaleId, vDateFormate, Convert.ToDateTime(ObjRsPassVisa["VisaExpiryDate"])); }
                     if (vPassExpireDate != "")
-                    { vPassExpireDate = ObjComm.DisplayDateFormate(vLocaleId, vDateFormate, Convert.ToDateTime(vPassExpireDate)); }
+                    { vPassExpireDate = ObjComm.DisplayDateFormate(vLocaleId, vDateFormate, Convert.ToDateTime(ObjRsPassVisa["PassportExpiryDate"])); }
                     if (vVisaIssueDate != "")
-                    { vVisaIssueDate = ObjComm.DisplayDateFormate(vLocaleId, vDateFormate, Convert.ToDateTime(vVisaIssueDate)); }
+                    { vVisaIssueDate = ObjComm.DisplayDateFormate(vLocaleId, vDateFormate, Convert.ToDateTime(ObjRsPassVisa["VisaIssueDate"])); }
                     if (vPassIssueDate != "")
-                    { vPassIssueDate = ObjComm.DisplayDateFormate(vLocaleId, vDateFormate, Convert.ToDateTime(vPassIssueDate)); }
+                    { vPassIssueDate = ObjComm.DisplayDateFormate(vLocaleId, vDateFormate, Convert.ToDateTime(ObjRsPassVisa["PassportIssueDate"])); }
                     if (vECSDate != "")
-                    { vECSDate = ObjComm.DisplayDateFormate(vLocaleId, vDateFormate, Convert.ToDateTime(vECSDate)); }
+                    { vECSDate = ObjComm.DisplayDateFormate(vLocaleId, vDateFormate, Convert.ToDateTime(ObjRsPassVisa["ECSDate"])); }
 
                     dtEmpPassVisaInfo.Rows.Add(vPassVisaId, Convert.ToInt32(ObjRsPassVisa["Emp_Id"]), ObjRsPassVisa["VisaType"],
                         vVisaExpireDate, vPassExpireDate, ObjRsPassVisa["PassportNumber"], ObjRsPassVisa["IssuingCountry"], ObjRsPassVisa["CountryName"],
@@ -686,6 +686,7 @@ namespace GaldaLia
             SqlConnection objSqlCon = null;
             try
             {
+                ClearErrors();
                 DataTable dtWorkPermit = new DataTable();
                 dtWorkPermit.Columns.Add("EmpId");
                 dtWorkPermit.Columns.Add("WorkPermit");
