@@ -298,7 +298,7 @@ namespace GaldaLia
                 while (SqlRead.Read())
                 {
                     dt.Rows.Add(SqlRead["Id"], SqlRead["Emp_Code"], SqlRead["EmpName"],SqlRead["NINumber"],SqlRead["Email"],SqlRead["Telephone"],SqlRead["Address"],
-                        SqlRead["TaxCode"],SqlRead["PayFreq"], Convert.ToDateTime(SqlRead["DOB"]).ToString("dd/MM/yyyy"), Convert.ToDateTime(SqlRead["DOJ"]).ToString("dd/MM/yyyy"), 
+                        SqlRead["TaxCode"],SqlRead["PayFreq"], Convert.ToDateTime(SqlRead["DOB"]).Date, Convert.ToDateTime(SqlRead["DOJ"]).Date, 
                         SqlRead["AccountNo"], SqlRead["AccountName"], SqlRead["SortCode"]);
                 }
                 SqlRead.Close();
