@@ -457,6 +457,13 @@ namespace GaldaLia
                     vBranch.Add("EmpName", vEmpName);
                 }
 
+                DataTable tblAttRegTotalHour = objdatahelper.GetEmpTotalHoursData(this.GenerateAttReg_Xml(tblAttendanceRegister));
+                DataTable tblAttRegShiftTotalHour = objdatahelper.GetEmpShiftTotalHoursData(this.GenerateAttReg_Xml(tblAttendanceRegister));
+                if (tblAttRegTotalHour == null || tblAttRegShiftTotalHour == null)
+                {
+                    throw new Exception(objdatahelper.ErrorLog);
+                }
+
                 List<Dictionary<string, object>> tblWeek = new List<Dictionary<string, object>>();
                 DateTime vMonthFromDate = vFromDate;
                 double vWeekTotalMin = 0;
@@ -480,6 +487,23 @@ namespace GaldaLia
                     if (foundAttReg.Length == 0)
                     {
                         double vActualTotalMin = 0;
+                        vdayStatus.Add("Hours", GetHHmmStringFromMin(vActualTotalMin));
+                        vWeekTotalMin += vActualTotalMin;
+                    }
+                    else
+                    {
+                        double vActualTotalMin = 0;
+                        foreach (DataRow drAtt in foundAttReg)
+                        {
+                            foreach (DataRow dd in tblAttRegTotalHour.Select("AttRegId = '" + drAtt["AttRegId"] + "'"))
+                            {
+                                vActualTotalMin += Convert.ToDouble(dd["TotalHour"]);
+                            }
+                            foreach (DataRow dd1 in tblAttRegShiftTotalHour.Select("AttRegId = '" + drAtt["AttRegId"] + "'"))
+                            {
+                                vActualTotalMin += Convert.ToDouble(dd1["Default"].ToString() == "0" ? dd1["DeductedHour"] : dd1["ActualHour"]);
+                            }
+                        }
                         vdayStatus.Add("Hours", GetHHmmStringFromMin(vActualTotalMin));
                         vWeekTotalMin += vActualTotalMin;
                     }
