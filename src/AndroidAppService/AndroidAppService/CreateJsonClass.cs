@@ -907,7 +907,7 @@ namespace GaldaLia
             {
                 string vTempDir = HostingEnvironment.MapPath("~\\Temp\\");
                 EmployeeControllerI objEmpController = new EmployeeControllerI(vAccountId);
-                string vFilePath = Path.Combine(vTempDir, DateTime.Now.ToString("yyyyMMdd") + ".xml");
+                string vFilePath = Path.Combine(vTempDir, DateTime.Now.ToString("yyyyMMdd") + "_" + Guid.NewGuid().ToString("N") + ".xml");
                 if (File.Exists(vFilePath))
                 {
                     File.Delete(vFilePath);
