@@ -457,6 +457,13 @@ namespace GaldaLia
                     vBranch.Add("EmpName", vEmpName);
                 }
 
+                DataTable tblAttRegTotalHour = objdatahelper.GetEmpTotalHoursData(this.GenerateAttReg_Xml(tblAttendanceRegister));
+                DataTable tblAttRegShiftTotalHour = objdatahelper.GetEmpShiftTotalHoursData(this.GenerateAttReg_Xml(tblAttendanceRegister));
+                if (tblAttRegTotalHour == null || tblAttRegShiftTotalHour == null)
+                {
+                    throw new Exception(objdatahelper.ErrorLog);
+                }
+
                 List<Dictionary<string, object>> tblWeek = new List<Dictionary<string, object>>();
                 DateTime vMonthFromDate = vFromDate;
                 double vWeekTotalMin = 0;
@@ -480,6 +487,23 @@ namespace GaldaLia
                     if (foundAttReg.Length == 0)
                     {
                         double vActualTotalMin = 0;
+                        vdayStatus.Add("Hours", GetHHmmStringFromMin(vActualTotalMin));
+                        vWeekTotalMin += vActualTotalMin;
+                    }
+                    else
+                    {
+                        double vActualTotalMin = 0;
+                        foreach (DataRow drAtt in foundAttReg)
+                        {
+                            foreach (DataRow dd in tblAttRegTotalHour.Select("AttRegId = '" + drAtt["AttRegId"] + "'"))
+                            {
+                                vActualTotalMin += Convert.ToDouble(dd["TotalHour"]);
+                            }
+                            foreach (DataRow dd1 in tblAttRegShiftTotalHour.Select("AttRegId = '" + drAtt["AttRegId"] + "'"))
+                            {
+                                vActualTotalMin += Convert.ToDouble(dd1["Default"].ToString() == "0" ? dd1["DeductedHour"] : dd1["ActualHour"]);
+                            }
+                        }
                         vdayStatus.Add("Hours", GetHHmmStringFromMin(vActualTotalMin));
                         vWeekTotalMin += vActualTotalMin;
                     }
@@ -721,7 +745,8 @@ namespace GaldaLia
                 Reports.EmpId = vEmpId;
                 Reports.CompanyLogoPath = (System.Web.Hosting.HostingEnvironment.MapPath("~\\Company\\"));
 
-                string filename = Path.Combine(System.Web.Hosting.HostingEnvironment.MapPath("~\\Payslip\\"), EmpCode + ".pdf");
+                EmpCode = Path.GetFileName(EmpCode);
+                string filename = Path.Combine(System.Web.Hosting.HostingEnvironment.MapPath("~\\Payslip\\"), VaccountId.ToString(), EmpCode + ".pdf");
                 ReportProcessor reportProcessor = new ReportProcessor();
                 Telerik.Reporting.Processing.RenderingResult result = reportProcessor.RenderReport("PDF", Reports, null);
                 MemoryStream memStream = new MemoryStream(result.DocumentBytes);
@@ -730,7 +755,7 @@ namespace GaldaLia
                 memStream.WriteTo(fs);
                 fs.Close();
                 memStream.Close();
-                string foldername = "Payslip";
+                string foldername = "Payslip/" + VaccountId;
                 string vFilename = EmpCode + ".pdf";
           
                 Dictionary<string, object> ResultList = new Dictionary<string, object>();
