@@ -440,6 +440,10 @@ namespace GaldaLia
         {
             try
             {
+                if (Convert.ToInt32(context.Session["AccountId"]) != Convert.ToInt32(objUser.AccountId) || Convert.ToInt32(context.Session["Emp_Id"]) != Convert.ToInt32(objUser.UserId))
+                {
+                    throw (new Exception("Invalid Session"));
+                }
                 Logins.Login obj = new Logins.Login(Convert.ToInt32(objUser.AccountId));
                 bool res = obj.AddUserPin(Convert.ToInt32(objUser.UserId), Convert.ToInt32(objUser.vPin));
                 if (res == false)
@@ -472,6 +476,10 @@ namespace GaldaLia
         {
             try
             {
+                if (Convert.ToInt32(context.Session["AccountId"]) != Convert.ToInt32(objUser.AccountId) || Convert.ToInt32(context.Session["Emp_Id"]) != Convert.ToInt32(objUser.UserId))
+                {
+                    throw (new Exception("Invalid Session"));
+                }
                 Logins.Login obj = new Logins.Login(Convert.ToInt32(objUser.AccountId));
                 bool res = obj.UpdatePin(Convert.ToInt32(objUser.UserId), Convert.ToInt32(objUser.vPin));
                 if (res == false)
@@ -539,6 +547,9 @@ namespace GaldaLia
                         if (dt.Rows.Count > 0)
                         {
                             cAccountid = Convert.ToInt32(context.Session["AccountId"]);
+                            context.Session.Add("AccountId", ocVerification.AccountId);
+                            context.Session.Add("Emp_Id", dt.Rows[0]["Emp_Id"].ToString());
+                            context.Session.Add("Role_Id", dt.Rows[0]["Role_Id"].ToString());
                             int EmpId = Convert.ToInt32(dt.Rows[0]["Emp_Id"].ToString());
                             string HdnEmpId = Convert.ToString(HttpContext.Current.Session["LocaleId"]);
                             result = dt.Rows[0]["Emp_Id"].ToString() + "_" + dt.Rows[0]["Role_Id"].ToString();
@@ -614,6 +625,12 @@ namespace GaldaLia
                 Dictionary<string, object> Dr = new Dictionary<string, object>();
                 Systems.System ocSystem = new Systems.System(ocVerification.AccountId);
                 Logins.Login ocLogins = new Logins.Login(ocVerification.AccountId);
+                SAccountId = Convert.ToInt32(HttpContext.Current.Session["AccountId"]);
+                SUserId = Convert.ToInt32(HttpContext.Current.Session["Emp_Id"]);
+                if (SAccountId != ocVerification.AccountId || SUserId != Convert.ToInt32(ocVerification.UserId))
+                {
+                    throw (new Exception("Invalid Session"));
+                }
                 bool Check = ocSystem.UpdateEmpPassword(Convert.ToInt32(ocVerification.UserId), ocVerification.Password);
                 if (Check == false)
                 {
@@ -687,6 +704,12 @@ namespace GaldaLia
             {
                 Dictionary<string, string> Dr = new Dictionary<string, string>();
                 string JsonResult = string.Empty;
+                SAccountId = Convert.ToInt32(HttpContext.Current.Session["AccountId"]);
+                SUserId = Convert.ToInt32(HttpContext.Current.Session["Emp_Id"]);
+                if (SAccountId != ocVerification.AccountId || SUserId != Convert.ToInt32(ocVerification.UserId))
+                {
+                    throw (new Exception("Invalid Session"));
+                }
                 Logins.Login obj = new Logins.Login(Convert.ToInt32(ocVerification.AccountId));
                 bool res = obj.AddUserPin(Convert.ToInt32(ocVerification.UserId), Convert.ToInt32(ocVerification.Pin));
 
@@ -781,6 +804,10 @@ namespace GaldaLia
                 SAccountId = Convert.ToInt32(HttpContext.Current.Session["AccountId"]);
                 SUserId = Convert.ToInt32(HttpContext.Current.Session["Emp_Id"]);
                 SRoleId = Convert.ToInt32(HttpContext.Current.Session["Role_Id"]);
+                if (SAccountId != ocVerification.AccountId || SUserId != Convert.ToInt32(ocVerification.UserId))
+                {
+                    throw (new Exception("Invalid Session"));
+                }
                 Logins.Login obj = new Logins.Login(Convert.ToInt32(ocVerification.AccountId));
                 bool res = obj.UpdatePin(Convert.ToInt32(ocVerification.UserId), Convert.ToInt32(ocVerification.Pin));
                 if (res == false)
@@ -917,6 +944,10 @@ namespace GaldaLia
                 string result = string.Empty;
                 Dictionary<string, object> Dr = null;
                 List<Dictionary<string, object>> Rows = new List<Dictionary<string, object>>();
+                if (Convert.ToInt32(context.Session["AccountId"]) != ocVerification.AccountId || Convert.ToInt32(context.Session["Emp_Id"]) != Convert.ToInt32(ocVerification.UserId) || Convert.ToInt32(context.Session["Role_Id"]) != ocVerification.RoleId)
+                {
+                    throw (new Exception("Invalid Session"));
+                }
                 context.Session.Add("AccountId", ocVerification.AccountId);
                 context.Session.Add("Emp_Id", ocVerification.UserId);
                 context.Session.Add("Role_Id", ocVerification.RoleId);

@@ -51,10 +51,26 @@ public class LoginTests
         Assert.Equal("True", forgot.GetProperty("Result").GetString());
         Assert.Equal(1, Convert.ToInt32(await UserColumn(user, "Forgot_flag")));
         Assert.Equal(1L, await Host.ScalarAsync("SELECT COUNT(*) FROM tblForgetPasswordLog WHERE Emp_Id = @e", ("@e", user.EmpId)));
+        // the app logs in with the mailed temporary password (Result 4), then sets a new one
+        string temp = ((string)await Host.ScalarAsync("SELECT MailBody FROM tblForgetPasswordLog WHERE Emp_Id = @e", ("@e", user.EmpId))).Split(' ').Last();
+        Assert.Equal("4", Json(await Login(client, new { Func = "CheckLogin", AccountId = 1, UserName = user.UserName, Password = temp })).GetProperty("Result").GetString());
 
         var reset = Json(await Login(client, new { Func = "FirstLoginReset", AccountId = 1, UserId = user.EmpId.ToString(), Password = "new-secret" }));
         Assert.Equal("True", reset.GetProperty("Result").GetString());
         var login = Json(await Login(client, new { Func = "CheckLogin", AccountId = 1, UserName = user.UserName, Password = "new-secret" }));
+        Assert.Equal("1", login.GetProperty("Result").GetString());
+    }
+
+    [Fact]
+    public async Task FirstLoginReset_OfAnotherUser_Refused()
+    {
+        var user = await User.NewAsync();
+        var other = await User.NewAsync();
+        using var client = Host.NewClient();
+        await Login(client, new { Func = "CheckLogin", AccountId = 1, UserName = user.UserName, Password = user.Password });
+        var reset = Json(await Login(client, new { Func = "FirstLoginReset", AccountId = 1, UserId = other.EmpId.ToString(), Password = "taken" }));
+        Assert.Equal("False", reset.GetProperty("Result").GetString());
+        var login = Json(await Login(client, new { Func = "CheckLogin", AccountId = 1, UserName = other.UserName, Password = other.Password }));
         Assert.Equal("1", login.GetProperty("Result").GetString());
     }
 
@@ -65,6 +81,7 @@ public class LoginTests
         await Host.ScalarAsync("UPDATE tblUser SET Pin = NULL WHERE Emp_Id = @e", ("@e", user.EmpId));
         using var client = Host.NewClient();
         object Request(string func, int pin = 0) => new { Func = func, AccountId = 1, UserId = user.EmpId.ToString(), Pin = pin.ToString() };
+        await Login(client, new { Func = "CheckLogin", AccountId = 1, UserName = user.UserName, Password = user.Password });
 
         Assert.Equal("False", Json(await Login(client, Request("CheckPinGeneraete"))).GetProperty("Result").GetString());
         Assert.Equal("True", Json(await Login(client, Request("AddUserMPin", 4321))).GetProperty("Result").GetString());
@@ -72,6 +89,17 @@ public class LoginTests
         Assert.Equal("True", Json(await Login(client, Request("CheckPinGeneraete"))).GetProperty("Result").GetString());
         Assert.Equal("True", Json(await Login(client, Request("UpdateMPin", 8765))).GetProperty("Result").GetString());
         Assert.Equal(8765, Convert.ToInt32(await UserColumn(user, "Pin")));
+    }
+
+    [Fact]
+    public async Task UpdateMPin_And_AddUserMPin_OfAnotherUser_Refused()
+    {
+        var other = await User.NewAsync();
+        using var client = await (await User.NewAsync()).LoginAsync();
+        object Request(string func) => new { Func = func, AccountId = 1, UserId = other.EmpId.ToString(), Pin = "8765" };
+        Assert.Equal("False", Json(await Login(client, Request("UpdateMPin"))).GetProperty("Result").GetString());
+        Assert.Equal("False", Json(await Login(client, Request("AddUserMPin"))).GetProperty("Result").GetString());
+        Assert.Equal(1234, Convert.ToInt32(await UserColumn(other, "Pin")));
     }
 
     [Fact]
@@ -115,10 +143,23 @@ public class LoginTests
         int role = await RoleWithMenuAsync();
         var user = await User.NewAsync(role);
         using var client = Host.NewClient();
+        await Login(client, new { Func = "CheckLogin", AccountId = 1, UserName = user.UserName, Password = user.Password });
         string menu = await Login(client, new { Func = "CheckUserFinger", AccountId = 1, UserId = user.EmpId.ToString(), RoleId = role });
         Assert.Contains("\"ModuleName\":\"Leave\"", menu);
         var tab = Json(await Login(client, new { Func = "GetFunctionIdForTab", FunctionArr = "[\"Payslip\"]", ModuleId = role * 10 }));
         Assert.Equal($"{role * 10 + 2}", tab.GetProperty("FunctionId").GetString());
+    }
+
+    [Fact]
+    public async Task CheckUserFinger_WithoutLogin_Refused()
+    {
+        int role = await RoleWithMenuAsync();
+        var user = await User.NewAsync(role);
+        using var client = Host.NewClient();
+        var finger = Json(await Login(client, new { Func = "CheckUserFinger", AccountId = 1, UserId = user.EmpId.ToString(), RoleId = role }));
+        Assert.Equal("False", finger.GetProperty("Result").GetString());
+        var tab = Json(await Login(client, new { Func = "GetFunctionIdForTab", FunctionArr = "[\"Payslip\"]", ModuleId = role * 10 }));
+        Assert.Equal("False", tab.GetProperty("Result").GetString());
     }
 
     [Fact]
@@ -206,6 +247,7 @@ public class LoginTests
         await Host.ScalarAsync("UPDATE tblUser SET Pin = NULL WHERE Emp_Id = @e", ("@e", user.EmpId));
         using var client = Host.NewClient();
         object Dto(int pin = 0) => new { AccountId = "1", UserId = user.EmpId.ToString(), Pin = pin.ToString() };
+        await Op(client, "CheckUserPass", new { AccountId = "1", UserId = user.UserName, Password = user.Password });
 
         Assert.Equal("false", await PostRawAsync(client, "CheckPinGenerated", Dto()));
         Assert.Equal("true", await PostRawAsync(client, "AddUserPin", Dto(2468)));
@@ -214,6 +256,11 @@ public class LoginTests
         Assert.Equal("false", await PostRawAsync(client, "CheckUserPinValid", Dto(1357)));
         Assert.Equal("true", await PostRawAsync(client, "UpdatePin", Dto(1357)));
         Assert.Equal(1357, Convert.ToInt32(await UserColumn(user, "Pin")));
+
+        var other = await User.NewAsync();
+        Assert.Equal("false", await PostRawAsync(client, "UpdatePin", new { AccountId = "1", UserId = other.EmpId.ToString(), Pin = "1357" }));
+        Assert.Equal("false", await PostRawAsync(client, "AddUserPin", new { AccountId = "1", UserId = other.EmpId.ToString(), Pin = "1357" }));
+        Assert.Equal(1234, Convert.ToInt32(await UserColumn(other, "Pin")));
     }
 
     // The bool operations answer a bare JSON true/false.
