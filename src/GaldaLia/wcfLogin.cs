@@ -675,6 +675,10 @@ namespace GaldaLia
                 bool res = obj.CheckPinGenerated(Convert.ToInt32(ocVerification.UserId));
                 if (res == false)
                 {
+                    if (obj.ErrorFlag)
+                    {
+                        throw (new Exception(obj.ErrorLog));
+                    }
                     Dr.Add("Result", "False");
                     Dr.Add("ErrorMessage", "");
                     JsonResult = giveJson(Dr);
@@ -876,7 +880,7 @@ namespace GaldaLia
                 SAccountId = Convert.ToInt32(HttpContext.Current.Session["AccountId"]);
                 SRoleId = Convert.ToInt32(HttpContext.Current.Session["Role_Id"]);
                 ShowTime.cShowTime obj = new ShowTime.cShowTime(Convert.ToInt32(SAccountId));
-                string[] Result = new string[10];
+                string[] Result = new string[ocVerification.FunctionArr.Split(',', ']').Length];
                 string Arr = ocVerification.FunctionArr;
                 int cnt = 0;
                 string s = string.Empty;
