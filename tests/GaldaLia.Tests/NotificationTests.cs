@@ -123,6 +123,13 @@ public class NotificationTests
     }
 
     [Fact]
+    public async Task GetNotification_WithANonNumericAccountId_AnswersTheError()
+    {
+        string answer = await App.CallAsync(Host.NewClient(), "wcfNotification.svc/GetNotification", new { Func = "GetNotificationCount" }, new { AccountId = "A1" });
+        Assert.Contains("format", answer);
+    }
+
+    [Fact]
     public async Task DismissNotification_OfAnUnknownNotification_AnswersFalse()
     {
         var user = await User.NewAsync();

@@ -79,6 +79,10 @@ namespace GaldaLia
                 Dictionary<string, string> dict = new Dictionary<string, string>();
                 string vResult = string.Empty;
                 vResult = giveJson(e.Message);
+                if (ocVerification == null)
+                {
+                    ocVerification = new Varification(SAccountId);
+                }
                 return ocVerification.GetEncryptedJson(vResult);
             }
         }
@@ -264,6 +268,10 @@ namespace GaldaLia
                 Dictionary<string, object> WidjetHeader = new Dictionary<string, object>();
                 if (ocVerification.WGId!=0)
                 {
+                    if (widgetSetting == null)
+                    {
+                        throw new Exception("GetWidgetSettings: no settings for widget 2");
+                    }
                     WidjetHeader.Add("Title", widgetSetting["Title"]);
                 }
                 WidjetHeader.Add("ImgSetting", objCom.GetURL() + "/images//dashboard//settings_icon.png");
