@@ -70,7 +70,12 @@ namespace GaldaLia
                 Dictionary<string, object> Dictionary;
                 Dictionary<string, object> Param;
                 List<Dictionary<string, object>> list = new List<Dictionary<string, object>>();
-                DateTime vCurDate = Convert.ToDateTime(GetStartDateOfWeek(vAccountId));
+                string vStartDate = GetStartDateOfWeek(vAccountId);
+                if (vStartDate == "InvalidDay")
+                {
+                    throw new Exception(vErrorLog);
+                }
+                DateTime vCurDate = Convert.ToDateTime(vStartDate);
                 Dictionary<string, object> WGList = new Dictionary<string, object>();
                 foreach (DataRow Rows in dtbl.Rows)
                 {
@@ -319,6 +324,10 @@ namespace GaldaLia
 
                 Dictionary<string, object> WGSetting = new Dictionary<string, object>();
                 WGSetting = GetWidgetSettings(vAccountId, WGId);
+                if (WGSetting == null)
+                {
+                    throw new Exception(vErrorLog);
+                }
 
                 Dictionary<string, object> Present = null;
                 Dictionary<string, object> Absent = null;
@@ -420,6 +429,8 @@ namespace GaldaLia
             }
             catch (Exception ex)
             {
+                vErrorFlag = true;
+                vErrorLog = "GetWidgetSettings :" + ex.Message;
                 Dictionary<string, string> list = new Dictionary<string, string>();
                 list.Add("vResult", "UnSuccess");
                 list.Add("vPath", ex.Message);
@@ -442,6 +453,10 @@ namespace GaldaLia
 
                 Dictionary<string, object> WGSetting = new Dictionary<string, object>();
                 WGSetting = GetWidgetSettings(vAccountId, WGId);
+                if (WGSetting == null)
+                {
+                    throw new Exception(vErrorLog);
+                }
                 objDashBoard = new DashBoards.DashBoard(vAccountId);
 
                 string[] vResult = objDashBoard.GetEmpAttendDetailsCount(vuserId, vFromDate, vToDate).Split(',');
