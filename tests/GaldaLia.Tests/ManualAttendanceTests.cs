@@ -98,6 +98,18 @@ public class ManualAttendanceTests
     }
 
     [Fact]
+    public async Task GetEmpsHrsManAtt_WeekView_OtherUsersId_AccessDenied()
+    {
+        var (user, _, branch, _) = await SetupAsync();
+        var other = await User.NewAsync(); // a user of no branch, sending the id of a user of the branch
+        var client = await other.LoginAsync();
+
+        string answer = await App.CallAsync(client, Svc, new { Func = "GetEmpsHrsManAtt", FlagHrs = 2, EmpId = user.EmpId, FromDate = "02-03-2026", ToDate = "08-03-2026", BranchId = branch, UserId = user.EmpId.ToString() });
+
+        Assert.Equal("\"GetEmpsForManAttGetEmpsForManAtt :Access Denied\"", answer);
+    }
+
+    [Fact]
     public async Task ManualAttendance_WithoutSession_AnswersInvalidSession()
     {
         string answer = await App.CallAsync(Host.NewClient(), Svc, new { Func = "GetEmpsForManualAttendance" });

@@ -121,7 +121,7 @@ namespace GaldaLia
                 Man_Att_Json Man_Att_JsonObj = new Man_Att_Json(SAccountId);
                 if (ocVerification.FlagHrs == 1 || ocVerification.FlagHrs == 2)
                 {
-                    string vEmpOtd2 = Man_Att_JsonObj.GetEmpDetManAtt(ocVerification.EmpId, ocVerification.FromDate, ocVerification.ToDate, ocVerification.BranchId, ocVerification.UserId, ocVerification.FlagHrs);
+                    string vEmpOtd2 = Man_Att_JsonObj.GetEmpDetManAtt(ocVerification.EmpId, ocVerification.FromDate, ocVerification.ToDate, ocVerification.BranchId, SUserId.ToString(), ocVerification.FlagHrs);
                     if (vEmpOtd2 == string.Empty)
                     {
                         if (Man_Att_JsonObj.ErrorFlag)
