@@ -254,7 +254,7 @@ namespace GaldaLia
                 int vOffset = 0;
                 if (pSearch != "")
                 {
-                    vOffset = Convert.ToInt32(pSearch);
+                    int.TryParse(pSearch, out vOffset);
                 }
 
 

@@ -37,6 +37,16 @@ public class ManualAttendanceTests
     }
 
     [Fact]
+    public async Task GetEmpsForManualAttendance_SearchByName_ListsTheWeek()
+    {
+        var (user, client, branch, _) = await SetupAsync();
+
+        string answer = await App.CallAsync(client, Svc, new { Func = "GetEmpsForManualAttendance", FromDate = "04-03-2026", Mode = "First", BranchId = branch, Limit = 10, PageNo = 1, SearchString = "Test" });
+
+        Assert.Contains($"\"EmpId\":\"{user.EmpId}\",\"EmpName\":\"Test User", answer);
+    }
+
+    [Fact]
     public async Task GetEmpsHrsManAtt_DayView_AnswersDailyHoursOfWeek()
     {
         var (user, client, branch, _) = await SetupAsync();
