@@ -705,9 +705,9 @@ namespace GaldaLia
                     ChkFlg = ocDailyEmpHours.ProcessForSave(MAData, SUserId, SRoleId, ModuleId, FunctionId.ToString(), BranchId);
                 }
 
-                if (ChkFlg == "")
+                if (string.IsNullOrEmpty(ChkFlg))
                 {
-                    throw new Exception(ocDailyEmpHours.ErrorLog);
+                    throw new Exception(FlagHrs == 3 ? ocDailyEmpHours.ErrorLog : ErrorLog);
                 }
                 else
                 {
@@ -1076,7 +1076,8 @@ namespace GaldaLia
                                     bool result = objdatahelper.Add(pEmpId, pBranchId, pItemPayDay.Date, pItemPayDay.cDailyHours, pUserId, 1);
                                     if (result == false)
                                     {
-                                        if (pItemPayDay.ErrorFlag) { throw new Exception(pItemPayDay.ErrorLog); }
+                                        if (objdatahelper.ErrorFlag) { throw new Exception(objdatahelper.ErrorLog); }
+                                        else { throw new Exception("Unknown Exception in Add"); }
                                     }
                                 }
 

@@ -97,6 +97,21 @@ public class ManualAttendanceTests
     }
 
     [Fact]
+    public async Task SaveManualAttendance_SameAsPrevious_DayRefused_AnswersFalse()
+    {
+        var (user, client, branch, _) = await SetupAsync();
+        await DailyHoursAsync(user, branch, "2026-02-24", 6);
+        // the database refuses the employee's copied day (as a closed period would)
+        await Host.InsertAsync($"CREATE TRIGGER trgRefuseDay{user.EmpId} BEFORE INSERT ON tblEmpDailyHours FOR EACH ROW IF NEW.EmpId = {user.EmpId} AND NEW.WorkDate >= '2026-03-02' THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Day closed'; END IF");
+        string maData = $"{{\"MAData\":{{\"Delete\":[],\"Add\":[{{\"EmpId\":{user.EmpId},\"FromDate\":\"2026-03-02\",\"ToDate\":\"2026-03-08\"}}]}}}}";
+
+        string saved = await App.CallAsync(client, Svc, new { Func = "SaveManualAttendance", FlagHrs = 1, BranchId = branch, MAData = maData });
+
+        Assert.StartsWith("{\"Result\":\"False\",\"ErrorMessage\":\"SaveSameAsPrev  : ", saved);
+        Assert.Contains("Day closed", saved);
+    }
+
+    [Fact]
     public async Task GetEmpsForManualAttendance_BranchOutsideUsersBranches_AccessDenied()
     {
         var (_, client, _, _) = await SetupAsync();
