@@ -271,6 +271,8 @@ namespace GaldaLia
 
                                     Day_TotalHours_Min = Day_TotalHours_Min + CalulateHours(InTime, OutTime);
                                     Day_TotalHours_WO_OT_MIN = Day_TotalHours_WO_OT_MIN + CalulateHours(InTime, OutTime);
+                                    DayCostWithOT = DayCostWithOT + (Math.Round((CalulateHours(InTime, OutTime) / 60.0), 2)) * vCurrentPayRate;
+                                    Data_Week.Add(Data_Shift);
 
                                     #endregion
                                 }
@@ -284,6 +286,7 @@ namespace GaldaLia
                             #endregion
 
                             #region header (cost/hour)
+                            vDataResult.Add("Shift", Data_Week);  // shift of the day
                             vDataResult.Add("DayHours", GetHHmmStringFromMin(Day_TotalHours_WO_OT_MIN));
                             vDataResult.Add("DayCost", DayCostWithOT.ToString("0.00"));
                             #endregion
@@ -349,6 +352,17 @@ namespace GaldaLia
                                         if (Convert.ToInt32(vEmpJobRole) == Convert.ToInt32(vShiftJobRoleId))
                                         {
                                             vShiftPayRate = vCurrentPayRate;
+                                        }
+                                        else
+                                        {
+                                            vShiftPayRate = 0;
+                                            foreach (DataRow item2 in tbl_MultipleJobRolesInfo.Rows)
+                                            {
+                                                if (item2["JobRoleId"].ToString() == vShiftJobRoleId)
+                                                {
+                                                    vShiftPayRate = Convert.ToDouble(item2["PayRate"]);
+                                                }
+                                            }
                                         }
 
                                         Data_Shift.Add("ShiftPayRate", vShiftPayRate.ToString());

@@ -625,6 +625,26 @@ public class EmployeeTests
     }
 
     [Fact]
+    public async Task GetSchForAtt_ShiftOfASecondJobRoleOrOverridden_CostsTheShift()
+    {
+        var (user, client) = await LoginAsync();
+        long branch = await ShiftDayAsync(user);
+        long waiter = await Host.InsertAsync("INSERT INTO tblJobRole(JobRoleName) VALUES ('Waiter')");
+        await Host.InsertAsync("INSERT INTO tblEmpJobRole(Emp_Id, JobRole_Id, PayRate, IsDefault) VALUES (@e, @r, 10, 0)", ("@e", user.EmpId), ("@r", waiter));
+        await Host.InsertAsync("UPDATE tblEmpShift SET JobRoleId=@r WHERE EmpId=@e", ("@e", user.EmpId), ("@r", waiter));
+        var request = new { Func = "GetSchForAtt", FromDate = "2026-12-08", EmpId = user.EmpId, EmpName = "", BranchId = branch };
+
+        string answer = await CallAsync(client, request);
+
+        Assert.Contains("\"ShiftJobRoleName\":\"Waiter\",\"ShiftPayRate\":\"10\",\"In\":\"08:00\",\"Out\":\"16:00\"}],\"DayHours\":\"08:00\",\"DayCost\":\"80.00\"", answer);
+
+        await Host.InsertAsync("UPDATE tblEmpShift SET OverrideStatus=1 WHERE EmpId=@e", ("@e", user.EmpId));
+        answer = await CallAsync(client, request);
+
+        Assert.Contains("\"Shift\":[{\"PlusDay\":\"0\",\"OverrideStatus\":\"1\",\"In\":\"08:00\",\"Out\":\"16:00\"}],\"DayHours\":\"08:00\",\"DayCost\":\"96.00\"", answer);
+    }
+
+    [Fact]
     public async Task DailyAdjustmentToatlHours_GivesTheWeekTimeRecordsOfTheEmployee()
     {
         var (user, client) = await LoginAsync();
