@@ -259,7 +259,7 @@ namespace GaldaLia
 
                                     if (vShiftPlus == 1)
                                     {
-                                        OutTime = new DateTime(vCurrentLoopDate.Year, vCurrentLoopDate.Month, vCurrentLoopDate.AddDays(1).Day, vShift_OutTime.Hour, vShift_OutTime.Minute, 0);
+                                        OutTime = new DateTime(vCurrentLoopDate.Year, vCurrentLoopDate.Month, vCurrentLoopDate.Day, vShift_OutTime.Hour, vShift_OutTime.Minute, 0).AddDays(1);
                                     }
                                     else
                                     {
@@ -377,7 +377,7 @@ namespace GaldaLia
 
                                         if (vShiftPlus == 1)
                                         {
-                                            OutTime = new DateTime(vCurrentLoopDate.Year, vCurrentLoopDate.Month, vCurrentLoopDate.AddDays(1).Day, vShift_OutTime.Hour, vShift_OutTime.Minute, 0);
+                                            OutTime = new DateTime(vCurrentLoopDate.Year, vCurrentLoopDate.Month, vCurrentLoopDate.Day, vShift_OutTime.Hour, vShift_OutTime.Minute, 0).AddDays(1);
                                         }
                                         else
                                         {
