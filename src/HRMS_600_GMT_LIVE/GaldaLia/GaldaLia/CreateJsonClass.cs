@@ -298,6 +298,7 @@ namespace GaldaLia
                     while (lastdt <= pToDate)// monthly weekdays
                     {
                         Weekdays = new Dictionary<string, object>();
+                        Dayshifts = new List<Dictionary<string, object>>();
                         DateTime checkdt = checkstartDate;
                         sWeekStartDay = new Dictionary<string, object>();
                         sWeekStartDay.Add("SDayName", checkstartDate.DayOfWeek.ToString());
@@ -401,6 +402,7 @@ namespace GaldaLia
                                             ScJson.Add("In", sSch.Shift.StartTime.ToString("HH:mm"));
                                             ScJson.Add("Out", sSch.Shift.EndTime.ToString("HH:mm"));
                                             DayShift.Add(ScJson);
+                                            vShiftCount = vShiftCount + 1;
                                         }
                                         Daythours.Add("Shift", DayShift);
                                     }
