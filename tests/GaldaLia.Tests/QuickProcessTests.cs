@@ -85,6 +85,13 @@ public class QuickProcessTests
         Assert.Contains($"\"ElementId\":\"{el}\",\"Amount\":\"15.50\"", answer);
         Assert.Contains("\"TotalDeductions\":\"15.50\"", answer);
         Assert.Equal("Quick", await Host.ScalarAsync("SELECT Process FROM tblEmpPayDeduction WHERE Emp_Id=@e AND Element_Id=@el", ("@e", user.EmpId), ("@el", el)));
+
+        // a batch whose later line fails stores none of its lines
+        json = $"[{{\"RecId\":0,\"ElementId\":{el},\"Amt\":4,\"InUse\":1}},{{\"RecId\":0,\"ElementId\":{el},\"Hours\":\"7:30\",\"Rate\":10,\"InUse\":1}}]";
+        saved = await App.CallAsync(client, Svc, new { Func = "SavePayDeduction", CurrentJson = json, EmpId = user.EmpId, PeriodId = p2, HrAmt = 1, Process = "Quick" });
+
+        Assert.StartsWith("{\"Result\":\"False\"", saved);
+        Assert.Equal(1L, await Host.ScalarAsync("SELECT COUNT(*) FROM tblEmpPayDeduction WHERE Emp_Id=@e", ("@e", user.EmpId)));
     }
 
     [Fact]

@@ -121,13 +121,18 @@ namespace Payroll
             return vText == string.Empty ? 0 : Convert.ToDouble(vText, System.Globalization.CultureInfo.InvariantCulture);
         }
 
-        // pPayDeductionJson: array of {RecId, ElementId, Hours, Rate, Amt, InUse, WeekNo, MonthNo, MW, IsDisable}
+        // pPayDeductionJson: array of {RecId, ElementId, Hours, Rate, Amt, InUse, WeekNo, MonthNo, MW, IsDisable};
+        // the lines are saved in one transaction: all of them or none
         public bool SavePayDeduction(string pPayDeductionJson, int pEmpId, int pPeriodId, int pUserId, int pHrAmt, string cProcess, string p6, string p7, string p8, int p9)
         {
+            SqlConnection objSqlCon = null;
+            SqlTransaction objTran = null;
             try
             {
                 ClearErrors();
                 JsonArray vData = JsonConvert.Import<JsonArray>(pPayDeductionJson);
+                objSqlCon = objSql.OpenDatabaseConnection();
+                objTran = objSqlCon.BeginTransaction();
                 foreach (JsonObject objJSONData in vData)
                 {
                     SqlParameter[] vSqlParams = new SqlParameter[15];
@@ -146,15 +151,25 @@ namespace Payroll
                     vSqlParams[12] = new SqlParameter("@pHrAmt", SqlDbType.Int) { Value = pHrAmt };
                     vSqlParams[13] = new SqlParameter("@pProcess", SqlDbType.NVarChar, 50) { Value = cProcess };
                     vSqlParams[14] = new SqlParameter("@pUserId", SqlDbType.BigInt) { Value = pUserId };
-                    objSql.ExecuteNonQuery(objSql.connString(), CommandType.StoredProcedure, "spSavePayDeduction", vSqlParams);
+                    SqlCommand objCmd = new SqlCommand("spSavePayDeduction", objSqlCon, objTran);
+                    objCmd.CommandType = CommandType.StoredProcedure;
+                    objCmd.Parameters.AddRange(vSqlParams);
+                    objCmd.ExecuteNonQuery();
                 }
+                objTran.Commit();
                 return true;
             }
             catch (Exception ex)
             {
+                if (objTran != null && objTran.Connection != null)
+                    objTran.Rollback();
                 vErrorFlag = true;
                 vErrorLog = "SavePayDeduction:- " + ex.Message;
                 return false;
+            }
+            finally
+            {
+                objSql.CloseDatabaseConncetion(objSqlCon);
             }
         }
     }
