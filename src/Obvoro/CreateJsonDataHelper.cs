@@ -235,14 +235,14 @@ namespace GaldaLia
                 {
                     dt.Rows.Add(objDR["Id"], objDR["Emp_Code"].ToString(), objDR["EmployeeName"], Convert.ToDateTime(objDR["ActivatedOn"]).ToString("yyyy-MM-dd HH:mm:ss"),
                         objDR["RoleName"], objDR["JobRoleId"],
-                        (objDR["Basic_Hr"] == null ? 0 : Convert.ToDouble(objDR["Basic_Hr"])),
-                        (objDR["OT_Hr"] == null ? 0 : Convert.ToDouble(objDR["OT_Hr"])),
-                        (objDR["Holiday_Hr"] == null ? 0 : Convert.ToDouble(objDR["Holiday_Hr"])),
-                        (objDR["Premium_Hr"] == null ? 0 : Convert.ToDouble(objDR["Premium_Hr"])),
-                        (objDR["Basic_Amt"] == null ? 0 : Convert.ToDouble(objDR["Basic_Amt"])),
-                        (objDR["OT_Amt"] == null ? 0 : Convert.ToDouble(objDR["OT_Amt"])),
-                        (objDR["Holiday_Amt"] == null ? 0 : Convert.ToDouble(objDR["Holiday_Amt"])),
-                        (objDR["Premium_Amt"] == null ? 0 : Convert.ToDouble(objDR["Premium_Amt"])), objDR["Pay_Pattern"], objDR["PayPatternId"],
+                        (objDR["Basic_Hr"] == DBNull.Value ? 0 : Convert.ToDouble(objDR["Basic_Hr"])),
+                        (objDR["OT_Hr"] == DBNull.Value ? 0 : Convert.ToDouble(objDR["OT_Hr"])),
+                        (objDR["Holiday_Hr"] == DBNull.Value ? 0 : Convert.ToDouble(objDR["Holiday_Hr"])),
+                        (objDR["Premium_Hr"] == DBNull.Value ? 0 : Convert.ToDouble(objDR["Premium_Hr"])),
+                        (objDR["Basic_Amt"] == DBNull.Value ? 0 : Convert.ToDouble(objDR["Basic_Amt"])),
+                        (objDR["OT_Amt"] == DBNull.Value ? 0 : Convert.ToDouble(objDR["OT_Amt"])),
+                        (objDR["Holiday_Amt"] == DBNull.Value ? 0 : Convert.ToDouble(objDR["Holiday_Amt"])),
+                        (objDR["Premium_Amt"] == DBNull.Value ? 0 : Convert.ToDouble(objDR["Premium_Amt"])), objDR["Pay_Pattern"], objDR["PayPatternId"],
                         objDR["PeriodId"], objDR["WeekNo"], objDR["MonthNo"], objDR["Hours"],
                         objDR["Pay_Rate"], objDR["FixHour"], objDR["OTStatus"], objDR["OTPayRate"], objDR["Holiday_PayRate"], objDR["WeekNoDI"]);
                 }
