@@ -449,8 +449,8 @@ namespace GaldaLia {
                 if ((tblwm.Rows.Count > 0)) {
                     vvWeekNo = System.Convert.ToInt32(tblwm.Rows[0]["WeekNo"]);
                     vvMonthNo = System.Convert.ToInt32(tblwm.Rows[0]["MonthNo"]);
-                    PeriodDetail.Add("WeekNo", cWeekNo);
-                    PeriodDetail.Add("MonthNo", cMonthNo);
+                    PeriodDetail.Add("WeekNo", vvWeekNo);
+                    PeriodDetail.Add("MonthNo", vvMonthNo);
                     PeriodDetail.Add("TaxYear", System.Convert.ToString(tblwm.Rows[0]["TaxYear"]));
                 }
                 if ((vBranchId == -100)) {
