@@ -537,8 +537,8 @@ namespace GaldaLia {
                     }
                 }
                 int isDb = this.ocSystem.getJRLeaveDayHourStatus(pEmpId);
-                if ((this.ocSystem.ErrorFlag == false)) {
-                    if ((this.vErrorFlag == true)) {
+                if ((isDb == 0)) {
+                    if ((this.ocSystem.ErrorFlag == true)) {
                         throw new Exception(this.ocSystem.ErrorLog);
                     }
                 }
@@ -746,7 +746,7 @@ namespace GaldaLia {
                             double Hours = System.Convert.ToDouble(dr["Hours"]);
                             dictionarry.Add("Hours", Hours.ToString("0.00"));
                         }
-                        if ((dr["Rate"].ToString() == "")) {
+                        if ((dr["PayRate"].ToString() == "")) {
                             dictionarry.Add("Rate", dr["PayRate"].ToString());
                         }
                         else {
@@ -1025,8 +1025,8 @@ namespace GaldaLia {
                                                     }
                                                     dictBasicTabs.Add(key, arBTabs[i].ToString());
                                                 }
+                                                lstBasicTabs.Add(dictBasicTabs);
                                             }
-                                            lstBasicTabs.Add(dictBasicTabs);
                                         }
                                     }
                                     dictionarry.Add("BasicTabs", lstBasicTabs);
@@ -1425,7 +1425,7 @@ namespace GaldaLia {
                             }
                             if ((dc.ToString() == "GroupId")) {
                                 DataTable tblGroup = this.ocComm.GetEleGroups(eId);
-                                if ((tblEmp == null)) {
+                                if ((tblGroup == null)) {
                                     throw new Exception(this.ocComm.ErrorLog);
                                 }
                                 if ((tblGroup.Rows.Count > 0)) {
@@ -1470,7 +1470,7 @@ namespace GaldaLia {
                             }
                             if ((dc.ToString() == "GroupId")) {
                                 DataTable tblGroup = this.ocComm.GetEleGroups(eId);
-                                if ((tblEmp == null)) {
+                                if ((tblGroup == null)) {
                                     throw new Exception(this.ocComm.ErrorLog);
                                 }
                                 if ((tblGroup.Rows.Count > 0)) {
@@ -1520,7 +1520,7 @@ namespace GaldaLia {
                             }
                             if ((dc.ToString() == "GroupId")) {
                                 DataTable tblGroup = this.ocComm.GetEleGroups(eId);
-                                if ((tblEmp == null)) {
+                                if ((tblGroup == null)) {
                                     throw new Exception(this.ocComm.ErrorLog);
                                 }
                                 if ((tblGroup.Rows.Count > 0)) {
@@ -1591,7 +1591,7 @@ namespace GaldaLia {
                             }
                             if ((dc.ToString() == "GroupId")) {
                                 DataTable tblGroup = this.ocComm.GetEleGroups(eId);
-                                if ((tblEmp == null)) {
+                                if ((tblGroup == null)) {
                                     throw new Exception(this.ocComm.ErrorLog);
                                 }
                                 if ((tblGroup.Rows.Count > 0)) {
