@@ -519,7 +519,7 @@ namespace GaldaLia
 
                 while (objSqlDataReader.Read())
                 {
-                    DateTime vBthDate = Convert.ToDateTime(Convert.ToDateTime(objSqlDataReader["DOB"]).ToString("yyyy/MM/dd"));
+                    DateTime vBthDate = objSqlDataReader["DOB"] == DBNull.Value ? defaultTime : Convert.ToDateTime(Convert.ToDateTime(objSqlDataReader["DOB"]).ToString("yyyy/MM/dd"));
                     string EmpName = objSqlDataReader["FirstName"].ToString() + " " + objSqlDataReader["LastName"].ToString();
                     TDt.Rows.Add(Convert.ToInt32(objSqlDataReader["Id"]), objSqlDataReader["Emp_Code"],
                         objSqlDataReader["FirstName"], objSqlDataReader["LastName"],
@@ -634,7 +634,7 @@ namespace GaldaLia
                     int IsAo = 0;
                     if (Convert.ToInt32(objSqlDataReader["PayFreq"]) == 4)
                     { IsAo = 1; };
-                    DateTime vBthDate = Convert.ToDateTime(Convert.ToDateTime(objSqlDataReader["DOB"]).ToString("yyyy/MM/dd"));
+                    DateTime vBthDate = objSqlDataReader["DOB"] == DBNull.Value ? defaultTime : Convert.ToDateTime(Convert.ToDateTime(objSqlDataReader["DOB"]).ToString("yyyy/MM/dd"));
                     string EmpName = objSqlDataReader["FirstName"].ToString() + " " + objSqlDataReader["LastName"].ToString();
                     TDt.Rows.Add(Convert.ToInt32(objSqlDataReader["Id"]), objSqlDataReader["Emp_Code"],
                         objSqlDataReader["FirstName"], objSqlDataReader["LastName"],

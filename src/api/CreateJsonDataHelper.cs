@@ -116,7 +116,7 @@ namespace GaldaLia
 
             try
             {
-
+                ClearErrors();
                 string vStrSql = "spCheckScheduleLockStatus";
                 SqlParameter[] sqlParams = new SqlParameter[4];
                 sqlParams[0] = new SqlParameter("@vBranchId", SqlDbType.BigInt); sqlParams[0].Value = pBranchId;

@@ -840,6 +840,8 @@ namespace GaldaLia
                     else if (listNationalIns != null)
                     {
                         pEarningLimits = GetEarningLimitsJSON(listNationalIns);
+                        if (pEarningLimits == null)
+                        { throw new System.Exception(ErrorLog); }
                     }
 
                 cEarningLimits = pEarningLimits;
