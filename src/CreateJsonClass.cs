@@ -259,7 +259,7 @@ namespace GaldaLia
 
                                     if (vShiftPlus == 1)
                                     {
-                                        OutTime = new DateTime(vCurrentLoopDate.Year, vCurrentLoopDate.Month, vCurrentLoopDate.AddDays(1).Day, vShift_OutTime.Hour, vShift_OutTime.Minute, 0);
+                                        OutTime = new DateTime(vCurrentLoopDate.Year, vCurrentLoopDate.Month, vCurrentLoopDate.Day, vShift_OutTime.Hour, vShift_OutTime.Minute, 0).AddDays(1);
                                     }
                                     else
                                     {
@@ -271,6 +271,8 @@ namespace GaldaLia
 
                                     Day_TotalHours_Min = Day_TotalHours_Min + CalulateHours(InTime, OutTime);
                                     Day_TotalHours_WO_OT_MIN = Day_TotalHours_WO_OT_MIN + CalulateHours(InTime, OutTime);
+                                    DayCostWithOT = DayCostWithOT + (Math.Round((CalulateHours(InTime, OutTime) / 60.0), 2)) * vCurrentPayRate;
+                                    Data_Week.Add(Data_Shift);
 
                                     #endregion
                                 }
@@ -284,6 +286,7 @@ namespace GaldaLia
                             #endregion
 
                             #region header (cost/hour)
+                            vDataResult.Add("Shift", Data_Week);  // shift of the day
                             vDataResult.Add("DayHours", GetHHmmStringFromMin(Day_TotalHours_WO_OT_MIN));
                             vDataResult.Add("DayCost", DayCostWithOT.ToString("0.00"));
                             #endregion
@@ -350,6 +353,17 @@ namespace GaldaLia
                                         {
                                             vShiftPayRate = vCurrentPayRate;
                                         }
+                                        else
+                                        {
+                                            vShiftPayRate = 0;
+                                            foreach (DataRow item2 in tbl_MultipleJobRolesInfo.Rows)
+                                            {
+                                                if (item2["JobRoleId"].ToString() == vShiftJobRoleId)
+                                                {
+                                                    vShiftPayRate = Convert.ToDouble(item2["PayRate"]);
+                                                }
+                                            }
+                                        }
 
                                         Data_Shift.Add("ShiftPayRate", vShiftPayRate.ToString());
 
@@ -363,7 +377,7 @@ namespace GaldaLia
 
                                         if (vShiftPlus == 1)
                                         {
-                                            OutTime = new DateTime(vCurrentLoopDate.Year, vCurrentLoopDate.Month, vCurrentLoopDate.AddDays(1).Day, vShift_OutTime.Hour, vShift_OutTime.Minute, 0);
+                                            OutTime = new DateTime(vCurrentLoopDate.Year, vCurrentLoopDate.Month, vCurrentLoopDate.Day, vShift_OutTime.Hour, vShift_OutTime.Minute, 0).AddDays(1);
                                         }
                                         else
                                         {

@@ -37,6 +37,16 @@ public class ManualAttendanceTests
     }
 
     [Fact]
+    public async Task GetEmpsForManualAttendance_SearchByName_ListsTheWeek()
+    {
+        var (user, client, branch, _) = await SetupAsync();
+
+        string answer = await App.CallAsync(client, Svc, new { Func = "GetEmpsForManualAttendance", FromDate = "04-03-2026", Mode = "First", BranchId = branch, Limit = 10, PageNo = 1, SearchString = "Test" });
+
+        Assert.Contains($"\"EmpId\":\"{user.EmpId}\",\"EmpName\":\"Test User", answer);
+    }
+
+    [Fact]
     public async Task GetEmpsHrsManAtt_DayView_AnswersDailyHoursOfWeek()
     {
         var (user, client, branch, _) = await SetupAsync();
@@ -87,12 +97,39 @@ public class ManualAttendanceTests
     }
 
     [Fact]
+    public async Task SaveManualAttendance_SameAsPrevious_DayRefused_AnswersFalse()
+    {
+        var (user, client, branch, _) = await SetupAsync();
+        await DailyHoursAsync(user, branch, "2026-02-24", 6);
+        // the database refuses the employee's copied day (as a closed period would)
+        await Host.InsertAsync($"CREATE TRIGGER trgRefuseDay{user.EmpId} BEFORE INSERT ON tblEmpDailyHours FOR EACH ROW IF NEW.EmpId = {user.EmpId} AND NEW.WorkDate >= '2026-03-02' THEN SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Day closed'; END IF");
+        string maData = $"{{\"MAData\":{{\"Delete\":[],\"Add\":[{{\"EmpId\":{user.EmpId},\"FromDate\":\"2026-03-02\",\"ToDate\":\"2026-03-08\"}}]}}}}";
+
+        string saved = await App.CallAsync(client, Svc, new { Func = "SaveManualAttendance", FlagHrs = 1, BranchId = branch, MAData = maData });
+
+        Assert.StartsWith("{\"Result\":\"False\",\"ErrorMessage\":\"SaveSameAsPrev  : ", saved);
+        Assert.Contains("Day closed", saved);
+    }
+
+    [Fact]
     public async Task GetEmpsForManualAttendance_BranchOutsideUsersBranches_AccessDenied()
     {
         var (_, client, _, _) = await SetupAsync();
         long other = await Host.InsertAsync("INSERT INTO tblBranch(Branch_Name, Branch_Code) VALUES ('Elsewhere', 'EW')");
 
         string answer = await App.CallAsync(client, Svc, new { Func = "GetEmpsForManualAttendance", FromDate = "04-03-2026", Mode = "First", BranchId = other, Limit = 10, PageNo = 1, SearchString = "" });
+
+        Assert.Equal("\"GetEmpsForManAttGetEmpsForManAtt :Access Denied\"", answer);
+    }
+
+    [Fact]
+    public async Task GetEmpsHrsManAtt_WeekView_OtherUsersId_AccessDenied()
+    {
+        var (user, _, branch, _) = await SetupAsync();
+        var other = await User.NewAsync(); // a user of no branch, sending the id of a user of the branch
+        var client = await other.LoginAsync();
+
+        string answer = await App.CallAsync(client, Svc, new { Func = "GetEmpsHrsManAtt", FlagHrs = 2, EmpId = user.EmpId, FromDate = "02-03-2026", ToDate = "08-03-2026", BranchId = branch, UserId = user.EmpId.ToString() });
 
         Assert.Equal("\"GetEmpsForManAttGetEmpsForManAtt :Access Denied\"", answer);
     }
