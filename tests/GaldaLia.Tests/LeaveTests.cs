@@ -166,6 +166,20 @@ public class LeaveTests
     });
 
     [Fact]
+    public async Task GetLeaveRequest_NewestFirstByRequestId()
+    {
+        var staff = await User.NewAsync();
+        long leave = await LeaveType();
+        long older = await Request(staff.EmpId, leave, Future, 1, 2, "older");
+        // a newer request whose id has a digit more (e.g. 57 then 101)
+        await Host.ScalarAsync("INSERT INTO tblLeaveRequest (LeaveReqId, EmpId, LeaveId, FromDate, ToDate, Days, Remarks, Status, RequestOn) " +
+            "SELECT POW(10, LENGTH(MAX(LeaveReqId))) + 1, @e, @l, @f, @f, 1, 'newer', 2, NOW() FROM tblLeaveRequest", ("@e", staff.EmpId), ("@l", leave), ("@f", Future));
+        long newer = Convert.ToInt64(await Host.ScalarAsync("SELECT LeaveReqId FROM tblLeaveRequest WHERE EmpId = @e AND Remarks = 'newer'", ("@e", staff.EmpId)));
+        string answer = await Holiday(await (await User.NewAsync()).LoginAsync(), new { Func = "GetLeaveRequest", Limit = 1000, Mode = "First", ReqStatus = 2 });
+        Assert.InRange(answer.IndexOf($"\"LRId\":\"{newer}\""), 0, answer.IndexOf($"\"LRId\":\"{older}\""));
+    }
+
+    [Fact]
     public async Task DelAllocatedHoliday_DeletesApprovedLeaveAndGivesDaysBack()
     {
         int role = 500 + N() % 400;

@@ -55,7 +55,7 @@ namespace GaldaLia
                 DataTable dt = new DataTable();
                 SqlParameter[] ObjSqlParam = null;
                 string spname = "";
-                dt.Columns.Add("LRID");
+                dt.Columns.Add("LRID", typeof(int));
                 dt.Columns.Add("EmpId");
                 dt.Columns.Add("EmpCode");
                 dt.Columns.Add("EmpName");
@@ -381,7 +381,7 @@ namespace GaldaLia
                 DataTable dt = new DataTable();
                 SqlParameter[] ObjSqlParam = null;
                 string spname = "";
-                dt.Columns.Add("LRID");
+                dt.Columns.Add("LRID", typeof(int));
                 dt.Columns.Add("EmpId");
                 dt.Columns.Add("EmpCode");
                 dt.Columns.Add("EmpName");
