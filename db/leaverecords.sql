@@ -72,13 +72,11 @@ BEGIN
   ORDER BY v.LeaveReqId DESC LIMIT vLimit;
 END //
 
--- With JRXML (<JobRole><id>..</id></JobRole>, from the default approval rule) the job roles of the requesters decide, not the branch.
 CREATE PROCEDURE spSearchNextLeaveRequest(IN vSearchString NVARCHAR(50), IN vLRId BIGINT, IN vOrderCol NVARCHAR(50), IN vLimit BIGINT,
-  IN vUserId BIGINT, IN vReqStatus BIGINT, IN JRXML LONGTEXT)
+  IN vUserId BIGINT, IN vReqStatus BIGINT)
 BEGIN
   SELECT v.* FROM vwLeaveRequest v
-  WHERE IF(JRXML IS NULL, v.BranchId = (SELECT m.Branch_Id FROM tblEmployee m WHERE m.Id = vUserId),
-           LOCATE(CONCAT('<id>', v.JobRoleId, '</id>'), JRXML) > 0)
+  WHERE v.BranchId = (SELECT m.Branch_Id FROM tblEmployee m WHERE m.Id = vUserId)
     AND (v.STATUS = vReqStatus OR (vReqStatus = 1 AND v.STATUS = 3)) AND v.SearchText LIKE CONCAT('%', vSearchString, '%')
     AND v.LeaveReqId < vLRId
   ORDER BY v.LeaveReqId DESC LIMIT vLimit;
@@ -127,6 +125,16 @@ BEGIN
   SELECT v.* FROM vwLeaveRequest v
   WHERE LOCATE(CONCAT('<id>', v.JobRoleId, '</id>'), JRXML) > 0
     AND (v.STATUS = vReqStatus OR (vReqStatus = 1 AND v.STATUS = 3)) AND v.SearchText LIKE CONCAT('%', vSearchString, '%')
+  ORDER BY v.LeaveReqId DESC LIMIT vLimit;
+END //
+
+CREATE PROCEDURE spSearchNextLeaveRequestWithDef(IN vSearchString NVARCHAR(50), IN vLRId BIGINT, IN vOrderCol NVARCHAR(50), IN vLimit BIGINT,
+  IN vUserId BIGINT, IN vReqStatus BIGINT, IN JRXML LONGTEXT)
+BEGIN
+  SELECT v.* FROM vwLeaveRequest v
+  WHERE LOCATE(CONCAT('<id>', v.JobRoleId, '</id>'), JRXML) > 0
+    AND (v.STATUS = vReqStatus OR (vReqStatus = 1 AND v.STATUS = 3)) AND v.SearchText LIKE CONCAT('%', vSearchString, '%')
+    AND v.LeaveReqId < vLRId
   ORDER BY v.LeaveReqId DESC LIMIT vLimit;
 END //
 

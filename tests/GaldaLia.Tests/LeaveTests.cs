@@ -179,6 +179,31 @@ public class LeaveTests
         Assert.InRange(answer.IndexOf($"\"LRId\":\"{newer}\""), 0, answer.IndexOf($"\"LRId\":\"{older}\""));
     }
 
+    // A manager whose job role approves in the default rule sees the requests of the job roles it covers, in every branch.
+    [Fact]
+    public async Task GetLeaveRequest_DefaultRuleSearchNextPagesOn()
+    {
+        var staff = await User.NewAsync();
+        var manager = await User.NewAsync();
+        long branch = await Host.InsertAsync("INSERT INTO tblBranch (Branch_Name, Branch_Code) VALUES ('Depot', 'DP')");
+        await Host.InsertAsync("UPDATE tblEmployee SET Branch_Id = @b WHERE Id = @e", ("@b", branch), ("@e", staff.EmpId));
+        foreach (var emp in new[] { staff.EmpId, manager.EmpId })
+            await Host.InsertAsync("INSERT INTO tblEmpJobRole (Emp_Id, JobRole_Id) VALUES (@e, @r)",
+                ("@e", emp), ("@r", await Host.InsertAsync("INSERT INTO tblJobRole (JobRoleName) VALUES ('Porter')")));
+        long rule = await Host.InsertAsync("INSERT INTO tblLeaveApprovalPriority (ApprovedBy, Priority) SELECT JobRole_Id, 1 FROM tblEmpJobRole WHERE Emp_Id = @e", ("@e", manager.EmpId));
+        try
+        {
+            long leave = await LeaveType();
+            long older = await Request(staff.EmpId, leave, Future, 1, 0);
+            long newer = await Request(staff.EmpId, leave, Future, 1, 0);
+            string answer = await Holiday(await manager.LoginAsync(), new { Func = "GetLeaveRequest", Limit = 10, Mode = "SNext", LeaveId = newer,
+                SearchString = staff.UserName.Replace("user", "User"), ReqStatus = 0 });
+            Assert.Contains($"\"LRId\":\"{older}\"", answer);
+            Assert.DoesNotContain($"\"LRId\":\"{newer}\"", answer);
+        }
+        finally { await Host.ScalarAsync("DELETE FROM tblLeaveApprovalPriority WHERE Id = @id", ("@id", rule)); }
+    }
+
     [Fact]
     public async Task DelAllocatedHoliday_DeletesApprovedLeaveAndGivesDaysBack()
     {

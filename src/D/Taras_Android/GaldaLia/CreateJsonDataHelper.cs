@@ -476,7 +476,7 @@ namespace GaldaLia
                     
                     case "SNext":
                         {
-                            spname = "spSearchNextLeaveRequest";
+                            spname = "spSearchNextLeaveRequestWithDef";
                             ObjSqlParam = new SqlParameter[7];
 
                             ObjSqlParam[0] = new SqlParameter("@vSearchString", SqlDbType.NVarChar, 50);
