@@ -319,8 +319,10 @@ BEGIN
   ORDER BY l.LeaveId;
 END //
 
--- Request counts by employee for a branch (0 = all); Mode 'Next' pages on after EmpId, otherwise EmpId (0 = all) filters.
-CREATE PROCEDURE spGetEmpLeaveReqCount(IN BranchId INT, IN EmpId INT, IN RowLimit INT, IN Mode NVARCHAR(20), IN SearchString NVARCHAR(200))
+-- Request counts by employee for a branch (0 = all) among the user's branches (tblUserBranch and the user's own);
+-- Mode 'Next' pages on after EmpId, otherwise EmpId (0 = all) filters.
+CREATE PROCEDURE spGetEmpLeaveReqCount(IN BranchId INT, IN EmpId INT, IN RowLimit INT, IN Mode NVARCHAR(20), IN SearchString NVARCHAR(200),
+  IN UserId INT)
 BEGIN
   SELECT e.Id AS EmpId, e.Emp_Code AS EmpCode, CONCAT(COALESCE(e.FirstName, ''), ' ', COALESCE(e.LastName, '')) AS EmpName,
          COALESCE(SUM(r.Status = 0), 0) AS Pending, COALESCE(SUM(r.Status IN (1, 3)), 0) AS Approved,
@@ -328,6 +330,8 @@ BEGIN
   FROM tblEmployee e LEFT JOIN tblLeaveRequest r ON r.EmpId = e.Id
   WHERE e.Status = 1
     AND (COALESCE(BranchId, 0) = 0 OR e.Branch_Id = BranchId)
+    AND (e.Branch_Id IN (SELECT ub.Branch_Id FROM tblUserBranch ub WHERE ub.Emp_Id = UserId)
+         OR e.Branch_Id = (SELECT u.Branch_Id FROM tblEmployee u WHERE u.Id = UserId))
     AND (IF(Mode = 'Next', e.Id > COALESCE(EmpId, 0), COALESCE(EmpId, 0) = 0 OR e.Id = EmpId))
     AND (COALESCE(SearchString, '') = '' OR CONCAT(COALESCE(e.FirstName, ''), ' ', COALESCE(e.LastName, ''), ' ', COALESCE(e.Emp_Code, ''))
          LIKE CONCAT('%', SearchString, '%'))

@@ -41,6 +41,10 @@ public class LeaveTests
             "VALUES (@e, @l, @f, @f + INTERVAL (@d - 1) DAY, @d, @r, @s, NOW(), IF(@s = 0, NULL, NOW()), @e)",
             ("@e", emp), ("@l", leaveId), ("@f", from), ("@d", days), ("@r", remark), ("@s", status));
 
+    static async Task ToNewBranch(int emp) =>
+        await Host.InsertAsync("UPDATE tblEmployee SET Branch_Id = @b WHERE Id = @e",
+            ("@b", await Host.InsertAsync("INSERT INTO tblBranch (Branch_Name, Branch_Code) VALUES ('Depot', 'DP')")), ("@e", emp));
+
     static async Task<int> Status(long leaveReqId) =>
         Convert.ToInt32(await Host.ScalarAsync("SELECT Status FROM tblLeaveRequest WHERE LeaveReqId = @id", ("@id", leaveReqId)));
 
@@ -185,8 +189,7 @@ public class LeaveTests
     {
         var staff = await User.NewAsync();
         var manager = await User.NewAsync();
-        long branch = await Host.InsertAsync("INSERT INTO tblBranch (Branch_Name, Branch_Code) VALUES ('Depot', 'DP')");
-        await Host.InsertAsync("UPDATE tblEmployee SET Branch_Id = @b WHERE Id = @e", ("@b", branch), ("@e", staff.EmpId));
+        await ToNewBranch(staff.EmpId);
         foreach (var emp in new[] { staff.EmpId, manager.EmpId })
             await Host.InsertAsync("INSERT INTO tblEmpJobRole (Emp_Id, JobRole_Id) VALUES (@e, @r)",
                 ("@e", emp), ("@r", await Host.InsertAsync("INSERT INTO tblJobRole (JobRoleName) VALUES ('Porter')")));
@@ -368,6 +371,17 @@ public class LeaveTests
         string answer = await Op("GetEmpLeaveReqCountJson", new { AccountId = "1", vUserId = user.EmpId.ToString(), BranchId = "1", EmpId = user.EmpId, Limit = 10, Mode = "" });
         Assert.Contains($"\"EmpId\":{user.EmpId}", answer);
         Assert.Contains("\"Pending\":1.0,\"Approved\":0.0,\"Declined\":1.0,\"Total\":2", answer);
+    }
+
+    [Fact]
+    public async Task GetEmpLeaveReqCountJson_OnlyBranchesOfTheUser()
+    {
+        var staff = await User.NewAsync();
+        var other = await User.NewAsync();
+        await ToNewBranch(other.EmpId);
+        await Request(staff.EmpId, await LeaveType(), Future, 1, 0);
+        string answer = await Op("GetEmpLeaveReqCountJson", new { AccountId = "1", vUserId = other.EmpId.ToString(), BranchId = "1", EmpId = staff.EmpId, Limit = 10, Mode = "" });
+        Assert.StartsWith("{\"Employees\":[]", answer);
     }
 
     [Fact]

@@ -234,7 +234,8 @@ namespace Leaves
                     LeaveData.Param("@EmpId", SqlDbType.Int, EmpId),
                     LeaveData.Param("@RowLimit", SqlDbType.Int, Limit > 0 ? Limit : int.MaxValue),
                     LeaveData.Param("@Mode", SqlDbType.NVarChar, Mode ?? ""),
-                    LeaveData.Param("@SearchString", SqlDbType.NVarChar, SearchString ?? ""));
+                    LeaveData.Param("@SearchString", SqlDbType.NVarChar, SearchString ?? ""),
+                    LeaveData.Param("@UserId", SqlDbType.Int, vUserId));
                 dt = LeaveData.Sorted(dt, OrderCol);
                 Dictionary<string, object> vRoot = new Dictionary<string, object>();
                 vRoot.Add("Employees", LeaveData.Rows(dt));
