@@ -625,6 +625,21 @@ public class EmployeeTests
     }
 
     [Fact]
+    public async Task GetSchForAtt_TakesTheJobRolesNewestFirst()
+    {
+        var (user, client) = await LoginAsync();
+        long branch = await ShiftDayAsync(user);
+        // a waiter too, from 05-01-2026: newer than the cook (from 06-01-2020), though "05/01/2026" sorts before "06/01/2020" as text
+        long role = await Host.InsertAsync("INSERT INTO tblJobRole(JobRoleName, IgnoreBreak) VALUES ('Waiter', 1)");
+        await Host.InsertAsync("INSERT INTO tblEmpJobRole(Emp_Id, JobRole_Id, PayRate, IsDefault, FromDate) VALUES (@e, @r, 11, 0, '2026-01-05')", ("@e", user.EmpId), ("@r", role));
+
+        string answer = await CallAsync(client, new { Func = "GetSchForAtt", FromDate = "2026-12-08", EmpId = user.EmpId, EmpName = "", BranchId = branch });
+
+        // the footer keeps the last job role of the list, newest first: the cook
+        Assert.Contains("\"CostExcludeState\":\"0\",\"IgnoreBreak\":\"0\"", answer);
+    }
+
+    [Fact]
     public async Task DailyAdjustmentToatlHours_GivesTheWeekTimeRecordsOfTheEmployee()
     {
         var (user, client) = await LoginAsync();

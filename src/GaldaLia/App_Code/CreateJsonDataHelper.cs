@@ -20,7 +20,7 @@ namespace GaldaLia
             ClearErrors();
             DataTable oDataTable = new DataTable();
             oDataTable.Columns.Add("EmpId", typeof(int));
-            oDataTable.Columns.Add("JRFromDate");
+            oDataTable.Columns.Add("JRFromDate", typeof(DateTime));
             oDataTable.Columns.Add("JRToDate");
             oDataTable.Columns.Add("PayRate");
             oDataTable.Columns.Add("PayPattern");
