@@ -244,6 +244,8 @@ public class EmployeeTests
 
         Assert.StartsWith("{\"Result\":\"{\\\"AccountId\\\":1,", answer);
         Assert.Contains($"{{\\\"FromDate\\\":\\\"03/02/2026\\\",\\\"ToDate\\\":\\\"04/02/2026\\\",\\\"Days/Hour\\\":16.0,\\\"LeaveRequestId\\\":{id},\\\"Note\\\":\\\"Ski\\\"}}", answer);
+        // taken leave is spent, leave to come is booked
+        Assert.Contains("SpentHoliday\\\":{\\\"Holiday\\\":[{\\\"FromDate\\\":\\\"03/02/2026", answer);
     }
 
     [Fact]

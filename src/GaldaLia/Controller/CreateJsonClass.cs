@@ -265,8 +265,8 @@ namespace GaldaLia
                 }
 
 
-                holidaySpentmainBlock.Add("Holiday", getReqList);
-                holidayRequestedmainBlock.Add("Holiday", getREQList);
+                holidaySpentmainBlock.Add("Holiday", getREQList);
+                holidayRequestedmainBlock.Add("Holiday", getReqList);
 
                 Dictionary<string, object> dicFinalHoliday = new Dictionary<string, object>();
                 dicFinalHoliday.Add("SpentHoliday", holidaySpentmainBlock);
