@@ -389,8 +389,8 @@ namespace GaldaLia
                     employee.Add("EmpName", Convert.ToString(vEmpName));
                     employee.Add("EmpCode", Convert.ToString(vEmpCode));
                     employee.Add("LeaveId", Convert.ToString(vLeaveId));
-                    employee.Add("LeaveName", vLeaveCode);
-                    employee.Add("LeaveCode", vLeaveName);
+                    employee.Add("LeaveName", vLeaveName);
+                    employee.Add("LeaveCode", vLeaveCode);
 
                     employee.Add("FromDate", Convert.ToDateTime(vFromDate).ToString("dd-MM-yyyy"));
                     employee.Add("ToDate", Convert.ToDateTime(vToDate).ToString("dd-MM-yyyy"));

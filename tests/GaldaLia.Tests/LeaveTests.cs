@@ -282,6 +282,8 @@ public class LeaveTests
         Assert.Contains($"\"LReqId\":\"{id}\",\"EmpId\":\"{user.EmpId}\"", answer);
         Assert.Contains("\"Day\":\"2.00\",\"Status\":0", answer);
         Assert.Contains("\"Remark\":\"wedding\"", answer);
+        Assert.Contains("\"LeaveName\":\"Annual", answer);
+        Assert.Contains("\"LeaveCode\":\"AL", answer);
     }
 
     [Fact]
