@@ -669,7 +669,7 @@ namespace GaldaLia
                                 dView.Sort = "Priority ASC";
                                 ObjError.GetErrorMessage("After GetJobRoleId:- ", vAccountId.ToString());
                                 int vApporveByjrid = objLRule.GetJobRoleId(vUserId);
-                                if (vJobRoleId == 0)
+                                if (vApporveByjrid == 0)
                                 {
                                     ObjError.GetErrorMessage("In GetJobRoleId:- ", vAccountId.ToString());
                                     throw new Exception(objLRule.ErrorLog);
@@ -1070,7 +1070,7 @@ namespace GaldaLia
                 ClearErrors();
                 Dictionary<string, object> employee = new Dictionary<string, object>();
                 List<Dictionary<string, object>> Leave = new List<Dictionary<string, object>>();
-                Dictionary<string, object> Data = null;
+                Dictionary<string, object> Data = new Dictionary<string, object>();
 
                 List<Dictionary<string, object>> EntitleLeave = new List<Dictionary<string, object>>();
                 Dictionary<string, object> EnLeave = null;
@@ -1248,7 +1248,7 @@ namespace GaldaLia
             try
             {
                 ClearErrors();
-                string[] vStrArr = new String[10];
+                string[] vStrArr = new String[vFucntionsArr.Split(',', ']').Length];
                 string currentString = vFucntionsArr;
                 int vIdx = 0;
                 string currentStr = string.Empty;
@@ -1291,12 +1291,16 @@ namespace GaldaLia
                     }
                 }
                 DataTable tblModule = GetShowTimeFunctions(vRoleId, vModuleId);
+                if (tblModule == null)
+                {
+                    throw new Exception(this.vErrorLog);
+                }
 
                 var vFuncName = new List<string>(vStrArr);
                 List<Dictionary<string, object>> moduleInfo = new List<Dictionary<string, object>>();
                 Dictionary<string, object> Data = null;
                 Dictionary<string, object> vResult = new Dictionary<string, object>();
-                string vModuleName = Convert.ToString(tblModule.Rows[0]["ModuleName"]);
+                string vModuleName = tblModule.Rows.Count > 0 ? Convert.ToString(tblModule.Rows[0]["ModuleName"]) : string.Empty;
                 foreach (DataRow dr in tblModule.Rows)
                 {
                     Data = new Dictionary<string, object>();
@@ -1413,7 +1417,7 @@ namespace GaldaLia
                 string CompAvailable = ObjLeaveJson.GetAvailLeaveDetails(vVEmpId, vLeaveId, vReqLeave);
                 if (CompAvailable == "-1")
                 {
-                    throw new Exception(ObjLeave.ErrorLog);
+                    throw new Exception(ObjLeaveJson.ErrorLog);
                 }
                 data.Add("Result", Convert.ToString(CompAvailable));
                 string json = giveJson(data);
