@@ -145,7 +145,7 @@ namespace GaldaLia
             {
                 Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
                 result = giveJson(ex.Message);
-                return ocVerification.GetEncryptedJson(result);
+                return (ocVerification ?? new Varification(SAccountId)).GetEncryptedJson(result);
             }
         }
 
