@@ -545,6 +545,7 @@ namespace GaldaLia
         {
             DataTable objDt = new DataTable();
             SqlConnection oConn = null;
+            ClearErrors();
             objDt.Columns.Add("LeaveId");
             objDt.Columns.Add("FromDate");
             objDt.Columns.Add("ToDate");
