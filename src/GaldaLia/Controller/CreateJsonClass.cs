@@ -426,9 +426,9 @@ namespace GaldaLia
                 Double EmpconHr = objHolHour.GetContractedHoursByType(vEmpId);
                 if (EmpconHr == 0)
                 {
-                    if (ErrorFlag)
+                    if (objHolHour.ErrorFlag)
                     {
-                        throw new Exception(ErrorLog);
+                        throw new Exception(objHolHour.ErrorLog);
                     }
                 }
 
@@ -438,9 +438,9 @@ namespace GaldaLia
                     BrancContractHour = objHolHour.GetBranchContractHour(vbranchId);
                     if (BrancContractHour == 0)
                     {
-                        if (ErrorFlag)
+                        if (objHolHour.ErrorFlag)
                         {
-                            throw new Exception(ErrorLog);
+                            throw new Exception(objHolHour.ErrorLog);
                         }
                     }
                 }
@@ -459,7 +459,7 @@ namespace GaldaLia
                 DataTable dt = objHolHour.GetEmpTotalEarnHoursByEmp(vEmpId);
                 if (dt == null)
                 {
-                    throw new Exception(ErrorLog);
+                    throw new Exception(objHolHour.ErrorLog);
                 }
 
 
@@ -626,7 +626,7 @@ namespace GaldaLia
             {
                 vErrorFlag = true;
                 vErrorLog = "GetDayOfWeek : " + ex.Message;
-                return vErrorLog;
+                return string.Empty;
             }
         }
 
