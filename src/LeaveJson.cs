@@ -1752,9 +1752,9 @@ namespace GaldaLia
                 double vHolidayHours = ObjLeave1.GetContractedHoursByType(vEmpId);
                 if(vHolidayHours == 0)
                 {
-                    if (this.ErrorFlag == true)
+                    if (ObjLeave1.ErrorFlag == true)
                     {
-                        throw new Exception(this.ErrorLog);
+                        throw new Exception(ObjLeave1.ErrorLog);
                     }
                 }
                 if (vHolidayHours == 0)
@@ -1762,9 +1762,9 @@ namespace GaldaLia
                     vContractHour = ObjLeave1.GetBranchContractHour(vEmpBranchId);
                     if (vContractHour == 0)
                     {
-                        if (this.ErrorFlag == true)
+                        if (ObjLeave1.ErrorFlag == true)
                         {
-                            throw new Exception(this.ErrorLog);
+                            throw new Exception(ObjLeave1.ErrorLog);
                         }
                     }
                 }
@@ -1781,7 +1781,7 @@ namespace GaldaLia
                 DataTable tblEntitleSpent = ObjLeave1.GetEmpTotalEarnHoursByEmp(vEmpId);
                 if (tblEntitleSpent == null)
                 {
-                    throw new Exception(this.ErrorLog);
+                    throw new Exception(ObjLeave1.ErrorLog);
                 }
                 foreach (DataRow dr in tblEntitleSpent.Rows)
                 {
