@@ -389,8 +389,8 @@ namespace GaldaLia
                     employee.Add("EmpName", Convert.ToString(vEmpName));
                     employee.Add("EmpCode", Convert.ToString(vEmpCode));
                     employee.Add("LeaveId", Convert.ToString(vLeaveId));
-                    employee.Add("LeaveName", vLeaveCode);
-                    employee.Add("LeaveCode", vLeaveName);
+                    employee.Add("LeaveName", vLeaveName);
+                    employee.Add("LeaveCode", vLeaveCode);
 
                     employee.Add("FromDate", Convert.ToDateTime(vFromDate).ToString("dd-MM-yyyy"));
                     employee.Add("ToDate", Convert.ToDateTime(vToDate).ToString("dd-MM-yyyy"));
@@ -669,7 +669,7 @@ namespace GaldaLia
                                 dView.Sort = "Priority ASC";
                                 ObjError.GetErrorMessage("After GetJobRoleId:- ", vAccountId.ToString());
                                 int vApporveByjrid = objLRule.GetJobRoleId(vUserId);
-                                if (vJobRoleId == 0)
+                                if (vApporveByjrid == 0)
                                 {
                                     ObjError.GetErrorMessage("In GetJobRoleId:- ", vAccountId.ToString());
                                     throw new Exception(objLRule.ErrorLog);
@@ -1070,7 +1070,7 @@ namespace GaldaLia
                 ClearErrors();
                 Dictionary<string, object> employee = new Dictionary<string, object>();
                 List<Dictionary<string, object>> Leave = new List<Dictionary<string, object>>();
-                Dictionary<string, object> Data = null;
+                Dictionary<string, object> Data = new Dictionary<string, object>();
 
                 List<Dictionary<string, object>> EntitleLeave = new List<Dictionary<string, object>>();
                 Dictionary<string, object> EnLeave = null;
@@ -1248,7 +1248,7 @@ namespace GaldaLia
             try
             {
                 ClearErrors();
-                string[] vStrArr = new String[10];
+                string[] vStrArr = new String[vFucntionsArr.Split(',', ']').Length];
                 string currentString = vFucntionsArr;
                 int vIdx = 0;
                 string currentStr = string.Empty;
@@ -1291,12 +1291,16 @@ namespace GaldaLia
                     }
                 }
                 DataTable tblModule = GetShowTimeFunctions(vRoleId, vModuleId);
+                if (tblModule == null)
+                {
+                    throw new Exception(this.vErrorLog);
+                }
 
                 var vFuncName = new List<string>(vStrArr);
                 List<Dictionary<string, object>> moduleInfo = new List<Dictionary<string, object>>();
                 Dictionary<string, object> Data = null;
                 Dictionary<string, object> vResult = new Dictionary<string, object>();
-                string vModuleName = Convert.ToString(tblModule.Rows[0]["ModuleName"]);
+                string vModuleName = tblModule.Rows.Count > 0 ? Convert.ToString(tblModule.Rows[0]["ModuleName"]) : string.Empty;
                 foreach (DataRow dr in tblModule.Rows)
                 {
                     Data = new Dictionary<string, object>();
@@ -1413,7 +1417,7 @@ namespace GaldaLia
                 string CompAvailable = ObjLeaveJson.GetAvailLeaveDetails(vVEmpId, vLeaveId, vReqLeave);
                 if (CompAvailable == "-1")
                 {
-                    throw new Exception(ObjLeave.ErrorLog);
+                    throw new Exception(ObjLeaveJson.ErrorLog);
                 }
                 data.Add("Result", Convert.ToString(CompAvailable));
                 string json = giveJson(data);
@@ -1748,9 +1752,9 @@ namespace GaldaLia
                 double vHolidayHours = ObjLeave1.GetContractedHoursByType(vEmpId);
                 if(vHolidayHours == 0)
                 {
-                    if (this.ErrorFlag == true)
+                    if (ObjLeave1.ErrorFlag == true)
                     {
-                        throw new Exception(this.ErrorLog);
+                        throw new Exception(ObjLeave1.ErrorLog);
                     }
                 }
                 if (vHolidayHours == 0)
@@ -1758,9 +1762,9 @@ namespace GaldaLia
                     vContractHour = ObjLeave1.GetBranchContractHour(vEmpBranchId);
                     if (vContractHour == 0)
                     {
-                        if (this.ErrorFlag == true)
+                        if (ObjLeave1.ErrorFlag == true)
                         {
-                            throw new Exception(this.ErrorLog);
+                            throw new Exception(ObjLeave1.ErrorLog);
                         }
                     }
                 }
@@ -1777,7 +1781,7 @@ namespace GaldaLia
                 DataTable tblEntitleSpent = ObjLeave1.GetEmpTotalEarnHoursByEmp(vEmpId);
                 if (tblEntitleSpent == null)
                 {
-                    throw new Exception(this.ErrorLog);
+                    throw new Exception(ObjLeave1.ErrorLog);
                 }
                 foreach (DataRow dr in tblEntitleSpent.Rows)
                 {

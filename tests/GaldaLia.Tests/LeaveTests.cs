@@ -41,6 +41,10 @@ public class LeaveTests
             "VALUES (@e, @l, @f, @f + INTERVAL (@d - 1) DAY, @d, @r, @s, NOW(), IF(@s = 0, NULL, NOW()), @e)",
             ("@e", emp), ("@l", leaveId), ("@f", from), ("@d", days), ("@r", remark), ("@s", status));
 
+    static async Task ToNewBranch(int emp) =>
+        await Host.InsertAsync("UPDATE tblEmployee SET Branch_Id = @b WHERE Id = @e",
+            ("@b", await Host.InsertAsync("INSERT INTO tblBranch (Branch_Name, Branch_Code) VALUES ('Depot', 'DP')")), ("@e", emp));
+
     static async Task<int> Status(long leaveReqId) =>
         Convert.ToInt32(await Host.ScalarAsync("SELECT Status FROM tblLeaveRequest WHERE LeaveReqId = @id", ("@id", leaveReqId)));
 
@@ -166,6 +170,44 @@ public class LeaveTests
     });
 
     [Fact]
+    public async Task GetLeaveRequest_NewestFirstByRequestId()
+    {
+        var staff = await User.NewAsync();
+        long leave = await LeaveType();
+        long older = await Request(staff.EmpId, leave, Future, 1, 2, "older");
+        // a newer request whose id has a digit more (e.g. 57 then 101)
+        await Host.ScalarAsync("INSERT INTO tblLeaveRequest (LeaveReqId, EmpId, LeaveId, FromDate, ToDate, Days, Remarks, Status, RequestOn) " +
+            "SELECT POW(10, LENGTH(MAX(LeaveReqId))) + 1, @e, @l, @f, @f, 1, 'newer', 2, NOW() FROM tblLeaveRequest", ("@e", staff.EmpId), ("@l", leave), ("@f", Future));
+        long newer = Convert.ToInt64(await Host.ScalarAsync("SELECT LeaveReqId FROM tblLeaveRequest WHERE EmpId = @e AND Remarks = 'newer'", ("@e", staff.EmpId)));
+        string answer = await Holiday(await (await User.NewAsync()).LoginAsync(), new { Func = "GetLeaveRequest", Limit = 1000, Mode = "First", ReqStatus = 2 });
+        Assert.InRange(answer.IndexOf($"\"LRId\":\"{newer}\""), 0, answer.IndexOf($"\"LRId\":\"{older}\""));
+    }
+
+    // A manager whose job role approves in the default rule sees the requests of the job roles it covers, in every branch.
+    [Fact]
+    public async Task GetLeaveRequest_DefaultRuleSearchNextPagesOn()
+    {
+        var staff = await User.NewAsync();
+        var manager = await User.NewAsync();
+        await ToNewBranch(staff.EmpId);
+        foreach (var emp in new[] { staff.EmpId, manager.EmpId })
+            await Host.InsertAsync("INSERT INTO tblEmpJobRole (Emp_Id, JobRole_Id) VALUES (@e, @r)",
+                ("@e", emp), ("@r", await Host.InsertAsync("INSERT INTO tblJobRole (JobRoleName) VALUES ('Porter')")));
+        long rule = await Host.InsertAsync("INSERT INTO tblLeaveApprovalPriority (ApprovedBy, Priority) SELECT JobRole_Id, 1 FROM tblEmpJobRole WHERE Emp_Id = @e", ("@e", manager.EmpId));
+        try
+        {
+            long leave = await LeaveType();
+            long older = await Request(staff.EmpId, leave, Future, 1, 0);
+            long newer = await Request(staff.EmpId, leave, Future, 1, 0);
+            string answer = await Holiday(await manager.LoginAsync(), new { Func = "GetLeaveRequest", Limit = 10, Mode = "SNext", LeaveId = newer,
+                SearchString = staff.UserName.Replace("user", "User"), ReqStatus = 0 });
+            Assert.Contains($"\"LRId\":\"{older}\"", answer);
+            Assert.DoesNotContain($"\"LRId\":\"{newer}\"", answer);
+        }
+        finally { await Host.ScalarAsync("DELETE FROM tblLeaveApprovalPriority WHERE Id = @id", ("@id", rule)); }
+    }
+
+    [Fact]
     public async Task DelAllocatedHoliday_DeletesApprovedLeaveAndGivesDaysBack()
     {
         int role = 500 + N() % 400;
@@ -240,6 +282,8 @@ public class LeaveTests
         Assert.Contains($"\"LReqId\":\"{id}\",\"EmpId\":\"{user.EmpId}\"", answer);
         Assert.Contains("\"Day\":\"2.00\",\"Status\":0", answer);
         Assert.Contains("\"Remark\":\"wedding\"", answer);
+        Assert.Contains("\"LeaveName\":\"Annual", answer);
+        Assert.Contains("\"LeaveCode\":\"AL", answer);
     }
 
     [Fact]
@@ -329,6 +373,17 @@ public class LeaveTests
         string answer = await Op("GetEmpLeaveReqCountJson", new { AccountId = "1", vUserId = user.EmpId.ToString(), BranchId = "1", EmpId = user.EmpId, Limit = 10, Mode = "" });
         Assert.Contains($"\"EmpId\":{user.EmpId}", answer);
         Assert.Contains("\"Pending\":1.0,\"Approved\":0.0,\"Declined\":1.0,\"Total\":2", answer);
+    }
+
+    [Fact]
+    public async Task GetEmpLeaveReqCountJson_OnlyBranchesOfTheUser()
+    {
+        var staff = await User.NewAsync();
+        var other = await User.NewAsync();
+        await ToNewBranch(other.EmpId);
+        await Request(staff.EmpId, await LeaveType(), Future, 1, 0);
+        string answer = await Op("GetEmpLeaveReqCountJson", new { AccountId = "1", vUserId = other.EmpId.ToString(), BranchId = "1", EmpId = staff.EmpId, Limit = 10, Mode = "" });
+        Assert.StartsWith("{\"Employees\":[]", answer);
     }
 
     [Fact]

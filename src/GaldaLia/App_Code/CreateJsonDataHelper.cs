@@ -20,7 +20,7 @@ namespace GaldaLia
             ClearErrors();
             DataTable oDataTable = new DataTable();
             oDataTable.Columns.Add("EmpId", typeof(int));
-            oDataTable.Columns.Add("JRFromDate");
+            oDataTable.Columns.Add("JRFromDate", typeof(DateTime));
             oDataTable.Columns.Add("JRToDate");
             oDataTable.Columns.Add("PayRate");
             oDataTable.Columns.Add("PayPattern");
@@ -165,8 +165,8 @@ namespace GaldaLia
                         oSqlDataReader["Emp_Code"],
                         (oSqlDataReader["FirstName"] +" "+ oSqlDataReader["LastName"]),
                         oSqlDataReader["LeaveId"],
-                        oSqlDataReader["Name"],
                         oSqlDataReader["Code"],
+                        oSqlDataReader["Name"],
                         Convert.ToDateTime(oSqlDataReader["FromDate"]).ToString("yyyy-MM-dd"),
                         Convert.ToDateTime(oSqlDataReader["ToDate"]).ToString("yyyy-MM-dd"),
                         oSqlDataReader["Days"],
@@ -545,6 +545,7 @@ namespace GaldaLia
         {
             DataTable objDt = new DataTable();
             SqlConnection oConn = null;
+            ClearErrors();
             objDt.Columns.Add("LeaveId");
             objDt.Columns.Add("FromDate");
             objDt.Columns.Add("ToDate");

@@ -55,7 +55,7 @@ namespace GaldaLia
                 DataTable dt = new DataTable();
                 SqlParameter[] ObjSqlParam = null;
                 string spname = "";
-                dt.Columns.Add("LRID");
+                dt.Columns.Add("LRID", typeof(int));
                 dt.Columns.Add("EmpId");
                 dt.Columns.Add("EmpCode");
                 dt.Columns.Add("EmpName");
@@ -381,7 +381,7 @@ namespace GaldaLia
                 DataTable dt = new DataTable();
                 SqlParameter[] ObjSqlParam = null;
                 string spname = "";
-                dt.Columns.Add("LRID");
+                dt.Columns.Add("LRID", typeof(int));
                 dt.Columns.Add("EmpId");
                 dt.Columns.Add("EmpCode");
                 dt.Columns.Add("EmpName");
@@ -476,7 +476,7 @@ namespace GaldaLia
                     
                     case "SNext":
                         {
-                            spname = "spSearchNextLeaveRequest";
+                            spname = "spSearchNextLeaveRequestWithDef";
                             ObjSqlParam = new SqlParameter[7];
 
                             ObjSqlParam[0] = new SqlParameter("@vSearchString", SqlDbType.NVarChar, 50);
