@@ -431,13 +431,16 @@ BEGIN
   VALUES (vMachine_num, vFID, vVerification, vTimeStamp, BranchId, IOMode);
 END //
 
--- TimeManager.AttendanceProcess: an employee's punches at a branch in [FromDate, ToDate), and the rows built from them
+-- TimeManager.AttendanceProcess: an employee's punches at a branch in [FromDate, ToDate), past the out punch of a row
+-- built for an earlier day (a pair across midnight), and the rows built from them
 CREATE PROCEDURE spGetEmpRawPunches(IN EmpId BIGINT, IN BranchId INT, IN FromDate DATETIME, IN ToDate DATETIME)
 BEGIN
   SELECT r.`TimeStamp`
   FROM Rawattendancelog r
   JOIN tblEmpBioDetails d ON d.DUID = r.FID AND d.Emp_Id = EmpId
   WHERE r.Branch_Id = BranchId AND r.`TimeStamp` >= FromDate AND r.`TimeStamp` < ToDate
+    AND r.`TimeStamp` > IFNULL((SELECT MAX(a.OutTime) FROM tblAttendanceRegister a WHERE a.Emp_Id = EmpId AND a.Branch_Id = BranchId
+                                AND a.Processed = 1 AND DATE(a.Attendance_Date) < DATE(FromDate)), TIMESTAMP('1900-01-01'))
   ORDER BY r.`TimeStamp`;
 END //
 

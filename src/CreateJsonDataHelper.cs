@@ -888,6 +888,7 @@ namespace GaldaLia
             string SQL = string.Empty;
             try
             {
+                ClearErrors();
                 SQL = "Select ISNULL(max([TimeStamp]), '1900-01-01 00:00:00') as TS from Rawattendancelog Where Branch_Id=@BranchId";
                 SqlParameter[] vSqlParams = new SqlParameter[1];
                 vSqlParams[0] = new System.Data.SqlClient.SqlParameter("@BranchId", SqlDbType.BigInt);

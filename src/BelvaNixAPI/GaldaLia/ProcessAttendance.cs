@@ -225,7 +225,8 @@ namespace GaldaLia
                 }
 
 
-                if (FromDate < vTimestamp)
+                FromDate = ToDate;
+                if (FromDate > vTimestamp)
                 {
                     FromDate = vTimestamp;
                 }
@@ -254,7 +255,7 @@ namespace GaldaLia
                 if (tblEmpList.Rows.Count > 0)
                 {
                     ProcessHandler objProcess = new ProcessHandler(Convert.ToInt32((this.cAccountId)));
-                    bool isProcessSuccess = objProcess.ReporcessEmployeeData(tblEmpList, ToDate.Date, TodToDate.Date, Convert.ToInt32(BranchId));
+                    bool isProcessSuccess = objProcess.ReporcessEmployeeData(tblEmpList, FromDate.Date, TodToDate.Date, Convert.ToInt32(BranchId));
                     if (isProcessSuccess == false)
                     {
                         throw new Exception(objProcess.ErrorLog);

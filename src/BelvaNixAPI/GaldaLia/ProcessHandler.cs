@@ -100,7 +100,7 @@ namespace GaldaLia
 
                                     if (this.AccountId == 238)
                                     {
-                                        return true;
+                                        continue;
                                     }
                                     else
                                     {

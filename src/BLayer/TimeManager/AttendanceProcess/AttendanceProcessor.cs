@@ -49,7 +49,7 @@ namespace TimeManager.AttendanceProcess
                 DataTable dt = new DataTable();
                 dt.Load(objSql.ExecuteReader(objSqlCon, CommandType.StoredProcedure, "spGetEmpRawPunches", new SqlParameter[] {
                     Param("@EmpId", SqlDbType.BigInt, EmployeeId), Param("@BranchId", SqlDbType.Int, BranchId),
-                    Param("@FromDate", SqlDbType.DateTime, vFromDate.Date), Param("@ToDate", SqlDbType.DateTime, vToDate.Date.AddDays(1)) }));
+                    Param("@FromDate", SqlDbType.DateTime, vFromDate.Date), Param("@ToDate", SqlDbType.DateTime, vToDate.Date.AddDays(vAcrossMidnight ? 2 : 1)) }));
                 return dt;
             }
             finally
@@ -81,6 +81,10 @@ namespace TimeManager.AttendanceProcess
                     DateTime dtPunch = Convert.ToDateTime(dr["TimeStamp"]);
                     if (dtIn == null)
                     {
+                        if (dtPunch.Date > vToDate.Date)
+                        {
+                            break;
+                        }
                         dtIn = dtPunch;
                     }
                     else if (!vAcrossMidnight && dtPunch.Date != dtIn.Value.Date)
