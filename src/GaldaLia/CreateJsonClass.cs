@@ -51,6 +51,7 @@ namespace GaldaLia
             Dictionary<string, object> jsonData = new Dictionary<string, object>();
             Dictionary<string, object> jsonResult = null;
             Dictionary<string, object> jsonMultipleJRoles = null;
+            List<Dictionary<string, object>> jsonEmpList = new List<Dictionary<string, object>>();
             try
             {
                 ClearErrors();
@@ -93,6 +94,8 @@ namespace GaldaLia
                     foreach (DataRow dr in tblEmployeeTemp.Rows)
                     {
                         jsonTRData = new Dictionary<string, object>();
+                        jsonEmp = new Dictionary<string, object>();
+                        jsonData = new Dictionary<string, object>();
                         if (vAtteMode == "WMA")
                         {
                             vEmpId = Convert.ToInt32(dr["Emp_Id"]);
@@ -224,7 +227,7 @@ namespace GaldaLia
                         {
                             jsonDatewise = new Dictionary<string, object>();
                             jsonTRData = new Dictionary<string, object>();
-                            int vLockFlag = objdatahelper.CheckAttLockStatus(vBranchId, vFromDate, vFromDate, 1);
+                            int vLockFlag = objdatahelper.CheckAttLockStatus(vBranchId, vFromDate1, vFromDate1, 1);
                             if (vLockFlag == -1)
                             {
                                 throw new Exception(objdatahelper.ErrorLog);
@@ -877,9 +880,16 @@ namespace GaldaLia
                         jsonData.Add("Shifts", jsonshifts);
                         jsonData.Add("ShiftsTotalHour", GetHHmmStringFromMin(totSchHour));
                         jsonData.Add("Date", jsonDateList);
-                        
+                        jsonEmpList.Add(jsonData);
                     }
-                    jsonSch.Add("DisplayData", jsonData);
+                    if (vAtteMode == "DMA")
+                    {
+                        jsonSch.Add("DisplayData", jsonEmpList);
+                    }
+                    else
+                    {
+                        jsonSch.Add("DisplayData", jsonData);
+                    }
 
                 }
                 else

@@ -666,15 +666,47 @@ public class EmployeeTests
     {
         var (user, client) = await LoginAsync();
         long branch = await ShiftDayAsync(user);
+        await Host.InsertAsync("INSERT INTO tblAttendanceLock(Branch_Id, FromDate, ToDate) VALUES (@b, '2026-12-08', '2026-12-08')", ("@b", branch));
 
         string answer = await CallAsync(client, new { Func = "DailyAdjustmentToatlHours", FromDate = "2026-12-07", ToDate = "2026-12-13", BranchId = branch, EmpId = user.EmpId, Limit = 10, Mode = "First", AttMOde = "WMA" });
 
         Assert.Contains($"\"Employee\":{{\"EmpId\":\"{user.EmpId}\"", answer);
-        Assert.Contains("\"DisplayDate\":\"08-12-2026\",\"DayName\":\"Tuesday\"", answer);
+        Assert.Contains("\"Disable\":\"0\",\"DisplayDate\":\"07-12-2026\"", answer);
+        Assert.Contains("\"Disable\":\"1\",\"DisplayDate\":\"08-12-2026\",\"DayName\":\"Tuesday\"", answer);
         Assert.Contains("\"status\":\"P\",\"LateEarlyStatus\":\"1\"", answer);
         Assert.Contains("\"EmpHour\":\"07:50\",\"EmpRoundedHour\":\"07:20\",\"EmpRoundedBreakHour\":\"00:30\"", answer);
         Assert.Contains("\"JobRoleName\":\"Cook\",\"Transfer\":\"\",\"AuxBranch\":\"\",\"IN\":{\"TS\":\"08:10\"", answer);
         Assert.Contains("\"DisplayDate\":\"09-12-2026\",\"DayName\":\"Wednesday\",\"ATRId\":\"0\",\"status\":\"WO\",\"LateEarlyStatus\":\"0\",\"Comments\":\"\",\"EmpHour\":\"00:00\",\"EmpBreakHr\":\"00:00\",\"TimeRecord\":[]", answer);
+    }
+
+    [Fact]
+    public async Task DailyAdjustmentToatlHours_NextDayPunchesOfATimeRecordStayOffTheShiftEntries()
+    {
+        var (user, client) = await LoginAsync();
+        long shift = await Host.InsertAsync("INSERT INTO tblShift(ShiftName, StartTime, EndTime) VALUES ('Day', '1900-01-01 08:00', '1900-01-01 12:00')");
+        // 03-11: a shift worked 08:00-12:00 and a time record of 00:30-04:00 the next day; 05-11: only such a time record
+        await InsertAsync($"INSERT INTO tblAttendanceRegister(Emp_Id, Branch_Id, Attendance_Date, Shift_Id, InTime, OutTime) VALUES (@e, 1, '2026-11-03', {shift}, '2026-11-03 08:00', '2026-11-03 12:00')", user);
+        await InsertAsync("INSERT INTO tblAttendanceRegister(Emp_Id, Branch_Id, Attendance_Date, InTime, OutTime) VALUES (@e, 1, '2026-11-03', '2026-11-04 00:30', '2026-11-04 04:00'), " +
+            "(@e, 1, '2026-11-05', '2026-11-06 00:30', '2026-11-06 04:00')", user);
+
+        string answer = await CallAsync(client, new { Func = "DailyAdjustmentToatlHours", FromDate = "2026-11-02", ToDate = "2026-11-08", BranchId = 1, EmpId = user.EmpId, Limit = 10, Mode = "First", AttMOde = "WMA" });
+
+        Assert.Contains("\"IN\":{\"TS\":\"00:30\",\"PD\":\"1\",\"PDDate\":\"04-11-2026\"}", answer);
+        Assert.Contains("\"IN\":{\"TS\":\"08:00\",\"PDDate\":\"\",\"PD\":\"0\"},\"OUT\":{\"TS\":\"12:00\",\"PDDate\":\"\",\"PD\":\"0\"}", answer);
+        Assert.Contains("\"IN\":{\"TS\":\"\",\"PDDate\":\"\",\"PD\":\"0\"},\"OUT\":{\"TS\":\"\",\"PDDate\":\"\",\"PD\":\"0\"}", answer);
+    }
+
+    [Fact]
+    public async Task DailyAdjustmentToatlHours_DayModeGivesEachEmployeeOfTheBranch()
+    {
+        var (user, client) = await LoginAsync();
+        long branch = await ShiftDayAsync(user);
+        long other = await Host.InsertAsync("INSERT INTO tblEmployee(Emp_Code, FirstName, LastName, Branch_Id, DOJ) VALUES ('X2', 'Other', 'Cook', @b, '2020-01-06')", ("@b", branch));
+
+        string answer = await CallAsync(client, new { Func = "DailyAdjustmentToatlHours", FromDate = "2026-12-08", ToDate = "2026-12-08", BranchId = branch, EmpId = 0, Limit = 10, Mode = "First", AttMOde = "DMA" });
+
+        Assert.Contains($"\"Employee\":{{\"EmpId\":\"{user.EmpId}\"", answer);
+        Assert.Contains($"\"Employee\":{{\"EmpId\":\"{other}\"", answer);
     }
 
     [Fact]

@@ -71,6 +71,10 @@ namespace GaldaLia
                     arrayItemTR = new Dictionary<string, object>();
                     objInTr = new Dictionary<string, object>();
                     objOutTr = new Dictionary<string, object>();
+                    vPFlag = false;
+                    vCFlag = false;
+                    vPSFlag = false;
+                    vCSFlag = false;
 
                     vTR_Count = vTR_Count + 1;
 
@@ -212,8 +216,8 @@ namespace GaldaLia
                             DateTime vSTRDate = Convert.ToDateTime(Convert.ToDateTime(STitleRow["TRDate"]).ToString("yyyy/MM/dd"));
                             DateTime vSTRInTime = Convert.ToDateTime(Convert.ToDateTime(STitleRow["RInTime"]).ToString("yyyy/MM/dd HH:mm:ss"));
                             DateTime vSTROutTime = Convert.ToDateTime(Convert.ToDateTime(STitleRow["ROutTime"]).ToString("yyyy/MM/dd HH:mm:ss"));
-                            String vSRemark = STitleRow["Remark"] is DBNull ? string.Empty : TitleRow["Remark"].ToString();
-                            int vSTRBranchId = Convert.ToInt32(STitleRow["BranchId"] is DBNull ? 0 : TitleRow["BranchId"]);
+                            String vSRemark = STitleRow["Remark"] is DBNull ? string.Empty : STitleRow["Remark"].ToString();
+                            int vSTRBranchId = Convert.ToInt32(STitleRow["BranchId"] is DBNull ? 0 : STitleRow["BranchId"]);
                             String vShiftName = STitleRow["ShiftName"] is DBNull ? string.Empty : Convert.ToString(STitleRow["ShiftName"]);
 
                             int vSTSInFlag = 0;
@@ -241,7 +245,7 @@ namespace GaldaLia
                                 }
                             }
 
-                            if (vRemark != "Delete")
+                            if (vSRemark != "Delete")
                             {
                                 if (vSTRInTime.ToString("yyyy/MM/dd") == "1900/01/01")
                                     vSTSInFlag = 0;
@@ -287,9 +291,9 @@ namespace GaldaLia
                                 }
 
 
-                                if (vMBranchId != vTRBranchId)
+                                if (vMBranchId != vSTRBranchId)
                                 {
-                                    DataTable dt = objBranch.GetBranchInfoAll(vTRBranchId);
+                                    DataTable dt = objBranch.GetBranchInfoAll(vSTRBranchId);
                                     if (dt == null)
                                     {
                                         if (objBranch.ErrorFlag == true)
@@ -297,7 +301,7 @@ namespace GaldaLia
                                     }
                                     else
                                     {
-                                        if (vTRBranchId == 0)
+                                        if (vSTRBranchId == 0)
                                         {
                                             objST.Add("AuxBranch", "");
                                         }
@@ -329,7 +333,7 @@ namespace GaldaLia
                                     objInST.Add("TS", vSTRInTime.ToString("HH:mm"));
                                 }
 
-                                if (vPFlag == false)
+                                if (vPSFlag == false)
                                 {
                                     objInST.Add("PDDate", "");
                                     objInST.Add("PD", vSTSInFlag.ToString());
@@ -352,7 +356,7 @@ namespace GaldaLia
                                     objOutST.Add("TS", vSTROutTime.ToString("HH:mm"));
                                 }
 
-                                if (vCFlag == false)
+                                if (vCSFlag == false)
                                 {
                                     objOutST.Add("PDDate", "");
                                     objOutST.Add("PD", vSTSOutFlag.ToString());
@@ -384,7 +388,7 @@ namespace GaldaLia
 
                             //Punch In
                             objInST.Add("TS", "");
-                            if (vCFlag == false)
+                            if (vPSFlag == false)
                             {
                                 objInST.Add("PDDate", "");
                                 objInST.Add("PD", "0");
@@ -397,7 +401,7 @@ namespace GaldaLia
 
                             //Punch Out
                             objOutST.Add("TS", "");
-                            if (vCFlag == false)
+                            if (vCSFlag == false)
                             {
                                 objOutST.Add("PDDate", "");
                                 objOutST.Add("PD", "0");
@@ -431,7 +435,7 @@ namespace GaldaLia
                         objST.Add("AuxBranch", "");
                         //Punch In
                         objInST.Add("TS", "");
-                        if (vCFlag == false)
+                        if (vPSFlag == false)
                         {
                             objInST.Add("PDDate", "");
                             objInST.Add("PD", "0");
@@ -444,7 +448,7 @@ namespace GaldaLia
 
                         //Punch Out
                         objOutST.Add("TS", "");
-                        if (vCFlag == false)
+                        if (vCSFlag == false)
                         {
                             objOutST.Add("PDDate", "");
                             objOutST.Add("PD", "0");
