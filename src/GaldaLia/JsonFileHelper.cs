@@ -250,9 +250,9 @@ namespace GaldaLia
                 DataTable dt_userbranch = objComXml.GetUserBranchTB(vUserId);
                 if (dt_userbranch == null)
                 {
-                    throw (new Exception(objBranch.ErrorLog));
+                    throw (new Exception(objComXml.ErrorLog));
                 }
-                if (vBranchId == 0)
+                if (vBranchId == 0 && dt_userbranch.Rows.Count > 0)
                 {
                     vBranchId = Convert.ToInt32(dt_userbranch.Rows[0]["BranchId"]);
                 }
@@ -303,8 +303,7 @@ namespace GaldaLia
                     {
                         if (objdatahelper.ErrorFlag)
                         {
-                            vErrorFlag = true;
-                            vErrorLog = objEmp.ErrorLog;
+                            throw (new Exception(objdatahelper.ErrorLog));
                         }
                     }
                     if (vDT2.Rows.Count > 0)
@@ -320,6 +319,10 @@ namespace GaldaLia
                         var vJobRoleXML = objComXml.GetUserJobRoleXML(vUserId);
                         vDT2 = objdatahelper.GetAttDAEmpsJobRoleWiseMix(0, vFromDate, vBranchId, vLimit, vMode,
                             vSearchString, vOrderCol, vViewSts, vUserId, vJobRoleXML, vEmpId);
+                        if (vDT2 == null)
+                        {
+                            throw (new Exception(objdatahelper.ErrorLog));
+                        }
                         if (vDT2.Rows.Count > 0)
                         {
                             DataRow rowVal = vDT2.Rows[0];
@@ -329,7 +332,7 @@ namespace GaldaLia
                     vDT2 = GetEmpWeeklyAttDetail(vEmpId, vFromDate, vToDate);
                     if (vDT2 == null)
                     {
-                        if (objEmp.ErrorFlag)
+                        if (ErrorFlag)
                         {
                             throw (new Exception(ErrorLog));
                         }

@@ -825,7 +825,7 @@ namespace GaldaLia
             {
                 vErrorFlag = true;
                 vErrorLog = "GetMultiJRJSONForAtt :" + ex.Message;
-                return vErrorLog;
+                return string.Empty;
             }
         }
         public List<Dictionary<string, object>> GetMultiJRJSONForAttList(int vEmpId, DateTime vDob, DateTime vFromDate, DateTime vToDate)
