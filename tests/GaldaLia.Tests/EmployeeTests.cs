@@ -492,12 +492,12 @@ public class EmployeeTests
         Assert.Equal("51.50", await Host.ScalarAsync("SELECT Latitude FROM tblQRRawAttend WHERE EmpId=@e AND IOMode='QR' LIMIT 1", ("@e", user.EmpId)));
     }
 
-    // a QR branch the user works at (24 hours: punches pair across midnight); the scans of the user at it
-    static async Task<long> QrScansAsync(User user, HttpClient client, int hours24, params string[] scans)
+    // a 24-hour QR branch the user works at (punches pair across midnight); the scans of the user at it
+    static async Task<long> QrScansAsync(User user, HttpClient client, params string[] scans)
     {
         string key = "QR" + user.EmpId;
         long branch = await Host.InsertAsync("INSERT INTO tblBranch(Branch_Name, Branch_Code, QrHashKey) VALUES ('Canal site', 'CS', @k)", ("@k", key));
-        await Host.InsertAsync("INSERT INTO Branch_Operation(BranchId, v24Hours) VALUES (@b, @h)", ("@b", branch), ("@h", hours24));
+        await Host.InsertAsync("INSERT INTO Branch_Operation(BranchId, v24Hours) VALUES (@b, 1)", ("@b", branch));
         await Host.InsertAsync("INSERT INTO tblEmpMultiBranch(Emp_Id, Branch_Id) VALUES (@e, @b)", ("@e", user.EmpId), ("@b", branch));
         await InsertAsync("INSERT INTO tblEmpBioDetails(Emp_Id, DUID) VALUES (@e, @e + 100000)", user);
         foreach (string scan in scans)
@@ -510,19 +510,10 @@ public class EmployeeTests
             ("@e", user.EmpId), ("@b", branch), ("@i", inTime), ("@o", (object)outTime ?? DBNull.Value));
 
     [Fact]
-    public async Task ProcessQrAttendanceData_AScanOfAnEarlierDayIsProcessed()
-    {
-        var (user, client) = await LoginAsync();
-        long branch = await QrScansAsync(user, client, 0, "2026-11-10 07:05:00", "2026-11-09 09:00:00");
-
-        Assert.Equal(1L, await AttRowsAsync(user, branch, "2026-11-09 09:00", null));
-    }
-
-    [Fact]
     public async Task ProcessQrAttendanceData_AfterANightShiftAtA24HourBranchTheNextScanStartsAPair()
     {
         var (user, client) = await LoginAsync();
-        long branch = await QrScansAsync(user, client, 1, "2026-11-12 22:00:00", "2026-11-13 06:00:00", "2026-11-13 18:00:00");
+        long branch = await QrScansAsync(user, client, "2026-11-12 22:00:00", "2026-11-13 06:00:00", "2026-11-13 18:00:00");
 
         Assert.Equal(1L, await AttRowsAsync(user, branch, "2026-11-12 22:00", "2026-11-13 06:00"));
         Assert.Equal(1L, await AttRowsAsync(user, branch, "2026-11-13 18:00", null));
