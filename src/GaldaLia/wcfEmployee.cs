@@ -278,7 +278,7 @@ namespace GaldaLia
                 String JsonString = String.Empty;
                 JsonString = giveJson(er.Message);
 
-                return ocVerification.GetEncryptedJson(JsonString);
+                return (ocVerification ?? new Varification(SAccountId)).GetEncryptedJson(JsonString);
             }
         }
         private string PersonalDetailsJson(EmployeeRecords objUser)

@@ -122,6 +122,8 @@ public class DashBoardTests
     public async Task DashBoard_WithoutSession_AnswersInvalidSession_AndUnknownFuncAnswersNothing()
     {
         Assert.Equal("Invalid Session", await CallAsync(Host.NewClient(), new { Func = "GetDashBoard" }));
+        // an account id that is not a number: the error, encrypted
+        Assert.Contains("format", await App.CallAsync(Host.NewClient(), "wcfDashBoard.svc/DashBoard", new { Func = "GetDashBoard" }, new { AccountId = "A1" }));
         var user = await User.NewAsync();
         Assert.Equal("", await CallAsync(await user.LoginAsync(), new { Func = "NoSuchFunc" }));
     }

@@ -809,6 +809,8 @@ public class EmployeeTests
         using var client = Host.NewClient();
 
         Assert.Equal("Invalid Session", await CallAsync(client, new { Func = "PersonalDetailsJson" }));
+        // an account id that is not a number: the error, encrypted
+        Assert.Contains("format", await App.CallAsync(client, "wcfEmployee.svc/MyRecord", new { Func = "PersonalDetailsJson" }, new { AccountId = "A1" }));
     }
 
     [Fact]

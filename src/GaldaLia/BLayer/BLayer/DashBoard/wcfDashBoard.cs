@@ -100,7 +100,7 @@ namespace GaldaLia
                 string errorJsonString = string.Empty;
                 errorJsonString = giveJson(g_Exception.Message);
 
-                return ocVerification.GetEncryptedJson(errorJsonString);
+                return (ocVerification ?? new Varification(SAccountId)).GetEncryptedJson(errorJsonString);
             }
         }
         #endregion
