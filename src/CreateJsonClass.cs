@@ -767,9 +767,9 @@ namespace GaldaLia
                 DataTable dtUserBranch = objCommonXML.GetUserBranchTB(vUserId);
                 if (dtUserBranch == null)
                 {
-                    throw new Exception(objBranch.ErrorLog);
+                    throw new Exception(objCommonXML.ErrorLog);
                 }
-                if (vBranchId == 0)
+                if (vBranchId == 0 && dtUserBranch.Rows.Count > 0)
                 {
                     vBranchId = Convert.ToInt32(dtUserBranch.Rows[0]["BranchId"]);
                 }
@@ -855,6 +855,10 @@ namespace GaldaLia
                             {
                                 string vXMLString = objCommonXML.GetUserJobRoleXML(vUserId);
                                 tbl_RowInfo = objdatahelper.GetAttDAEmpsJobRoleWiseMix(0, vFromDate, vBranchId, vLimit, vMode, vSearchString, vOrderCol, vViewSts, vUserId, vXMLString, vEmpId);
+                                if (tbl_RowInfo == null)
+                                {
+                                    throw new Exception(objdatahelper.ErrorLog);
+                                }
                                 if (tbl_RowInfo.Rows.Count > 0)
                                 {
                                     DataRow dr = tbl_RowInfo.Rows[0];
