@@ -440,10 +440,7 @@ namespace GaldaLia
         {
             try
             {
-                if (Convert.ToInt32(context.Session["AccountId"]) != Convert.ToInt32(objUser.AccountId) || Convert.ToInt32(context.Session["Emp_Id"]) != Convert.ToInt32(objUser.UserId))
-                {
-                    throw (new Exception("Invalid Session"));
-                }
+                CheckSessionUser(Convert.ToInt32(objUser.AccountId), Convert.ToInt32(objUser.UserId));
                 Logins.Login obj = new Logins.Login(Convert.ToInt32(objUser.AccountId));
                 bool res = obj.AddUserPin(Convert.ToInt32(objUser.UserId), Convert.ToInt32(objUser.vPin));
                 if (res == false)
@@ -476,10 +473,7 @@ namespace GaldaLia
         {
             try
             {
-                if (Convert.ToInt32(context.Session["AccountId"]) != Convert.ToInt32(objUser.AccountId) || Convert.ToInt32(context.Session["Emp_Id"]) != Convert.ToInt32(objUser.UserId))
-                {
-                    throw (new Exception("Invalid Session"));
-                }
+                CheckSessionUser(Convert.ToInt32(objUser.AccountId), Convert.ToInt32(objUser.UserId));
                 Logins.Login obj = new Logins.Login(Convert.ToInt32(objUser.AccountId));
                 bool res = obj.UpdatePin(Convert.ToInt32(objUser.UserId), Convert.ToInt32(objUser.vPin));
                 if (res == false)
@@ -625,12 +619,7 @@ namespace GaldaLia
                 Dictionary<string, object> Dr = new Dictionary<string, object>();
                 Systems.System ocSystem = new Systems.System(ocVerification.AccountId);
                 Logins.Login ocLogins = new Logins.Login(ocVerification.AccountId);
-                SAccountId = Convert.ToInt32(HttpContext.Current.Session["AccountId"]);
-                SUserId = Convert.ToInt32(HttpContext.Current.Session["Emp_Id"]);
-                if (SAccountId != ocVerification.AccountId || SUserId != Convert.ToInt32(ocVerification.UserId))
-                {
-                    throw (new Exception("Invalid Session"));
-                }
+                CheckSessionUser(ocVerification.AccountId, Convert.ToInt32(ocVerification.UserId));
                 bool Check = ocSystem.UpdateEmpPassword(Convert.ToInt32(ocVerification.UserId), ocVerification.Password);
                 if (Check == false)
                 {
@@ -708,12 +697,7 @@ namespace GaldaLia
             {
                 Dictionary<string, string> Dr = new Dictionary<string, string>();
                 string JsonResult = string.Empty;
-                SAccountId = Convert.ToInt32(HttpContext.Current.Session["AccountId"]);
-                SUserId = Convert.ToInt32(HttpContext.Current.Session["Emp_Id"]);
-                if (SAccountId != ocVerification.AccountId || SUserId != Convert.ToInt32(ocVerification.UserId))
-                {
-                    throw (new Exception("Invalid Session"));
-                }
+                CheckSessionUser(ocVerification.AccountId, Convert.ToInt32(ocVerification.UserId));
                 Logins.Login obj = new Logins.Login(Convert.ToInt32(ocVerification.AccountId));
                 bool res = obj.AddUserPin(Convert.ToInt32(ocVerification.UserId), Convert.ToInt32(ocVerification.Pin));
 
@@ -808,10 +792,7 @@ namespace GaldaLia
                 SAccountId = Convert.ToInt32(HttpContext.Current.Session["AccountId"]);
                 SUserId = Convert.ToInt32(HttpContext.Current.Session["Emp_Id"]);
                 SRoleId = Convert.ToInt32(HttpContext.Current.Session["Role_Id"]);
-                if (SAccountId != ocVerification.AccountId || SUserId != Convert.ToInt32(ocVerification.UserId))
-                {
-                    throw (new Exception("Invalid Session"));
-                }
+                CheckSessionUser(ocVerification.AccountId, Convert.ToInt32(ocVerification.UserId));
                 Logins.Login obj = new Logins.Login(Convert.ToInt32(ocVerification.AccountId));
                 bool res = obj.UpdatePin(Convert.ToInt32(ocVerification.UserId), Convert.ToInt32(ocVerification.Pin));
                 if (res == false)
@@ -987,6 +968,14 @@ namespace GaldaLia
                 return JsonResult;
             }
 
+        }
+        // a password or PIN is changed only for the user the session was opened for (by CheckLogin, CheckUserPass or the PIN)
+        private void CheckSessionUser(int pAccountId, int pUserId)
+        {
+            if (Convert.ToInt32(context.Session["AccountId"]) != pAccountId || Convert.ToInt32(context.Session["Emp_Id"]) != pUserId)
+            {
+                throw (new Exception("Invalid Session"));
+            }
         }
         private string giveJson(Object convertme)
         {
