@@ -16,7 +16,6 @@ using System.Data;
 
 using Attendance;
 using System.Xml.XPath;
-using MyAttendancesClass;
 using EmpAuxBranch;
 
 namespace GaldaLia

@@ -3,7 +3,6 @@ using System.Web;
 using System.Data;
 using System.Data.SqlClient;
 using Core;
-using Systems.BLL;
 using MyPaySlipClass;
 
 namespace GaldaLia

@@ -13,7 +13,6 @@ using Common;
 using Organization;
 using ErrorHandler;
 using Employees;
-using Shifts;
 using Payroll;
 using Systems;
 using Controller;

@@ -1,14 +1,12 @@
 using Common;
 using DashBoards;
 using ErrorHandler;
-using FinalPayslip;
 using Jayrock.Json.Conversion;
 using Leaves;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using TimeManagerReport;
-using SPBVL;
 using ShowTime;
 namespace GaldaLia
 {

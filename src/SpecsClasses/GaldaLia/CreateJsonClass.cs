@@ -1,5 +1,4 @@
 using Leaves;
-using Shifts;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -7,7 +6,6 @@ using System.Data.SqlClient;
 using Jayrock.Json;
 using Systems;
 using TimeManagerReport;
-using Leaves.Holiday;
 using Employees;
 using Organization;
 using Payroll;

@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using Core;
 using Leaves;
 using Payroll;
-using Shifts;
 
 namespace GaldaLia
 {

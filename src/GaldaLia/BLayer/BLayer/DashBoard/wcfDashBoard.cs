@@ -4,7 +4,6 @@ using System.ServiceModel;
 using Jayrock.Json.Conversion;
 using System.Web;
 using Attendance;
-using ErrorHandlerCLS;
 using DashBoards;
 using Common;
 namespace GaldaLia
