@@ -1,4 +1,4 @@
--- Core tables shared by every part: accounts, users and roles, employees and the organisation.
+-- Core tables: accounts, users and roles, employees and the organisation.
 -- Other db/*.sql files add their own tables, and columns here with ALTER TABLE ... ADD COLUMN IF NOT EXISTS.
 CREATE TABLE tblAccount (
   AccountId INT PRIMARY KEY,

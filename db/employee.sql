@@ -158,7 +158,7 @@ BEGIN
   ORDER BY e.FirstName, e.LastName;
 END //
 
--- first-commit procedure, read by GaldaLia.CreateJsonDataHelper.GetEmpTransferDetails
+-- read by GaldaLia.CreateJsonDataHelper.GetEmpTransferDetails
 CREATE PROCEDURE spGetEmpTransferDetails(IN vEmpId BIGINT)
 BEGIN
   SELECT e.Id AS Emp_Id, e.FirstName, e.LastName, e.Emp_Code,
@@ -187,7 +187,7 @@ BEGIN
   ORDER BY e.Id;
 END //
 
--- first-commit procedures, read by GaldaLia.CreateJsonDataHelper.GetEmployeePayRate and GetMinimumWageByBranch
+-- read by GaldaLia.CreateJsonDataHelper.GetEmployeePayRate and GetMinimumWageByBranch
 CREATE PROCEDURE spGetEmployeePayRate(IN vEmpId BIGINT)
 BEGIN
   SELECT e.Pay_Pattern, IFNULL(e.Branch_Id, 0) AS Branch_Id, IFNULL(e.DOB, TIMESTAMP('1900-01-01')) AS DOB,
@@ -278,7 +278,7 @@ BEGIN
 END //
 
 -- ---------------------------------------------------------------- Employees.Compliance
--- first-commit procedure, read by GaldaLia.CreateJsonDataHelper.GetComplianceByEmpIdDt (quamenodev-OBVORO-DWCF)
+-- read by GaldaLia.CreateJsonDataHelper.GetComplianceByEmpIdDt (quamenodev-OBVORO-DWCF)
 CREATE PROCEDURE spGetEmpRightToWorkInfo(IN EmpId BIGINT)
 BEGIN
   SELECT c.Id, IFNULL(c.DOC, TIMESTAMP('1900-01-01')) AS DOC, c.CheckType,

@@ -154,7 +154,7 @@ END //
 DELIMITER ;
 
 DELIMITER //
--- ---------------------------------------------------------------- own leave requests (first-commit CreateJsonDataHelper.PopulateTeamRequest)
+-- ---------------------------------------------------------------- own leave requests (CreateJsonDataHelper.PopulateTeamRequest)
 -- Requests of the employees in vManagerId (<Emp><id>..</id></Emp>), newest first, a page of vLimit:
 -- vDir First / Next (older than vLRId) / Prev (newer than vLRId) / Last; vReqStatus -1: every status but deleted.
 CREATE PROCEDURE spGetMyReqPage(IN vSearchString NVARCHAR(50), IN vLRId BIGINT, IN vLimit BIGINT, IN vManagerId NVARCHAR(4000),
@@ -226,7 +226,7 @@ END //
 DELIMITER ;
 
 DELIMITER //
--- ---------------------------------------------------------------- holiday hours (first-commit CreateJsonDataHelper.FindLeaveDate, getActiveHoliEarnLeaves)
+-- ---------------------------------------------------------------- holiday hours (CreateJsonDataHelper.FindLeaveDate, getActiveHoliEarnLeaves)
 -- start of the leave year as "day,Month" and its year
 CREATE PROCEDURE spFindLeaveDate()
 BEGIN
@@ -414,7 +414,7 @@ BEGIN
   WHERE d.DUID = FID AND e.Branch_Id = BranchId AND e.Status <> 0;
 END //
 
--- the same for employees working at the branch as an auxiliary branch (the name the code sends: GetAuxEmpIdByFID)
+-- the same for employees working at the branch as an auxiliary branch (the name CreateJsonDataHelper.GetAuxEmpIdByFID sends)
 CREATE PROCEDURE spspGetEmpIdByFID(IN FID BIGINT, IN BranchId BIGINT)
 BEGIN
   SELECT e.Id, m.Branch_Id

@@ -1,4 +1,4 @@
--- Leave records: the procedures the first-commit helpers (CreateJsonDataHelper, LeaveJson) call directly for leave and
+-- Leave records: the procedures the helpers CreateJsonDataHelper and LeaveJson call directly for leave and
 -- holidays: request lists with paging, request details, holiday history, calendar, allocations, holiday locks.
 -- (The own-request pages, spGetMyReq*/*TeamRequest, and the attendance-side leave procedures are in employeerecords.sql.)
 

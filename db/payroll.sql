@@ -290,7 +290,7 @@ BEGIN
   FROM tblPayElement WHERE Element_Type = 'P' AND Status = 1 ORDER BY Id;
 END //
 
--- dates as text: the first-commit GetWeekMonthNo hands them on as read into the payment answer
+-- dates as text: CreateJsonDataHelper.GetWeekMonthNo hands them on as read into the payment answer
 CREATE PROCEDURE spWeekMonthNo(IN pId INT)
 BEGIN
   SELECT p.Id, DATE_FORMAT(p.FromDate, '%d/%m/%Y') AS FromDate, DATE_FORMAT(p.ToDate, '%d/%m/%Y') AS ToDate,
@@ -422,7 +422,7 @@ BEGIN
   LIMIT vSkip, vRows;
 END //
 
--- Payroll.PaymentDeduction, and first-commit CreateJsonDataHelper.GetEmpPayments (which also sends pMonthNo, pWeekNo, pFlag, TaxYear)
+-- CreateJsonDataHelper.GetEmpPayments: the overload Payroll.PaymentDeduction calls, and the one that also sends pMonthNo, pWeekNo, pFlag, TaxYear
 CREATE PROCEDURE spGetEmpPayments(IN pEmpId INT, IN pPeriodId INT, IN pMonthNo INT, IN pWeekNo INT, IN pFlag INT, IN TaxYear NVARCHAR(20))
 BEGIN
   SELECT d.Id, d.Emp_Id, d.Period_Id, d.Element_Id, d.Amount, d.Hours, d.Rate, d.InUse, e.Element,
@@ -497,14 +497,14 @@ BEGIN
   GROUP BY h.WorkDate ORDER BY h.WorkDate;
 END //
 
--- daily hours of a day (first-commit CreateJsonDataHelper.Add)
+-- daily hours of a day (CreateJsonDataHelper.Add)
 CREATE PROCEDURE spAddDayHoursNew(IN EmpId INT, IN FromDate DATETIME, IN BranchId INT, IN Hours DECIMAL(18,2), IN UserId INT, IN Flag INT)
 BEGIN
   DELETE FROM tblEmpDailyHours WHERE tblEmpDailyHours.EmpId = EmpId AND DATE(WorkDate) = DATE(FromDate);
   INSERT INTO tblEmpDailyHours (EmpId, BranchId, WorkDate, Hours, Flag, CreatedBy) VALUES (EmpId, BranchId, DATE(FromDate), IFNULL(Hours, 0), IFNULL(Flag, 1), UserId);
 END //
 
--- weekly manual hours of an employee (first-commit CreateJsonDataHelper.AddUpdateWeeklyManualHours)
+-- weekly manual hours of an employee (CreateJsonDataHelper.AddUpdateWeeklyManualHours)
 CREATE PROCEDURE spAddUpdateEmpManualHours(IN EmpId INT, IN BasicHr DECIMAL(18,4), IN BasicRate DECIMAL(18,4), IN Status INT,
   IN JobRoleId INT, IN BranchId INT, IN FromDate DATETIME, IN ToDate DATETIME, IN CreatedBy INT)
 BEGIN

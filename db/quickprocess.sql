@@ -81,7 +81,7 @@ BEGIN
                  ORDER BY t.Status DESC, t.Id LIMIT 1), 0) AS Id;
 END //
 
--- a payment or deduction of an employee for a period (first-commit CreateJsonDataHelper.AddUpdatePayDeduction):
+-- a payment or deduction of an employee for a period (CreateJsonDataHelper.AddUpdatePayDeduction):
 -- RecId updates that row; RecId 0 updates the element's row of the period in use, or adds one.
 -- Amt 0 is worked out as Hours x Rate; week and month number default to the period's.
 CREATE PROCEDURE spAddUpdatePaymentDeduction(IN EmpId INT, IN PeriodId INT, IN ElementId INT, IN Hours DECIMAL(18,4),
@@ -155,7 +155,7 @@ BEGIN
   LIMIT vSkip, vRows;
 END //
 
--- first-commit CreateJsonDataHelper.GetEmpPayrollHours, modes "First" and "SFirst"
+-- CreateJsonDataHelper.GetEmpPayrollHours, modes "First" and "SFirst"
 CREATE PROCEDURE spGetFirstEmpPayrollHours(IN vStatus NVARCHAR(50), IN vBranchId INT, IN vLimit INT, IN FromDate DATETIME,
   IN PeriodId INT, IN vUserId INT, IN vMW INT, IN vPageNo INT, IN ToDate DATETIME, IN TaxYear INT)
 BEGIN
@@ -168,7 +168,7 @@ BEGIN
   CALL spGetEmpPayrollHoursPage(vStatus, vBranchId, vLimit, FromDate, ToDate, PeriodId, vPageNo, vSearchString);
 END //
 
--- hourly rate of an employee's payments (first-commit CreateJsonDataHelper.GetEmpPayRate): the job role's or payroll pay rate,
+-- hourly rate of an employee's payments (CreateJsonDataHelper.GetEmpPayRate): the job role's or payroll pay rate,
 -- for fixed pay patterns spread over the contract hours of the pay frequency pFlag (1 weekly, 2 two-weekly, 3 four-weekly, 4 monthly)
 CREATE PROCEDURE spGetEmpPayRate(IN pEmpId INT, IN pPeriodId INT, IN pFlag INT, IN TaxYear NVARCHAR(20))
 BEGIN
@@ -185,7 +185,7 @@ BEGIN
   SELECT IFNULL(ROUND(IF(vFixed = 1 AND vHours <> 0, vRate / vHours, vRate), 4), 0) AS PayRate;
 END //
 
--- contract hours, pay rate and whether the pay is fixed (FixHour 1) of an employee (first-commit CreateJsonDataHelper.GetEmployeeRate)
+-- contract hours, pay rate and whether the pay is fixed (FixHour 1) of an employee (CreateJsonDataHelper.GetEmployeeRate)
 CREATE PROCEDURE spGetRateForPayment(IN PeriodId INT, IN pPayPatternId INT, IN pEmp_Id INT, IN TaxYear NVARCHAR(20))
 BEGIN
   SELECT e.Id, pd.ContractHours AS Hours, IFNULL(ej.PayRate, pd.PayRate) AS Pay_Rate, IF(e.Pay_Pattern = 'Hourly', 0, 1) AS FixHour
@@ -195,7 +195,7 @@ BEGIN
   WHERE e.Id = pEmp_Id;
 END //
 
--- one employee with branch, department and role (first-commit CreateJsonDataHelper.GetEmpDetails)
+-- one employee with branch, department and role (CreateJsonDataHelper.GetEmpDetails)
 CREATE PROCEDURE spGetEmpDetails(IN EmpId INT)
 BEGIN
   SELECT e.Id, e.Emp_Code, e.FirstName, e.LastName, e.Branch_Id, b.Branch_Code, b.Branch_Name,
@@ -209,14 +209,14 @@ BEGIN
   WHERE e.Id = EmpId;
 END //
 
--- payment elements in use (first-commit CreateJsonDataHelper.GetPaymentsElements)
+-- payment elements in use (CreateJsonDataHelper.GetPaymentsElements)
 CREATE PROCEDURE spGetPaymentsElements()
 BEGIN
   SELECT Id, Element, Element_Type, Expense_Type, NI_Type, IsAddPay, IsHoliday, IsAttach
   FROM tblPayElement WHERE Element_Type = 'P' AND Status = 1 ORDER BY Id;
 END //
 
--- removes a payment or deduction row of an employee (first-commit CreateJsonDataHelper.DeletePayDeduction)
+-- removes a payment or deduction row of an employee (CreateJsonDataHelper.DeletePayDeduction)
 CREATE PROCEDURE spDeletePayDeduction(IN EmpId INT, IN RecId INT, IN UserId INT)
 BEGIN
   DELETE FROM tblEmpPayDeduction WHERE tblEmpPayDeduction.Id = RecId AND tblEmpPayDeduction.Emp_Id = EmpId;
