@@ -11,7 +11,7 @@ namespace GaldaLia
         private ClsSQLHelper objSQL;
         private TimeManager.AttendanceProcess.cls24HoursSimpleProcess ObjViHours;
         private Employee objEmp;
-        private PEIII objEPro;
+        private clsSimpleProcess objEPro;
         private clsVisiblilityProcess objViPro;
         private CreateJsonDataHelper objCDH;
 
@@ -53,7 +53,7 @@ namespace GaldaLia
             AccountId = vAccountId;
             this.objSQL = new ClsSQLHelper(vAccountId);
             this.objEmp = new Employee(vAccountId);
-            this.objEPro = new PEIII(vAccountId);
+            this.objEPro = new clsSimpleProcess(vAccountId);
             this.ObjViHours = new cls24HoursSimpleProcess(vAccountId);
 
             this.objViPro = new clsVisiblilityProcess(vAccountId);
