@@ -1,6 +1,6 @@
 namespace ErrorHandler
 {
-    // The services' error logger: the first commit's GaldaLia.WriteErrorLog under the name they use.
+    // The services' error logger: GaldaLia.WriteErrorLog, in the ErrorHandler namespace.
     public class ErrorHandlerClass : GaldaLia.WriteErrorLog
     {
     }

@@ -38,7 +38,7 @@ namespace Logins
             vErrorLog = string.Empty;
         }
 
-        // the callers (wcfLogin.CheckUserPass) send the plain password: hash it as CheckLogin does
+        // takes the plain password and hashes it as CheckLogin does
         public DataTable GetEmpRole(string UserId, string Password)
         {
             try
