@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using Core;
 using Leaves;
+using EmpDayStatus = GaldaLia.Man_Att_Json.EmpDayStatus;
 
 namespace KZShift
 {
@@ -123,7 +124,7 @@ namespace KZShift
                             continue;
                         if (Convert.ToInt32(dr["WeekOff"]) == 1)
                         {
-                            sDay.Status = 5;
+                            sDay.Status = (int)EmpDayStatus.WO;
                             continue;
                         }
                         DateTime vIn = vDate + Convert.ToDateTime(dr["StartTime"]).TimeOfDay;
@@ -166,13 +167,13 @@ namespace KZShift
                         sDay.DailyCost += vCost;
                         if (Convert.ToInt32(dr["Transferred"]) == 1)
                         {
-                            sDay.Status = 3;
+                            sDay.Status = (int)EmpDayStatus.Transfer;
                             sDay.TrBranchName = Convert.ToString(dr["BranchName"]);
                             sDay.TrBranchCode = Convert.ToString(dr["BranchCode"]);
                         }
-                        else if (sDay.Status != 3)
+                        else if (sDay.Status != (int)EmpDayStatus.Transfer)
                         {
-                            sDay.Status = 6;
+                            sDay.Status = (int)EmpDayStatus.Shift;
                         }
                     }
 
@@ -190,7 +191,7 @@ namespace KZShift
                         double vLeaveCost = vInclude == 1 ? vLeaveHours * vPayRate : 0;
                         string vLeaveJson = LeaveData.Json(LeaveData.Row(drLeave));
 
-                        sDay.Status = vHalfDay ? 11 : 4;
+                        sDay.Status = vHalfDay ? (int)EmpDayStatus.cEmpOnLeave : (int)EmpDayStatus.Leave;
                         sDay.LCode = Convert.ToString(drLeave["LCode"]);
                         sDay.LColorCode = Convert.ToString(drLeave["LColorCode"]);
                         sDay.LFromDate = vLFrom;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using Core;
 using Leaves;
+using EmpDayStatus = GaldaLia.Man_Att_Json.EmpDayStatus;
 
 namespace KZShift
 {
@@ -77,7 +78,7 @@ namespace KZShift
                         sDay.ScheduledShift.Add(sShift);
                         sDay.DailyHours += (objShift.EndTime - objShift.StartTime).TotalMinutes * Convert.ToInt32(dr["EmpCount"]);
                     }
-                    sDay.Status = sDay.ScheduledShift.Count > 0 ? 6 : 0;
+                    sDay.Status = sDay.ScheduledShift.Count > 0 ? (int)EmpDayStatus.Shift : 0;
                     cScheduledDay.Add(sDay);
                 }
                 return true;

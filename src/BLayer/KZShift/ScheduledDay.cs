@@ -3,7 +3,8 @@ using System.Collections.Generic;
 
 namespace KZShift
 {
-    // Status: 3 transferred to another branch, 4 on leave, 5 week off, 6 scheduled shift(s), 11 on leave half a day, 0 nothing.
+    // Status: a GaldaLia.Man_Att_Json.EmpDayStatus value: 3 transferred to another branch, 4 on leave, 5 week off, 6 scheduled shift(s),
+    // 11 on leave half a day; 0 nothing.
     public class ScheduledDay
     {
         public DateTime Date { get; set; }

@@ -4,15 +4,12 @@ using System.Data;
 using System.Data.SqlClient;
 using Core;
 using Employees;
+using EmpDayStatus = GaldaLia.Man_Att_Json.EmpDayStatus;
 
 namespace Payroll
 {
     public class EmployeePayroll
     {
-        // day status values of GaldaLia.Man_Att_Json.EmpDayStatus
-        const int DayDefault = 1;
-        const int DayBeforeJoining = 8;
-
         int vAccountId;
         bool vErrorFlag;
         string vErrorLog = string.Empty;
@@ -98,7 +95,7 @@ namespace Payroll
                 {
                     EmpPayrollDay ocDay = new EmpPayrollDay();
                     ocDay.Date = vDay;
-                    ocDay.Status = vDay < pItemEmployee.EmpWork.DOJ.vValue.Date ? DayBeforeJoining : DayDefault;
+                    ocDay.Status = vDay < pItemEmployee.EmpWork.DOJ.vValue.Date ? (int)EmpDayStatus.cDOJ : (int)EmpDayStatus.Default;
                     foreach (DataRow dr in dt.Rows)
                     {
                         if (Convert.ToDateTime(dr["WorkDate"]).Date != vDay)
