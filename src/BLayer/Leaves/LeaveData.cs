@@ -6,7 +6,7 @@ using Core;
 
 namespace Leaves
 {
-    // Stored procedure calls and JSON shaping shared by the leave classes.
+    // Stored procedure calls and JSON shaping shared by the leave, leave rule and schedule classes.
     internal class LeaveData
     {
         ClsSQLHelper objSql;
