@@ -186,7 +186,7 @@ namespace Leaves
                 ClearErrors();
                 DataTable dt = HolidayRequests(vUserId, "", 0);
                 Dictionary<string, object> vRoot = new Dictionary<string, object>();
-                vRoot.Add("Holiday", dt.Rows.Count > 0 ? (object)LeaveData.Row(dt.Rows[0]) : new Dictionary<string, object>());
+                vRoot.Add("Holiday", dt.Rows.Count > 0 ? LeaveData.Row(dt.Rows[0]) : new Dictionary<string, object>());
                 return LeaveData.Json(vRoot);
             }
             catch (Exception ex)
@@ -209,11 +209,11 @@ namespace Leaves
                     LeaveData.Param("@Statuses", SqlDbType.NVarChar, ""),
                     LeaveData.Param("@LeaveReqId", SqlDbType.Int, vLeaveReqId));
                 Dictionary<string, object> vRoot = new Dictionary<string, object>();
-                vRoot.Add("Request", dt.Rows.Count > 0 ? (object)LeaveData.Row(dt.Rows[0]) : new Dictionary<string, object>());
+                vRoot.Add("Request", dt.Rows.Count > 0 ? LeaveData.Row(dt.Rows[0]) : new Dictionary<string, object>());
                 DataTable dtHours = GetEmpTotalEarnHoursByEmp(EmpId);
                 if (dtHours == null)
                     throw new Exception(vErrorLog);
-                vRoot.Add("HolidayHours", dtHours.Rows.Count > 0 ? (object)LeaveData.Row(dtHours.Rows[0]) : new Dictionary<string, object>());
+                vRoot.Add("HolidayHours", dtHours.Rows.Count > 0 ? LeaveData.Row(dtHours.Rows[0]) : new Dictionary<string, object>());
                 return LeaveData.Json(vRoot);
             }
             catch (Exception ex)

@@ -384,7 +384,7 @@ namespace Leaves
                 ClearErrors();
                 DataTable dt = LeaveRequests(0, 0, 0, "", vLeaveReqId);
                 Dictionary<string, object> vRoot = new Dictionary<string, object>();
-                vRoot.Add("Request", dt.Rows.Count > 0 ? (object)LeaveData.Row(dt.Rows[0]) : new Dictionary<string, object>());
+                vRoot.Add("Request", dt.Rows.Count > 0 ? LeaveData.Row(dt.Rows[0]) : new Dictionary<string, object>());
                 vRoot.Add("Remarks", LeaveData.Rows(objData.Table("spGetLeaveApprovalRemarks", LeaveData.Param("@LeaveReqId", SqlDbType.Int, vLeaveReqId))));
                 return LeaveData.Json(vRoot);
             }
@@ -470,7 +470,7 @@ namespace Leaves
                 ClearErrors();
                 DataTable dt = LeaveRequests(0, vUserId, 0, "", 0);
                 Dictionary<string, object> vRoot = new Dictionary<string, object>();
-                vRoot.Add("Leave", dt.Rows.Count > 0 ? (object)LeaveData.Row(dt.Rows[0]) : new Dictionary<string, object>());
+                vRoot.Add("Leave", dt.Rows.Count > 0 ? LeaveData.Row(dt.Rows[0]) : new Dictionary<string, object>());
                 return LeaveData.Json(vRoot);
             }
             catch (Exception ex)
@@ -525,7 +525,7 @@ namespace Leaves
                     vRoot.Add("Request", LeaveData.Row(dt.Rows[0]));
                     vRoot.Add("Remark", GetAllRemarks(vLeaveReqId));
                     DataRow[] vAlloc = LeaveSummary(vEmpId, 0).Select("LeaveId = " + vLeaveId);
-                    vRoot.Add("Allocation", vAlloc.Length > 0 ? (object)LeaveData.Row(vAlloc[0]) : new Dictionary<string, object>());
+                    vRoot.Add("Allocation", vAlloc.Length > 0 ? LeaveData.Row(vAlloc[0]) : new Dictionary<string, object>());
                 }
                 return LeaveData.Json(vRoot);
             }
