@@ -221,7 +221,7 @@ namespace GaldaLia
             }
         }
 
-        public bool Add(int pEmpId, int pBranchId, DateTime pFromDate, double pHours, int pUserId, int pFlag)
+        public bool AddDayHours(int pEmpId, int pBranchId, DateTime pFromDate, double pHours, int pUserId, int pFlag)
         {
 
             try
@@ -255,7 +255,7 @@ namespace GaldaLia
             catch (Exception ex)
             {
                 vErrorFlag = true;
-                vErrorLog = "db_Add:- " + ex.Message;
+                vErrorLog = "db_AddDayHours:- " + ex.Message;
                 return false;
             }
         }

@@ -1073,11 +1073,11 @@ namespace GaldaLia
 
                                     pItemPayDay.Date = pItemPayDay.Date.AddDays(7);
 
-                                    bool result = objdatahelper.Add(pEmpId, pBranchId, pItemPayDay.Date, pItemPayDay.cDailyHours, pUserId, 1);
+                                    bool result = objdatahelper.AddDayHours(pEmpId, pBranchId, pItemPayDay.Date, pItemPayDay.cDailyHours, pUserId, 1);
                                     if (result == false)
                                     {
                                         if (objdatahelper.ErrorFlag) { throw new Exception(objdatahelper.ErrorLog); }
-                                        else { throw new Exception("Unknown Exception in Add"); }
+                                        else { throw new Exception("Unknown Exception in AddDayHours"); }
                                     }
                                 }
 
