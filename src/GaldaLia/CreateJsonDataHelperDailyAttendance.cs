@@ -388,7 +388,7 @@ namespace GaldaLia
             }
         }
 
-        public DataTable GetMultipleJobRoleInfo1(int vEmpId, DateTime vDob,
+        public DataTable GetMultipleJobRoleInfoForDailyWeekly(int vEmpId, DateTime vDob,
             DateTime vFromDate, DateTime vToDate)
         {
             SqlConnection vConn = null;
@@ -434,7 +434,7 @@ namespace GaldaLia
             catch (Exception Ex)
             {
                 vErrorFlag = true;
-                vErrorLog = "DB_GetMultipleJobRoleInfo1 :" + Ex.Message;
+                vErrorLog = "DB_GetMultipleJobRoleInfoForDailyWeekly :" + Ex.Message;
                 return null;
             }
             finally

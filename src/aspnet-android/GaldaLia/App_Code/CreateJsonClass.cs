@@ -799,7 +799,7 @@ namespace GaldaLia
                 List<Dictionary<string, object>> ListMJobRole;
                 objMJobRole = new Dictionary<string, object>();
                 ListMJobRole = new List<Dictionary<string, object>>();
-                DataTable tblMultiJobRole = objdatahelper.GetMultipleJobRoleInfo1(vEmpId, vDob, vFromDate, vToDate);
+                DataTable tblMultiJobRole = objdatahelper.GetMultipleJobRoleInfoForDailyWeekly(vEmpId, vDob, vFromDate, vToDate);
                 if (tblMultiJobRole == null)
                 {
                     throw (new Exception(objdatahelper.ErrorLog));
@@ -836,7 +836,7 @@ namespace GaldaLia
                 List<Dictionary<string, object>> ListMJobRole;
                 objMJobRole = new Dictionary<string, object>();
                 ListMJobRole = new List<Dictionary<string, object>>();
-                DataTable tblMultiJobRole = objdatahelper.GetMultipleJobRoleInfo1(vEmpId, vDob, vFromDate, vToDate);
+                DataTable tblMultiJobRole = objdatahelper.GetMultipleJobRoleInfoForDailyWeekly(vEmpId, vDob, vFromDate, vToDate);
                 if (tblMultiJobRole == null)
                 {
                     throw (new Exception(objdatahelper.ErrorLog));
