@@ -378,11 +378,11 @@ namespace GaldaLia
             {
                 ClearErrors();
 
-                DataTable dtProDetails = new DataTable();
-                dtProDetails.Columns.Add("EmpId", typeof(int));
-                dtProDetails.Columns.Add("TypeId", typeof(int));
-                dtProDetails.Columns.Add("Type", typeof(string));
-                dtProDetails.Columns.Add("FullPartTime", typeof(int));
+                DataTable dtEmpType = new DataTable();
+                dtEmpType.Columns.Add("EmpId", typeof(int));
+                dtEmpType.Columns.Add("TypeId", typeof(int));
+                dtEmpType.Columns.Add("Type", typeof(string));
+                dtEmpType.Columns.Add("FullPartTime", typeof(int));
 
                 string SqlText = "spGetEmpType";
 
@@ -391,15 +391,15 @@ namespace GaldaLia
                 SqlParameter[] ObjParaType = new SqlParameter[1];
                 ObjParaType[0] = new SqlParameter("@EmpId", SqlDbType.BigInt);
                 ObjParaType[0].Value = vEmpId;
-                SqlDataReader ObjRsProductivity = objSql.ExecuteReader(objSqlCon, CommandType.StoredProcedure, SqlText, ObjParaType);
-                while (ObjRsProductivity.Read())
+                SqlDataReader ObjRsType = objSql.ExecuteReader(objSqlCon, CommandType.StoredProcedure, SqlText, ObjParaType);
+                while (ObjRsType.Read())
                 {
-                    dtProDetails.Rows.Add(Convert.ToInt32(ObjRsProductivity["EmpId"]), Convert.ToInt32(ObjRsProductivity["TypeId"]),
-                        ObjRsProductivity["Type"], ObjRsProductivity["FullPartTime"]);
+                    dtEmpType.Rows.Add(Convert.ToInt32(ObjRsType["EmpId"]), Convert.ToInt32(ObjRsType["TypeId"]),
+                        ObjRsType["Type"], ObjRsType["FullPartTime"]);
                 }
-                ObjRsProductivity.Close();
+                ObjRsType.Close();
 
-                return dtProDetails;
+                return dtEmpType;
             }
             catch (Exception ex)
             {
@@ -423,7 +423,7 @@ namespace GaldaLia
                 vDateFormate = ObjComm.GetDateFormate(vLocaleId);
                 if (vDateFormate == null)
                     throw new Exception(ObjComm.ErrorLog);
-                string k;
+                string vProbationEDate;
                 DataTable dtEmpHRInfo = new DataTable();
                 dtEmpHRInfo.Columns.Add("HrId", typeof(int));
                 dtEmpHRInfo.Columns.Add("EmpId", typeof(int));
@@ -446,15 +446,15 @@ namespace GaldaLia
                 {
                     if (Convert.ToDateTime(ObjRsHr["ProbationEDate"]) == new DateTime(1900, 1, 1))
                     {
-                        k = "";
+                        vProbationEDate = "";
                     }
                     else
                     {
-                        k = Convert.ToDateTime(ObjRsHr["ProbationEDate"]).ToString("dd/MM/yyyy");
+                        vProbationEDate = Convert.ToDateTime(ObjRsHr["ProbationEDate"]).ToString("dd/MM/yyyy");
                     }
                     string vDOJ = ObjRsHr["DOJ"].ToString();
                     dtEmpHRInfo.Rows.Add(Convert.ToInt32(ObjRsHr["Id"]), Convert.ToInt32(ObjRsHr["Emp_Id"]), Convert.ToInt32(ObjRsHr["Manager_Id"]),
-                        ObjComm.DisplayDateFormate(vLocaleId, vDateFormate, Convert.ToDateTime(vDOJ)), ObjRsHr["ManagerName"], k, ObjRsHr["KeyHolder"]);
+                        ObjComm.DisplayDateFormate(vLocaleId, vDateFormate, Convert.ToDateTime(vDOJ)), ObjRsHr["ManagerName"], vProbationEDate, ObjRsHr["KeyHolder"]);
                 }
                 ObjRsHr.Close();
 

@@ -596,21 +596,21 @@ namespace GaldaLia
         public DataTable GetLeaveAllocationDetails(int vEmpId, int vFlag=0)
         {
             SqlConnection con = null;
-            DataTable dt1 = new DataTable();
+            DataTable dt = new DataTable();
             try
             {
                 ClearErrors();
                 
-                dt1 = new DataTable();
-                dt1.Columns.Add("Leave_Id");
-                dt1.Columns.Add("Name");
-                dt1.Columns.Add("Allocated_Days");
-                dt1.Columns.Add("Spent_Days");
-                dt1.Columns.Add("AvailableDays");
-                dt1.Columns.Add("Code");
-                dt1.Columns.Add("ColorCode");
-                dt1.Columns.Add("MyHoliday_Flag");
-                dt1.Columns.Add("Show_Allocated");
+                dt = new DataTable();
+                dt.Columns.Add("Leave_Id");
+                dt.Columns.Add("Name");
+                dt.Columns.Add("Allocated_Days");
+                dt.Columns.Add("Spent_Days");
+                dt.Columns.Add("AvailableDays");
+                dt.Columns.Add("Code");
+                dt.Columns.Add("ColorCode");
+                dt.Columns.Add("MyHoliday_Flag");
+                dt.Columns.Add("Show_Allocated");
                 string StoredProcName = "spGetLeaveAllocationDetails";
 
                 SqlParameter[] ObjSqlParams = new SqlParameter[2];
@@ -625,7 +625,7 @@ namespace GaldaLia
 
                 while (reader.Read())
                 {
-                    dt1.Rows.Add(
+                    dt.Rows.Add(
                         reader["Leave_id"],
                         reader["Name"],
                         reader["Allocated_Days"],
@@ -638,7 +638,7 @@ namespace GaldaLia
                         );
                 }
                 reader.Close();
-                return dt1;
+                return dt;
             }
             catch (Exception ex)
             {

@@ -630,9 +630,9 @@ namespace GaldaLia
 
                 while (objSqlDataReader.Read())
                 {
-                    int IsAo = 0;
+                    int vIsDisable = 0;
                     if (Convert.ToInt32(objSqlDataReader["PayFreq"]) == 4)
-                    { IsAo = 1; };
+                    { vIsDisable = 1; };
                     DateTime vBthDate = objSqlDataReader["DOB"] == DBNull.Value ? defaultTime : Convert.ToDateTime(Convert.ToDateTime(objSqlDataReader["DOB"]).ToString("yyyy/MM/dd"));
                     string EmpName = objSqlDataReader["FirstName"].ToString() + " " + objSqlDataReader["LastName"].ToString();
                     TDt.Rows.Add(Convert.ToInt32(objSqlDataReader["Id"]), objSqlDataReader["Emp_Code"],
@@ -641,7 +641,7 @@ namespace GaldaLia
                         objSqlDataReader["DOB"], objSqlDataReader["DOJ"], objSqlDataReader["ImageName"],
                         objSqlDataReader["Age"], objSqlDataReader["CategoryLetter"], objSqlDataReader["ContractHours"],
                         objSqlDataReader["JobRoleName"], objSqlDataReader["JobRoleId"], objSqlDataReader["PayRate"],
-                        Convert.ToInt32(objSqlDataReader["PayFreq"]), IsAo);
+                        Convert.ToInt32(objSqlDataReader["PayFreq"]), vIsDisable);
                 }
                 objSqlDataReader.Close();
 

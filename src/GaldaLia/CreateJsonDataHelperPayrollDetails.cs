@@ -201,7 +201,7 @@ namespace GaldaLia
             {
                 ClearErrors();
 
-                int vDesigId = 0;
+                int vTaxYrId = 0;
 
                 string SPQry = "spGetTaxYrId";
                 SqlParameter[] spars = new SqlParameter[1];
@@ -209,9 +209,9 @@ namespace GaldaLia
                 spars[0] = new SqlParameter("@taxyear", SqlDbType.NVarChar);
                 spars[0].Value = taxyear;
 
-                vDesigId = Convert.ToInt32(objSql.ExecuteScalar(objSql.connString(), CommandType.StoredProcedure, SPQry, spars));
+                vTaxYrId = Convert.ToInt32(objSql.ExecuteScalar(objSql.connString(), CommandType.StoredProcedure, SPQry, spars));
 
-                return vDesigId;
+                return vTaxYrId;
             }
             catch (Exception ex)
             {
@@ -320,7 +320,7 @@ namespace GaldaLia
         public DataTable GetPayrollCompDetails(int taxyear)
         {
             DataTable dtPayrollComp = new DataTable();
-            SqlConnection vOfConn = new SqlConnection();
+            SqlConnection SqlConn = new SqlConnection();
             SqlDataReader SqlRead = null;
             try
             {
@@ -343,8 +343,8 @@ namespace GaldaLia
                 spars = new SqlParameter[1];
                 spars[0] = new SqlParameter("@taxyear", SqlDbType.TinyInt);
                 spars[0].Value = taxyear;
-                vOfConn = objSql.OpenDatabaseConnection();
-                SqlRead = objSql.ExecuteReader(vOfConn, CommandType.StoredProcedure, SPQry, spars);
+                SqlConn = objSql.OpenDatabaseConnection();
+                SqlRead = objSql.ExecuteReader(SqlConn, CommandType.StoredProcedure, SPQry, spars);
                 while (SqlRead.Read())
                 {
                     dtPayrollComp.Rows.Add(SqlRead["Id"], SqlRead["Ofc_NO"], SqlRead["Address"], SqlRead["PayeRef"], SqlRead["AORef"],
@@ -362,7 +362,7 @@ namespace GaldaLia
             {
                 if (SqlRead != null)
                     SqlRead.Close();
-                objSql.CloseDatabaseConncetion(vOfConn);
+                objSql.CloseDatabaseConncetion(SqlConn);
             }
         }
         public bool StoreEmpBasicDetails(int vempid,string tel,DateTime DOB,string Email,string address)

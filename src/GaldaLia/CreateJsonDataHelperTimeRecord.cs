@@ -455,12 +455,12 @@ namespace GaldaLia
                 objSqlCon = objSql.OpenDatabaseConnection();
                 objSqlParam[0] = new SqlParameter("@EmpId", SqlDbType.BigInt);
                 objSqlParam[0].Value = pEmpId;
-                SqlDataReader objSqlNonPostRdr = objSql.ExecuteReader(objSqlCon, CommandType.StoredProcedure, vSPName, objSqlParam);
-                while (objSqlNonPostRdr.Read())
+                SqlDataReader objSqlRdr = objSql.ExecuteReader(objSqlCon, CommandType.StoredProcedure, vSPName, objSqlParam);
+                while (objSqlRdr.Read())
                 {
-                    objTab.Rows.Add(objSqlNonPostRdr["Id"], Convert.ToDateTime(objSqlNonPostRdr["DOC"]).ToString("dd/MM/yyyy"), objSqlNonPostRdr["CheckType"], objSqlNonPostRdr["LAS1"], objSqlNonPostRdr["LAS2"], objSqlNonPostRdr["LAS3"], objSqlNonPostRdr["LAS4"], objSqlNonPostRdr["LAS5"], objSqlNonPostRdr["LAS6"], objSqlNonPostRdr["LAS7"], objSqlNonPostRdr["LAS8"], objSqlNonPostRdr["LAS9"], objSqlNonPostRdr["LAS10"], objSqlNonPostRdr["LBG1S1"], objSqlNonPostRdr["LBG1S2"], objSqlNonPostRdr["LBG1S3"], objSqlNonPostRdr["LBG1S4"], objSqlNonPostRdr["LBG2S1"], objSqlNonPostRdr["LBG2S2"], objSqlNonPostRdr["LBG2S3"], objSqlNonPostRdr["S2CS1"], objSqlNonPostRdr["S2CS2"], objSqlNonPostRdr["S2CS3"], objSqlNonPostRdr["S2CS4"], objSqlNonPostRdr["S2CS5"], objSqlNonPostRdr["S2CS6"], objSqlNonPostRdr["S3CS1"], objSqlNonPostRdr["S3CS2"], objSqlNonPostRdr["ExcuseListAStatus"], objSqlNonPostRdr["ExcuseListBG1Status"], objSqlNonPostRdr["ExcuseListBG2Status"], Convert.ToDateTime(objSqlNonPostRdr["FollowUPDate"]).ToString("dd/MM/yyyy"), objSqlNonPostRdr["List"]);
+                    objTab.Rows.Add(objSqlRdr["Id"], Convert.ToDateTime(objSqlRdr["DOC"]).ToString("dd/MM/yyyy"), objSqlRdr["CheckType"], objSqlRdr["LAS1"], objSqlRdr["LAS2"], objSqlRdr["LAS3"], objSqlRdr["LAS4"], objSqlRdr["LAS5"], objSqlRdr["LAS6"], objSqlRdr["LAS7"], objSqlRdr["LAS8"], objSqlRdr["LAS9"], objSqlRdr["LAS10"], objSqlRdr["LBG1S1"], objSqlRdr["LBG1S2"], objSqlRdr["LBG1S3"], objSqlRdr["LBG1S4"], objSqlRdr["LBG2S1"], objSqlRdr["LBG2S2"], objSqlRdr["LBG2S3"], objSqlRdr["S2CS1"], objSqlRdr["S2CS2"], objSqlRdr["S2CS3"], objSqlRdr["S2CS4"], objSqlRdr["S2CS5"], objSqlRdr["S2CS6"], objSqlRdr["S3CS1"], objSqlRdr["S3CS2"], objSqlRdr["ExcuseListAStatus"], objSqlRdr["ExcuseListBG1Status"], objSqlRdr["ExcuseListBG2Status"], Convert.ToDateTime(objSqlRdr["FollowUPDate"]).ToString("dd/MM/yyyy"), objSqlRdr["List"]);
                 }
-                objSqlNonPostRdr.Close();
+                objSqlRdr.Close();
                 return objTab;
             }
             catch (Exception e)
