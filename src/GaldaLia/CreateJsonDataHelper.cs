@@ -104,7 +104,7 @@ namespace GaldaLia
                 {
                     string vDob = ObjRsEmpPersonal["DOB"].ToString();
                     dtGetPersonalData.Rows.Add(ObjRsEmpPersonal["Id"], ObjRsEmpPersonal["FirstName"], ObjRsEmpPersonal["LastName"], ObjRsEmpPersonal["Gendar"],
-                        ObjRsEmpPersonal["Emp_Code"], ObjRsEmpPersonal["Per_Address"], ObjComm.DisplayDateFormate(vLocaleId, vDateFormate, Convert.ToDateTime(vDob)).ToString(),
+                        ObjRsEmpPersonal["Emp_Code"], ObjRsEmpPersonal["Per_Address"], ObjComm.DisplayDateFormate(vLocaleId, vDateFormate, Convert.ToDateTime(vDob)),
                         ObjRsEmpPersonal["Email"], ObjRsEmpPersonal["PostCode"], ObjRsEmpPersonal["Telephone"], ObjRsEmpPersonal["Mobile"], ObjRsEmpPersonal["Nationality"],
                         ObjRsEmpPersonal["DriverLicenseNo"], ObjRsEmpPersonal["BloodGroup"], ObjRsEmpPersonal["ContactName"], ObjRsEmpPersonal["Relation"],
                         ObjRsEmpPersonal["EmerMob"], ObjRsEmpPersonal["EmerTelephone"], ObjRsEmpPersonal["Address"], ObjRsEmpPersonal["Postcode"],

@@ -259,9 +259,9 @@ namespace GaldaLia
             objParam[0] = new SqlParameter("@EmpId", SqlDbType.BigInt);
             objParam[0].Value = vEmpId;
             objParam[1] = new SqlParameter("@vFromDate", SqlDbType.DateTime);
-            objParam[1].Value = Convert.ToDateTime(vFromDate).ToString("yyyy-MM-dd");
+            objParam[1].Value = vFromDate.ToString("yyyy-MM-dd");
             objParam[2] = new SqlParameter("@vToDate", SqlDbType.DateTime);
-            objParam[2].Value = Convert.ToDateTime(vToDate).ToString("yyyy-MM-dd");
+            objParam[2].Value = vToDate.ToString("yyyy-MM-dd");
 
             try
             {

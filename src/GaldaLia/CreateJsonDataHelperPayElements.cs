@@ -112,7 +112,7 @@ namespace GaldaLia
                 string vsqlsp = "spGetPaymentsElements";
 
                 objSqlConnection = objSql.OpenDatabaseConnection();
-                SqlDataReader objSqlDataReader = objSql.ExecuteReader(objSqlConnection, CommandType.StoredProcedure, vsqlsp, (SqlParameter[])null);
+                SqlDataReader objSqlDataReader = objSql.ExecuteReader(objSqlConnection, CommandType.StoredProcedure, vsqlsp, null);
                 while (objSqlDataReader.Read())
                 {
                     vDataTable.Rows.Add(objSqlDataReader["Id"],

@@ -393,7 +393,7 @@ namespace GaldaLia
                 int vFlag = 0;
                 string strSp = "spGetPayHourAmtFlag";
                 //Execute the query
-                vFlag = Convert.ToInt32(objSql.ExecuteScalar(objSql.connString(), CommandType.StoredProcedure, strSp, (SqlParameter[])null));
+                vFlag = Convert.ToInt32(objSql.ExecuteScalar(objSql.connString(), CommandType.StoredProcedure, strSp, null));
                 return vFlag;
             }
             catch (Exception ex)
