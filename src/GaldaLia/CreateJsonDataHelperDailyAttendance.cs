@@ -232,12 +232,11 @@ namespace GaldaLia
             try
             {
                 ClearErrors();
-                DataTable dtTable = dt;
-                dtTable.Columns.Add("EmpId").DataType = typeof(int);
-                dtTable.Columns.Add("AttRegId");
-                dtTable.Columns.Add("Attendance_Date").DataType = typeof(DateTime);
-                dtTable.Columns.Add("AttStatus");
-                dtTable.Columns.Add("Branch_Id");
+                dt.Columns.Add("EmpId").DataType = typeof(int);
+                dt.Columns.Add("AttRegId");
+                dt.Columns.Add("Attendance_Date").DataType = typeof(DateTime);
+                dt.Columns.Add("AttStatus");
+                dt.Columns.Add("Branch_Id");
                 string vProcName = "spRptAttRegTRDefaulterEmpXML";
                 SqlParameter[] vSqlParameter = new SqlParameter[3];
                 vSqlParameter[0] = new SqlParameter("@FromDate", SqlDbType.DateTime);
@@ -280,21 +279,19 @@ namespace GaldaLia
             try
             {
                 ClearErrors();
-                ClearErrors();
-                DataTable dtTable = dt;
-                dtTable.Columns.Add("TRId");
-                dtTable.Columns.Add("EmpId");
-                dtTable.Columns.Add("AttRegId");
-                dtTable.Columns.Add("TRDate").DataType = typeof(DateTime);
-                dtTable.Columns.Add("InTime").DataType = typeof(DateTime);
-                dtTable.Columns.Add("OutTime");
-                dtTable.Columns.Add("Defaulter");
-                dtTable.Columns.Add("ShiftId");
-                dtTable.Columns.Add("SInTime");
-                dtTable.Columns.Add("SOutTime");
-                dtTable.Columns.Add("PlusDay");
-                dtTable.Columns.Add("BranchId");
-                dtTable.Columns.Add("Remark");
+                dt.Columns.Add("TRId");
+                dt.Columns.Add("EmpId");
+                dt.Columns.Add("AttRegId");
+                dt.Columns.Add("TRDate").DataType = typeof(DateTime);
+                dt.Columns.Add("InTime").DataType = typeof(DateTime);
+                dt.Columns.Add("OutTime");
+                dt.Columns.Add("Defaulter");
+                dt.Columns.Add("ShiftId");
+                dt.Columns.Add("SInTime");
+                dt.Columns.Add("SOutTime");
+                dt.Columns.Add("PlusDay");
+                dt.Columns.Add("BranchId");
+                dt.Columns.Add("Remark");
                 string vProcName = "spGetEmpTRAttData";
                 SqlParameter[] vSqlParameter = new SqlParameter[3];
                 vSqlParameter[0] = new SqlParameter("@FromDate", SqlDbType.DateTime);
@@ -530,7 +527,6 @@ namespace GaldaLia
                 while (dr.Read())
                 {
                     double vPayRate = 0.0;
-                    DateTime E_DOB = Convert.ToDateTime(pDOB.ToString("yyyy/MM/dd"));
                     string vPayPattern = dr["Pay_Pattern"].ToString();
                     if (vPayPattern == "Hourly" || vPayPattern == "Fixed")
                     {
@@ -566,7 +562,6 @@ namespace GaldaLia
         public bool CheckEmpAvailable(int pEmpId, string pDayName)
         {
             SqlConnection vConn = null;
-            DataTable dt = new DataTable();
             try
             {
                 ClearErrors();

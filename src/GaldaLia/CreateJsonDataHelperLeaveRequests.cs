@@ -601,7 +601,6 @@ namespace GaldaLia
             {
                 ClearErrors();
                 
-                dt = new DataTable();
                 dt.Columns.Add("Leave_Id");
                 dt.Columns.Add("Name");
                 dt.Columns.Add("Allocated_Days");

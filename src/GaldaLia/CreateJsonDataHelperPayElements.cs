@@ -498,8 +498,6 @@ namespace GaldaLia
                 TDt.Columns.Add("PayRate");
 
                 SqlParameter[] param = null;
-                DateTime now = DateTime.Now;
-                DateTime defaultTime = new DateTime(1900, 1, 1);
                 string vsqlsp = "";
 
                 vsqlsp = "spGetEmpDetailsForManAttHrs";
@@ -518,8 +516,6 @@ namespace GaldaLia
 
                 while (objSqlDataReader.Read())
                 {
-                    DateTime vBthDate = objSqlDataReader["DOB"] == DBNull.Value ? defaultTime : Convert.ToDateTime(Convert.ToDateTime(objSqlDataReader["DOB"]).ToString("yyyy/MM/dd"));
-                    string EmpName = objSqlDataReader["FirstName"].ToString() + " " + objSqlDataReader["LastName"].ToString();
                     TDt.Rows.Add(Convert.ToInt32(objSqlDataReader["Id"]), objSqlDataReader["Emp_Code"],
                         objSqlDataReader["FirstName"], objSqlDataReader["LastName"],
                         Convert.ToInt32(objSqlDataReader["BranchId"]), objSqlDataReader["Branch_Name"],
@@ -570,8 +566,6 @@ namespace GaldaLia
                 TDt.Columns.Add("IsDisable");
 
                 SqlParameter[] param = null;
-                DateTime now = DateTime.Now;
-                DateTime defaultTime = new DateTime(1900, 1, 1);
                 string vsqlsp = "";
 
                 switch (pMode)
@@ -633,8 +627,6 @@ namespace GaldaLia
                     int vIsDisable = 0;
                     if (Convert.ToInt32(objSqlDataReader["PayFreq"]) == 4)
                     { vIsDisable = 1; };
-                    DateTime vBthDate = objSqlDataReader["DOB"] == DBNull.Value ? defaultTime : Convert.ToDateTime(Convert.ToDateTime(objSqlDataReader["DOB"]).ToString("yyyy/MM/dd"));
-                    string EmpName = objSqlDataReader["FirstName"].ToString() + " " + objSqlDataReader["LastName"].ToString();
                     TDt.Rows.Add(Convert.ToInt32(objSqlDataReader["Id"]), objSqlDataReader["Emp_Code"],
                         objSqlDataReader["FirstName"], objSqlDataReader["LastName"],
                         Convert.ToInt32(objSqlDataReader["BranchId"]), objSqlDataReader["Branch_Name"],
@@ -714,8 +706,6 @@ namespace GaldaLia
                 TDt.Columns.Add("EmpName", typeof(string));
 
                 SqlParameter[] param = null;
-                DateTime now = DateTime.Now;
-                DateTime defaultTime = new DateTime(1900, 1, 1);
                 string vsqlsp = "";
 
                 vsqlsp = "spGetSearchEmpsManAtt";

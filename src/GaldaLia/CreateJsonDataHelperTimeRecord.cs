@@ -477,12 +477,11 @@ namespace GaldaLia
 
         public DataTable GetEmpTRData(DateTime pFromDate, DateTime pToDate, string vEmpID)
         {
-            DataTable objDataTable = new DataTable();
             SqlConnection objSqlCon = new SqlConnection();
             try
             {
                 ClearErrors();
-                DataTable objList = objDataTable;
+                DataTable objList = new DataTable();
                 objList.Columns.Add("TRId");
                 objList.Columns.Add("EmpId");
                 objList.Columns.Add("AttRegId");
@@ -542,12 +541,11 @@ namespace GaldaLia
 
         public DataTable GetShiftTimeRecordData(DateTime pFromDate, DateTime pToDate, string vEmpID)
         {
-            DataTable objDataTable = new DataTable();
             SqlConnection objSqlCon = new SqlConnection();
             try
             {
                 ClearErrors();
-                DataTable objList = objDataTable;
+                DataTable objList = new DataTable();
                 objList.Columns.Add("TRId");
                 objList.Columns.Add("EmpId");
                 objList.Columns.Add("AttRegId");
