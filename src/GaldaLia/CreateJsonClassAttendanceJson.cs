@@ -752,7 +752,7 @@ namespace GaldaLia
                                             }
                                         }
                                     }
-                                    jsonTRData = CreateTimeRecordNodeWMA_9921(vFromDate.ToString("ddMMyyyy"), dr1, vBranchId, dr4_, vDesId, vDesName, vTranBranchCode, vEmpId);
+                                    jsonTRData = CreateTimeRecordNodeWMA(vFromDate.ToString("ddMMyyyy"), dr1, vBranchId, dr4_, vDesId, vDesName, vTranBranchCode, vEmpId);
 
                                     //Add TotalEmpRoundedHour for break
                                     
@@ -905,7 +905,7 @@ namespace GaldaLia
             catch (Exception ex)
             {
                 vErrorFlag = true;
-                vErrorLog = "GenrateEmpAttXML_9921 " + ex.Message;
+                vErrorLog = "GenrateEmpAttXML " + ex.Message;
                 return ex.Message;
             }
 

@@ -135,9 +135,9 @@ namespace GaldaLia
             return js;
         }
 
-        #region "GenerateDailyXMLv2 and MRU 992)"
+        #region "GenerateDailyXMLv2 and MRU"
 
-        public string GenerateDailyXMLMRUv2_9921(int vAccountId, DateTime vFromDate, int vBranchId, int vLastRecId, int vLimit, string vMode, string vSearchString, string vOrderCol, int vUserId, string vDetails, int vModeId, string vFuncId, int vRoleId, string vType, int vDefaulter, int vViewSts, int vEmpId, DateTime vToDate, string vAttMode)
+        public string GenerateDailyXMLMRUv2(int vAccountId, DateTime vFromDate, int vBranchId, int vLastRecId, int vLimit, string vMode, string vSearchString, string vOrderCol, int vUserId, string vDetails, int vModeId, string vFuncId, int vRoleId, string vType, int vDefaulter, int vViewSts, int vEmpId, DateTime vToDate, string vAttMode)
         {
             try
             {
@@ -189,7 +189,7 @@ namespace GaldaLia
                 if (vFlag)
                 {
                     string vXmlString = String.Empty;
-                    vXmlString = GenerateDailyXMLv2_9921(vAccountId, vFromDate, vBranchId, vLastRecId, vLimit, vMode, vSearchString, vOrderCol, vUserId, vDefaulter, vRoleId, vFuncId, vViewSts, vEmpId, vToDate, vAttMode);
+                    vXmlString = GenerateDailyXMLv2(vAccountId, vFromDate, vBranchId, vLastRecId, vLimit, vMode, vSearchString, vOrderCol, vUserId, vDefaulter, vRoleId, vFuncId, vViewSts, vEmpId, vToDate, vAttMode);
                     if (vXmlString == "")
                     {
                         if (ErrorFlag)
@@ -223,12 +223,12 @@ namespace GaldaLia
             catch (Exception ex)
             {
                 vErrorFlag = true;
-                vErrorLog = "GenerateDailyXMLMRUv2_9921 :- " + ex.Message;
+                vErrorLog = "GenerateDailyXMLMRUv2 :- " + ex.Message;
                 return vErrorLog;
             }
         }
 
-        public string GenerateDailyXMLv2_9921(int vAccountId, DateTime vFromDate, int vBranchId, int vLastRecId, int vLimit, string vMode, string vSearchString, string vOrderCol, int vUserId, int vDefaulter, int vRoleId, string vFuncId, int vViewSts, int vEmpId, DateTime vToDate, string vAttMode)
+        public string GenerateDailyXMLv2(int vAccountId, DateTime vFromDate, int vBranchId, int vLastRecId, int vLimit, string vMode, string vSearchString, string vOrderCol, int vUserId, int vDefaulter, int vRoleId, string vFuncId, int vViewSts, int vEmpId, DateTime vToDate, string vAttMode)
         {
             try
             {
@@ -400,7 +400,7 @@ namespace GaldaLia
                     vLastEmpIDOffset = vLastRecId.ToString();
                 }
 
-                string vXmlString = GenrateEmpAttXML_9921(vAccountId, vFromDate, vToDate, vDT, vDT2, vDTempAtt, vDTempTR, DT, 992, vUserId, vDTempShft, vAttMode, sumHours, vRoleId, vDT1, vEmpId);
+                string vXmlString = GenrateEmpAttXML(vAccountId, vFromDate, vToDate, vDT, vDT2, vDTempAtt, vDTempTR, DT, 992, vUserId, vDTempShft, vAttMode, sumHours, vRoleId, vDT1, vEmpId);
                 if (vXmlString == "")
                     throw (new Exception(vErrorLog));
                 return vXmlString;
@@ -408,7 +408,7 @@ namespace GaldaLia
             catch (Exception ex)
             {
                 vErrorFlag = true;
-                vErrorLog = "GenerateDailyXMLv2_9921 :- " + ex.Message;
+                vErrorLog = "GenerateDailyXMLv2 :- " + ex.Message;
                 return vErrorLog;
             }
         }

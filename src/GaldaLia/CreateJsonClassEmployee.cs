@@ -10,7 +10,7 @@ namespace GaldaLia
     // Members wcfEmployee calls: the week detail of a branch's employees and the P60 download.
     public partial class CreateJsonClass
     {
-        public string GenerateWeekDetailXML992(int vAccountId, DateTime vFromDate, DateTime vToDate, int vBranchId, int vEmpId, int vLimit, string vMode, string vSearchString, string vOrderCol, int vUserId, int IsFirst)
+        public string GenerateWeekDetailXML(int vAccountId, DateTime vFromDate, DateTime vToDate, int vBranchId, int vEmpId, int vLimit, string vMode, string vSearchString, string vOrderCol, int vUserId, int IsFirst)
         {
             try
             {
@@ -115,7 +115,7 @@ namespace GaldaLia
             catch (Exception ex)
             {
                 vErrorFlag = true;
-                vErrorLog = "GenerateWeekDetailXML992 :" + ex.Message;
+                vErrorLog = "GenerateWeekDetailXML :" + ex.Message;
                 return vErrorLog;
             }
         }

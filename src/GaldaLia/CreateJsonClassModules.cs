@@ -29,7 +29,7 @@ namespace GaldaLia
 {
     public partial class CreateJsonClass
     {
-        private Dictionary<string, object> CreateTimeRecordNodeWMA_9921(string vFDate, DataRow[] TRRow, int vMBranchId, DataRow[] STRRow, int vDesId, string vDesgName, string vTransferN, int vEmpId)
+        private Dictionary<string, object> CreateTimeRecordNodeWMA(string vFDate, DataRow[] TRRow, int vMBranchId, DataRow[] STRRow, int vDesId, string vDesgName, string vTransferN, int vEmpId)
         {
             try
             {
@@ -478,7 +478,7 @@ namespace GaldaLia
 
                 vErrorFlag = true;
                 Dictionary<string, object> TRESTItem = new Dictionary<string, object>();
-                vErrorLog = "CreateTimeRecordNodeWMA_9921 " + ex.Message.ToString();
+                vErrorLog = "CreateTimeRecordNodeWMA " + ex.Message.ToString();
                 return TRESTItem;
             }
         }
@@ -955,7 +955,7 @@ namespace GaldaLia
 
                 if (vFlag == 0)
                 {
-                    pDate = GetStartDateOfWeek1();
+                    pDate = GetStartDateOfWeek();
                     if (pDate == "InvalidDay")
                     {
                         throw new Exception(ObjSys.ErrorLog);

@@ -555,11 +555,11 @@ namespace GaldaLia
             }
         }
 
-        public string GetStartDateOfWeek1()
+        public string GetStartDateOfWeek()
         {
             try
             {
-                string vStartDayofWeek = GetStartDayOfWeek1();
+                string vStartDayofWeek = GetStartDayOfWeek();
                 if (vStartDayofWeek == "")
                 {
                     throw new Exception(vErrorLog);
@@ -613,7 +613,7 @@ namespace GaldaLia
             }
         }
 
-        public string GetStartDayOfWeek1()
+        public string GetStartDayOfWeek()
         {
             try
             {

@@ -15,7 +15,7 @@ namespace GaldaLia
     public partial class CreateJsonClass
     {
         #region "For Attendance Data"
-        private string GenrateEmpAttXML_9921(int vAccountId, DateTime vFromDate, DateTime vToDate, System.Data.DataTable tblComment,
+        private string GenrateEmpAttXML(int vAccountId, DateTime vFromDate, DateTime vToDate, System.Data.DataTable tblComment,
            System.Data.DataTable tblEmployee, System.Data.DataTable tblAttendanceRegister,
            System.Data.DataTable tblTimeRecord, DataTable tblAccess, int vwidth, int vLoggedInId,
            DataTable tblSTR, string vAtteMode, string vBranchTotalHour, int vRoleId, DataTable tblBranch,
@@ -786,7 +786,7 @@ namespace GaldaLia
             catch (Exception ex)
             {
                 vErrorFlag = true;
-                vErrorLog = "GenrateEmpAttXML_9921 " + ex.Message;
+                vErrorLog = "GenrateEmpAttXML " + ex.Message;
                
                 return vErrorLog;
             }

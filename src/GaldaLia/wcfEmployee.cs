@@ -1151,16 +1151,16 @@ namespace GaldaLia
 
 
                 CreateJsonClass ocJsonClass = new CreateJsonClass(SAccountId);
-                String Json = ocJsonClass.GenerateWeekDetailXML992(SAccountId, ocVerification.FromDate, ocVerification.ToDate, ocVerification.BranchId, ocVerification.EmpId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, Convert.ToInt32(SUserId), ocVerification.IsFirst);
+                String Json = ocJsonClass.GenerateWeekDetailXML(SAccountId, ocVerification.FromDate, ocVerification.ToDate, ocVerification.BranchId, ocVerification.EmpId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, Convert.ToInt32(SUserId), ocVerification.IsFirst);
                 if (Json == "")
                 {
                     if (ocJsonClass.ErrorFlag)
                     {
-                        throw new Exception("GenerateWeekDetailXML992" + ocJsonClass.ErrorLog);
+                        throw new Exception("GenerateWeekDetailXML" + ocJsonClass.ErrorLog);
                     }
                     else
                     {
-                        throw new Exception("Unknown Exception in GenerateWeekDetailXML992");
+                        throw new Exception("Unknown Exception in GenerateWeekDetailXML");
                     }
 
                 }
@@ -1193,17 +1193,17 @@ namespace GaldaLia
 
 
                 CreateJsonClass ocJsonClass = new CreateJsonClass(SAccountId);
-                string Json = ocJsonClass.GenerateDailyXMLMRUv2_9921(SAccountId, ocVerification.FromDate, ocVerification.BranchId, ocVerification.LastRecId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, Convert.ToInt32(SUserId), "", ocVerification.ModuleId, Convert.ToString(ocVerification.FunctionId), SRoleId, "", 0, 0, ocVerification.EmpId, ocVerification.ToDate, ocVerification.AttMOde);
+                string Json = ocJsonClass.GenerateDailyXMLMRUv2(SAccountId, ocVerification.FromDate, ocVerification.BranchId, ocVerification.LastRecId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, Convert.ToInt32(SUserId), "", ocVerification.ModuleId, Convert.ToString(ocVerification.FunctionId), SRoleId, "", 0, 0, ocVerification.EmpId, ocVerification.ToDate, ocVerification.AttMOde);
 
                 if (Json == string.Empty)
                 {
                     if (ocJsonClass.ErrorFlag)
                     {
-                        throw new Exception("GenerateDailyXMLMRUv2_9921" + ocJsonClass.ErrorLog);
+                        throw new Exception("GenerateDailyXMLMRUv2" + ocJsonClass.ErrorLog);
                     }
                     else
                     {
-                        throw new Exception("Unknown Exception in GenerateDailyXMLMRUv2_9921");
+                        throw new Exception("Unknown Exception in GenerateDailyXMLMRUv2");
                     }
 
                 }
