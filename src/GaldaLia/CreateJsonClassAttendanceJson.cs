@@ -290,10 +290,10 @@ namespace GaldaLia
 
 
 
-                            DataRow[] dr1_;
-                            dr1_ = tblAttendanceRegister.Select("EmpId='" + vEmpId + "' And Attendance_Date='" + vFromDate1.ToString("yyyy-MM-dd") + "'");
+                            DataRow[] drAttReg;
+                            drAttReg = tblAttendanceRegister.Select("EmpId='" + vEmpId + "' And Attendance_Date='" + vFromDate1.ToString("yyyy-MM-dd") + "'");
                             string status = string.Empty;
-                            if (dr1_.Length == 0)
+                            if (drAttReg.Length == 0)
                             {
                                 jsonDatewise.Add("ATRId", "0");
 
@@ -307,7 +307,7 @@ namespace GaldaLia
                             else
                             {
                                 int vATRId = 0, vLateEarlyStatus = 0;
-                                foreach (DataRow dr2 in dr1_)
+                                foreach (DataRow dr2 in drAttReg)
                                 {
                                     vATRId = Convert.ToInt32(dr2["AttRegId"]);
                                     status = dr2["AttStatus"].ToString();
@@ -373,11 +373,11 @@ namespace GaldaLia
                                 jsonDatewise.Add("LateEarlyStatus", vLateEarlyStatus.ToString());
                                 Dictionary<string, object> jsonCommentInner = null;
                                 List<Dictionary<string, object>> vListComment = new List<Dictionary<string, object>>();
-                                DataRow[] dr2_;
-                                dr2_ = tblComment.Select("AttId='" + vATRId + "'");
-                                if (dr2_.Length != 0)
+                                DataRow[] drComments;
+                                drComments = tblComment.Select("AttId='" + vATRId + "'");
+                                if (drComments.Length != 0)
                                 {
-                                    foreach (DataRow dr3 in dr2_)
+                                    foreach (DataRow dr3 in drComments)
                                     {
                                         jsonCommentInner = new Dictionary<string, object>();
                                         string vComment = dr3["Comment"].ToString();
@@ -489,8 +489,8 @@ namespace GaldaLia
                                     jsonDatewise.Add("EmpRoundedHour", "0");
 
 
-                                    DataRow[] dr4_;
-                                    dr4_ = tblSTR.Select("EmpId='" + vEmpId + "' And TRDate='" + vFromDate1.ToString("yyyy-MM-dd") + "'");
+                                    DataRow[] drShiftTR;
+                                    drShiftTR = tblSTR.Select("EmpId='" + vEmpId + "' And TRDate='" + vFromDate1.ToString("yyyy-MM-dd") + "'");
                                     double vEmpRoundedHour = 0; int vActualRoundedFlag = 0;
                                     double vEmpTotalUnPaidBreakTime = 0;
                                     int vAge = 0;
@@ -517,7 +517,7 @@ namespace GaldaLia
                                         throw new Exception(objshift.ErrorLog);
                                     }
 
-                                    foreach (DataRow dr2 in dr4_)
+                                    foreach (DataRow dr2 in drShiftTR)
                                     {
                                         
                                         DateTime vRSTRInTime2 = Convert.ToDateTime(Convert.ToDateTime(dr2["RInTime"]).ToString("yyyy/MM/dd HH:mm:ss"));
@@ -729,9 +729,9 @@ namespace GaldaLia
                                             
                                             if (tblEmpTransfer.Rows.Count > 0)
                                             {
-                                                foreach (DataRow dr_ in tblEmpTransfer.Rows)
+                                                foreach (DataRow drTransfer in tblEmpTransfer.Rows)
                                                 {
-                                                    int vBranch_id = Convert.ToInt32(dr_["Old_BranchId"]);
+                                                    int vBranch_id = Convert.ToInt32(drTransfer["Old_BranchId"]);
                                                     DataTable tblBranchMaster = objBranch.GetBranchMasterInfo(vBranch_id);
                                                     if (tblBranchMaster == null)
                                                     {
@@ -752,7 +752,7 @@ namespace GaldaLia
                                             }
                                         }
                                     }
-                                    jsonTRData = CreateTimeRecordNodeWMA(vFromDate.ToString("ddMMyyyy"), dr1, vBranchId, dr4_, vDesId, vDesName, vTranBranchCode, vEmpId);
+                                    jsonTRData = CreateTimeRecordNodeWMA(vFromDate.ToString("ddMMyyyy"), dr1, vBranchId, drShiftTR, vDesId, vDesName, vTranBranchCode, vEmpId);
 
                                     //Add TotalEmpRoundedHour for break
                                     
@@ -768,7 +768,7 @@ namespace GaldaLia
                                 }
                             }
 
-                            if (dr1_.Length != 0)
+                            if (drAttReg.Length != 0)
                             {
                                 DataTable tblCheckMaTR = GetEmployeeTimeRecord(vEmpId, vFromDate1, vFromDate1);
                                 double vTotBreakHour = 0;
@@ -865,10 +865,10 @@ namespace GaldaLia
                             }
                             else
                             {
-                                List<Dictionary<string, object>> jsonAchievementInner = new List<Dictionary<string, object>>();
-                                jsonDatewise.Add("TimeRecord", jsonAchievementInner);
+                                List<Dictionary<string, object>> jsonEmptyList = new List<Dictionary<string, object>>();
+                                jsonDatewise.Add("TimeRecord", jsonEmptyList);
 
-                                jsonDatewise.Add("ShiftTimeRecord", jsonAchievementInner);
+                                jsonDatewise.Add("ShiftTimeRecord", jsonEmptyList);
 
 
 

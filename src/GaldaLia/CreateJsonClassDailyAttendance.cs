@@ -18,7 +18,7 @@ namespace GaldaLia
             try
             {
                 List<Dictionary<string, object>> nLDT = new List<Dictionary<string, object>>();
-                Dictionary<string, object> nQR = new Dictionary<string, object>();
+                Dictionary<string, object> vCompliance = new Dictionary<string, object>();
                 DataTable objEmpDT = GetComplianceByEmpIdDt(vEmpId);
                 if (objEmpDT == null)
                 {
@@ -64,41 +64,41 @@ namespace GaldaLia
 
                     objEmpCompliance.CompList.vValue = Convert.ToInt32(nRow["CompList"]);
                 }
-                nQR.Add("ComplianceId", objEmpCompliance.ComplianceId.vValue.ToString());
-                nQR.Add("ListAQues1", objEmpCompliance.ListAQues1.vValue.ToString());
-                nQR.Add("ListAQues2", objEmpCompliance.ListAQues2.vValue.ToString());
-                nQR.Add("ListAQues3", objEmpCompliance.ListAQues3.vValue.ToString());
-                nQR.Add("ListAQues4", objEmpCompliance.ListAQues4.vValue.ToString());
-                nQR.Add("ListAQues5", objEmpCompliance.ListAQues5.vValue.ToString());
-                nQR.Add("ListAQues6", objEmpCompliance.ListAQues6.vValue.ToString());
-                nQR.Add("ListAQues7", objEmpCompliance.ListAQues7.vValue.ToString());
-                nQR.Add("ListAQues8", objEmpCompliance.ListAQues8.vValue.ToString());
-                nQR.Add("ListAQues9", objEmpCompliance.ListAQues9.vValue.ToString());
-                nQR.Add("ListAQues10", objEmpCompliance.ListAQues10.vValue.ToString());
+                vCompliance.Add("ComplianceId", objEmpCompliance.ComplianceId.vValue.ToString());
+                vCompliance.Add("ListAQues1", objEmpCompliance.ListAQues1.vValue.ToString());
+                vCompliance.Add("ListAQues2", objEmpCompliance.ListAQues2.vValue.ToString());
+                vCompliance.Add("ListAQues3", objEmpCompliance.ListAQues3.vValue.ToString());
+                vCompliance.Add("ListAQues4", objEmpCompliance.ListAQues4.vValue.ToString());
+                vCompliance.Add("ListAQues5", objEmpCompliance.ListAQues5.vValue.ToString());
+                vCompliance.Add("ListAQues6", objEmpCompliance.ListAQues6.vValue.ToString());
+                vCompliance.Add("ListAQues7", objEmpCompliance.ListAQues7.vValue.ToString());
+                vCompliance.Add("ListAQues8", objEmpCompliance.ListAQues8.vValue.ToString());
+                vCompliance.Add("ListAQues9", objEmpCompliance.ListAQues9.vValue.ToString());
+                vCompliance.Add("ListAQues10", objEmpCompliance.ListAQues10.vValue.ToString());
                 //ListBG1
-                nQR.Add("ListBG1Ques1", objEmpCompliance.ListBG1Ques1.vValue.ToString());
-                nQR.Add("ListBG1Ques2", objEmpCompliance.ListBG1Ques2.vValue.ToString());
-                nQR.Add("ListBG1Ques3", objEmpCompliance.ListBG1Ques3.vValue.ToString());
-                nQR.Add("ListBG1Ques4", objEmpCompliance.ListBG1Ques4.vValue.ToString());
+                vCompliance.Add("ListBG1Ques1", objEmpCompliance.ListBG1Ques1.vValue.ToString());
+                vCompliance.Add("ListBG1Ques2", objEmpCompliance.ListBG1Ques2.vValue.ToString());
+                vCompliance.Add("ListBG1Ques3", objEmpCompliance.ListBG1Ques3.vValue.ToString());
+                vCompliance.Add("ListBG1Ques4", objEmpCompliance.ListBG1Ques4.vValue.ToString());
                 //ListBG2
-                nQR.Add("ListBG2Ques1", objEmpCompliance.ListBG2Ques1.vValue.ToString());
-                nQR.Add("ListBG2Ques2", objEmpCompliance.ListBG2Ques2.vValue.ToString());
-                nQR.Add("ListBG2Ques3", objEmpCompliance.ListBG2Ques3.vValue.ToString());
+                vCompliance.Add("ListBG2Ques1", objEmpCompliance.ListBG2Ques1.vValue.ToString());
+                vCompliance.Add("ListBG2Ques2", objEmpCompliance.ListBG2Ques2.vValue.ToString());
+                vCompliance.Add("ListBG2Ques3", objEmpCompliance.ListBG2Ques3.vValue.ToString());
                 //Step2
-                nQR.Add("Step2Ques1", objEmpCompliance.Step2Ques1.vValue.ToString());
-                nQR.Add("Step2Ques2", objEmpCompliance.Step2Ques2.vValue.ToString());
-                nQR.Add("Step2Ques3", objEmpCompliance.Step2Ques3.vValue.ToString());
-                nQR.Add("Step2Ques4", objEmpCompliance.Step2Ques4.vValue.ToString());
-                nQR.Add("Step2Ques5", objEmpCompliance.Step2Ques5.vValue.ToString());
-                nQR.Add("Step2Ques6", objEmpCompliance.Step2Ques6.vValue.ToString());
+                vCompliance.Add("Step2Ques1", objEmpCompliance.Step2Ques1.vValue.ToString());
+                vCompliance.Add("Step2Ques2", objEmpCompliance.Step2Ques2.vValue.ToString());
+                vCompliance.Add("Step2Ques3", objEmpCompliance.Step2Ques3.vValue.ToString());
+                vCompliance.Add("Step2Ques4", objEmpCompliance.Step2Ques4.vValue.ToString());
+                vCompliance.Add("Step2Ques5", objEmpCompliance.Step2Ques5.vValue.ToString());
+                vCompliance.Add("Step2Ques6", objEmpCompliance.Step2Ques6.vValue.ToString());
 
-                nQR.Add("chkStep3Copy1", objEmpCompliance.chkStep3Copy1.vValue.ToString());
-                nQR.Add("chkStep3Copy2", objEmpCompliance.chkStep3Copy2.vValue.ToString());
-                nQR.Add("FollowUpDate", objEmpCompliance.FollowUpDate.vValue.ToString());
+                vCompliance.Add("chkStep3Copy1", objEmpCompliance.chkStep3Copy1.vValue.ToString());
+                vCompliance.Add("chkStep3Copy2", objEmpCompliance.chkStep3Copy2.vValue.ToString());
+                vCompliance.Add("FollowUpDate", objEmpCompliance.FollowUpDate.vValue.ToString());
 
-                nQR.Add("CompList", objEmpCompliance.CompList.vValue.ToString());
+                vCompliance.Add("CompList", objEmpCompliance.CompList.vValue.ToString());
 
-                return giveJson(nQR);
+                return giveJson(vCompliance);
             }
             catch (Exception ex)
             {
@@ -234,8 +234,8 @@ namespace GaldaLia
             {
                 ClearErrors();
 
-                DataTable DT = objdatahelper.GetRoleFunctionAccess(vRoleId,Convert.ToInt32(vFuncId));
-                if (DT == null)
+                DataTable tblFunctionAccess = objdatahelper.GetRoleFunctionAccess(vRoleId,Convert.ToInt32(vFuncId));
+                if (tblFunctionAccess == null)
                 {
                     throw (new Exception(objdatahelper.ErrorLog));
                 }
@@ -257,25 +257,25 @@ namespace GaldaLia
                     vBranchId = Convert.ToInt32(dt_userbranch.Rows[0]["BranchId"]);
                 }
 
-                DataTable vDT = objdatahelper.AttendanceComment();
-                if (vDT == null)
+                DataTable tblAttComment = objdatahelper.AttendanceComment();
+                if (tblAttComment == null)
                 {
                     throw (new Exception(objdatahelper.ErrorLog));
                 }
 
                 string sumHours = "0";
-                DataTable vDT1 = new DataTable();
+                DataTable tblBranchHours = new DataTable();
                 if (vAttMode == "DMA")
                 {
-                    vDT1 = GetBranchHourDateWiseTable(vFromDate, vFromDate, vBranchId, vUserId);
-                    sumHours = GetHHmmStringFromMin(Convert.ToDouble(vDT1.Rows[0]["TotalHours"]));
+                    tblBranchHours = GetBranchHourDateWiseTable(vFromDate, vFromDate, vBranchId, vUserId);
+                    sumHours = GetHHmmStringFromMin(Convert.ToDouble(tblBranchHours.Rows[0]["TotalHours"]));
                 }
                 else
                 {
                     sumHours = "0";
                 }
 
-                DataTable vDT2 = new DataTable();
+                DataTable tblRowInfo = new DataTable();
                 DataTable DTEmpsL = new DataTable();
                 if (vAttMode == "DMA")
                 {
@@ -298,17 +298,17 @@ namespace GaldaLia
                         }
                     }
                     var vJobRoleXML = objComXml.GetUserJobRoleXML(vUserId);
-                    vDT2 = objdatahelper.GetAttDAEmpsJobRoleWiseMix(vLastRecId, vFromDate, vBranchId, vLimit, vMode, vSearchString, vOrderCol, vViewSts, vUserId,vJobRoleXML, vEmpId);
-                    if (vDT2 == null)
+                    tblRowInfo = objdatahelper.GetAttDAEmpsJobRoleWiseMix(vLastRecId, vFromDate, vBranchId, vLimit, vMode, vSearchString, vOrderCol, vViewSts, vUserId,vJobRoleXML, vEmpId);
+                    if (tblRowInfo == null)
                     {
                         if (objdatahelper.ErrorFlag)
                         {
                             throw (new Exception(objdatahelper.ErrorLog));
                         }
                     }
-                    if (vDT2.Rows.Count > 0)
+                    if (tblRowInfo.Rows.Count > 0)
                     {
-                        DataView view = new DataView(vDT2);
+                        DataView view = new DataView(tblRowInfo);
                         DTEmpsL = view.ToTable(true, "EmpId");
                     }
                 }
@@ -317,29 +317,29 @@ namespace GaldaLia
                     if (vEmpId == 0)
                     {
                         var vJobRoleXML = objComXml.GetUserJobRoleXML(vUserId);
-                        vDT2 = objdatahelper.GetAttDAEmpsJobRoleWiseMix(0, vFromDate, vBranchId, vLimit, vMode,
+                        tblRowInfo = objdatahelper.GetAttDAEmpsJobRoleWiseMix(0, vFromDate, vBranchId, vLimit, vMode,
                             vSearchString, vOrderCol, vViewSts, vUserId, vJobRoleXML, vEmpId);
-                        if (vDT2 == null)
+                        if (tblRowInfo == null)
                         {
                             throw (new Exception(objdatahelper.ErrorLog));
                         }
-                        if (vDT2.Rows.Count > 0)
+                        if (tblRowInfo.Rows.Count > 0)
                         {
-                            DataRow rowVal = vDT2.Rows[0];
+                            DataRow rowVal = tblRowInfo.Rows[0];
                             vEmpId = Convert.ToInt32(rowVal["EmpId"]);
                         }
                     }
-                    vDT2 = GetEmpWeeklyAttDetail(vEmpId, vFromDate, vToDate);
-                    if (vDT2 == null)
+                    tblRowInfo = GetEmpWeeklyAttDetail(vEmpId, vFromDate, vToDate);
+                    if (tblRowInfo == null)
                     {
                         if (ErrorFlag)
                         {
                             throw (new Exception(ErrorLog));
                         }
                     }
-                    if (vDT2.Rows.Count > 0)
+                    if (tblRowInfo.Rows.Count > 0)
                     {
-                        DataView view = new DataView(vDT2);
+                        DataView view = new DataView(tblRowInfo);
                         DTEmpsL = view.ToTable(true,"Emp_Id");
                     }
                 }
@@ -368,7 +368,7 @@ namespace GaldaLia
                 }
                 else
                 {
-                    vDTempAtt = objdatahelper.AttendanceRegisteDefaulterEmpXML(vFromDate, vFromDate, GenerateEMP_Xmlv2(vDT2));
+                    vDTempAtt = objdatahelper.AttendanceRegisteDefaulterEmpXML(vFromDate, vFromDate, GenerateEMP_Xmlv2(tblRowInfo));
                     if (vDTempAtt == null)
                     {
                         throw (new Exception(objdatahelper.ErrorLog));
@@ -378,7 +378,7 @@ namespace GaldaLia
                     {
                         throw (new Exception(objdatahelper.ErrorLog));
                     }
-                    vDTempShft = objdatahelper.GetShiftTimeRecordData(vFromDate, vFromDate, GenerateEMP_Xmlv2(vDT2));
+                    vDTempShft = objdatahelper.GetShiftTimeRecordData(vFromDate, vFromDate, GenerateEMP_Xmlv2(tblRowInfo));
                     if (vDTempShft == null)
                     {
                         throw (new Exception(objdatahelper.ErrorLog));
@@ -387,9 +387,9 @@ namespace GaldaLia
 
                 ClearLastEmpId();
 
-                if (vDT2.Rows.Count > 0)
+                if (tblRowInfo.Rows.Count > 0)
                 {
-                    DataRow rowVals = vDT2.Rows[vDT2.Rows.Count - 1];
+                    DataRow rowVals = tblRowInfo.Rows[tblRowInfo.Rows.Count - 1];
                     if (vAttMode == "DMA")
                     {
                         vLastEmpIDOffset = Convert.ToString(rowVals["RecId"]);
@@ -400,7 +400,7 @@ namespace GaldaLia
                     vLastEmpIDOffset = vLastRecId.ToString();
                 }
 
-                string vXmlString = GenrateEmpAttXML(vAccountId, vFromDate, vToDate, vDT, vDT2, vDTempAtt, vDTempTR, DT, 992, vUserId, vDTempShft, vAttMode, sumHours, vRoleId, vDT1, vEmpId);
+                string vXmlString = GenrateEmpAttXML(vAccountId, vFromDate, vToDate, tblAttComment, tblRowInfo, vDTempAtt, vDTempTR, tblFunctionAccess, 992, vUserId, vDTempShft, vAttMode, sumHours, vRoleId, tblBranchHours, vEmpId);
                 if (vXmlString == "")
                     throw (new Exception(vErrorLog));
                 return vXmlString;

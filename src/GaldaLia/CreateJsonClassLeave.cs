@@ -223,9 +223,9 @@ namespace GaldaLia
                     String CreatedByName = Convert.ToString(dr["CreatedByName"]);
 
 
-                    int LReqId1 = Convert.ToInt32(LReqId);
+                    int vLeaveReqId = Convert.ToInt32(LReqId);
 
-                    vLeaveCommentText = objLeave.GetAllRemarks(LReqId1);
+                    vLeaveCommentText = objLeave.GetAllRemarks(vLeaveReqId);
 
 
 
@@ -240,7 +240,7 @@ namespace GaldaLia
                         dichistory.Add("FromDate", FromDate);
                         dichistory.Add("ToDate", ToDate2);
                         dichistory.Add("Days/Hour", Days.ToString("0.00"));
-                        dichistory.Add("LeaveRequestId", LReqId1);
+                        dichistory.Add("LeaveRequestId", vLeaveReqId);
                         dichistory.Add("Note", vLeaveCommentText);
 
                         getReqList.Add(dichistory);
@@ -256,7 +256,7 @@ namespace GaldaLia
                         dicREQ.Add("FromDate", FromDate);
                         dicREQ.Add("ToDate", ToDate2);
                         dicREQ.Add("Days/Hour", Days);
-                        dicREQ.Add("LeaveRequestId", LReqId1);
+                        dicREQ.Add("LeaveRequestId", vLeaveReqId);
                         dicREQ.Add("Note", vLeaveCommentText);
 
                         getREQList.Add(dicREQ);
@@ -885,7 +885,7 @@ namespace GaldaLia
                     Getdic.Add("DeptId", regionId.ToString());
                     Getdic.Add("DeptName", vRegion.ToString());
 
-                    Double Votal = 0;
+                    Double vTotalHours = 0;
                     DateTime DayDate;
 
                     foreach (DataRow dr1 in db.Rows)
@@ -893,11 +893,11 @@ namespace GaldaLia
                         DayDate = Convert.ToDateTime(dr1["DayDate"]);
                         string StrDayOfWeek = DayDate.DayOfWeek.ToString();
 
-                        Votal = Convert.ToDouble(dr1["TotalHours"]);
+                        vTotalHours = Convert.ToDouble(dr1["TotalHours"]);
 
                     }
 
-                    Getdic.Add("TotalHour", GetHHmmFromDoubleTS(Votal));
+                    Getdic.Add("TotalHour", GetHHmmFromDoubleTS(vTotalHours));
                     GetBranchesList.Add(Getdic);
 
                 }

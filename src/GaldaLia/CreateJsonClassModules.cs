@@ -536,17 +536,17 @@ namespace GaldaLia
             {
                 ClearErrors();
                 string vFunctionIdOutput = string.Empty;
-                string ss = string.Empty;
+                string vFunction = string.Empty;
 
                 for (int nCount = 0; nCount < vFucntionsArr.Length; nCount++)
                 {
                     if (vFucntionsArr[nCount] != null)
                     {
-                        ss = vFucntionsArr[nCount];
+                        vFunction = vFucntionsArr[nCount];
 
 
-                        string dd = ss.Replace("\"", string.Empty).Trim();
-                        string result = dd.Replace("\"", "");
+                        string vTrimmedFunction = vFunction.Replace("\"", string.Empty).Trim();
+                        string result = vTrimmedFunction.Replace("\"", "");
 
                         int vFunctionId = objdatahelper.GetAccessFunctinName(vRoleId, result);
                         if (vFunctionId == 0)

@@ -109,11 +109,11 @@ namespace GaldaLia
                                 LeaveId = Convert.ToInt32(drEmpLeave["LeaveId"]);
                                 sLeaveCode = Convert.ToString(drEmpLeave["LeaveCode"]);
                                 sLeaveName = Convert.ToString(drEmpLeave["LeaveName"]);
-                                DateTime FromDateEarlyLate = Convert.ToDateTime(drEmpLeave["FromDate"]);
-                                DateTime ToDateEarlyLate = Convert.ToDateTime(drEmpLeave["ToDate"]);
+                                DateTime LeaveFromDate = Convert.ToDateTime(drEmpLeave["FromDate"]);
+                                DateTime LeaveToDate = Convert.ToDateTime(drEmpLeave["ToDate"]);
                                 double TotalHourEmpLeave = Convert.ToDouble(drEmpLeave["Hours"]);
-                                int NoOfDays1 = (ToDateEarlyLate.Date - FromDateEarlyLate.Date).Days + 1;
-                                Hours = Math.Round(TotalHourEmpLeave / NoOfDays1, 5);
+                                int NoOfLeaveDays = (LeaveToDate.Date - LeaveFromDate.Date).Days + 1;
+                                Hours = Math.Round(TotalHourEmpLeave / NoOfLeaveDays, 5);
                             }
                             DataRow[] dtEmpLeaveType = dtInclusion.Select("LeaveId='" + LeaveId + "'");
                             if (dtEmpLeaveType.Length > 0)
@@ -541,8 +541,8 @@ namespace GaldaLia
                 {
                     string hr = "";
                     double HourConv = vMin / 60;
-                    String[] abc = HourConv.ToString().Split('.');
-                    int iHr = Convert.ToInt32(abc[0]);
+                    String[] vHourParts = HourConv.ToString().Split('.');
+                    int iHr = Convert.ToInt32(vHourParts[0]);
                     double vMinuts = vMin % 60;
                     if (iHr < 10)
                     {

@@ -190,7 +190,7 @@ namespace GaldaLia
                 Dictionary<string, object> sWeekStartDay = null;
                 Dictionary<string, object> sWeekEndDay = null;
 
-                Dictionary<string, object> Leave = null;
+                Dictionary<string, object> sDayScheduled = null;
                 Dictionary<string, object> Daythours = null;
                 Dictionary<string, object> Weekdays = null;
                 Dictionary<string, object> Shift = null;
@@ -407,11 +407,11 @@ namespace GaldaLia
                                         Daythours.Add("Shift", DayShift);
                                     }
                                 }
-                                Leave = new Dictionary<string, object>();
-                                Leave.Add("DayHours", GetHHmmStringFromMin((Math.Round(sDay.DailyHours, 0))));
+                                sDayScheduled = new Dictionary<string, object>();
+                                sDayScheduled.Add("DayHours", GetHHmmStringFromMin((Math.Round(sDay.DailyHours, 0))));
 
-                                Leave.Add("DayCost", sDay.DailyCost.ToString("0.00"));
-                                Daythours.Add("DayScheduled", Leave);
+                                sDayScheduled.Add("DayCost", sDay.DailyCost.ToString("0.00"));
+                                Daythours.Add("DayScheduled", sDayScheduled);
                                 Dayshifts.Add(Daythours);
                             }
                             checkdt = checkdt.AddDays(1);

@@ -27,8 +27,8 @@ namespace GaldaLia
                 int desId=0;
                 string desDesc="";
                 // Day-wise entries and their list
-                Dictionary<string, object> objBranchRoot;
-                List<Dictionary<string, object>> ListEmployee;
+                Dictionary<string, object> objDayJSON;
+                List<Dictionary<string, object>> ListWeekDetails;
 
                 // Create the root dictionary object and list of employeeJSON
                 Dictionary<string, object> objRoot = new Dictionary<string, object>();
@@ -65,17 +65,17 @@ namespace GaldaLia
                 string vDeptName = "";
                 string ImageName = "";
 
-                DataTable eliTbtl = tblEmployee.Clone();
+                DataTable tblEmployeeTemp = tblEmployee.Clone();
                 if (vAtteMode == "WMA")
                 {
                     if (tblEmployee.Rows.Count > 0)
                     {
-                        eliTbtl.ImportRow(tblEmployee.Rows[0]);
+                        tblEmployeeTemp.ImportRow(tblEmployee.Rows[0]);
                     }
                 }
                 else if (vAtteMode == "DMA")
                 {
-                    eliTbtl = tblEmployee.Copy();
+                    tblEmployeeTemp = tblEmployee.Copy();
                 }
 
               
@@ -88,12 +88,12 @@ namespace GaldaLia
                         throw (new Exception(clCheck.ErrorLog));
                     }
                 }
-                if (eliTbtl.Rows.Count > 0)
+                if (tblEmployeeTemp.Rows.Count > 0)
                 {
-                    foreach (DataRow drEmployee in eliTbtl.Rows)
+                    foreach (DataRow drEmployee in tblEmployeeTemp.Rows)
                     {
                         #region"week Attendance List"
-                        ListEmployee = new List<Dictionary<string, object>>();
+                        ListWeekDetails = new List<Dictionary<string, object>>();
                         objEmployeeJSON = new Dictionary<string, object>();
                         if (vAtteMode == "WMA")
                         {
@@ -225,9 +225,9 @@ namespace GaldaLia
                         while (!vMonthDate.Date.Equals(vDayRange.Date))
                         {
                             #region "Daywise Loop"
-                            objBranchRoot = new Dictionary<string, object>();
-                            objBranchRoot.Add("Date", Convert.ToDateTime(vMonthDate).ToString("dd-MM-yyyy"));
-                            objBranchRoot.Add("Day", vMonthDate.ToString("dddd"));
+                            objDayJSON = new Dictionary<string, object>();
+                            objDayJSON.Add("Date", Convert.ToDateTime(vMonthDate).ToString("dd-MM-yyyy"));
+                            objDayJSON.Add("Day", vMonthDate.ToString("dddd"));
 
                             int vLockFlag = objdatahelper.CheckAttLockStatus(vBranchId, vFromDate, vFromDate, 1);
                             if (vLockFlag == -1)
@@ -379,7 +379,7 @@ namespace GaldaLia
                                 {
                                     totalHours += TotalHHmmIns + 0;
                                 }
-                                objBranchRoot.Add("Hours", GetHHmmStringFromMin(0));
+                                objDayJSON.Add("Hours", GetHHmmStringFromMin(0));
                                 #endregion
 
                             }
@@ -699,11 +699,11 @@ namespace GaldaLia
                                 #region"hhmm"
                                 if (vSingle == 1)
                                 {
-                                    objBranchRoot.Add("Hours", GetHHmmStringFromMin(BreakHHMM));
+                                    objDayJSON.Add("Hours", GetHHmmStringFromMin(BreakHHMM));
                                 }
                                 else
                                 {
-                                    objBranchRoot.Add("Hours", GetHHmmStringFromMin(TaotalHHmm));
+                                    objDayJSON.Add("Hours", GetHHmmStringFromMin(TaotalHHmm));
                                 }
                                 #endregion
 
@@ -760,12 +760,12 @@ namespace GaldaLia
                             // Add the day's entry to the week list
 
 
-                            ListEmployee.Add(objBranchRoot);
+                            ListWeekDetails.Add(objDayJSON);
                             #endregion
                         }
                         #endregion
                         objEmployeeJSON.Add("TotalHour", GetHHmmStringFromMin(totalHours));
-                        objEmployeeJSON.Add("WeekDetails", ListEmployee);
+                        objEmployeeJSON.Add("WeekDetails", ListWeekDetails);
                         ListEmployeeJSON.Add(objEmployeeJSON);
                     }
 
