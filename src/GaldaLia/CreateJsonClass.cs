@@ -217,7 +217,7 @@ namespace GaldaLia
                 Dictionary<string, object> card = new Dictionary<string, object>();
                 foreach (DataRow dr in PersonalData.Rows)
                 {
-                    string ImageUrl = objCommon.GetURL() + "/UserFiles//" + cAccountId + "//" + vEmpId + "//" + Convert.ToString(dr["Image"]).ToString();
+                    string ImageUrl = objCommon.GetURL() + "/UserFiles//" + cAccountId + "//" + vEmpId + "//" + Convert.ToString(dr["Image"]);
                     card.Add("EmpId", Convert.ToString(dr["EmpId"]));
                     card.Add("EmpFName", Convert.ToString(dr["EmpFName"]));
                     card.Add("EmpLName", Convert.ToString(dr["EmpLName"]));
@@ -546,8 +546,6 @@ namespace GaldaLia
                 }
                 Comp.Add("RequiredDoc", objImm.RequiredDoc.vValue.ToString());
                 Comp.Add("OtherDoc", objImm.OtherDoc.vValue.ToString());
-                string vPassIssue = objImm.PassIssueDate.vValue.ToString("dd-MM-yyyy");
-
                 if (objImm.WorkPermit.vValue == 1)
                 {
                     Details.Add("PassIssueDate", objImm.PassIssueDate.vValue.ToString("dd-MM-yyyy"));
@@ -684,7 +682,6 @@ namespace GaldaLia
         /// <returns>Employee Transfer Details Json</returns>
         public string GetEmployeeTransferJson(int EmpId)
         {
-            string vTransferDetailsJson = string.Empty;
             try
             {
                 DataTable EmpTransferTB = objdatahelper.GetEmployeeTransferDetails(EmpId);
