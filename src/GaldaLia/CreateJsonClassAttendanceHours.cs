@@ -29,7 +29,7 @@ namespace GaldaLia
                 Dictionary<string, object> Data_MultipleJobRolesInfo = null;
                 List<Dictionary<string, object>> Data_Week = new List<Dictionary<string, object>>();
 
-                vDataResult.Add("StartDate", Convert.ToDateTime(vDate).ToString("dd-MM-yyyy"));
+                vDataResult.Add("StartDate", vDate.ToString("dd-MM-yyyy"));
 
                 int SL_Flag = objdatahelper.CheckScheduleLockStatus(vTBranchId, vFromDate.Date, vToDate.Date);
                 if (SL_Flag == -1)
@@ -52,8 +52,6 @@ namespace GaldaLia
 
                 int vHoliday_Calc_Status = Convert.ToInt32(tbl_SysPara.Rows[0]["NI_Calc_Status"]);
                 int vHolDayHoursStatus = Convert.ToInt32(tbl_SysPara.Rows[0]["HolDayHoursStatus"]);
-                double vrectify_Minimum_Hrs = 0;
-                double PaidHalfBreak = 0;
 
                 //Taking BreakRules with Age
                 DataTable BreakRules_Table = objdatahelper.GetBreakRulesWithAgeGroup();
@@ -329,7 +327,6 @@ namespace GaldaLia
                                 DataRow[] result_shift_Filter = tblEmpShifts.Select(shift_filter, "InTime ASC");
                                 int CoutShift = 0;
                                 DataTable dtKPI;
-                                double vKPI_Cost, vKPI_Hour;
 
                                 if (result_shift_Filter.Length > 0)
                                 {
@@ -460,8 +457,6 @@ namespace GaldaLia
                                 {
                                     throw new Exception(objdatahelper.ErrorLog);
                                 }
-                                vKPI_Cost = 0;
-                                vKPI_Hour = 0;
                                 #endregion
 
                             }
@@ -476,7 +471,6 @@ namespace GaldaLia
                         else if (vCustomJobRole == "0")
                         {
                             Total_Hours = Total_Hours + Day_TotalHours_Min;
-                            double vTotalMin_Rectify = vrectify_Minimum_Hrs * 60;
                             Total_Cost = Total_Cost + TotalCost;
                         }
 
@@ -535,8 +529,8 @@ namespace GaldaLia
                     Header_BranchName = Convert.ToString(tbl_BranchInfo.Rows[0]["BranchName"]);
                     Header_BranchCode = Convert.ToString(tbl_BranchInfo.Rows[0]["BranchCode"]);
                     vDataResult.Add("BranchId", Convert.ToString(Header_BranchId));
-                    vDataResult.Add("BranchName", Convert.ToString(Header_BranchName));
-                    vDataResult.Add("BranchCode", Convert.ToString(Header_BranchCode));
+                    vDataResult.Add("BranchName", Header_BranchName);
+                    vDataResult.Add("BranchCode", Header_BranchCode);
                 }
                
 
@@ -555,7 +549,7 @@ namespace GaldaLia
                 {
                     userCurrency = "£";
                 }
-                vDataResult.Add("CurrencyCode", Convert.ToString(userCurrency));
+                vDataResult.Add("CurrencyCode", userCurrency);
                 #endregion
 
 
@@ -713,8 +707,8 @@ namespace GaldaLia
                     else
                     {
                         objCommon = new Common.clsComman(vAccountId);
-                        bool InsertLog_ = true;
-                        if (InsertLog_ == false)
+                        bool InsertLog = true;
+                        if (InsertLog == false)
                         {
                             if (objCommon.ErrorFlag)
                             {
@@ -806,8 +800,6 @@ namespace GaldaLia
 
                 //rowinfo
                 DataTable tbl_RowInfo = new DataTable();
-                //GetNoOfRows
-                int vNoOfRows = 0;
                 DataTable tbl_EmpRows = new DataTable();
                 switch (vAttMode)
                 {
