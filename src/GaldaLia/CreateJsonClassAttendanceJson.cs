@@ -50,7 +50,6 @@ namespace GaldaLia
             Dictionary<string, object> jsonDatewise = null;
             Dictionary<string, object> jsonData = new Dictionary<string, object>();
             Dictionary<string, object> jsonResult = null;
-            Dictionary<string, object> jsonMultipleJRoles = null;
             List<Dictionary<string, object>> jsonEmpList = new List<Dictionary<string, object>>();
             try
             {
@@ -171,7 +170,7 @@ namespace GaldaLia
                         jsonEmp.Add("BranchId", vBranchId.ToString());
                         jsonEmp.Add("BranchName", vBranchName);
                         jsonEmp.Add("BranchCode", vBranchCode);
-                        jsonEmp.Add("DeptID", Convert.ToString(vDeptId));
+                        jsonEmp.Add("DeptID", vDeptId);
                         jsonEmp.Add("DeptName", vDeptName);
                         jsonEmp.Add("DesId", Convert.ToString(vDesId));
                         jsonEmp.Add("DesName", vDesName);
@@ -250,7 +249,7 @@ namespace GaldaLia
                                 if (dr1.Length != 0)
                                 {
                                     vDesId = Convert.ToInt32(dr1[0]["DesId"]);
-                                    vDesName = Convert.ToString(dr1[0]["DesName"].ToString());
+                                    vDesName = dr1[0]["DesName"].ToString();
 
                                 }
                             }
@@ -494,10 +493,9 @@ namespace GaldaLia
                                     double vEmpRoundedHour = 0; int vActualRoundedFlag = 0;
                                     double vEmpTotalUnPaidBreakTime = 0;
                                     int vAge = 0;
-                                    DateTime vDOB1_ = new DateTime(1900, 1, 1, 0, 0, 0);
                                     vDOB1 = objdatahelper.GetDOBUsingEmpId(vEmpId);
 
-                                    if (vDOB1.Date == vDOB1_.Date)
+                                    if (vDOB1.Date == vDefaultDOB.Date)
                                     {
                                         if (objdatahelper.ErrorFlag)
                                         {
@@ -743,8 +741,7 @@ namespace GaldaLia
                                                     else {
                                                         if (vBranch_id != 0)
                                                         {
-                                                            string vOldBranchCode_ = tblBranchMaster.Rows[0]["BranchCode"].ToString();
-                                                            vTranBranchCode = vOldBranchCode_;
+                                                            vTranBranchCode = tblBranchMaster.Rows[0]["BranchCode"].ToString();
                                                         }
                                                     }
 
