@@ -103,7 +103,7 @@ namespace GaldaLia
                             }
                             else
                             {
-                                TRecordId = Convert.ToInt32("0");
+                                TRecordId = 0;
                             }
                             empId = Convert.ToInt32(drEmployee["Emp_Id"]);
                             vEmpName = drEmployee["Emp_Name"].ToString();
@@ -177,7 +177,7 @@ namespace GaldaLia
                         objEmployeeJSON.Add("EmpBranchId", vBranchId.ToString());
                         objEmployeeJSON.Add("BranchName", BranchName);
                         objEmployeeJSON.Add("BranchCode", BranchCode);
-                        objEmployeeJSON.Add("DeptID", vDeptId.ToString());
+                        objEmployeeJSON.Add("DeptID", vDeptId);
                         objEmployeeJSON.Add("DeptName", vDeptName);
                         objEmployeeJSON.Add("DOJ", vDOJ.ToString("yyyy-MM-dd"));
                         double totalHours = 0;
@@ -226,7 +226,7 @@ namespace GaldaLia
                         {
                             #region "Daywise Loop"
                             objDayJSON = new Dictionary<string, object>();
-                            objDayJSON.Add("Date", Convert.ToDateTime(vMonthDate).ToString("dd-MM-yyyy"));
+                            objDayJSON.Add("Date", vMonthDate.ToString("dd-MM-yyyy"));
                             objDayJSON.Add("Day", vMonthDate.ToString("dddd"));
 
                             int vLockFlag = objdatahelper.CheckAttLockStatus(vBranchId, vFromDate, vFromDate, 1);
@@ -235,15 +235,13 @@ namespace GaldaLia
                                 throw (new Exception(objdatahelper.ErrorLog));
                             }
                             DateTime vSystemDate = System.DateTime.Now.Date;
-                            int vDiffSystemDate = DateTime.Compare(vMonthDate.Date, vSystemDate.Date);
-                            int vDojNotmatch = DateTime.Compare(vDOJ.Date, vMonthDate.Date);
                             if (vAtteMode == "WMA")
                             {
                                 DataRow[] rowDesignation = tblEmployee.Select("FromDate<='" + vMonthDate.ToString("yyyy-MM-dd") + "' And ToDate>='" + vMonthDate.ToString("yyyy-MM-dd") + "'");
                                 if (rowDesignation.Length != 0)
                                 {
                                     desId = Convert.ToInt32(rowDesignation[0]["DesId"]);
-                                    desDesc = Convert.ToString(rowDesignation[0]["DesName"].ToString());
+                                    desDesc = rowDesignation[0]["DesName"].ToString();
                                 }
                             }
 
@@ -433,9 +431,8 @@ namespace GaldaLia
                                 int vSingle = 0;
                                 int TotInRule = 0;
                                 int vYears = 0;
-                                DateTime vEmpDOB = new DateTime(1900, 1, 1, 0, 0, 0);
                                 vDob = objdatahelper.GetDOBUsingEmpId(empId);
-                                if (vDob.Date == vEmpDOB.Date)
+                                if (vDob.Date == vDefaultDob.Date)
                                 {
                                     if (objdatahelper.ErrorFlag)
                                     {
@@ -639,7 +636,6 @@ namespace GaldaLia
                                 else
                                 {
                                     #region"Transfer Details"
-                                    string fromDate = "";
                                     DataTable tblTransfer = GetEmpTransferDetail(vFromDate, empId);
                                     if (tblTransfer == null)
                                     {
@@ -672,8 +668,7 @@ namespace GaldaLia
                                                     }
                                                     else
                                                     {
-                                                        string vTransBranchCode = tblBranchGroup.Rows[0]["BranchCode"].ToString();
-                                                        vTransBranchDesc = vTransBranchCode;
+                                                        vTransBranchDesc = tblBranchGroup.Rows[0]["BranchCode"].ToString();
 
                                                     }
 
@@ -746,7 +741,6 @@ namespace GaldaLia
                             }
                             else
                             {
-                                double vInOut = 0;
                                 if (vAtteMode == "WMA")
                                 {
                                     vMonthDate = vMonthDate.AddDays(1);
