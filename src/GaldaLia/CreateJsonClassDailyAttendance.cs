@@ -17,7 +17,6 @@ namespace GaldaLia
         {
             try
             {
-                List<Dictionary<string, object>> nLDT = new List<Dictionary<string, object>>();
                 Dictionary<string, object> vCompliance = new Dictionary<string, object>();
                 DataTable objEmpDT = GetComplianceByEmpIdDt(vEmpId);
                 if (objEmpDT == null)
