@@ -98,7 +98,7 @@ namespace GaldaLia
             {
                 ClearErrors();
 
-                bool Res = objdatahelper.StoreEmpBasicDetails(vempid, tel, DOB, Email, address);
+                objdatahelper.StoreEmpBasicDetails(vempid, tel, DOB, Email, address);
 
                 if (objdatahelper.ErrorFlag)
                     throw new Exception(objdatahelper.ErrorLog);
@@ -119,7 +119,7 @@ namespace GaldaLia
             {
                 ClearErrors();
 
-                bool Res = objdatahelper.StoreEmpBankDetails(vempid, AccNo, Sortcode, accName);
+                objdatahelper.StoreEmpBankDetails(vempid, AccNo, Sortcode, accName);
 
                 if (objdatahelper.ErrorFlag)
                     throw new Exception(objdatahelper.ErrorLog);
@@ -140,7 +140,7 @@ namespace GaldaLia
             {
                 ClearErrors();
 
-                bool Res = objdatahelper.StoreEmpPayrollDetails(vempid, PayFreq, taxcode, NINO, userid);
+                objdatahelper.StoreEmpPayrollDetails(vempid, PayFreq, taxcode, NINO, userid);
 
                 if (objdatahelper.ErrorFlag)
                     throw new Exception(objdatahelper.ErrorLog);
