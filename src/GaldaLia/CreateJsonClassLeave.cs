@@ -387,9 +387,7 @@ namespace GaldaLia
                 }
                 else
                 {
-                    int Day_Index = GetDayIndex(CurrentDate);
-
-                    int DayIndex = Day_Index;
+                    int DayIndex = GetDayIndex(CurrentDate);
 
                     vEnd_TimeSheet = GetEndDateOfWeek(DayIndex, DateTime.Now.Date);
                     vStart_TimeSheet = vEnd_TimeSheet.AddDays(6);
@@ -516,8 +514,8 @@ namespace GaldaLia
                     {
                         holidays = new Dictionary<string, object>();
 
-                        holidays.Add("FromDate", Convert.ToString(HolidayFrom));
-                        holidays.Add("ToDate", Convert.ToString(HolidayTo));
+                        holidays.Add("FromDate", HolidayFrom);
+                        holidays.Add("ToDate", HolidayTo);
                         holidays.Add("Hours", Convert.ToString(HolidayHour));
                         holidays.Add("Days", Convert.ToString(HolidayDay));
                         HolidayslistUpcoming.Add(holidays);
@@ -527,8 +525,8 @@ namespace GaldaLia
                     {
                         bookedHoliday = new Dictionary<string, object>();
 
-                        bookedHoliday.Add("FromDate", Convert.ToString(HolidayFrom));
-                        bookedHoliday.Add("ToDate", Convert.ToString(HolidayTo));
+                        bookedHoliday.Add("FromDate", HolidayFrom);
+                        bookedHoliday.Add("ToDate", HolidayTo);
                         bookedHoliday.Add("Hours", Convert.ToString(HolidayHour));
                         bookedHoliday.Add("Days", Convert.ToString(HolidayDay));
                         HolidayslistBooked.Add(bookedHoliday);
@@ -562,8 +560,8 @@ namespace GaldaLia
 
 
                 dicholidays.Add("EmpId", Convert.ToString(EmpId));
-                dicholidays.Add("EmpName", Convert.ToString(EmpName));
-                dicholidays.Add("EmpCode", Convert.ToString(EmpCode));
+                dicholidays.Add("EmpName", EmpName);
+                dicholidays.Add("EmpCode", EmpCode);
                 dicholidays.Add("PayRate", (payrate).ToString());
                 dicholidays.Add("WorkHour", For_wh);
                 dicholidays.Add("Holidays", holidayslistAnnual);
@@ -808,9 +806,7 @@ namespace GaldaLia
                     }
                     else
                     {
-                        int Day_Index = GetDayIndex(vValue);
-
-                        int DayIndex = Day_Index;
+                        int DayIndex = GetDayIndex(vValue);
 
                         vStart_TimeSheet = GetEndDateOfWeek(DayIndex, DateTime.Now.Date);
                         vEnd_TimeSheet = vStart_TimeSheet.AddDays(6);
@@ -865,8 +861,8 @@ namespace GaldaLia
                     string branchName = dr["BranchName"].ToString();
                     int regionId = Convert.ToInt32(dr["RegionId"]);
                     string vRegion = dr["Region"].ToString();
-                    string pLatitude = Convert.ToString(dr["Latitude"]).ToString();
-                    string pLogitude = Convert.ToString(dr["Logitude"]).ToString();
+                    string pLatitude = Convert.ToString(dr["Latitude"]);
+                    string pLogitude = Convert.ToString(dr["Logitude"]);
                     int atttendanceId = Convert.ToInt32(dr["ManagerId"]);
                     string attendanceName = Convert.ToString(dr["ManagerName"]);
 
@@ -880,10 +876,10 @@ namespace GaldaLia
                     Getdic = new Dictionary<string, object>();
 
                     Getdic.Add("BranchId", branchId.ToString());
-                    Getdic.Add("BranchCode", pBranchCode.ToString());
-                    Getdic.Add("BranchName", branchName.ToString());
+                    Getdic.Add("BranchCode", pBranchCode);
+                    Getdic.Add("BranchName", branchName);
                     Getdic.Add("DeptId", regionId.ToString());
-                    Getdic.Add("DeptName", vRegion.ToString());
+                    Getdic.Add("DeptName", vRegion);
 
                     Double vTotalHours = 0;
                     DateTime DayDate;
@@ -891,7 +887,6 @@ namespace GaldaLia
                     foreach (DataRow dr1 in db.Rows)
                     {
                         DayDate = Convert.ToDateTime(dr1["DayDate"]);
-                        string StrDayOfWeek = DayDate.DayOfWeek.ToString();
 
                         vTotalHours = Convert.ToDouble(dr1["TotalHours"]);
 
