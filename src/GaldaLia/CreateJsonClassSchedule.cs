@@ -128,7 +128,7 @@ namespace GaldaLia
                 vCommon.Add("SchedulerLock", this.cScheduleLockFlag);
 
                 SystemParameter.SystemParam objSys = new SystemParameter.SystemParam(this.cAccountId);
-                string pWeekStartDate = objSys.GetStartDateOfSelectedWeek(Convert.ToDateTime(DateTime.Now));
+                string pWeekStartDate = objSys.GetStartDateOfSelectedWeek(DateTime.Now);
                 Common.clsComman comm = new Common.clsComman(this.cAccountId);
                 DateTime WeekStartDateDB = comm.StoreDate(pWeekStartDate);
                 DateTime WeekEndDateDB = WeekStartDateDB.Date.AddDays(6);
@@ -184,7 +184,6 @@ namespace GaldaLia
             try
             {
                 Dictionary<string, object> WSRoot = new Dictionary<string, object>();
-                Dictionary<string, object> sBranch = null;
                 Dictionary<string, object> sTotal = null;
                 Dictionary<string, object> sBudget = null;
                 Dictionary<string, object> sWeekStartDay = null;
@@ -193,7 +192,6 @@ namespace GaldaLia
                 Dictionary<string, object> sDayScheduled = null;
                 Dictionary<string, object> Daythours = null;
                 Dictionary<string, object> Weekdays = null;
-                Dictionary<string, object> Shift = null;
 
                 List<Dictionary<string, object>> Dayshifts = new List<Dictionary<string, object>>();
                 Dictionary<string, object> Employee = null;
@@ -202,7 +200,6 @@ namespace GaldaLia
                 List<Dictionary<string, object>> weekDayName = new List<Dictionary<string, object>>();
 
                 //get week day name for repeat template
-                DateTime dt = pFromDate;
                 DateTime enddt = pFromDate.AddDays(6);
                 DateTime dayDate = pFromDate;
 
@@ -228,11 +225,6 @@ namespace GaldaLia
 
                 // set Common Json string
                 WSRoot.Add("CommonJson", this.cCommonJson);
-
-                // Set Week Start and End date for Employee Load.
-
-                DateTime vWeekEndDate = pFromDate.AddDays(6);
-                DateTime vWeekStartDate = pFromDate;
 
                 //Set Total Schedule Hours and Cost
                 sTotal = new Dictionary<string, object>();
@@ -277,8 +269,7 @@ namespace GaldaLia
                     string vEmpName = eSch.EmpName;
                     Employee.Add("EmployeeJson", eSch.EmployeeJson);
                     Employee.Add("EmpId", eSch.EmpId.ToString());
-                    string vLastEmpIdCheck = eSch.EmpId.ToString();
-                    vLastEmpId = vLastEmpIdCheck;
+                    vLastEmpId = eSch.EmpId.ToString();
                     Employee.Add("EmpName", vEmpName);
                     Employee.Add("EmpCode", eSch.EmpCode.ToString());
                     Employee.Add("PayRate", eSch.PayRate.ToString());
@@ -299,7 +290,6 @@ namespace GaldaLia
                     {
                         Weekdays = new Dictionary<string, object>();
                         Dayshifts = new List<Dictionary<string, object>>();
-                        DateTime checkdt = checkstartDate;
                         sWeekStartDay = new Dictionary<string, object>();
                         sWeekStartDay.Add("SDayName", checkstartDate.DayOfWeek.ToString());
                         sWeekStartDay.Add("SDayDate", checkstartDate.ToString("dd-MM-yyyy"));
@@ -315,7 +305,7 @@ namespace GaldaLia
                                 Daythours.Add("DayFlag", sDay.DayFlag.ToString());
                                 string vScheduleDate = sDay.Date.DayOfWeek.ToString();
                                 Daythours.Add("DayName", vScheduleDate);
-                                DateTime vDayDate = Convert.ToDateTime(sDay.Date);
+                                DateTime vDayDate = sDay.Date;
                                 Daythours.Add("Date", vDayDate.ToString("dd-MM-yyyy"));
                                 Daythours.Add("DisplayDate600", vDayDate.ToString("dd-MM-yyyy"));
                                 int vStatus = sDay.Status;
@@ -381,7 +371,6 @@ namespace GaldaLia
                                 }
                                 else if (vStatus == 6) // Scheduled shift
                                 {
-                                    int vScCount = sDay.ScheduledShift.Count;
                                     if (sDay.ScheduledShift.Count > 0)
                                     {
                                         //Set Shift Json
@@ -414,7 +403,6 @@ namespace GaldaLia
                                 Daythours.Add("DayScheduled", sDayScheduled);
                                 Dayshifts.Add(Daythours);
                             }
-                            checkdt = checkdt.AddDays(1);
                         }
                         Weekdays.Add("Dayshifts", Dayshifts);
 
@@ -438,11 +426,11 @@ namespace GaldaLia
                 WSRoot.Add("Employees", Employees);
                 WSRoot.Add("LastEmpId", vLastEmpId);
 
-                Dictionary<string, object> sSBranch;
-                sSBranch = new Dictionary<string, object>();
-                sSBranch.Add("BranchId", Convert.ToString(this.cBranchId));
-                sSBranch.Add("BranchName", Convert.ToString(this.cBranchName));
-                sSBranch.Add("BranchCode", Convert.ToString(this.cBranchCode));
+                Dictionary<string, object> sBranch;
+                sBranch = new Dictionary<string, object>();
+                sBranch.Add("BranchId", Convert.ToString(this.cBranchId));
+                sBranch.Add("BranchName", this.cBranchName);
+                sBranch.Add("BranchCode", this.cBranchCode);
 
                 //Global Setting
                 globalsettings = new Dictionary<string, object>();
@@ -450,10 +438,10 @@ namespace GaldaLia
                 globalsettings.Add("BudgetType", this.cBudgetType);
                 globalsettings.Add("BudgetDuration", this.cBudgetDuration);
                 globalsettings.Add("Notification", this.cBudgetNotification.ToString());
-                globalsettings.Add("CurrencyCode", Convert.ToString(this.cCurrency));
+                globalsettings.Add("CurrencyCode", this.cCurrency);
                 WSRoot.Add("GlobalSettings", globalsettings);
 
-                WSRoot.Add("Branch", sSBranch);
+                WSRoot.Add("Branch", sBranch);
 
                 return giveJson(WSRoot);
 
