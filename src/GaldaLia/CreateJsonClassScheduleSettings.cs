@@ -352,7 +352,6 @@ namespace GaldaLia
                 double cTotalCost = 0;
                 double cTotalMin = 0;
 
-                double cTotalCostNI = 0;
                 double cTotalNightMin = 0;
                 double cTotalNightMinCost = 0;
 
