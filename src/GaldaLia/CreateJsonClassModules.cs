@@ -171,7 +171,7 @@ namespace GaldaLia
                         }
                         else
                         {
-                            objInTr.Add("PD", Convert.ToString("1"));
+                            objInTr.Add("PD", "1");
                             objInTr.Add("PDDate", vPDate.ToString("dd-MM-yyyy"));
                         }
 
@@ -195,7 +195,7 @@ namespace GaldaLia
                         else
                         {
                             objOutTr.Add("PDDate", vCDate.ToString("dd-MM-yyyy"));
-                            objOutTr.Add("PD", Convert.ToString("1"));
+                            objOutTr.Add("PD", "1");
                         }
 
                         arrayItemTR.Add("OUT", objOutTr);
@@ -278,7 +278,7 @@ namespace GaldaLia
                                 objST.Add("TRId", vSTRId.ToString());
                                 objST.Add("ShiftID", vSTShiftId.ToString());
                                 objST.Add("JobRoleId", vDesignationId.ToString());
-                                objST.Add("JobRoleName", vDesignation.ToString());
+                                objST.Add("JobRoleName", vDesignation);
 
                                 if (vTransferN == "")
                                 {
@@ -340,7 +340,7 @@ namespace GaldaLia
                                 else
                                 {
                                     objInST.Add("PDDate", vPSDate.ToString("dd-MM-yyyy"));
-                                    objInST.Add("PD", Convert.ToString("1"));
+                                    objInST.Add("PD", "1");
                                 }
 
                                 objST.Add("IN", objInST);
@@ -363,7 +363,7 @@ namespace GaldaLia
                                 else
                                 {
                                     objOutST.Add("PDDate", vCSDate.ToString("dd-MM-yyyy"));
-                                    objOutST.Add("PD", Convert.ToString("1"));
+                                    objOutST.Add("PD", "1");
                                 }
 
                                 objST.Add("OUT", objOutST);
@@ -395,7 +395,7 @@ namespace GaldaLia
                             else
                             {
                                 objInST.Add("PDDate", vPSDate.ToString("dd-MM-yyyy"));
-                                objInST.Add("PD", Convert.ToString("1"));
+                                objInST.Add("PD", "1");
                             }
 
                             //Punch Out
@@ -408,7 +408,7 @@ namespace GaldaLia
                             else
                             {
                                 objOutST.Add("PDDate", vCSDate.ToString("dd-MM-yyyy"));
-                                objOutST.Add("PD", Convert.ToString("1"));
+                                objOutST.Add("PD", "1");
                             }
 
                             objST.Add("IN", objInST);
@@ -442,7 +442,7 @@ namespace GaldaLia
                         else
                         {
                             objInST.Add("PDDate", vPSDate.ToString("dd-MM-yyyy"));
-                            objInST.Add("PD", Convert.ToString("1"));
+                            objInST.Add("PD", "1");
                         }
 
                         //Punch Out
@@ -455,7 +455,7 @@ namespace GaldaLia
                         else
                         {
                             objOutST.Add("PDDate", vCSDate.ToString("dd-MM-yyyy"));
-                            objOutST.Add("PD", Convert.ToString("1"));
+                            objOutST.Add("PD", "1");
                         }
 
                         objST.Add("IN", objInST);
@@ -478,7 +478,7 @@ namespace GaldaLia
 
                 vErrorFlag = true;
                 Dictionary<string, object> TRESTItem = new Dictionary<string, object>();
-                vErrorLog = "CreateTimeRecordNodeWMA " + ex.Message.ToString();
+                vErrorLog = "CreateTimeRecordNodeWMA " + ex.Message;
                 return TRESTItem;
             }
         }
@@ -492,11 +492,11 @@ namespace GaldaLia
                 Double vFinalPayRate = 0;
                 if (vPayPattern == "Hourly")
                 {
-                    vFinalPayRate = Convert.ToDouble(fixedPayRate);
+                    vFinalPayRate = fixedPayRate;
                 }
                 else if (vPayPattern == "Fixed")
                 {
-                    Double vHrWeek = objdatahelper.GetEEmployeeContract(Convert.ToInt32(vEmpId));
+                    Double vHrWeek = objdatahelper.GetEEmployeeContract(vEmpId);
                     if (vHrWeek == 0)
                     {
                         if (objdatahelper.ErrorFlag == true)
@@ -509,13 +509,13 @@ namespace GaldaLia
                         vHrWeek = 8;
 
                     }
-                    Double pay = Convert.ToDouble(fixedPayRate);
+                    Double pay = fixedPayRate;
                     vFinalPayRate = Math.Round((pay / 52 / vHrWeek), 2);
                 }
                 else
                 {
                     Employees.Employee objEmpl = new Employees.Employee(vAccountId);
-                    vFinalPayRate = objEmpl.GetMinimumWageRate(vEmpBranchId, Convert.ToInt32(vEmpId), 3, vDOB);
+                    vFinalPayRate = objEmpl.GetMinimumWageRate(vEmpBranchId, vEmpId, 3, vDOB);
 
                 }
                 return vFinalPayRate;
@@ -523,7 +523,7 @@ namespace GaldaLia
             catch (Exception ex)
             {
                 vErrorFlag = true;
-                vErrorLog = "getHourlyFromFix :-" + ex.Message.ToString();
+                vErrorLog = "getHourlyFromFix :-" + ex.Message;
                 return -1;
             }
         }
@@ -575,7 +575,7 @@ namespace GaldaLia
             catch (Exception e)
             {
                 vErrorFlag = true;
-                vErrorLog = "GetAccessibleFunction :" + e.Message.ToString();
+                vErrorLog = "GetAccessibleFunction :" + e.Message;
                 return vErrorLog;
             }
         }
@@ -625,7 +625,7 @@ namespace GaldaLia
             catch (Exception e)
             {
                 vErrorFlag = true;
-                vErrorLog = "GetAclFunctionJson :" + e.Message.ToString();
+                vErrorLog = "GetAclFunctionJson :" + e.Message;
                 return string.Empty;
             }
         }
@@ -659,7 +659,7 @@ namespace GaldaLia
             catch (Exception e)
             {
                 vErrorFlag = true;
-                vErrorLog = "FunctionJson :" + e.Message.ToString();
+                vErrorLog = "FunctionJson :" + e.Message;
                 return string.Empty;
             }
         }
@@ -841,7 +841,7 @@ namespace GaldaLia
                                         groupItemModules = new Dictionary<string, object>();
 
                                         groupItemModules.Add("GroupId", vMFunctionId.ToString());
-                                        groupItemModules.Add("GroupName", vMFunctionName.ToString());
+                                        groupItemModules.Add("GroupName", vMFunctionName);
                                         Groups.Add(groupItemModules);
                                     }
                                 }
@@ -876,7 +876,7 @@ namespace GaldaLia
             catch (Exception er)
             {
                 vErrorFlag = true;
-                vErrorLog = "GetModuleListXML:-" + er.Message.ToString();
+                vErrorLog = "GetModuleListXML:-" + er.Message;
                 return vErrorLog;
             }
 
@@ -898,7 +898,7 @@ namespace GaldaLia
             catch (Exception e)
             {
                 vErrorFlag = true;
-                vErrorLog = "GetEmpRole :" + e.Message.ToString();
+                vErrorLog = "GetEmpRole :" + e.Message;
                 return null;
             }
         }
@@ -1027,7 +1027,7 @@ namespace GaldaLia
 
                     int vLoopCount = 0;
 
-                    pView = 2;
+                    pView = (int)CreateJsonClass.View.Weekly;
                     if (pView == (int)CreateJsonClass.View.Weekly)
                     {
                         vLoopCount = 6;
