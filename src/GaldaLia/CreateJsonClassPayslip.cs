@@ -237,9 +237,7 @@ namespace GaldaLia
                 //Populate BranchHour Column to tblBranchHour
                 while (!point.Equals(NoOfDays))
                 {
-                    int HH = (int)(saveDates_Hours[point] / 60);
-                    int totalHH = (int)(TotalAllDates / 60);
-                    tblBranchHour.Rows.Add(vBranchId, Convert.ToDateTime(saveDates[point]), saveDates_Hours[point], TotalAllDates, vBranchCode, vBranchName);
+                    tblBranchHour.Rows.Add(vBranchId, saveDates[point], saveDates_Hours[point], TotalAllDates, vBranchCode, vBranchName);
                     point += 1;
                 }
                 return tblBranchHour;
@@ -740,7 +738,7 @@ namespace GaldaLia
                 
                 List<Dictionary<string, object>> NewresultsResult = new List<Dictionary<string, object>>();
                 Dictionary<string, object> Result = new Dictionary<string, object>();
-                rptPayslipDetails Reports = new rptPayslipDetails(Convert.ToInt32(VaccountId));
+                rptPayslipDetails Reports = new rptPayslipDetails(VaccountId);
                 Reports.PayslipDate = vPayslipDate;
                 Reports.EmpId = vEmpId;
                 Reports.CompanyLogoPath = (System.Web.Hosting.HostingEnvironment.MapPath("~\\Company\\"));
@@ -779,7 +777,7 @@ namespace GaldaLia
             try
             {
                
-                rptMultiplePayslipsGrNew Reports = new rptMultiplePayslipsGrNew(Convert.ToInt32(Convert.ToInt32(VaccountId)));
+                rptMultiplePayslipsGrNew Reports = new rptMultiplePayslipsGrNew(VaccountId);
                 Reports.EmpId = vEmpId.ToString();
                 Reports.PeriodId = vPeriodId;
                 Reports.CompanyLogoPath = (System.Web.Hosting.HostingEnvironment.MapPath("~\\Company\\"));
@@ -794,8 +792,6 @@ namespace GaldaLia
                 memStream.WriteTo(fs);
                 fs.Close();
                 memStream.Close();
-                string foldername = "Payslip";
-                string vFilename = vEmpId + "_" + vPeriodId + ".pdf";
                 string vURL = objCommon.GetURL();
                 vURL = vURL + "/Payslip/" + VaccountId + "/" + vEmpId + "_" + vPeriodId + ".pdf";
 
@@ -820,7 +816,7 @@ namespace GaldaLia
             {
                
                 string xmlEmpId = "<Emp><id>" + pEmpId.ToString() + "</id></Emp>";
-                RptP45MultiEmp Reports = new RptP45MultiEmp(Convert.ToInt32(Convert.ToInt32(VaccountId)));
+                RptP45MultiEmp Reports = new RptP45MultiEmp(VaccountId);
                 Reports.EmpId = xmlEmpId;
                 Reports.CompanyLogoPath = (System.Web.Hosting.HostingEnvironment.MapPath("~\\images\\"));
 
@@ -834,8 +830,6 @@ namespace GaldaLia
                 memStream.WriteTo(fs);
                 fs.Close();
                 memStream.Close();
-                string foldername = "P45";
-                string vFilename = pEmpId + ".pdf";
                 string vURL = objCommon.GetURL();
                 vURL = vURL + "/P45/" + pEmpId + ".pdf";
 
