@@ -1,914 +1,748 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Web;
 using System.Data;
-using Jayrock.Json;
-using System.Security.Cryptography;
-using Telerik.Reporting;
-using Telerik.Reporting.Processing;
-
-using Organization;
-using Core;
-using CommonXMLS;
-using System.Data.SqlClient;
-
-using KZShift;
-using ErrorHandler;
-
-using Payroll;
-using Controller;
-using LeaveRules;
 using ShowTime;
-using Employees;
-using CheckACL;
-
-using System.ServiceModel.Web;
-using System.ServiceModel;
-using Validations;
-using Logins;
-using Common;
 using Systems;
-
-
-
+using Common;
+using Leaves;
+using Payroll;
+using Employees;
+using Organization;
+using KZShift;
+using SystemParameter;
+using ACLI;
+using Attendance;
+using CheckACL;
 namespace GaldaLia
 {
     public partial class CreateJsonClass
     {
-        private string GenerateAttHoursJson(int vAccountId,
-            DateTime vFromDate, DateTime vToDate, DataTable tblComment, DataTable tblEmployee,
-            DataTable tblAttendanceRegister, DataTable tblTimeRecord, DataTable tblAccess,
-            int vwidth, int vLoggedInId, DataTable tblSTR, string vAtteMode, string vBranchTotalHour,
-            int vRoleId, DataTable tblBranch)
-        {
-            int vDesId = 0; string vDesName = "";
+        int cAccess;
+        int cAdd;
+        int cEdit;
+        int cDelete;
+        int cView;
+        string cFunctionName;
+        string cAccessJson;
+        double cNightPay;
+        List<EmpJobRole> listJobRole;
+        List<JobRoleSchedule> listJRSchedule;
+        List<EmployeeSchedule> listEmpSchedule;
+        List<EmployeeI> listEmployeeNew;
+        string cCommonJson;
+        int cScheduleLockFlag;
+        DateTime cNightInTime;
+        DateTime cNightOutTime;
+        string cNightTimeJson;
+        DateTime cAvailInTime;
+        DateTime cAvailOutTime;
+        string cAvailTimeJson;
+        List<NationalInsurance> listNationalIns;
+        double cFromAge;
+        double cToAge;
+        double cFromMin;
+        double cToMin;
+        double cPaid;
+        double cUnpaid;
+        DateTime cAgeFDate;
+        DateTime cAgeTDate;
+        DateTime cBreakFDate;
+        DateTime cBreakTDate;
+        string cUnpaidBreakJson;
+        List<CreateJsonClass> listBreakRule;
+        List<stLeaveId> listLeaveId;
+        string cLeaveIncludeJson;
+        string cBudgetSetting;
+        string cCurrency;
+        double cBranchWorkingHr;
+        string cBudgetType;
+        string cBudgetAction;
+        string cBudgetDuration;
+        int cBudgetNotification;
+        double cTotalScheduleMin;
+        double cTotalScheduleCost;
+        double cTotalScheduleNI;
+        double cTotalSchNightMin;
+        double cTotalSchNightCost;
+        string vLastEmpIDOffset;
+        string cSystemParamJson;
+        int cBranchNightFlag;
+        double cDailySchDayMin;
+        double cDefaultBudDayMin;
+        double cDefaultBudDayCost;
+        double cDefaultBudDayTO;
+        double cDailyBudDayMin;
+        double cDailyBudDayCost;
+        double cDailyBudDayTO;
+        double cTotalBudgetMin;
+        double cTotalBudgetCost;
+        double cTotalBudgetTO;
+        string cBudgetJson;
+        string cScheduleJson;
+        string cSchDailyJson;
+        string cEarningLimits;
+        string cEmployeeNIP;
+        string cEmployerNIP;
+        string cEarningBand;
+        double cDailySchDayCost;
+        double cDailySchDayNI;
+        double cDailySchNightMin;
+        double cDailySchNightCost;
+        double cDefaultSchDayMin;
+        double cDefaultSchDayCost;
+        double cDefaultSchDayNI;
 
-            Dictionary<string, object> jsonTRData = null;
-            Dictionary<string, object> jsonSch = new Dictionary<string, object>();
-            Dictionary<string, object> jsonEmp = new Dictionary<string, object>();
-            Dictionary<string, object> jsonDatewise = null;
-            Dictionary<string, object> jsonData = new Dictionary<string, object>();
-            Dictionary<string, object> jsonResult = null;
-            Dictionary<string, object> jsonMultipleJRoles = null;
-            List<Dictionary<string, object>> jsonEmpList = new List<Dictionary<string, object>>();
+        bool vErrorFlag;
+        string vErrorLog;
+        int cAccountId;
+
+        public double FromAge { get { return cFromAge; } set { cFromAge = value; } }
+        public double ToAge { get { return cToAge; } set { cToAge = value; } }
+        public double FromMin { get { return cFromMin; } set { cFromMin = value; } }
+        public double ToMin { get { return cToMin; } set { cToMin = value; } }
+        public double Paid { get { return cPaid; } set { cPaid = value; } }
+        public double Unpaid { get { return cUnpaid; } set { cUnpaid = value; } }
+        public DateTime AgeFDate { get { return cAgeFDate; } set { cAgeFDate = value; } }
+        public DateTime AgeTDate { get { return cAgeTDate; } set { cAgeTDate = value; } }
+        public DateTime BreakFDate { get { return cBreakFDate; } set { cBreakFDate = value; } }
+        public DateTime BreakTDate { get { return cBreakTDate; } set { cBreakTDate = value; } }
+        #region "Objects"
+        EmpHoliday ocEmpHol;
+        NationalInsurance ocNI = null;
+        clsComman objCommon;
+       
+        PayrollDBHelper ocpayroll = null;
+        Payroll.Common ocComm = null;
+        CreateJsonDataHelper objdatahelper;
+        Systems.System ocSys;
+        private ShowTime.cShowTime objShowTime;
+        Leave objLeave;
+        Employee objEmp; HolidayHours objHolHour; Branch objBranch;
+        ACLI.Acl ocACL = null;
+        ACLCheck objACLclass;
+        Department ocDepartment = null;
+        int cBranchId;
+        string cBranchCode;
+        string cBranchName;
+        EmployeeI objEmpI = null;
+        SystemParam ObjSys = null;
+        Company objCompany = null;
+        HolidayHours ocHoliday = null;
+        SystemParam ocSysP = null;
+        Company ocCompany = null;
+        EmpImmigration objImm;
+        Att ocAtt = null;
+        #endregion "Objects"
+
+
+        int cOffset;
+
+        int cLimit;
+
+        int vLocaleId;
+
+        DateTime vDefaultDate = new DateTime(1900, 1, 1, 0, 0, 0);
+
+        public CreateJsonClass(int AccountId)
+        {
+            cAccountId = AccountId;
+            objdatahelper = new CreateJsonDataHelper(AccountId);
+            objCommon = new clsComman(AccountId);
+            ocComm = new Payroll.Common(AccountId);
+            ocHoliday = new HolidayHours(AccountId);
+            ocSysP = new SystemParam(AccountId);
+            ocCompany = new Company(AccountId);
+            ocEmpHol = new EmpHoliday(AccountId);
+            ocNI = new NationalInsurance(AccountId);
+            ocACL = new ACLI.Acl(AccountId);
+            ocDepartment = new Department(AccountId);
+            objEmpI = new EmployeeI(AccountId);
+            ObjSys = new SystemParam(AccountId);
+            objCompany = new Company(AccountId);
+            ocAtt = new Att(AccountId);
+        }
+
+        public void ClearErrors()
+        {
+            vErrorFlag = false;
+            vErrorLog = string.Empty;
+        }
+
+        public int LocaleId { get { return vLocaleId; } set { vLocaleId = value; } }
+        public bool ErrorFlag { get { return vErrorFlag; } set { vErrorFlag = value; } }
+        public string ErrorLog { get { return vErrorLog; } set { vErrorLog = value; } }
+        
+        /// <summary>
+        /// Returns The EmpPersonalDetails Json
+        /// </summary>
+        /// <param name="vEmpId"></param>
+        /// <returns>Json of Employee Information</returns>
+        public string GetEmpPersonalDetails(int vEmpId)
+        {
             try
             {
-                ClearErrors();
+                Dictionary<string, object> Emp = new Dictionary<string, object>();
 
-                int vEmpId = 0; int vBranchId = 0;
-                string vEmpName = "", vEmpCode = "", vBranchName = "", vBranchCode = "";
-
-                DateTime vDOJ = new DateTime(1900, 1, 1);
-                DataTable tblShifts = new DataTable();
-
-                string vEmpImage = "";
-
-                DataTable tblEmployeeTemp = tblEmployee.Clone();
-
-                if (vAtteMode == "WMA")
+                DataTable PersonalData =objdatahelper.GetPersonalData(vEmpId);
+                if (PersonalData == null)
                 {
-                    if (tblEmployee.Rows.Count > 0)
+                    if (objdatahelper.ErrorFlag)
                     {
-                        tblEmployeeTemp.ImportRow(tblEmployee.Rows[0]);
+                        throw new Exception(objdatahelper.ErrorLog);
                     }
+                    throw new Exception("Unknown Execption in Decrypt");
                 }
-                else if (vAtteMode == "DMA")
+                DataTable RelationTable =objdatahelper.GetRelationShipStatus(vEmpId);
+                DataTable AccessDT =objdatahelper.GetTabAccessDetails("Personal", vEmpId);
+                if (AccessDT == null)
                 {
-                    tblEmployeeTemp = tblEmployee.Copy();
-                }
-
-                objACLclass = new CheckACL.ACLCheck(vAccountId);
-                bool flag = objACLclass.CheckRoleAcl(vRoleId, 25, "Add", "2"); // if (1) it means got acl
-                if (flag == false)
-                {
-                    if (objACLclass.ErrorFlag)
+                    if (objdatahelper.ErrorFlag)
                     {
-                        throw new Exception(objACLclass.ErrorLog);
+                        throw new Exception(objdatahelper.ErrorLog);
                     }
+                    throw new Exception("Unknown Exception in Db_GetTabAccessDetails");
                 }
-
-                if (tblEmployeeTemp.Rows.Count > 0)
+             DataTable settingTb =objdatahelper.GetEmployeeSettings();
+                if(settingTb==null)
                 {
-                    jsonResult = new Dictionary<string, object>();
-                    foreach (DataRow dr in tblEmployeeTemp.Rows)
+             throw new Exception(objdatahelper.ErrorLog);
+
+                }
+                int SaveActive = 0;
+                int vIsAccess = 0, vcIsAdd = 0, vcIsEdit = 0, vcIsDelete = 0, vcIsView = 0;
+                #region "Get Personal Details"
+                List<Dictionary<string, object>> list = new List<Dictionary<string, object>>();
+                Dictionary<string, object> RelationDic = null;
+                List<Dictionary<string, object>> EmpCard = new List<Dictionary<string, object>>();
+                Dictionary<string, object> card = new Dictionary<string, object>();
+                foreach (DataRow dr in PersonalData.Rows)
+                {
+                    string ImageUrl = objCommon.GetURL() + "/UserFiles//" + cAccountId + "//" + vEmpId + "//" + Convert.ToString(dr["Image"]);
+                    card.Add("EmpId", Convert.ToString(dr["EmpId"]));
+                    card.Add("EmpFName", Convert.ToString(dr["EmpFName"]));
+                    card.Add("EmpLName", Convert.ToString(dr["EmpLName"]));
+                    card.Add("Gender", Convert.ToString(dr["Gender"]));
+                    card.Add("EmpCode", Convert.ToString(dr["EmpCode"]));
+                    card.Add("PerAddress", Convert.ToString(dr["PerAddress"]));
+                    card.Add("DOB", Convert.ToString(dr["DOB"]));
+                    card.Add("Email", Convert.ToString(dr["Email"]));
+                    card.Add("PostCode", Convert.ToString(dr["PostCode"]));
+                    card.Add("EmpPhone", Convert.ToString(dr["EmpPhone"]));
+                    card.Add("EmpMob", Convert.ToString(dr["EmpMob"]));
+                    card.Add("Nationality", Convert.ToString(dr["Nationality"]));
+                    card.Add("DriverLicenseNo", Convert.ToString(dr["DriverLicenseNo"]));
+                    card.Add("BloodGrp", Convert.ToString(dr["BloodGrp"]));
+                    card.Add("ContactName", Convert.ToString(dr["ContactName"]));
+                    card.Add("Relation", Convert.ToString(dr["Relation"]));
+                    card.Add("MobileNum", Convert.ToString(dr["MobileNum"]));
+                    card.Add("TeleNo", Convert.ToString(dr["TeleNo"]));
+                    card.Add("EMAddress", Convert.ToString(dr["EMAddress"]));
+                    card.Add("EMPostcode", Convert.ToString(dr["EMPostcode"]));
+                    card.Add("Status", Convert.ToString(dr["Status"]));
+                    card.Add("Branch_Id", Convert.ToString(dr["Branch_Id"]));
+                    card.Add("Branch_Name", Convert.ToString(dr["Branch_Name"]));
+                    card.Add("Image", ImageUrl);
+                    if (RelationTable.Rows.Count > 0)
                     {
-                        jsonTRData = new Dictionary<string, object>();
-                        jsonEmp = new Dictionary<string, object>();
-                        jsonData = new Dictionary<string, object>();
-                        if (vAtteMode == "WMA")
+                        RelationDic = new Dictionary<string, object>();
+                        RelationDic.Add("RelationId", "0");
+                        RelationDic.Add("RelationName", "Select");
+                        EmpCard.Add(RelationDic);
+                        foreach (DataRow dr2 in RelationTable.Rows)
                         {
-                            vEmpId = Convert.ToInt32(dr["Emp_Id"]);
-                            vEmpName = dr["Emp_Name"].ToString();
-                            vEmpCode = dr["Emp_Code"].ToString();
-                            vBranchId = Convert.ToInt32(dr["Branch_Id"]);
-                            vBranchName = Convert.ToString(dr["Branch_Name"]);
-                            vBranchCode = Convert.ToString(dr["Branch_Code"]);
-                            vDesName = Convert.ToString(dr["DesName"]);
-                            vEmpImage = Convert.ToString(dr["EmpImage"]);
-                            vDOJ = Convert.ToDateTime(dr["DOJ"]);
-                            vDesId = Convert.ToInt32(dr["DesId"]);
-
+                            RelationDic = new Dictionary<string, object>();
+                            RelationDic.Add("RelationId", Convert.ToString(dr2["Id"]));
+                            RelationDic.Add("RelationName", Convert.ToString(dr2["Name"]));
+                            EmpCard.Add(RelationDic);
                         }
-                        else if (vAtteMode == "DMA")
-                        {
-                            vEmpId = Convert.ToInt32(dr["EmpId"]);
-                            vEmpName = dr["FirstName"].ToString() + " " + dr["LastName"].ToString();
-                            vEmpCode = dr["EmpCode"].ToString();
-                            vBranchId = Convert.ToInt32(dr["BranchId"]);
-                            vBranchName = Convert.ToString(dr["BranchName"]);
-                            vBranchCode = Convert.ToString(dr["BranchCode"]);
-                            vDesName = Convert.ToString(dr["Designation"]);
-                            vEmpImage = Convert.ToString(dr["Photo"]);
-                            vDOJ = Convert.ToDateTime(dr["JoiningDate"]);
-                            vDesId = Convert.ToInt32(dr["DesignationId"]);
-                        }
-
-                        if (vEmpCode == "0")
-                        {
-                            vEmpCode = objdatahelper.GetChangeEmpCodeByEmpId(vEmpId);
-                            if (vEmpCode == string.Empty)
-                            {
-                                if (objdatahelper.ErrorFlag)
-                                {
-                                    throw new Exception(objdatahelper.ErrorLog);
-                                }
-                            }
-                        }
-                        string vDeptId = Convert.ToString(dr["DeptId"]);
-                        string vDeptName = Convert.ToString(dr["DeptName"]);
-                        DateTime vDefaultDOB = new DateTime(1900, 1, 1, 0, 0, 0);
-                        DateTime vDOB1 = objdatahelper.GetDOBUsingEmpId(vEmpId);
-                        if (vDOB1.Date == vDefaultDOB.Date)
-                        {
-                            if (objdatahelper.ErrorFlag)
-                            {
-                                throw new Exception(objdatahelper.ErrorLog);
-                            }
-                        }
-
-                        List<Dictionary<string, object>> vMultiJRAttlist = GetMultiJRJSONForAttList(vEmpId, vDOB1,vFromDate,vToDate);
-                        if (vMultiJRAttlist == null)
-                        {
-                            if (ErrorFlag)
-                            {
-                                throw new Exception(ErrorLog);
-                            }
-                        }
-                        jsonData.Add("MultipleJobRoles", vMultiJRAttlist);
-                        
-                        jsonEmp.Add("EmpId", vEmpId.ToString());
-                        jsonEmp.Add("EmpName", vEmpName);
-
-                        if (vEmpCode == "")
-                        {
-                            jsonEmp.Add("EmpCode", "");
-                        }
-                        else
-                        {
-                            jsonEmp.Add("EmpCode", vEmpCode);
-                        }
-                        jsonEmp.Add("BranchId", vBranchId.ToString());
-                        jsonEmp.Add("BranchName", vBranchName);
-                        jsonEmp.Add("BranchCode", vBranchCode);
-                        jsonEmp.Add("DeptID", Convert.ToString(vDeptId));
-                        jsonEmp.Add("DeptName", vDeptName);
-                        jsonEmp.Add("DesId", Convert.ToString(vDesId));
-                        jsonEmp.Add("DesName", vDesName);
-                        jsonEmp.Add("DOJ", vDOJ.ToString("yyyy-MM-dd"));
-
-                        jsonData.Add("Employee", jsonEmp);
-
-                        double vTotHour = 0;
-                        DateTime vToDate1 = new DateTime(1900, 1, 1);
-                        DateTime vFromDate1 = new DateTime(1900, 1, 1);
-
-                        if (vAtteMode == "WMA")
-                        {
-                            vToDate1 = vToDate.AddDays(1);
-                            vFromDate1 = vFromDate;
-                        }
-                        else if (vAtteMode == "DMA")
-                        {
-                            vToDate1 = vToDate;
-                            vToDate1 = vToDate1.AddDays(1);
-                            vFromDate1 = vFromDate;
-                        }
-
-                        tblShifts = tblEmpShiftAll(vEmpId, Convert.ToDateTime(vFromDate.ToString("yyyy-MM-dd")), Convert.ToDateTime(vToDate.ToString("yyyy-MM-dd")));
-                        if (tblShifts == null)
-                        {
-                            throw new Exception(ErrorLog);
-                        }
-
-                        
-                        DataTable tblLeaveInclusion = objdatahelper.GetLeaveInclusion();
-                        if (tblLeaveInclusion == null)
-                        {
-                            throw new Exception(objdatahelper.ErrorLog);
-                        }
-
-                        int vHolidayShowFlag = objdatahelper.GetHolidayShowFlag();
-                        if (vHolidayShowFlag == 0)
-                        {
-                            if (objdatahelper.ErrorFlag)
-                            {
-                                throw new Exception(objdatahelper.ErrorLog);
-                            }
-                        }
-
-
-                        List<Dictionary<string, object>> jsonshifts = null;
-                        List<Dictionary<string, object>> jsonDateList = new List<Dictionary<string, object>>();
-
-                        int totSchHour = 0;
-                        jsonshifts = new List<Dictionary<string, object>>();
-                        while (vFromDate1.Date != vToDate1.Date)
-                        {
-                            jsonDatewise = new Dictionary<string, object>();
-                            jsonTRData = new Dictionary<string, object>();
-                            int vLockFlag = objdatahelper.CheckAttLockStatus(vBranchId, vFromDate1, vFromDate1, 1);
-                            if (vLockFlag == -1)
-                            {
-                                throw new Exception(objdatahelper.ErrorLog);
-                            }
-
-                            DateTime vDateNow = System.DateTime.Now.Date;
-                            int Result = System.DateTime.Compare(vFromDate1.Date, vDateNow.Date);
-                            int Result2 = System.DateTime.Compare(vDOJ.Date, vFromDate1.Date);
-                            if (!(Result <= 0 && Result2 <= 0) || vLockFlag == 1)
-                            {
-                                jsonDatewise.Add("Disable", "1");
-                            }
-                            else
-                            {
-                                jsonDatewise.Add("Disable", "0");
-                            }
-                            if (vAtteMode == "WMA")
-                            {
-                                DataRow[] dr1 = tblEmployee.Select("FromDate<='" + vFromDate1.ToString("yyyy-MM-dd") + "' And ToDate>='" + vFromDate1.ToString("yyyy-MM-dd") + "'");
-                                if (dr1.Length != 0)
-                                {
-                                    vDesId = Convert.ToInt32(dr1[0]["DesId"]);
-                                    vDesName = Convert.ToString(dr1[0]["DesName"].ToString());
-
-                                }
-                            }
-
-                            jsonDatewise.Add("DisplayDate", vFromDate1.ToString("dd-MM-yyyy"));
-                            jsonDatewise.Add("DayName", vFromDate1.ToString("dddd"));
-                            DataRow[] drShifts;
-                            drShifts = tblShifts.Select("EmpId='" + vEmpId + "' And FromDate='" + vFromDate1.ToString("yyyy-MM-dd") + "'");
-
-                            if (drShifts.Length != 0)
-                            {
-                                Dictionary<string, object> jsonshiftInner = null;
-
-                                foreach (DataRow dr1 in drShifts)
-                                {
-                                    jsonshiftInner = new Dictionary<string, object>();
-                                    jsonshiftInner.Add("Shift", dr1["ShiftName"].ToString());
-                                    jsonshifts.Add(jsonshiftInner);
-
-
-                                    DateTime vShiftInTime = Convert.ToDateTime(Convert.ToDateTime(dr1["InTime"]).ToString("yyyy/MM/dd HH:mm:ss"));
-                                    DateTime vShiftOutTime = Convert.ToDateTime(Convert.ToDateTime(dr1["OutTime"]).ToString("yyyy/MM/dd HH:mm:ss"));
-                                    int vPlusDate = Convert.ToInt32(dr1["PlusDate"].ToString());
-
-                                    if (vPlusDate == 1)
-                                    {
-                                        vShiftOutTime = Convert.ToDateTime(vShiftOutTime.AddDays(1).ToString("yyyy/MM/dd HH:mm:ss"));
-                                    }
-
-                                    if (vShiftInTime.ToString("yyyy/MM/dd HH:mm:ss") != "1900/01/01 00:00:00" & vShiftOutTime.ToString("yyyy/MM/dd HH:mm:ss") != "1900/01/01 00:00:00")
-                                    {
-                                        totSchHour += CalculateInOutTime(Convert.ToDateTime(vShiftInTime.ToString("yyyy/MM/dd HH:mm:ss")), Convert.ToDateTime(vShiftOutTime.ToString("yyyy/MM/dd HH:mm:ss")));
-                                    }
-                                }
-
-                            }
-
-
-
-                            DataRow[] dr1_;
-                            dr1_ = tblAttendanceRegister.Select("EmpId='" + vEmpId + "' And Attendance_Date='" + vFromDate1.ToString("yyyy-MM-dd") + "'");
-                            string status = string.Empty;
-                            if (dr1_.Length == 0)
-                            {
-                                jsonDatewise.Add("ATRId", "0");
-
-                                jsonDatewise.Add("status", "WO");
-                                jsonDatewise.Add("LateEarlyStatus", "0");
-                                jsonDatewise.Add("Comments", "");
-                                double vEmpHour = 0;
-                                jsonDatewise.Add("EmpHour", GetHHmmStringFromMin(vEmpHour));
-                                vTotHour += vEmpHour;
-                            }
-                            else
-                            {
-                                int vATRId = 0, vLateEarlyStatus = 0;
-                                foreach (DataRow dr2 in dr1_)
-                                {
-                                    vATRId = Convert.ToInt32(dr2["AttRegId"]);
-                                    status = dr2["AttStatus"].ToString();
-                                    
-                                    vLateEarlyStatus = Convert.ToInt32(dr2["Late_Early_Status"]);
-
-                                    switch (vLateEarlyStatus)
-                                    {
-                                        case 1: case 3: case 5: case 7: case 9: case 11: 
-                                    {
-                                    vLateEarlyStatus = objdatahelper.GetStatusFromLateEarlyAction(vLoggedInId, vATRId);
-                                    if (vLateEarlyStatus == 0)
-                                    {
-                                        if (objdatahelper.ErrorFlag)
-                                        {
-                                            throw new Exception(objdatahelper.ErrorLog);
-                                        }
-                                    }
-                                }
-                                break;
-                                        default: break;
-                                    }
-
-                                  
-                                }
-                                jsonDatewise.Add("ATRId", vATRId.ToString());
-                                jsonDatewise.Add("status", status);
-
-                                int vLeaveId = 0;
-                                double vExtraLeaveHourPerDay = 0;
-                                bool vLeaveInclude = false;
-                                if (status == "L" || status == "POH")
-                                {
-                                    DataTable tblPaidLeaveDetails = objdatahelper.GetEmpLeaveDetailsDate(vFromDate1, vEmpId);
-                                    if (tblPaidLeaveDetails == null)
-                                    {
-                                        throw new Exception(objdatahelper.ErrorLog);
-                                    }
-                                    string vLeaveCode = string.Empty, vPLName = string.Empty;
-                                    foreach (DataRow drLeave in tblPaidLeaveDetails.Rows)
-                                    {
-                                        vLeaveId = Convert.ToInt32(drLeave["LeaveId"]);
-                                        vLeaveCode = Convert.ToString(drLeave["LeaveCode"]);
-                                        vPLName = Convert.ToString(drLeave["LeaveName"]);
-                                        DateTime vFromDate2 = Convert.ToDateTime(drLeave["FromDate"]);
-                                        DateTime vToDate2 = Convert.ToDateTime(drLeave["ToDate"]);
-                                        Double vHours = Convert.ToDouble(drLeave["Hours"]);
-                                        TimeSpan t = vToDate2.Date.Subtract(vFromDate2.Date);
-                                        int vTotalDays = t.Days + 1;
-                                        vExtraLeaveHourPerDay = Math.Round(vHours / vTotalDays, 5);
-                                    }
-                                    DataRow[] dr3 = tblLeaveInclusion.Select("LeaveId='" + vLeaveId + "'");
-                                    if (dr3.Length != 0)
-                                    {
-                                        vLeaveInclude = true;
-                                    }
-                                    else
-                                    {
-                                        vLeaveInclude = false;
-                                    }
-                                }
-                                
-                                jsonDatewise.Add("LateEarlyStatus", vLateEarlyStatus.ToString());
-                                Dictionary<string, object> jsonCommentInner = null;
-                                List<Dictionary<string, object>> vListComment = new List<Dictionary<string, object>>();
-                                DataRow[] dr2_;
-                                dr2_ = tblComment.Select("AttId='" + vATRId + "'");
-                                if (dr2_.Length != 0)
-                                {
-                                    foreach (DataRow dr3 in dr2_)
-                                    {
-                                        jsonCommentInner = new Dictionary<string, object>();
-                                        string vComment = dr3["Comment"].ToString();
-                                        string vCommentBy = dr3["UserName"].ToString();
-                                        string vCommentOn = dr3["CommentTS"].ToString();
-                                        jsonCommentInner.Add("Comment", vComment + vCommentBy + " - " + vCommentOn + ";");
-                                        vListComment.Add(jsonCommentInner);
-                                    }
-                                }
-                                else
-                                {
-                                    vListComment = new List<Dictionary<string, object>>();
-                                }
-                                jsonDatewise.Add("Comments", vListComment);
-
-
-
-                                if (status == "WO" || status == "H" || status == "L")
-                                {
-                                    double vEmpHour = 0;
-                                    if (vHolidayShowFlag == 1)
-                                    {
-                                        if (status == "L")
-                                        {
-                                            if (vLeaveInclude)
-                                            {
-                                                jsonDatewise.Add("EmpHour", GetHHmmStringFromMin(vExtraLeaveHourPerDay*60));
-                                                jsonDatewise.Add("EmpRoundedHour", GetHHmmStringFromMin(vExtraLeaveHourPerDay * 60));
-                                            }
-                                            else {
-                                                jsonDatewise.Add("EmpHour", GetHHmmStringFromMin(vEmpHour));
-                                                jsonDatewise.Add("EmpRoundedHour", "0");
-                                            }
-                                        }
-                                        else {
-                                            jsonDatewise.Add("EmpHour", GetHHmmStringFromMin(vEmpHour));
-                                            jsonDatewise.Add("EmpRoundedHour", "0");
-                                        }
-                                    }
-                                    else {
-                                        jsonDatewise.Add("EmpHour", GetHHmmStringFromMin(vEmpHour));
-                                        jsonDatewise.Add("EmpRoundedHour", "0");
-                                    }
-                                    jsonDatewise.Add("EmpRoundedBreakHour", "0");
-                                    jsonDatewise.Add("ActualRoundedFlag", "0");
-                                    if (vHolidayShowFlag == 1)
-                                    {
-                                        if (status == "L")
-                                        {
-                                            if (vLeaveInclude)
-                                            {
-                                                vTotHour += (vEmpHour+(vExtraLeaveHourPerDay*60));
-                                            }
-                                            else
-                                            {
-                                                vTotHour += vEmpHour;
-                                            }
-                                        }
-                                        else {
-                                            vTotHour += vEmpHour;
-                                        }
-                                    }
-                                    else
-                                    {
-                                        vTotHour += vEmpHour;
-                                    }
-                                }
-                                else
-                                {
-                                    DataRow[] dr1;
-
-                                    dr1 = tblTimeRecord.Select("EmpId='" + vEmpId + "' And AttRegId='" + vATRId + "'");
-                                    double vEmpHour = 0;
-                                    foreach (DataRow dr2 in dr1)
-                                    {
-                                        DateTime vTRInTime = Convert.ToDateTime(Convert.ToDateTime(dr2["InTime"]).ToString("yyyy/MM/dd HH:mm:ss"));
-                                        DateTime vTROutTime = Convert.ToDateTime(Convert.ToDateTime(dr2["OutTime"]).ToString("yyyy/MM/dd HH:mm:ss"));
-                                        string Remark = (dr2["Remark"] is DBNull ? string.Empty : dr2["Remark"].ToString());
-                                        if (Remark != "Delete")
-                                        {
-                                            if (vTRInTime.ToString("yyyy/MM/dd HH:mm:ss") != "1900/01/01 00:00:00" & vTROutTime.ToString("yyyy/MM/dd HH:mm:ss") != "1900/01/01 00:00:00")
-                                            {
-                                                vEmpHour += CalculateInOutTime(Convert.ToDateTime(vTRInTime.ToString("yyyy/MM/dd HH:mm:ss")), Convert.ToDateTime(vTROutTime.ToString("yyyy/MM/dd HH:mm:ss")));
-                                            }
-                                        }
-                                    }
-                                    if (status == "POH")
-                                    {
-                                        if (vHolidayShowFlag == 1)
-                                        {
-                                            if (vLeaveInclude)
-                                            {
-                                                vEmpHour += (vExtraLeaveHourPerDay * 60);
-                                            }
-                                        }
-                                        else {
-                                            if (vLeaveInclude)
-                                            {
-                                                vEmpHour = (vExtraLeaveHourPerDay * 60);
-                                            }
-                                            else
-                                            {
-                                                vEmpHour = 0;
-                                            }
-                                        }
-                                       
-                                    }
-                                    jsonDatewise.Add("EmpHour", GetHHmmStringFromMin(vEmpHour));
-                                    jsonDatewise.Add("EmpRoundedHour", "0");
-
-
-                                    DataRow[] dr4_;
-                                    dr4_ = tblSTR.Select("EmpId='" + vEmpId + "' And TRDate='" + vFromDate1.ToString("yyyy-MM-dd") + "'");
-                                    double vEmpRoundedHour = 0; int vActualRoundedFlag = 0;
-                                    double vEmpTotalUnPaidBreakTime = 0;
-                                    int vAge = 0;
-                                    DateTime vDOB1_ = new DateTime(1900, 1, 1, 0, 0, 0);
-                                    vDOB1 = objdatahelper.GetDOBUsingEmpId(vEmpId);
-
-                                    if (vDOB1.Date == vDOB1_.Date)
-                                    {
-                                        if (objdatahelper.ErrorFlag)
-                                        {
-                                            throw new Exception(objdatahelper.ErrorLog);
-                                        }
-                                    }
-                                    else
-                                    {
-                                        int vBYear = vDOB1.Year;
-                                        int vTYear = vDateNow.Year;
-                                        vAge = vTYear - vBYear;
-                                    }
-                                    KZShift.Shift objshift = new KZShift.Shift(vAccountId);
-                                    DataTable objBreakRulesWithAgeGroup = objshift.GetBreakRulesWithAgeGroup();
-                                    if (objBreakRulesWithAgeGroup == null)
-                                    {
-                                        throw new Exception(objshift.ErrorLog);
-                                    }
-
-                                    foreach (DataRow dr2 in dr4_)
-                                    {
-                                        
-                                        DateTime vRSTRInTime2 = Convert.ToDateTime(Convert.ToDateTime(dr2["RInTime"]).ToString("yyyy/MM/dd HH:mm:ss"));
-                                        DateTime vRSTROutTime2 = Convert.ToDateTime(Convert.ToDateTime(dr2["ROutTime"]).ToString("yyyy/MM/dd HH:mm:ss"));
-                                        int vTRId = Convert.ToInt32(dr2["TRId"]);
-                                        string vShiftName2 = dr2["ShiftName"].ToString();
-                                        int vShiftId2 = Convert.ToInt32(dr2["ShiftId"]);
-
-                                        if (vShiftName2 != "Variable")
-                                        {
-
-                                            vActualRoundedFlag = 1;
-                                            DataTable objJobRoleEmpIdShId = objdatahelper.GetJobRoleEmpIdShId(vEmpId, vShiftId2, vFromDate1.Date);
-                                            if (objJobRoleEmpIdShId == null)
-                                            {
-                                                throw new Exception(objdatahelper.ErrorLog);
-                                            }
-                                            int vJobRoleId = 0; int vIgnoreBrk = 0;
-                                            if (objJobRoleEmpIdShId.Rows.Count > 0)
-                                            {
-                                                foreach (DataRow jrdr in objJobRoleEmpIdShId.Rows)
-                                                {
-                                                    vJobRoleId = Convert.ToInt32(jrdr["JobRoleId"]);
-                                                    vIgnoreBrk = Convert.ToInt32(jrdr["IgnorBreak"]);
-                                                }
-                                            }
-                                            int vRTotalHour = 0;
-                                            if (vRSTRInTime2.ToString("yyyy/MM/dd HH:mm:ss") != "1900/01/01 00:00:00" & vRSTROutTime2.ToString("yyyy/MM/dd HH:mm:ss") != "1900/01/01 00:00:00")
-                                            {
-                                                vRTotalHour = CalculateInOutTime(vRSTRInTime2, vRSTROutTime2);
-                                            }
-                                            string vFilter2 = "FromAge <= " + vAge + " and ToAge >=" + vAge + " and FromEmpHours <=" + vRTotalHour + " and ToEmpHours >=" + vRTotalHour + "";
-                                            DataRow[] dr_Age_Hour = objBreakRulesWithAgeGroup.Select(vFilter2);
-                                            int vUnPaid = 0;
-                                            if (dr_Age_Hour.Length != 0)
-                                            {
-                                                foreach (DataRow drAgeHour in dr_Age_Hour)
-                                                {
-                                                    vUnPaid = Convert.ToInt32(drAgeHour["UnPaid"].ToString());
-                                                }
-                                            }
-                                            DataTable objBRByShTr = objdatahelper.GetBrTRByShTr(vTRId);
-                                            if (objBRByShTr == null)
-                                            {
-                                                throw new Exception(objdatahelper.ErrorLog);
-                                            }
-                                            int totalUnPaidBreak = 0;
-
-                                            foreach (DataRow dr3 in objBRByShTr.Rows)
-                                            {
-                                                DateTime vBOutTime = Convert.ToDateTime(dr3["BOutTime"]);
-                                                DateTime vBInTime = Convert.ToDateTime(dr3["BInTime"]);
-
-                                                totalUnPaidBreak += CalculateInOutTime(vBOutTime, vBInTime);
-                                            }
-                                            if (vAccountId == 250)
-                                            {
-
-                                                
-                                                if (vIgnoreBrk == 0)
-                                                {
-
-                                                    if (vUnPaid != 0)
-                                                    {
-                                                        if (totalUnPaidBreak >= vUnPaid)
-                                                        {
-                                                            if (vRTotalHour != 0)
-                                                            {
-                                                                vRTotalHour -= totalUnPaidBreak;
-                                                            }
-                                                        }
-
-                                                        else
-                                                        {
-                                                            if (vRTotalHour != 0)
-                                                            {
-                                                                vRTotalHour -= vUnPaid;
-                                                            }
-                                                        }
-                                                    }
-                                                    else
-                                                    {
-                                                        if (vRTotalHour != 0)
-                                                        {
-                                                            vRTotalHour -= totalUnPaidBreak;
-                                                        }
-
-                                                    }
-                                                }
-                                                else {
-                                                    totalUnPaidBreak = 0;
-                                                    vUnPaid = 0;
-                                                }
-
-                                            }
-
-                                            else
-                                            {
-                                                if (vUnPaid != 0)
-                                                {
-                                                    if (totalUnPaidBreak >= vUnPaid)
-                                                    {
-                                                        if (vRTotalHour != 0)
-                                                        {
-                                                            vRTotalHour -= totalUnPaidBreak;
-                                                        }
-                                                    }
-
-                                                    else
-                                                    {
-                                                        if (vRTotalHour != 0)
-                                                        {
-                                                            vRTotalHour -= vUnPaid;
-                                                        }
-                                                    }
-                                                }
-                                                else
-                                                {
-                                                    if (vRTotalHour != 0)
-                                                    {
-                                                        vRTotalHour -= totalUnPaidBreak;
-                                                    }
-
-                                                }
-                                            }
-                                            vEmpRoundedHour += vRTotalHour;
-                                            if (totalUnPaidBreak >= vUnPaid)
-                                            {
-                                                vEmpTotalUnPaidBreakTime += totalUnPaidBreak;
-                                            }
-                                            else
-                                            {
-                                                vEmpTotalUnPaidBreakTime += vUnPaid;
-                                            }
-                                        }
-
-                                        else
-                                        {
-                                            if (vRSTRInTime2.ToString("yyyy/MM/dd HH:mm:ss") != "1900/01/01 00:00:00" & vRSTROutTime2.ToString("yyyy/MM/dd HH:mm:ss") != "1900/01/01 00:00:00")
-                                            {
-                                                vEmpRoundedHour += CalculateInOutTime(vRSTRInTime2, vRSTROutTime2);
-                                            }
-
-                                        }
-                                    }
-
-                                    if (status == "POH")
-                                    {
-                                        if (vHolidayShowFlag == 1)
-                                        {
-                                            if (vLeaveInclude)
-                                            {
-                                                vEmpRoundedHour += (vExtraLeaveHourPerDay * 60);
-                                            }
-                                        }
-                                        else
-                                        {
-                                            if (vLeaveInclude)
-                                            {
-                                                vEmpRoundedHour = (vExtraLeaveHourPerDay * 60);
-                                            }
-                                            else {
-                                                vEmpRoundedHour = 0;
-                                            }
-                                        }
-                                    }
-                                    jsonDatewise["EmpRoundedHour"] = GetHHmmStringFromMin(vEmpRoundedHour);
-
-                                    if (status == "POH")
-                                    {
-                                        if (vHolidayShowFlag == 1)
-                                        {
-                                            jsonDatewise.Add("EmpRoundedBreakHour", GetHHmmStringFromMin(vEmpTotalUnPaidBreakTime));
-                                            jsonDatewise.Add("ActualRoundedFlag", vActualRoundedFlag.ToString());
-                                        }
-                                        else {
-                                            jsonDatewise.Add("EmpRoundedBreakHour", GetHHmmStringFromMin(0));
-                                            jsonDatewise.Add("ActualRoundedFlag", "0");
-                                        }
-                                    }
-                                    else
-                                    {
-                                        jsonDatewise.Add("EmpRoundedBreakHour", GetHHmmStringFromMin(vEmpTotalUnPaidBreakTime));
-                                        jsonDatewise.Add("ActualRoundedFlag", vActualRoundedFlag.ToString());
-                                    }
-
-
-                                    bool vIsTransferAvailble = IsTransferAvailble(vEmpId);
-                                    string vTranBranchCode = "";
-                                    if (vIsTransferAvailble == false)
-                                    {
-                                        if (vErrorFlag == true)
-                                        {
-                                            throw new Exception(ErrorLog);
-                                        }
-                                    }
-                                    else {
-                                        DataTable tblEmpTransfer = GetEmpTransferDetail(vFromDate, vEmpId);
-                                        if (tblEmpTransfer == null)
-                                        {
-                                            if (ErrorFlag)
-                                            {
-                                                throw new Exception(ErrorLog);
-                                            }
-                                        }
-                                        else
-                                        {
-                                            objBranch = new Organization.Branch(vAccountId);
-                                            
-                                            if (tblEmpTransfer.Rows.Count > 0)
-                                            {
-                                                foreach (DataRow dr_ in tblEmpTransfer.Rows)
-                                                {
-                                                    int vBranch_id = Convert.ToInt32(dr_["Old_BranchId"]);
-                                                    DataTable tblBranchMaster = objBranch.GetBranchMasterInfo(vBranch_id);
-                                                    if (tblBranchMaster == null)
-                                                    {
-                                                        if (objBranch.ErrorFlag)
-                                                        {
-                                                            throw new Exception(objBranch.ErrorLog);
-                                                        }
-                                                    }
-                                                    else {
-                                                        if (vBranch_id != 0)
-                                                        {
-                                                            string vOldBranchCode_ = tblBranchMaster.Rows[0]["BranchCode"].ToString();
-                                                            vTranBranchCode = vOldBranchCode_;
-                                                        }
-                                                    }
-
-                                                }
-                                            }
-                                        }
-                                    }
-                                    jsonTRData = CreateTimeRecordNodeWMA_9921(vFromDate.ToString("ddMMyyyy"), dr1, vBranchId, dr4_, vDesId, vDesName, vTranBranchCode, vEmpId);
-
-                                    //Add TotalEmpRoundedHour for break
-                                    
-                                        if (vActualRoundedFlag == 1)
-                                        {
-                                            vTotHour += vEmpRoundedHour;
-                                        }
-                                        else
-                                        {
-
-                                            vTotHour += vEmpHour;
-                                        }
-                                }
-                            }
-
-                            if (dr1_.Length != 0)
-                            {
-                                DataTable tblCheckMaTR = GetEmployeeTimeRecord(vEmpId, vFromDate1, vFromDate1);
-                                double vTotBreakHour = 0;
-                                if (tblCheckMaTR == null)
-                                {
-                                    throw new Exception(ErrorLog);
-                                }
-
-                                DateTime oTime1; DateTime oTime2;
-                                if (tblCheckMaTR.Rows.Count > 1)
-                                {
-                                    for (int i = 0; i < tblCheckMaTR.Rows.Count - 1; i++)
-                                    {
-                                        oTime1 = Convert.ToDateTime(tblCheckMaTR.Rows[i]["OutTime"]);
-                                        oTime2 = Convert.ToDateTime(tblCheckMaTR.Rows[i + 1]["InTime"]);
-                                        TimeSpan oTime = oTime2 - oTime1;
-                                        vTotBreakHour += oTime.TotalMinutes;
-                                    }
-                                    if (status == "POH")
-                                    {
-                                        if (vHolidayShowFlag == 1)
-                                        {
-                                            jsonDatewise.Add("EmpBreakHr", GetHHmmStringFromMin(vTotBreakHour));
-                                        }
-                                        else {
-                                            jsonDatewise.Add("EmpBreakHr", GetHHmmStringFromMin(0));
-                                        }
-                                    }
-                                    else {
-                                        jsonDatewise.Add("EmpBreakHr", GetHHmmStringFromMin(vTotBreakHour));
-                                    }
-                                }
-                                else
-                                {
-                                    if (status == "POH")
-                                    {
-                                        if (vHolidayShowFlag == 1)
-                                        {
-                                            jsonDatewise.Add("EmpBreakHr", GetHHmmStringFromMin(vTotBreakHour));
-                                        }
-                                        else
-                                        {
-                                            jsonDatewise.Add("EmpBreakHr", GetHHmmStringFromMin(0));
-                                        }
-                                    }
-                                    else {
-                                        jsonDatewise.Add("EmpBreakHr", GetHHmmStringFromMin(vTotBreakHour));
-                                    }
-                                }
-
-                                if (vAtteMode == "WMA")
-                                {
-                                    vFromDate1 = vFromDate1.AddDays(1);
-                                }
-                                else
-                                {
-                                    vFromDate1 = vFromDate1.AddDays(1);
-                                }
-                            }
-                            else
-                            {
-                                double vTotBreakHour = 0;
-                                if (status == "POH")
-                                {
-                                    if (vHolidayShowFlag == 1)
-                                    {
-                                        jsonDatewise.Add("EmpBreakHr", GetHHmmStringFromMin(vTotBreakHour));
-                                    }
-                                    else {
-                                        jsonDatewise.Add("EmpBreakHr", GetHHmmStringFromMin(0));
-                                    }
-                                }
-                                else {
-                                    jsonDatewise.Add("EmpBreakHr", GetHHmmStringFromMin(vTotBreakHour));
-                                }
-                                if (vAtteMode == "WMA")
-                                {
-                                    vFromDate1 = vFromDate1.AddDays(1);
-                                }
-                                else
-                                {
-                                    vFromDate1 = vFromDate1.AddDays(1);
-                                }
-                            }
-                            if (jsonTRData.Count != 0)
-                            {
-                                jsonDatewise.Add("TimeRecord", jsonTRData["TR"]);
-
-                                jsonDatewise.Add("ShiftTimeRecord", jsonTRData["ST"]);
-
-
-
-
-                            }
-                            else
-                            {
-                                List<Dictionary<string, object>> jsonAchievementInner = new List<Dictionary<string, object>>();
-                                jsonDatewise.Add("TimeRecord", jsonAchievementInner);
-
-                                jsonDatewise.Add("ShiftTimeRecord", jsonAchievementInner);
-
-
-
-                            }
-
-                            jsonDateList.Add(jsonDatewise);
-                        }
-
-                        jsonData.Add("Shifts", jsonshifts);
-                        jsonData.Add("ShiftsTotalHour", GetHHmmStringFromMin(totSchHour));
-                        jsonData.Add("Date", jsonDateList);
-                        jsonEmpList.Add(jsonData);
-                    }
-                    if (vAtteMode == "DMA")
-                    {
-                        jsonSch.Add("DisplayData", jsonEmpList);
                     }
                     else
                     {
-                        jsonSch.Add("DisplayData", jsonData);
+                        EmpCard = new List<Dictionary<string, object>>();
                     }
+                    foreach (DataRow dr1 in AccessDT.Rows)
+                    {
+                        vIsAccess = Convert.ToInt32(dr1["Access"].ToString());
+                        vcIsAdd = Convert.ToInt32(dr1["IsAdd"].ToString());
+                        vcIsEdit = Convert.ToInt32(dr1["IsEdit"].ToString());
+                        vcIsDelete = Convert.ToInt32(dr1["IsDelete"].ToString());
+                        vcIsView = Convert.ToInt32(dr1["IsView"].ToString());
+                    }
+                    card.Add("IsAccess", vIsAccess.ToString());
+                    card.Add("IsAdd", vcIsAdd.ToString());
+                    card.Add("IsEdit", vcIsEdit.ToString());
+                    card.Add("IsDelete", vcIsDelete.ToString());
+                    card.Add("IsView", vcIsView.ToString());
+                    if (settingTb.Rows.Count > 0)
+                    {
+                        foreach (DataRow dr3 in settingTb.Rows)
+                        {
+                            SaveActive = Convert.ToInt32(dr3["MyDetails"].ToString());
+                            card.Add("MyDetails", SaveActive.ToString());
+                        }
+                    }
+                    if (Convert.ToString(dr["Status"]) == "1" || Convert.ToString(dr["Status"]) == "7")
+                    {
+                        card.Add("IsShowBtn", "1");
+                    }
+                    else
+                    {
+                        card.Add("IsShowBtn", "0");
+                    }
+                    card.Add("SPRelation", EmpCard);
+                    Emp.Add("Personal", card);
+                }
+                return giveJson(Emp);
+                #endregion
+            }
+            catch (Exception ex)
+            {
+                ErrorFlag = true;
+                ErrorLog = "GetEmpPersonalDetails :" + ex.Message;
+                return ErrorLog;
+            }
+        }
 
+        /// <summary>
+        /// Return Viewing Detail Of Particular Employee Json
+        /// </summary>
+        /// <param name="vACcountId"></param>
+        /// <param name="vEmpId"></param>
+        /// <returns>Json Viewing Detail</returns>
+        public string GetEmpDesignationJson(int vACcountId, int vEmpId)
+        {
+            try
+            {
+                int SaveActive = 0, vIsAccess = 0, vcIsAdd = 0, vcIsEdit = 0, vcIsDelete = 0, vcIsView = 0;
+                Dictionary<string, object> DesignationJson = new Dictionary<string, object>();
+                #region "Get Work Detail"
+                DataTable EmpWorkDT = objdatahelper.GetEmpWorkDetails(vEmpId);
+                if (EmpWorkDT == null)
+                {
+                    throw new Exception(objdatahelper.ErrorLog);
+                }
+                foreach (DataRow dr in EmpWorkDT.Rows)
+                {
+                    DesignationJson.Add("EmpId", Convert.ToString(dr["EmpId"]));
+                    DesignationJson.Add("Emp_Name", Convert.ToString(dr["EmpName"]));
+                    DesignationJson.Add("Emp_Code", Convert.ToString(dr["Emp_Code"]));
+                    DesignationJson.Add("Branch_Id", Convert.ToString(dr["Branch_Id"]));
+                    DesignationJson.Add("Branch_Code", Convert.ToString(dr["Branch_Code"]));
+                    DesignationJson.Add("Branch_Name", Convert.ToString(dr["Branch_Name"]));
+                    DesignationJson.Add("DeptId", Convert.ToString(dr["DeptId"]));
+                    DesignationJson.Add("DeptName", Convert.ToString(dr["Department"]));
+                    DesignationJson.Add("DesName", Convert.ToString(dr["JobRole"]));
+                    DesignationJson.Add("EmpImage", "");
+                    DesignationJson.Add("DOJ", Convert.ToDateTime(dr["DOJ"]).ToString("dd-MM-yyyy"));
+                    DesignationJson.Add("PayRate", Convert.ToString(dr["Pay_Rate"]));
+                    DesignationJson.Add("PayPattern", Convert.ToString(dr["Pay_Pattern"]));
+                    if (dr["DOL"] != DBNull.Value)
+                    {
+                        DesignationJson.Add("DOL", Convert.ToDateTime(dr["DOL"]).ToString("dd-MM-yyyy"));
+                    }
+                    else
+                    {
+                        DesignationJson.Add("DOL", "");
+                    }
+                    DesignationJson.Add("Department", Convert.ToString(dr["Department"]));
+                    DesignationJson.Add("PayId", Convert.ToString(dr["PayId"]));
+                    DesignationJson.Add("NINo", Convert.ToString(dr["NINO"]));
+                    DesignationJson.Add("OTStatus", Convert.ToString(dr["OTStatus"]));
+                    if (Convert.ToString(dr["OTPayRate"]) == "-1.00")
+                    {
+                        DesignationJson.Add("OTPayRate", "0");
+                    }
+                    else
+                    {
+                        DesignationJson.Add("OTPayRate", Convert.ToString(dr["OTPayRate"]));
+                    }
+                    if (Convert.ToString(dr["WeekEnd_PayRate"]) == "-1.00")
+                    {
+                        DesignationJson.Add("WeekEndPayRate", "0");
+                    }
+                    else
+                    {
+                        DesignationJson.Add("WeekEndPayRate", Convert.ToString(dr["WeekEnd_PayRate"]));
+                    }
+                    if (Convert.ToString(dr["Holiday_PayRate"]) == "-1.00")
+                    {
+                        DesignationJson.Add("HolidayPayRate", "0");
+                    }
+                    else
+                    {
+                        DesignationJson.Add("HolidayPayRate", Convert.ToString(dr["Holiday_PayRate"]));
+                    }
+                    DesignationJson.Add("PayrollNo", Convert.ToString(dr["PayrollNo"]));
+                    DesignationJson.Add("TypeId", Convert.ToString(dr["TypeId"]));
+                    DesignationJson.Add("Type", Convert.ToString(dr["Type"]));
+                    DesignationJson.Add("ContractId", Convert.ToString(dr["ContractId"]));
+                    DesignationJson.Add("ContractType", Convert.ToString(dr["Contract"]));
+                    DesignationJson.Add("ContractStartDate", Convert.ToDateTime(dr["FromDate"]).ToString("dd-MM-yyyy"));
+                    DesignationJson.Add("BankAddress", Convert.ToString(dr["BankAddress"]));
+                    DesignationJson.Add("BankName", Convert.ToString(dr["BankName"]));
+                    DesignationJson.Add("AccName", Convert.ToString(dr["AccountName"]));
+                    DesignationJson.Add("AccNo", Convert.ToString(dr["AccountNo"]));
+                    DesignationJson.Add("SortCode", Convert.ToString(dr["SortCode"]));
+                }
+                string VGroupTabName = string.Empty;
+                if (vACcountId.ToString() == "2500" || vACcountId.ToString() == "250")
+                {
+                    VGroupTabName = "Salary";
                 }
                 else
                 {
-                    Dictionary<string, object> jsonDateList = new Dictionary<string, object>();
-                    jsonSch.Add("DisplayData", jsonDateList);
-
+                    VGroupTabName = "Work";
                 }
-
-                return giveJson(jsonSch);
-
+                DataTable EmpHrInfo = objdatahelper.GetEmpHrInfo(vEmpId);
+                if (EmpHrInfo == null)
+                {
+                    if (objdatahelper.ErrorFlag)
+                    {
+                        throw new Exception(objdatahelper.ErrorLog);
+                    }
+                    throw new Exception("Unknown Exception in GetEmpHrInfo");
+                }
+                if (EmpHrInfo.Rows.Count > 0)
+                {
+                    foreach (DataRow dr in EmpHrInfo.Rows)
+                    {
+                        DesignationJson.Add("HrId", Convert.ToString(dr["HrId"]));
+                        DesignationJson.Add("Manager", Convert.ToString(dr["Manager"]));
+                        DesignationJson.Add("ManagerName", Convert.ToString(dr["ManagerName"]));
+                    }
+                }
+                else
+                {
+                    DesignationJson.Add("HrId", "");
+                    DesignationJson.Add("Manager", "");
+                    DesignationJson.Add("ManagerName", "");
+                }
+                DataTable AccessDT = objdatahelper.GetTabAccessDetails(VGroupTabName, vEmpId);
+                if (AccessDT == null)
+                {
+                    if (objdatahelper.ErrorFlag)
+                    {
+                        throw new Exception(objdatahelper.ErrorLog);
+                    }
+                    throw new Exception("Unknown Exception in Db_GetTabAccessDetails");
+                }
+                if (AccessDT.Rows.Count > 0)
+                {
+                    foreach (DataRow dr in AccessDT.Rows)
+                    {
+                        vIsAccess = Convert.ToInt32(dr["Access"].ToString());
+                        vcIsAdd = Convert.ToInt32(dr["IsAdd"].ToString());
+                        vcIsEdit = Convert.ToInt32(dr["IsEdit"].ToString());
+                        vcIsDelete = Convert.ToInt32(dr["IsDelete"].ToString());
+                        vcIsView = Convert.ToInt32(dr["IsView"].ToString());
+                        DesignationJson.Add("IsAccess", vIsAccess.ToString());
+                        DesignationJson.Add("IsAdd", vcIsAdd.ToString());
+                        DesignationJson.Add("IsEdit", vcIsEdit.ToString());
+                        DesignationJson.Add("IsDelete", vcIsDelete.ToString());
+                        DesignationJson.Add("IsView", vcIsView.ToString());
+                    }
+                }
+                else
+                {
+                    DesignationJson.Add("IsAccess", "");
+                    DesignationJson.Add("IsAdd", "");
+                    DesignationJson.Add("IsEdit", "");
+                    DesignationJson.Add("IsDelete", "");
+                    DesignationJson.Add("IsView", "");
+                }
+                DataTable settingTb = objdatahelper.GetEmployeeSettings();
+                if (settingTb == null)
+                {
+                    throw new Exception(objdatahelper.ErrorLog);
+                }
+                if (settingTb.Rows.Count > 0)
+                {
+                    foreach (DataRow dr in settingTb.Rows)
+                    {
+                        SaveActive = Convert.ToInt32(dr["MyDetails"].ToString());
+                        DesignationJson.Add("MyDetails", SaveActive.ToString());
+                    }
+                }
+                else
+                {
+                    DesignationJson.Add("MyDetails", "");
+                }
+                DataTable PersonalData = objdatahelper.GetPersonalData(vEmpId);
+                if (PersonalData == null)
+                {
+                    throw new Exception(objdatahelper.ErrorLog);
+                }
+                if (PersonalData.Rows.Count > 0)
+                {
+                    foreach (DataRow dr3 in PersonalData.Rows)
+                    {
+                        if (Convert.ToString(dr3["Status"]) == "1" || Convert.ToString(dr3["Status"]) == "7")
+                        {
+                            DesignationJson.Add("IsShowBtn", "1");
+                        }
+                        else
+                        {
+                            DesignationJson.Add("IsShowBtn", "0");
+                        }
+                    }
+                }
+                Dictionary<string, object> retValue = new Dictionary<string, object>();
+                    retValue.Add("Work", DesignationJson);
+                    return giveJson(retValue);
+                    #endregion
             }
             catch (Exception ex)
             {
                 vErrorFlag = true;
-                vErrorLog = "GenrateEmpAttXML_9921 " + ex.Message;
-                return ex.Message;
+                vErrorLog = "GetEmpDesignationJson :" + ex.Message;
+                return vErrorLog;
             }
+        }
+        /// <summary>
+        /// Returns Viewing Details Immigration Json
+        /// </summary>
+        /// <param name="vEmpId"></param>
+        /// <param name="vaccountId"></param>
+        /// <returns>Json Employee Immigration Details</returns>
+        public string GetEmpImmigrationDetails(int vEmpId, int vaccountId)
+        {
+            try
+            {
+                Dictionary<string, string> Details = new Dictionary<string, string>();
+                Dictionary<string, object> retValue = new Dictionary<string, object>();
+                Dictionary<string, object> Comp = new Dictionary<string, object>();
+                objImm = new EmpImmigration(vaccountId);
+                bool stus = objImm.GetImmigrationDetails(vEmpId);
+                if (!stus)
+                {
+                    throw new Exception(objImm.ErrorLog);
+                }
+                DataTable Passcombodt = objImm.GetEmpworkPermitDetailsDt(vEmpId);
+                string VPassType = string.Empty;
+                if (Passcombodt.Select("DetailsType = '1'").Length > 0)
+                {
+                    VPassType = "1";
+                }
+                else
+                {
+                    VPassType = "2";
+                }
+                Comp.Add("WorkPermit", objImm.WorkPermit.vValue.ToString());
+                if (objImm.CitizenshipStatus.vValue == 0)
+                {
+                    Comp.Add("CitizenshipStatus", "");
+                }
+                else
+                {
+                    Comp.Add("CitizenshipStatus", objImm.CitizenshipStatus.vValue.ToString());
+                }
+                if (objImm.EEAPassId.vValue.ToString() == "")
+                {
+                    Comp.Add("EEAPassId", "");
+                }
+                else
+                {
+                    Comp.Add("EEAPassId", VPassType);
+                }
+                Comp.Add("RequiredDoc", objImm.RequiredDoc.vValue.ToString());
+                Comp.Add("OtherDoc", objImm.OtherDoc.vValue.ToString());
+                if (objImm.WorkPermit.vValue == 1)
+                {
+                    Details.Add("PassIssueDate", objImm.PassIssueDate.vValue.ToString("dd-MM-yyyy"));
+                    Details.Add("PassNumber", objImm.PassNo.vValue.ToString());
+                    Details.Add("PassExpireDate", objImm.PassExpireDate.vValue.ToString("dd-MM-yyyy"));
+                    Details.Add("PassIssueCountry", objImm.IssueCountry.vValue.ToString());
+                    Details.Add("VisaType", objImm.VisaType.vValue.ToString());
+                    Details.Add("VisaIssueDate", objImm.VisaIssueDate.vValue.ToString("dd-MM-yyyy"));
+                    Details.Add("VisaExpireDate", objImm.VisaExpireDate.vValue.ToString("dd-MM-yyyy"));
+                    Details.Add("VisaNum", objImm.VisaNum.vValue.ToString());
+                    Details.Add("VisaDoc", objImm.VisaDoc.vValue.ToString());
+                }
+                else if (objImm.WorkPermit.vValue == 2)
+                {
+                    if (objImm.CitizenshipStatus.vValue == 1)
+                    {
+                        Details.Add("PassNumber", objImm.PassNo.vValue.ToString());
+                        Details.Add("PassIssueDate", objImm.PassIssueDate.vValue.ToString("dd-MM-yyyy"));
+                        Details.Add("PassExpireDate", objImm.PassExpireDate.vValue.ToString("dd-MM-yyyy"));
 
+                    }
+                    else if (objImm.CitizenshipStatus.vValue == 2)
+                    {
+                        if (VPassType == "1")
+                        {
+                            Details.Add("PassNumber", objImm.PassNo.vValue.ToString());
+                            Details.Add("PassIssueDate", objImm.PassIssueDate.vValue.ToString("dd-MM-yyyy"));
+                            Details.Add("PassExpireDate", objImm.PassExpireDate.vValue.ToString("dd-MM-yyyy"));
+
+                        }
+                        else if (VPassType == "2")
+                        {
+                            Details.Add("IdCardDoc", objImm.IdCardDoc.vValue.ToString());
+                            Details.Add("IdCardVal", objImm.IdCardVal.vValue.ToString());
+                        }
+                    }
+                    else if (objImm.CitizenshipStatus.vValue == 3)
+                    {
+                        if (objImm.RequiredDoc.vValue == 5)
+                        {
+                            Details.Add("NICardDoc", objImm.NICardDoc.vValue.ToString());
+                            Details.Add("NIcardVal", objImm.NIcardVal.vValue.ToString());
+                        }
+                        else if(objImm.RequiredDoc.vValue == 10)
+                        {
+                            Details.Add("OtherDocument", objImm.OtherDocument.vValue.ToString());
+                            Details.Add("OtherVal", objImm.OtherVal.vValue.ToString());
+                        }
+                        if (objImm.OtherDoc.vValue == 3)
+                        {
+                            Details.Add("BirthCertificate", objImm.OtherDoc.vValue.ToString());
+                        }
+                        else if (objImm.RequiredDoc.vValue == 9)
+                        {
+                            Details.Add("Nuturalization", objImm.OtherDoc.vValue.ToString());
+                        }
+                        else if(objImm.RequiredDoc.vValue == 1)
+                        {
+                            Details.Add("PassNumber", objImm.PassNo.vValue.ToString());
+                            Details.Add("PassExpireDate", objImm.PassExpireDate.vValue.ToString("dd-MM-yyyy"));
+                            Details.Add("PassIssueDate", objImm.PassIssueDate.vValue.ToString("dd-MM-yyyy"));
+                            Details.Add("PassIssueCountry", objImm.IssueCountry.vValue.ToString());
+                            Details.Add("VisaType", objImm.VisaType.vValue.ToString());
+                            Details.Add("VisaIssueDate", objImm.VisaIssueDate.vValue.ToString("dd-MM-yyyy"));
+                            Details.Add("VisaExpireDate", objImm.VisaExpireDate.vValue.ToString("dd-MM-yyyy"));
+                            Details.Add("VisaNum", objImm.VisaNum.vValue.ToString());
+                            Details.Add("VisaDoc", objImm.VisaDoc.vValue.ToString());
+                        }
+                    }
+                }
+                Comp.Add("Details", Details);
+                return giveJson(Comp);
+            }
+            catch (Exception ex)
+            {
+                vErrorFlag = true;
+                vErrorLog = "GetEmpComplianceDetails:" + ex.Message;
+                return vErrorLog;
+            }
+        }
+
+        /// <summary>
+        /// Returns DeviceInfo Json Of Viewing Details
+        /// </summary>
+        /// <param name="vEmpId"></param>
+        /// <returns>Employee Device Details Json</returns>
+        public string GetDeviceInfoJson(int vEmpId)
+        {
+            try
+            {
+                Dictionary<string, string> Device = new Dictionary<string, string>();
+                DataTable DevDT = objdatahelper.GetEmpBioDetailsInfo(vEmpId);
+                if (DevDT == null)
+                {
+                    throw new Exception(objdatahelper.ErrorLog);
+                }
+                if (DevDT.Rows.Count > 0)
+                {
+                    foreach (DataRow dr4 in DevDT.Rows)
+                    {
+                        Device.Add("BioDetailId", Convert.ToString(dr4["BioDetailId"]));
+                        Device.Add("EmpId", Convert.ToString(dr4["EmpId"]));
+                        Device.Add("DuId", Convert.ToString(dr4["DuId"]));
+                        Device.Add("RFId", Convert.ToString(dr4["RFId"]));
+                        Device.Add("Password", Convert.ToString(dr4["Password"]));
+                        Device.Add("DisplayName", Convert.ToString(dr4["DisplayName"]));
+                    }
+                }
+                else
+                {
+                    Device.Add("BioDetailId", "");
+                    Device.Add("EmpId", "");
+                    Device.Add("DuId", "");
+                    Device.Add("RFId", "");
+                    Device.Add("Password", "");
+                    Device.Add("DisplayName", "");
+                }
+                Dictionary<string, object> retValue = new Dictionary<string, object>();
+                retValue.Add("Device", Device);
+                return giveJson(retValue);
+            }
+            catch (Exception ex)
+            {
+                vErrorFlag = true;
+                vErrorLog = "GetDeviceInfoGroup :" + ex.Message;
+                return vErrorLog;
+            }
+        }
+
+        /// <summary>
+        /// Returns Transfer Details Json Of Viewing Details
+        /// </summary>
+        /// <param name="EmpId"></param>
+        /// <returns>Employee Transfer Details Json</returns>
+        public string GetEmployeeTransferJson(int EmpId)
+        {
+            try
+            {
+                DataTable EmpTransferTB = objdatahelper.GetEmployeeTransferDetails(EmpId);
+                if (EmpTransferTB == null)
+                {
+                    throw new Exception(objdatahelper.ErrorLog);
+                }
+                Dictionary<string, object> TransferDic;
+                List<Dictionary<string, object>> TransferList = new List<Dictionary<string, object>>();
+                TransferDic = new Dictionary<string, object>();
+                if (EmpTransferTB.Rows.Count > 0)
+                {
+                    for (int i = 0; i <= EmpTransferTB.Rows.Count - 1; i++)
+                    {
+                        TransferDic = new Dictionary<string, object>();
+                        string vTransferDate = EmpTransferTB.Rows[i][1].ToString();
+                        DateTime vTransDate = objCommon.StoreDate(vTransferDate);
+                        string vFromBranch = EmpTransferTB.Rows[i][2].ToString();
+                        string vToBranch = EmpTransferTB.Rows[i][3].ToString();
+                        string vOldDUID = EmpTransferTB.Rows[i][4].ToString();
+                        string vNewDUID = EmpTransferTB.Rows[i][5].ToString();
+                        string vTransferBy = EmpTransferTB.Rows[i][6].ToString();
+                        DateTime vStatus = objCommon.StoreDate(EmpTransferTB.Rows[i][7].ToString());
+                        TransferDic.Add("TransferDate", vTransDate.ToString("dd-MM-yyyy"));
+                        TransferDic.Add("FromBranch", vFromBranch);
+                        TransferDic.Add("ToBranch", vToBranch);
+                        TransferDic.Add("OldDUID", vOldDUID);
+                        TransferDic.Add("NewDUID", vNewDUID);
+                        TransferDic.Add("TransferBy", vTransferBy);
+                        if (vStatus == vDefaultDate)
+                        {
+                            TransferDic.Add("Status", "Pending");
+                        }
+                        else
+                        {
+                            TransferDic.Add("Status", vStatus.ToString("dd/MM/yyyy"));
+                        }
+                        TransferList.Add(TransferDic);
+                    }
+                }
+                else
+                {
+                    TransferDic.Add("TransferDate", "");
+                    TransferDic.Add("FromBranch", "");
+                    TransferDic.Add("ToBranch", "");
+                    TransferDic.Add("OldDUID", "");
+                    TransferDic.Add("NewDUID", "");
+                    TransferDic.Add("TransferBy", "");
+                    TransferDic.Add("Status", "");
+                    TransferList.Add(TransferDic);
+                }
+                Dictionary<string, object> retValue = new Dictionary<string, object>();
+                retValue.Add("Transfer", TransferList);
+                return giveJson(retValue);
+            }
+            catch (Exception ex)
+            {
+                vErrorFlag = true;
+                vErrorLog = "GetEmployeeTransferJson :" + ex.Message;
+                return vErrorLog;
+            }
         }
     }
 }

@@ -15,7 +15,7 @@ namespace GaldaLia
     public partial class CreateJsonClass
     {
         #region "For Attendance Data"
-        private string GenrateEmpAttXML_9921(int vAccountId, DateTime vFromDate, DateTime vToDate, System.Data.DataTable tblComment,
+        private string GenrateEmpAttXML(int vAccountId, DateTime vFromDate, DateTime vToDate, System.Data.DataTable tblComment,
            System.Data.DataTable tblEmployee, System.Data.DataTable tblAttendanceRegister,
            System.Data.DataTable tblTimeRecord, DataTable tblAccess, int vwidth, int vLoggedInId,
            DataTable tblSTR, string vAtteMode, string vBranchTotalHour, int vRoleId, DataTable tblBranch,
@@ -27,8 +27,8 @@ namespace GaldaLia
                 int desId=0;
                 string desDesc="";
                 // Day-wise entries and their list
-                Dictionary<string, object> objBranchRoot;
-                List<Dictionary<string, object>> ListEmployee;
+                Dictionary<string, object> objDayJSON;
+                List<Dictionary<string, object>> ListWeekDetails;
 
                 // Create the root dictionary object and list of employeeJSON
                 Dictionary<string, object> objRoot = new Dictionary<string, object>();
@@ -65,17 +65,17 @@ namespace GaldaLia
                 string vDeptName = "";
                 string ImageName = "";
 
-                DataTable eliTbtl = tblEmployee.Clone();
+                DataTable tblEmployeeTemp = tblEmployee.Clone();
                 if (vAtteMode == "WMA")
                 {
                     if (tblEmployee.Rows.Count > 0)
                     {
-                        eliTbtl.ImportRow(tblEmployee.Rows[0]);
+                        tblEmployeeTemp.ImportRow(tblEmployee.Rows[0]);
                     }
                 }
                 else if (vAtteMode == "DMA")
                 {
-                    eliTbtl = tblEmployee.Copy();
+                    tblEmployeeTemp = tblEmployee.Copy();
                 }
 
               
@@ -88,12 +88,12 @@ namespace GaldaLia
                         throw (new Exception(clCheck.ErrorLog));
                     }
                 }
-                if (eliTbtl.Rows.Count > 0)
+                if (tblEmployeeTemp.Rows.Count > 0)
                 {
-                    foreach (DataRow drEmployee in eliTbtl.Rows)
+                    foreach (DataRow drEmployee in tblEmployeeTemp.Rows)
                     {
                         #region"week Attendance List"
-                        ListEmployee = new List<Dictionary<string, object>>();
+                        ListWeekDetails = new List<Dictionary<string, object>>();
                         objEmployeeJSON = new Dictionary<string, object>();
                         if (vAtteMode == "WMA")
                         {
@@ -103,7 +103,7 @@ namespace GaldaLia
                             }
                             else
                             {
-                                TRecordId = Convert.ToInt32("0");
+                                TRecordId = 0;
                             }
                             empId = Convert.ToInt32(drEmployee["Emp_Id"]);
                             vEmpName = drEmployee["Emp_Name"].ToString();
@@ -177,7 +177,7 @@ namespace GaldaLia
                         objEmployeeJSON.Add("EmpBranchId", vBranchId.ToString());
                         objEmployeeJSON.Add("BranchName", BranchName);
                         objEmployeeJSON.Add("BranchCode", BranchCode);
-                        objEmployeeJSON.Add("DeptID", vDeptId.ToString());
+                        objEmployeeJSON.Add("DeptID", vDeptId);
                         objEmployeeJSON.Add("DeptName", vDeptName);
                         objEmployeeJSON.Add("DOJ", vDOJ.ToString("yyyy-MM-dd"));
                         double totalHours = 0;
@@ -225,9 +225,9 @@ namespace GaldaLia
                         while (!vMonthDate.Date.Equals(vDayRange.Date))
                         {
                             #region "Daywise Loop"
-                            objBranchRoot = new Dictionary<string, object>();
-                            objBranchRoot.Add("Date", Convert.ToDateTime(vMonthDate).ToString("dd-MM-yyyy"));
-                            objBranchRoot.Add("Day", vMonthDate.ToString("dddd"));
+                            objDayJSON = new Dictionary<string, object>();
+                            objDayJSON.Add("Date", vMonthDate.ToString("dd-MM-yyyy"));
+                            objDayJSON.Add("Day", vMonthDate.ToString("dddd"));
 
                             int vLockFlag = objdatahelper.CheckAttLockStatus(vBranchId, vFromDate, vFromDate, 1);
                             if (vLockFlag == -1)
@@ -235,15 +235,13 @@ namespace GaldaLia
                                 throw (new Exception(objdatahelper.ErrorLog));
                             }
                             DateTime vSystemDate = System.DateTime.Now.Date;
-                            int vDiffSystemDate = DateTime.Compare(vMonthDate.Date, vSystemDate.Date);
-                            int vDojNotmatch = DateTime.Compare(vDOJ.Date, vMonthDate.Date);
                             if (vAtteMode == "WMA")
                             {
                                 DataRow[] rowDesignation = tblEmployee.Select("FromDate<='" + vMonthDate.ToString("yyyy-MM-dd") + "' And ToDate>='" + vMonthDate.ToString("yyyy-MM-dd") + "'");
                                 if (rowDesignation.Length != 0)
                                 {
                                     desId = Convert.ToInt32(rowDesignation[0]["DesId"]);
-                                    desDesc = Convert.ToString(rowDesignation[0]["DesName"].ToString());
+                                    desDesc = rowDesignation[0]["DesName"].ToString();
                                 }
                             }
 
@@ -379,7 +377,7 @@ namespace GaldaLia
                                 {
                                     totalHours += TotalHHmmIns + 0;
                                 }
-                                objBranchRoot.Add("Hours", GetHHmmStringFromMin(0));
+                                objDayJSON.Add("Hours", GetHHmmStringFromMin(0));
                                 #endregion
 
                             }
@@ -433,9 +431,8 @@ namespace GaldaLia
                                 int vSingle = 0;
                                 int TotInRule = 0;
                                 int vYears = 0;
-                                DateTime vEmpDOB = new DateTime(1900, 1, 1, 0, 0, 0);
                                 vDob = objdatahelper.GetDOBUsingEmpId(empId);
-                                if (vDob.Date == vEmpDOB.Date)
+                                if (vDob.Date == vDefaultDob.Date)
                                 {
                                     if (objdatahelper.ErrorFlag)
                                     {
@@ -639,7 +636,6 @@ namespace GaldaLia
                                 else
                                 {
                                     #region"Transfer Details"
-                                    string fromDate = "";
                                     DataTable tblTransfer = GetEmpTransferDetail(vFromDate, empId);
                                     if (tblTransfer == null)
                                     {
@@ -672,8 +668,7 @@ namespace GaldaLia
                                                     }
                                                     else
                                                     {
-                                                        string vTransBranchCode = tblBranchGroup.Rows[0]["BranchCode"].ToString();
-                                                        vTransBranchDesc = vTransBranchCode;
+                                                        vTransBranchDesc = tblBranchGroup.Rows[0]["BranchCode"].ToString();
 
                                                     }
 
@@ -699,11 +694,11 @@ namespace GaldaLia
                                 #region"hhmm"
                                 if (vSingle == 1)
                                 {
-                                    objBranchRoot.Add("Hours", GetHHmmStringFromMin(BreakHHMM));
+                                    objDayJSON.Add("Hours", GetHHmmStringFromMin(BreakHHMM));
                                 }
                                 else
                                 {
-                                    objBranchRoot.Add("Hours", GetHHmmStringFromMin(TaotalHHmm));
+                                    objDayJSON.Add("Hours", GetHHmmStringFromMin(TaotalHHmm));
                                 }
                                 #endregion
 
@@ -746,7 +741,6 @@ namespace GaldaLia
                             }
                             else
                             {
-                                double vInOut = 0;
                                 if (vAtteMode == "WMA")
                                 {
                                     vMonthDate = vMonthDate.AddDays(1);
@@ -760,12 +754,12 @@ namespace GaldaLia
                             // Add the day's entry to the week list
 
 
-                            ListEmployee.Add(objBranchRoot);
+                            ListWeekDetails.Add(objDayJSON);
                             #endregion
                         }
                         #endregion
                         objEmployeeJSON.Add("TotalHour", GetHHmmStringFromMin(totalHours));
-                        objEmployeeJSON.Add("WeekDetails", ListEmployee);
+                        objEmployeeJSON.Add("WeekDetails", ListWeekDetails);
                         ListEmployeeJSON.Add(objEmployeeJSON);
                     }
 
@@ -786,7 +780,7 @@ namespace GaldaLia
             catch (Exception ex)
             {
                 vErrorFlag = true;
-                vErrorLog = "GenrateEmpAttXML_9921 " + ex.Message;
+                vErrorLog = "GenrateEmpAttXML " + ex.Message;
                
                 return vErrorLog;
             }
