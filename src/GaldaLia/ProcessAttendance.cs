@@ -160,7 +160,7 @@ namespace GaldaLia
                 DateTime ToDate;
 
 
-                ToDate = objdatahelper.GetLastDownLoadTS(Convert.ToInt32(BranchId));
+                ToDate = objdatahelper.GetLastDownLoadTS(BranchId);
                 if (ToDate.ToString("yyyy-MM-dd") == "1900-01-01")
                 {
                     if (this.objdatahelper.ErrorFlag)
@@ -175,7 +175,7 @@ namespace GaldaLia
                 tblEmpList.Columns.Add("BranchId");
 
 
-                DataTable tblEmp = objdatahelper.GetEmpIdByFID(DUID, Convert.ToInt32(BranchId));
+                DataTable tblEmp = objdatahelper.GetEmpIdByFID(DUID, BranchId);
                 if (tblEmp == null)
                 {
                     throw new Exception(objdatahelper.ErrorLog);
@@ -188,8 +188,8 @@ namespace GaldaLia
                         int empid = Convert.ToInt32(dr["EmpId"]);
                         int branchid = Convert.ToInt32(dr["BranchId"]);
 
-                        DataRow[] dd = tblEmpList.Select("EmpId='" + empid + "'");
-                        if (dd.Length == 0)
+                        DataRow[] drExisting = tblEmpList.Select("EmpId='" + empid + "'");
+                        if (drExisting.Length == 0)
                         {
                             tblEmpList.Rows.Add(empid, branchid);
                         }
@@ -197,7 +197,7 @@ namespace GaldaLia
                 }
                 else
                 {
-                    DataTable tblauxemp = objdatahelper.GetAuxEmpIdByFID(DUID, Convert.ToInt32(BranchId));
+                    DataTable tblauxemp = objdatahelper.GetAuxEmpIdByFID(DUID, BranchId);
                     if (tblauxemp == null)
                     {
                         throw new Exception(objdatahelper.ErrorLog);
@@ -207,8 +207,8 @@ namespace GaldaLia
                         int empid = Convert.ToInt32(dr["EmpId"]);
                         int branchid = Convert.ToInt32(dr["BranchId"]);
 
-                        DataRow[] dd = tblEmpList.Select("EmpId='" + empid + "'");
-                        if (dd.Length == 0)
+                        DataRow[] drExisting = tblEmpList.Select("EmpId='" + empid + "'");
+                        if (drExisting.Length == 0)
                         {
                             tblEmpList.Rows.Add(empid, branchid);
                         }
@@ -217,7 +217,7 @@ namespace GaldaLia
 
 
 
-                bool isSuccessStore = objdatahelper.StoreRawAttendanceLog(Convert.ToInt32(BranchId), DUID, AttendDeviceType, vTimestamp, AttendDeviceDesc);
+                bool isSuccessStore = objdatahelper.StoreRawAttendanceLog(BranchId, DUID, AttendDeviceType, vTimestamp, AttendDeviceDesc);
 
                 if (isSuccessStore == false)
                 {
@@ -231,7 +231,7 @@ namespace GaldaLia
                     FromDate = vTimestamp;
                 }
 
-                bool TimeSuccess = objdatahelper.LastUpdateTimeStamp(Convert.ToInt32(BranchId));
+                bool TimeSuccess = objdatahelper.LastUpdateTimeStamp(BranchId);
                 if (TimeSuccess == false)
                 {
                     if (this.objdatahelper.ErrorFlag)
@@ -243,7 +243,7 @@ namespace GaldaLia
 
                 DateTime TodToDate;
 
-                TodToDate = objdatahelper.GetLastDownLoadTS(Convert.ToInt32(BranchId));
+                TodToDate = objdatahelper.GetLastDownLoadTS(BranchId);
                 if (TodToDate.ToString("yyyy-MM-dd") == "1900-01-01")
                 {
                     if (this.objdatahelper.ErrorFlag)
@@ -254,14 +254,14 @@ namespace GaldaLia
 
                 if (tblEmpList.Rows.Count > 0)
                 {
-                    ProcessHandler objProcess = new ProcessHandler(Convert.ToInt32((this.cAccountId)));
-                    bool isProcessSuccess = objProcess.ReporcessEmployeeData(tblEmpList, FromDate.Date, TodToDate.Date, Convert.ToInt32(BranchId));
+                    ProcessHandler objProcess = new ProcessHandler(this.cAccountId);
+                    bool isProcessSuccess = objProcess.ReporcessEmployeeData(tblEmpList, FromDate.Date, TodToDate.Date, BranchId);
                     if (isProcessSuccess == false)
                     {
                         throw new Exception(objProcess.ErrorLog);
                     }
                 }
-                bool TimeSuccess2 = objdatahelper.LastUpdateTimeStamp(Convert.ToInt32(BranchId));
+                bool TimeSuccess2 = objdatahelper.LastUpdateTimeStamp(BranchId);
                 if (TimeSuccess2 == false)
                 {
                     if (this.objdatahelper.ErrorFlag)

@@ -58,7 +58,7 @@ namespace GaldaLia
 
             this.objViPro = new clsVisiblilityProcess(vAccountId);
 
-            this.objCDH = new CreateJsonDataHelper(Convert.ToInt32((vAccountId)));
+            this.objCDH = new CreateJsonDataHelper(vAccountId);
         }
 
 
@@ -74,7 +74,7 @@ namespace GaldaLia
                         int EmployeeId = Convert.ToInt32(dr["EmpId"]);
                         int BranchId = Convert.ToInt32(dr["BranchId"]);
                         #region ByTrigger
-                        int isByTrigger = objCDH.BranchVisibilityStatus(Convert.ToInt32(BranchId));
+                        int isByTrigger = objCDH.BranchVisibilityStatus(BranchId);
                         if (isByTrigger == 0)
                         {
                             if (this.objCDH.ErrorFlag)
