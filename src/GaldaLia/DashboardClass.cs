@@ -77,16 +77,15 @@ namespace GaldaLia
                 }
                 DateTime vCurDate = Convert.ToDateTime(vStartDate);
                 Dictionary<string, object> WGList = new Dictionary<string, object>();
-                foreach (DataRow Rows in dtbl.Rows)
+                foreach (DataRow dr in dtbl.Rows)
                 {
                     Param = new Dictionary<string, object>();
                     Dictionary = new Dictionary<string, object>();
-                    int WidgetNo = Convert.ToInt32(Rows["Wg_Id"]);
 
 
-                    Dictionary.Add("WidgetNo", Convert.ToInt32(Rows["Wg_Id"]));
-                    string[] tiles = Rows["Tiles"].ToString().Split(',');
-                    string[] settings = Rows["Setting"].ToString().Split(',');
+                    Dictionary.Add("WidgetNo", Convert.ToInt32(dr["Wg_Id"]));
+                    string[] tiles = dr["Tiles"].ToString().Split(',');
+                    string[] settings = dr["Setting"].ToString().Split(',');
                     int DatePeriodType = Convert.ToInt32(settings[2]);
                     int vBlockNo = Convert.ToInt32(tiles[0]);
                     int vNoOfTiles = Convert.ToInt32(tiles[1]);
@@ -95,18 +94,18 @@ namespace GaldaLia
                     {
                         vMaxRows = vBlockNo;
                     }
-                    WGList.Add(Rows["Name"].ToString(), Convert.ToInt32(Rows["Wg_Id"]));
+                    WGList.Add(dr["Name"].ToString(), Convert.ToInt32(dr["Wg_Id"]));
 
                     Param.Add("BlockNo", vBlockNo);
                     Param.Add("NoOfTiles", vNoOfTiles);
                     Param.Add("StartPosition", vStartPos);
-                    Param.Add("Title", Rows["Name"]);
-                    Param.Add("Type", Rows["Type"]);
+                    Param.Add("Title", dr["Name"]);
+                    Param.Add("Type", dr["Type"]);
                     Param.Add("RefRate", Convert.ToInt32(settings[0]) * 1000);
                     Param.Add("LastRef", System.DateTime.Now);
                     Param.Add("Show", "1");
 
-                    if (Rows["Name"].ToString() == "4 Weekly Hours")
+                    if (dr["Name"].ToString() == "4 Weekly Hours")
                     {
                         Param.Add("PeriodType", "month");
                         if (DatePeriodType == 1)
@@ -122,25 +121,25 @@ namespace GaldaLia
                             Param.Add("ToDate", (vCurDate.AddMonths(-1).AddDays(+27).ToString("dd-MM-yyyy")));
                         }
                     }
-                    else if (Rows["Name"].ToString() == "Notification")
+                    else if (dr["Name"].ToString() == "Notification")
                     {
                         Param.Add("FromDate", "");
                         Param.Add("ToDate", "");
                         Param.Add("PeriodType", "noti");
                     }
-                    else if (Rows["Name"].ToString() == "Passport Expiry" || Rows["Name"].ToString() == "Visa Expiry" || Rows["Name"].ToString() == "Birthday Notification")
+                    else if (dr["Name"].ToString() == "Passport Expiry" || dr["Name"].ToString() == "Visa Expiry" || dr["Name"].ToString() == "Birthday Notification")
                     {
                         Param.Add("FromDate", "");
                         Param.Add("ToDate", "");
                         Param.Add("PeriodType", "");
                     }
-                    else if (Rows["Name"].ToString() == "Attendance Status")
+                    else if (dr["Name"].ToString() == "Attendance Status")
                     {
                         Param.Add("PeriodType", "day");
                         Param.Add("FromDate", System.DateTime.Now.ToString("dd-MM-yyyy"));
                         Param.Add("ToDate", System.DateTime.Now.ToString("dd-MM-yyyy"));
                     }
-                    else if (Rows["Name"].ToString() == "My Attendance")
+                    else if (dr["Name"].ToString() == "My Attendance")
                     {
                         Param.Add("PeriodType", "both");
                         if (DatePeriodType == 1)
@@ -161,23 +160,23 @@ namespace GaldaLia
                             Param.Add("ToDate", "");
                         }
                     }
-                    else if (Rows["Name"].ToString() == "Quick Reports")
+                    else if (dr["Name"].ToString() == "Quick Reports")
                     {
                         Param.Add("FromDate", "");
                         Param.Add("ToDate", "");
                         Param.Add("PeriodType", "qckrpt");
                     }
-                    else if (Rows["Name"].ToString() == "Quick Task")
+                    else if (dr["Name"].ToString() == "Quick Task")
                     {
                         Param.Add("FromDate", ""); Param.Add("ToDate", "");
                         Param.Add("PeriodType", "qcktask");
                     }
-                    else if (Rows["Name"].ToString() == "Recent Task")
+                    else if (dr["Name"].ToString() == "Recent Task")
                     {
                         Param.Add("FromDate", ""); Param.Add("ToDate", "");
                         Param.Add("PeriodType", "rcnttask");
                     }
-                    else if (Rows["Name"].ToString() == "In Time Analysis")
+                    else if (dr["Name"].ToString() == "In Time Analysis")
                     {
                         Param.Add("PeriodType", "both");
                         if (DatePeriodType == 1)
@@ -193,14 +192,14 @@ namespace GaldaLia
                             Param.Add("ToDate", (vCurDate.AddDays(+6).ToString("dd-MM-yyyy")));
                         }
                     }
-                    else if (Rows["Name"].ToString() == "Attendance Overview")
+                    else if (dr["Name"].ToString() == "Attendance Overview")
                     {
                         Param.Add("FromDate", "");
                         Param.Add("ToDate", "");
                         Param.Add("PeriodType", "PT");
                         IsAttendanceOverview = "1";
                     }
-                    else if (Rows["Name"].ToString() == "Live Attendance" || Rows["Name"].ToString() == "Live AttendanceWTD")
+                    else if (dr["Name"].ToString() == "Live Attendance" || dr["Name"].ToString() == "Live AttendanceWTD")
                     {
                         Param.Add("PeriodType", "PT");
                         Param.Add("FromDate", System.DateTime.Now.ToString("dd-MM-yyyy"));
@@ -229,10 +228,10 @@ namespace GaldaLia
                     ObjBranch = new Organization.Branch(vAccountId);
                     int vBranchId = Convert.ToInt32(settings[1]);
                     string vBranchName = "";
-                    DataTable Dtbl = ObjBranch.GetBranchNameByBranchId(vBranchId);
-                    if (vBranchId != 0 && Dtbl != null && Dtbl.Rows.Count != 0)
+                    DataTable tblBranch = ObjBranch.GetBranchNameByBranchId(vBranchId);
+                    if (vBranchId != 0 && tblBranch != null && tblBranch.Rows.Count != 0)
                     {
-                        vBranchName = Convert.ToString(ObjBranch.GetBranchNameByBranchId(vBranchId).Rows[0]["BranchName"].ToString());
+                        vBranchName = ObjBranch.GetBranchNameByBranchId(vBranchId).Rows[0]["BranchName"].ToString();
                     }
 
                     Param.Add("BranchId", vBranchId.ToString());
@@ -254,11 +253,11 @@ namespace GaldaLia
                 }
                 int vTotalRows = (vMaxRows + 1) / 2;
                 vTotalRows = vTotalRows + vTotRows;
-                Dictionary<string, object> list2 = new Dictionary<string, object>();
-                list2.Add("TotalRows", vTotalRows);
-                list2.Add("WidgetSetting", list);
-                list2.Add("WGInfoList", WGList);
-                string json = giveJson(list2);
+                Dictionary<string, object> RootObjectList = new Dictionary<string, object>();
+                RootObjectList.Add("TotalRows", vTotalRows);
+                RootObjectList.Add("WidgetSetting", list);
+                RootObjectList.Add("WGInfoList", WGList);
+                string json = giveJson(RootObjectList);
 
                 return json;
             }
@@ -288,7 +287,7 @@ namespace GaldaLia
             {
 
                 vErrorFlag = true;
-                vErrorLog = "GetStartDateOfWeek :" + ex.Message.ToString();
+                vErrorLog = "GetStartDateOfWeek :" + ex.Message;
                 ObjError.GetErrorMessage("GetStartDateOfWeek:- " + ex.Message, vAccountId.ToString());
                 return "InvalidDay";
             }
@@ -431,9 +430,6 @@ namespace GaldaLia
             {
                 vErrorFlag = true;
                 vErrorLog = "GetWidgetSettings :" + ex.Message;
-                Dictionary<string, string> list = new Dictionary<string, string>();
-                list.Add("vResult", "UnSuccess");
-                list.Add("vPath", ex.Message);
                 return null;
             }
 
@@ -447,7 +443,7 @@ namespace GaldaLia
                 Dictionary<string, object> RootObjectList = new Dictionary<string, object>();
                 Dictionary<string, object> Dictionary = new Dictionary<string, object>();
                 List<Dictionary<string, object>> list = new List<Dictionary<string, object>>();
-                List<Dictionary<string, object>> list2 = new List<Dictionary<string, object>>();
+                List<Dictionary<string, object>> dataPoints = new List<Dictionary<string, object>>();
 
                 Dictionary<string, object> Param = null;
 
@@ -462,14 +458,14 @@ namespace GaldaLia
                 string[] vResult = objDashBoard.GetEmpAttendDetailsCount(vuserId, vFromDate, vToDate).Split(',');
 
                 Employees.Employee objEmp = new Employees.Employee(vAccountId);
-                string obj = objEmp.GetEmpDetails(vuserId);
+                string vEmpJson = objEmp.GetEmpDetails(vuserId);
 
-                JsonObject JSON2 = JsonConvert.Import<JsonObject>(obj);
+                JsonObject objEmpJson = JsonConvert.Import<JsonObject>(vEmpJson);
 
-                string vUserName = Convert.ToString(JSON2["EmpName"]);
-                string vDesId = Convert.ToString(JSON2["DesId"]);
-                string vDesName = Convert.ToString(JSON2["DesName"]);
-                string vImgPath = Convert.ToString(JSON2["EmpImg"]);
+                string vUserName = Convert.ToString(objEmpJson["EmpName"]);
+                string vDesId = Convert.ToString(objEmpJson["DesId"]);
+                string vDesName = Convert.ToString(objEmpJson["DesName"]);
+                string vImgPath = Convert.ToString(objEmpJson["EmpImg"]);
                 if (File.Exists(vImgPath) == false)
                     vImgPath = "";
 
@@ -479,7 +475,7 @@ namespace GaldaLia
                     Param.Add("label", "Present");
                     Param.Add("y", Convert.ToInt32(vResult[0]));
                     Param.Add("color", "#2cd4b3");
-                    list2.Add(Param);
+                    dataPoints.Add(Param);
                 }
                 if (Convert.ToInt32(vResult[1]) != 0)
                 {
@@ -487,7 +483,7 @@ namespace GaldaLia
                     Param.Add("label", "Absent");
                     Param.Add("y", Convert.ToInt32(vResult[1]));
                     Param.Add("color", "#ff6448");
-                    list2.Add(Param);
+                    dataPoints.Add(Param);
                 }
                 if (Convert.ToInt32(vResult[2]) != 0)
                 {
@@ -495,7 +491,7 @@ namespace GaldaLia
                     Param.Add("label", "Holiday");
                     Param.Add("y", Convert.ToInt32(vResult[2]));
                     Param.Add("color", "#6695ed");
-                    list2.Add(Param);
+                    dataPoints.Add(Param);
                 }
 
                 Dictionary = new Dictionary<string, object>();
@@ -506,7 +502,7 @@ namespace GaldaLia
                 Dictionary.Add("indexLabelFontWeight", "bold");
                 Dictionary.Add("toolTipContent", "{y} %");
                 Dictionary.Add("startAngle", "180");
-                Dictionary.Add("dataPoints", list2);
+                Dictionary.Add("dataPoints", dataPoints);
                 list.Add(Dictionary);
 
                 Dictionary<string, object> WidgetHeader = new Dictionary<string, object>();
