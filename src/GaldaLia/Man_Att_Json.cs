@@ -193,7 +193,7 @@ namespace GaldaLia
                     }
 
                     SystemParam ocSystemParam = new SystemParam(cAccountId);
-                    string vTempStartDay = ocSystemParam.GetStartDateOfSelectedWeek(Convert.ToDateTime(FromDate));
+                    string vTempStartDay = ocSystemParam.GetStartDateOfSelectedWeek(FromDate);
                     if (vTempStartDay == "InvalidDay")
                     {
                         if (ocSystemParam.ErrorFlag) { throw new Exception(ocSystemParam.ErrorLog); }
@@ -272,13 +272,13 @@ namespace GaldaLia
                     else { throw new Exception("Unknown Exception in SetEmpSchStructure"); }
                 }
 
-                string lvelistEmpPayrollJSON = CreateEmpsForManAttJsonNew(listEmpPayroll, pStartDate, pEndDate, pBranchId, pLimit);
-                if (lvelistEmpPayrollJSON == null)
+                string vEmpPayrollJson = CreateEmpsForManAttJsonNew(listEmpPayroll, pStartDate, pEndDate, pBranchId, pLimit);
+                if (vEmpPayrollJson == null)
                 {
                     if (ErrorFlag) { throw new Exception(ErrorLog); }
                     else { throw new Exception("Unknown Exception in LoadSchXML"); }
                 }
-                return lvelistEmpPayrollJSON;
+                return vEmpPayrollJson;
             }
             catch (Exception exc)
             {
@@ -407,8 +407,8 @@ namespace GaldaLia
                 Row.Add("FromDate", cFromDate.ToString("dd/MM/yyyy"));
                 Row.Add("ToDate", cToDate.ToString("dd/MM/yyyy"));
                 Row.Add("BranchId", Convert.ToString(ocDailyEmpHours.cBranchId));
-                Row.Add("BranchName", Convert.ToString(ocDailyEmpHours.cBranchName));
-                Row.Add("BranchCode", Convert.ToString(ocDailyEmpHours.cBranchCode));
+                Row.Add("BranchName", ocDailyEmpHours.cBranchName);
+                Row.Add("BranchCode", ocDailyEmpHours.cBranchCode);
 
                 Dictionary<string, object> countRow = new Dictionary<string, object>();
                 int vCount = 0;
@@ -481,8 +481,8 @@ namespace GaldaLia
                 Row.Add("FromDate", cFromDate.ToString("dd/MM/yyyy"));
                 Row.Add("ToDate", cToDate.ToString("dd/MM/yyyy"));
                 Row.Add("BranchId", Convert.ToString(ocDailyEmpHours.cBranchId));
-                Row.Add("BranchName", Convert.ToString(ocDailyEmpHours.cBranchName));
-                Row.Add("BranchCode", Convert.ToString(ocDailyEmpHours.cBranchCode));
+                Row.Add("BranchName", ocDailyEmpHours.cBranchName);
+                Row.Add("BranchCode", ocDailyEmpHours.cBranchCode);
 
                 Dictionary<string, object> countRow = new Dictionary<string, object>();
                 int vCount = pListEmpSchedule.Count;
@@ -532,7 +532,7 @@ namespace GaldaLia
             }
         }
 
-        public string CreateEmpForManAttJsonNew1(List<EmployeePayroll> pListEmpSchedule, DateTime pFromDate, DateTime pToDate, int pTBranchId)
+        public string CreateEmpDayForManAttJsonNew(List<EmployeePayroll> pListEmpSchedule, DateTime pFromDate, DateTime pToDate, int pTBranchId)
         {
             try
             {
@@ -550,8 +550,8 @@ namespace GaldaLia
                 Row.Add("FromDate", cFromDate.ToString("dd/MM/yyyy"));
                 Row.Add("ToDate", cToDate.ToString("dd/MM/yyyy"));
                 Row.Add("BranchId", Convert.ToString(ocDailyEmpHours.cBranchId));
-                Row.Add("BranchName", Convert.ToString(ocDailyEmpHours.cBranchName));
-                Row.Add("BranchCode", Convert.ToString(ocDailyEmpHours.cBranchCode));
+                Row.Add("BranchName", ocDailyEmpHours.cBranchName);
+                Row.Add("BranchCode", ocDailyEmpHours.cBranchCode);
 
                 Row.Add("StartDayName", pFromDate.DayOfWeek.ToString());
                 Row.Add("StartDayDate", pFromDate.ToString());
@@ -598,7 +598,7 @@ namespace GaldaLia
                         string vDay = payday.Date.DayOfWeek.ToString();
                         rowd.Add("DayName", vDay);
 
-                        DateTime vPayDate = Convert.ToDateTime(payday.Date);
+                        DateTime vPayDate = payday.Date;
                         rowd.Add("Date", vPayDate.ToString("yyyy-MM-dd"));
                         rowd.Add("DisplayDate600", vPayDate.ToString("dd-MM-yyyy"));
 
@@ -621,7 +621,7 @@ namespace GaldaLia
                         }
                         else if (vFlag == (int)EmpDayStatus.Leave)
                         {
-                            double vLeaveHr = Math.Round(Convert.ToDouble(payday.cLeaveHours), 2);
+                            double vLeaveHr = Math.Round(payday.cLeaveHours, 2);
                             Dictionary<string, object> rowshift = new Dictionary<string, object>();
                             rowshift.Add("ShiftName", "L");
                             rowshift.Add("LeaveCode", payday.cLeaveCode);
@@ -641,7 +641,7 @@ namespace GaldaLia
                         }
                         else if (vFlag == (int)EmpDayStatus.cEmpOnLeave)
                         {
-                            double vLeaveHr = Math.Round(Convert.ToDouble(payday.cLeaveHours), 2);
+                            double vLeaveHr = Math.Round(payday.cLeaveHours, 2);
                             Dictionary<string, object> rowshift = new Dictionary<string, object>();
                             rowshift.Add("ShiftName", "L");
                             rowshift.Add("LeaveCode", payday.cLeaveCode);
@@ -660,7 +660,6 @@ namespace GaldaLia
                         rowd.Add("Hours", payday.cDailyHours.ToString());
                         rowd.Add("Amt", payday.cDailyAmt.ToString());
                         rowd.Add("PayRate", cPayRate.ToString());
-                        String test1 = giveJson(rowd);
                         Rowsd.Add(rowd);
                     }
 
@@ -769,7 +768,7 @@ namespace GaldaLia
                     }
 
                     SystemParam ocSystemParam = new SystemParam(cAccountId);
-                    string vTempStartDay = ocSystemParam.GetStartDateOfSelectedWeek(Convert.ToDateTime(FromDate));
+                    string vTempStartDay = ocSystemParam.GetStartDateOfSelectedWeek(FromDate);
                     if (vTempStartDay == "InvalidDay")
                     {
                         if (ocSystemParam.ErrorFlag) { throw new Exception(ocSystemParam.ErrorLog); }
@@ -820,7 +819,7 @@ namespace GaldaLia
             }
         }
 
-        public string GetEmpDetManAtt1(int pEmpId, DateTime FromDate, DateTime ToDate, Int32 BranchId, string UserId)
+        public string GetEmpDayDetManAtt(int pEmpId, DateTime FromDate, DateTime ToDate, Int32 BranchId, string UserId)
         {
             try
             {
@@ -862,7 +861,7 @@ namespace GaldaLia
                     }
 
                     SystemParam ocSystemParam = new SystemParam(cAccountId);
-                    string vTempStartDay = ocSystemParam.GetStartDateOfSelectedWeek(Convert.ToDateTime(FromDate));
+                    string vTempStartDay = ocSystemParam.GetStartDateOfSelectedWeek(FromDate);
                     if (vTempStartDay == "InvalidDay")
                     {
                         if (ocSystemParam.ErrorFlag) { throw new Exception(ocSystemParam.ErrorLog); }
@@ -886,7 +885,7 @@ namespace GaldaLia
                             else { throw new Exception("Unknown Exception in SetSchWeekCommonData"); }
                         }
 
-                        string vEmpJson = EmployeeViewManAtt1(pEmpId, BranchId, UserId, cFromDate, cToDate);
+                        string vEmpJson = EmployeeViewManAttDay(pEmpId, BranchId, UserId, cFromDate, cToDate);
                         if (vEmpJson == null)
                         {
                             if (ErrorFlag) { throw new Exception(ErrorLog); }
@@ -979,11 +978,11 @@ namespace GaldaLia
             {
                 ClearErrors();
                 string vMAData = string.Empty;
-                JsonObject importlogin = JsonConvert.Import<JsonObject>(pScheduleJSON.ToString());
-                bool exists = importlogin.Contains("MAData");
+                JsonObject importManAtt = JsonConvert.Import<JsonObject>(pScheduleJSON.ToString());
+                bool exists = importManAtt.Contains("MAData");
                 if (exists)
                 {
-                    vMAData = importlogin["MAData"].ToString();
+                    vMAData = importManAtt["MAData"].ToString();
                 }
                 if (vMAData == string.Empty)
                 {
@@ -991,7 +990,7 @@ namespace GaldaLia
                 }
                 else
                 {
-                    JsonObject importchng = JsonConvert.Import<JsonObject>(vMAData.ToString());
+                    JsonObject importchng = JsonConvert.Import<JsonObject>(vMAData);
                     string cdel = string.Empty;
                     string cadd = string.Empty;
                     if (importchng.Contains("Delete"))
@@ -1045,7 +1044,7 @@ namespace GaldaLia
                                 pFlag = (jsondata["Flag"].ToString()) == "" ? 0 : Convert.ToInt32(jsondata["Flag"].ToString());
                             }
                         ocDepartment = new Department(cAccountId);
-                        listEmployeeNew = GetEmpPeriodWiseDetails(pEmpId, Convert.ToInt32(pUserId), pFromDate, pToDate);
+                        listEmployeeNew = GetEmpPeriodWiseDetails(pEmpId, pUserId, pFromDate, pToDate);
                         if (listEmployeeNew == null)
                         {
                             if (ErrorFlag) { throw new Exception(ErrorLog); }
@@ -1086,7 +1085,7 @@ namespace GaldaLia
                             }
                         }
                         
-                        bool Addhrs = ocDailyEmpHours.AddHours(Convert.ToInt32(pUserId));
+                        bool Addhrs = ocDailyEmpHours.AddHours(pUserId);
                         if (Addhrs == false)
                         {
                             if (ocDailyEmpHours.ErrorFlag) { throw new Exception(ocDailyEmpHours.ErrorLog); }
@@ -1141,13 +1140,13 @@ namespace GaldaLia
                     else { throw new Exception("Unknown Exception in SetEmpSchStructure"); }
                 }
 
-                string lvelistEmpPayrollJSON = CreateEmpForManAttJsonNew(listEmpPayroll,listEmpPayrollPrev, pStartDate, pEndDate, pBranchId);
-                if (lvelistEmpPayrollJSON == null)
+                string vEmpPayrollJson = CreateEmpForManAttJsonNew(listEmpPayroll,listEmpPayrollPrev, pStartDate, pEndDate, pBranchId);
+                if (vEmpPayrollJson == null)
                 {
                     if (ErrorFlag) { throw new Exception(ErrorLog); }
                     else { throw new Exception("Unknown Exception in LoadSchXML"); }
                 }
-                return lvelistEmpPayrollJSON;
+                return vEmpPayrollJson;
             }
             catch (Exception exc)
             {
@@ -1158,7 +1157,7 @@ namespace GaldaLia
 
         }
 
-        private string EmployeeViewManAtt1(int pEmpId, int pBranchId, string pUserId, DateTime pStartDate, DateTime pEndDate)
+        private string EmployeeViewManAttDay(int pEmpId, int pBranchId, string pUserId, DateTime pStartDate, DateTime pEndDate)
         {
 
             try
@@ -1178,18 +1177,18 @@ namespace GaldaLia
                     if (ErrorFlag) { throw new Exception(ErrorLog); }
                     else { throw new Exception("Unknown Exception in SetEmpSchStructure"); }
                 }
-                string lvelistEmpPayrollJSON = CreateEmpForManAttJsonNew1(listEmpPayroll, pStartDate, pEndDate, pBranchId);
-                if (lvelistEmpPayrollJSON == null)
+                string vEmpPayrollJson = CreateEmpDayForManAttJsonNew(listEmpPayroll, pStartDate, pEndDate, pBranchId);
+                if (vEmpPayrollJson == null)
                 {
                     if (ErrorFlag) { throw new Exception(ErrorLog); }
                     else { throw new Exception("Unknown Exception in LoadSchXML"); }
                 }
-                return lvelistEmpPayrollJSON;
+                return vEmpPayrollJson;
             }
             catch (Exception exc)
             {
                 ErrorFlag = true;
-                ErrorLog = "EmployeeViewManAtt1  : " + exc.Message;
+                ErrorLog = "EmployeeViewManAttDay  : " + exc.Message;
                 return null;
             }
 
@@ -1264,14 +1263,14 @@ namespace GaldaLia
                     string vLeaveData = string.Empty;
                     string vMAData = string.Empty;
 
-                    JsonObject importlogin = JsonConvert.Import<JsonObject>(pScheduleJSON.ToString());
-                    if (importlogin.Contains("MAData"))
+                    JsonObject importManAtt = JsonConvert.Import<JsonObject>(pScheduleJSON.ToString());
+                    if (importManAtt.Contains("MAData"))
                     {
-                        vMAData = importlogin["MAData"].ToString();
+                        vMAData = importManAtt["MAData"].ToString();
                     }
-                    if (importlogin.Contains("LeaveData"))
+                    if (importManAtt.Contains("LeaveData"))
                     {
-                        vLeaveData = importlogin["LeaveData"].ToString();
+                        vLeaveData = importManAtt["LeaveData"].ToString();
                     }
 
                     if (vMAData == string.Empty && vLeaveData == string.Empty)

@@ -135,7 +135,7 @@ namespace GaldaLia
                 }
                 else if (ocVerification.FlagHrs == 3)
                 {
-                    string vEmpOtd2 = Man_Att_JsonObj.GetEmpDetManAtt1(ocVerification.EmpId, ocVerification.FromDate, ocVerification.ToDate, ocVerification.BranchId, SUserId.ToString());
+                    string vEmpOtd2 = Man_Att_JsonObj.GetEmpDayDetManAtt(ocVerification.EmpId, ocVerification.FromDate, ocVerification.ToDate, ocVerification.BranchId, SUserId.ToString());
                     if (vEmpOtd2 == string.Empty)
                     {
                         if (Man_Att_JsonObj.ErrorFlag)
