@@ -1023,7 +1023,7 @@ namespace GaldaLia {
                                                     else if (i == 5) {
                                                         key = "IsDisable";
                                                     }
-                                                    dictBasicTabs.Add(key, arBTabs[i].ToString());
+                                                    dictBasicTabs.Add(key, arBTabs[i]);
                                                 }
                                                 lstBasicTabs.Add(dictBasicTabs);
                                             }
