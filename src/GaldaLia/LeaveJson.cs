@@ -97,14 +97,14 @@ namespace GaldaLia
                     {
                         foreach (DataRow dr in tblDefNotApprove.Rows)
                         {
-                            int vJrId2 = Convert.ToInt32(dr["JRId"]);
+                            int vJrId = Convert.ToInt32(dr["JRId"]);
                             if (vResultJRId == string.Empty)
                             {
-                                vResultJRId = Convert.ToString(vJrId2);
+                                vResultJRId = Convert.ToString(vJrId);
                             }
                             else
                             {
-                                vResultJRId = vResultJRId + "," + Convert.ToString(vJrId2);
+                                vResultJRId = vResultJRId + "," + Convert.ToString(vJrId);
                             }
                         }
                     }
@@ -112,14 +112,14 @@ namespace GaldaLia
                     {
                         foreach (DataRow dr in tblDefApprUser.Rows)
                         {
-                            int vJrId2 = Convert.ToInt32(dr["JRId"]);
+                            int vJrId = Convert.ToInt32(dr["JRId"]);
                             if (vResultJRId == string.Empty)
                             {
-                                vResultJRId = Convert.ToString(vJrId2);
+                                vResultJRId = Convert.ToString(vJrId);
                             }
                             else
                             {
-                                vResultJRId = vResultJRId + "," + Convert.ToString(vJrId2);
+                                vResultJRId = vResultJRId + "," + Convert.ToString(vJrId);
                             }
                         }
                     }
@@ -179,8 +179,8 @@ namespace GaldaLia
                     foreach (var row in result)
                     {
                         Data = new Dictionary<string, object>();
-                        int LeaveId = Convert.ToInt32(row["LRID"]);
-                        int DetailLeaveId = Convert.ToInt32(row["LeaveId"]);
+                        int LRId = Convert.ToInt32(row["LRID"]);
+                        int LeaveId = Convert.ToInt32(row["LeaveId"]);
                         string Code = row["LeaveCode"].ToString();
                         string LeaveName = row["LeaveName"].ToString();
                         int EmpId = Convert.ToInt32(row["EmpId"]);
@@ -199,24 +199,24 @@ namespace GaldaLia
                         string Branch = Convert.ToString(row["Branch"]);
                         string Dept = Convert.ToString(row["Department"]);
 
-                        Data.Add("LRId", Convert.ToString(LeaveId));
-                        Data.Add("LeaveId", DetailLeaveId.ToString());
-                        Data.Add("LeaveCode", Code.ToString());
-                        Data.Add("LeaveName", LeaveName.ToString());
+                        Data.Add("LRId", Convert.ToString(LRId));
+                        Data.Add("LeaveId", LeaveId.ToString());
+                        Data.Add("LeaveCode", Code);
+                        Data.Add("LeaveName", LeaveName);
                         Data.Add("EmpId", Convert.ToString(EmpId));
-                        Data.Add("EmpName", EmpName.ToString());
-                        if(EmpCode.ToString() == "")
+                        Data.Add("EmpName", EmpName);
+                        if(EmpCode == "")
                         {
                             Data.Add("EmpCode", "");
                         }
                         else
                         {
-                            Data.Add("EmpCode", EmpCode.ToString());
+                            Data.Add("EmpCode", EmpCode);
                         }
                         Data.Add("FromDate", FromDate.ToString("dd-MM-yyyy"));
                         Data.Add("ToDate", ToDate.ToString("dd-MM-yyyy"));
                         Data.Add("Days", Days.ToString());
-                        Data.Add("Status", Status.ToString());
+                        Data.Add("Status", Status);
                         Data.Add("DisplayOn", Convert.ToDateTime(RequestOn).ToString("dd MMM"));
                         Data.Add("RequestOn", Convert.ToDateTime(RequestOn).ToString("dd-MM-yyyy"));
                         Data.Add("RequestDate", Convert.ToDateTime(RequestOn).ToString("dd-MM-yyyy"));
@@ -386,8 +386,8 @@ namespace GaldaLia
 
                     employee.Add("LReqId", Convert.ToString(vLReqId));
                     employee.Add("EmpId", Convert.ToString(vEmpId));
-                    employee.Add("EmpName", Convert.ToString(vEmpName));
-                    employee.Add("EmpCode", Convert.ToString(vEmpCode));
+                    employee.Add("EmpName", vEmpName);
+                    employee.Add("EmpCode", vEmpCode);
                     employee.Add("LeaveId", Convert.ToString(vLeaveId));
                     employee.Add("LeaveName", vLeaveName);
                     employee.Add("LeaveCode", vLeaveCode);
@@ -439,11 +439,11 @@ namespace GaldaLia
                 {
                     if (vResult != "Success")
                     {
-                        data.Add("Result", vResult.ToString());
+                        data.Add("Result", vResult);
                     }
                     else
                     {
-                        data.Add("Result", vResult.ToString());
+                        data.Add("Result", vResult);
                     }
                     
                 }
@@ -933,7 +933,7 @@ namespace GaldaLia
                     throw new Exception(ObjLeave.ErrorLog);
                 }
 
-                List<Dictionary<string, string>> vException = new List<Dictionary<string, string>>();
+                List<Dictionary<string, string>> vLeaveList = new List<Dictionary<string, string>>();
                 Dictionary<string, string> data;
                 for (int i = 0; i < vLeave.Rows.Count; i++)
                 {
@@ -941,10 +941,10 @@ namespace GaldaLia
                     data.Add("LeaveId", vLeave.Rows[i][0].ToString());
                     data.Add("LeaveName", vLeave.Rows[i][1].ToString());
 
-                    vException.Add(data);
+                    vLeaveList.Add(data);
                 }
                 var info = new Dictionary<string, object>();
-                info.Add("HolidayLeave", vException);
+                info.Add("HolidayLeave", vLeaveList);
                 return giveJson(info);
             }
             catch (Exception ex)
@@ -1014,7 +1014,7 @@ namespace GaldaLia
                 }
 
                 info.Add("AccountId", vAccountId.ToString());
-                info.Add("AdminOverride", Convert.ToString(vAdminOverride));
+                info.Add("AdminOverride", vAdminOverride);
                 info.Add("AddLeaveRequest", Convert.ToString(LeaveAdmin));
                 info.Add("LeaveId", Convert.ToString(vLeaveId));
                 foreach (DataRow dr in tblEmpLeave.Rows)
@@ -1180,7 +1180,7 @@ namespace GaldaLia
                         {
                             EnLeave = new Dictionary<string, object>();
                             EnLeave.Add("LeaveId", vLeaveId.ToString());
-                            EnLeave.Add("LeaveName", LeaveName.ToString());
+                            EnLeave.Add("LeaveName", LeaveName);
                             EnLeave.Add("LeaveCode", LeaveCode);
                             EnLeave.Add("AllocDay", "0");
                             EnLeave.Add("SpentDays", Convert.ToString(SpentDays));
@@ -1194,7 +1194,7 @@ namespace GaldaLia
                     {
                         EnLeave = new Dictionary<string, object>();
                         EnLeave.Add("LeaveId", vLeaveId.ToString());
-                        EnLeave.Add("LeaveName", LeaveName.ToString());
+                        EnLeave.Add("LeaveName", LeaveName);
                         EnLeave.Add("LeaveCode", LeaveCode);
                         EnLeave.Add("AllocDay", Convert.ToString(AHday));
                         EnLeave.Add("SpentDays", Convert.ToString(SpentDays));
@@ -1285,9 +1285,8 @@ namespace GaldaLia
                     if (vStrArr[i] != null)
                     {
                         vData = vStrArr[i];
-                        string vString2 = vData.Replace("\"", string.Empty).Trim();
-                        string vVal = vString2.Replace("\"", "");
-                        vStrArr[i] = vString2.ToString();
+                        string vFunctionName = vData.Replace("\"", string.Empty).Trim();
+                        vStrArr[i] = vFunctionName;
                     }
                 }
                 DataTable tblModule = GetShowTimeFunctions(vRoleId, vModuleId);
@@ -1296,7 +1295,6 @@ namespace GaldaLia
                     throw new Exception(this.vErrorLog);
                 }
 
-                var vFuncName = new List<string>(vStrArr);
                 List<Dictionary<string, object>> moduleInfo = new List<Dictionary<string, object>>();
                 Dictionary<string, object> Data = null;
                 Dictionary<string, object> vResult = new Dictionary<string, object>();
@@ -1304,8 +1302,8 @@ namespace GaldaLia
                 foreach (DataRow dr in tblModule.Rows)
                 {
                     Data = new Dictionary<string, object>();
-                    string vFuncName1 = Convert.ToString(dr["FunctionName"]);
-                    bool vdata = Array.Exists(vStrArr, element => element == vFuncName1);
+                    string vFuncName = Convert.ToString(dr["FunctionName"]);
+                    bool vdata = Array.Exists(vStrArr, element => element == vFuncName);
                     if (vdata)
                     {
                         Data.Add("RoleId", dr["RoleId"].ToString());
@@ -1362,7 +1360,7 @@ namespace GaldaLia
                 }
 
                 var Process = new Dictionary<string, object>();
-                List<Dictionary<string, string>> vException = new List<Dictionary<string, string>>();
+                List<Dictionary<string, string>> vLeaveList = new List<Dictionary<string, string>>();
                 Dictionary<string, string> data;
                 for (int i = 0; i < vProcess.Rows.Count; i++)
                 {
@@ -1372,9 +1370,9 @@ namespace GaldaLia
                     data.Add("LeaveCode", vProcess.Rows[i][5].ToString());
                     data.Add("ColorCode", vProcess.Rows[i][6].ToString());
                     data.Add("AvailableDays", vProcess.Rows[i][4].ToString());
-                    vException.Add(data);
+                    vLeaveList.Add(data);
                 }
-                Process.Add("ProcessLeave", vException);
+                Process.Add("ProcessLeave", vLeaveList);
                 return giveJson(Process);
             }
             catch (Exception ex)
@@ -1399,8 +1397,8 @@ namespace GaldaLia
                     }
                     data.Add("Result", vResult);
                 }
-                string pa = giveJson(data);
-                return pa;
+                string json = giveJson(data);
+                return json;
             }
             catch (Exception ex)
             {
@@ -1419,7 +1417,7 @@ namespace GaldaLia
                 {
                     throw new Exception(ObjLeaveJson.ErrorLog);
                 }
-                data.Add("Result", Convert.ToString(CompAvailable));
+                data.Add("Result", CompAvailable);
                 string json = giveJson(data);
                 return json;
             }
@@ -1730,8 +1728,8 @@ namespace GaldaLia
                     }
                 }
                 objCommon = new Common.clsComman(vAccountId);
-                DateTime Calendar = objCommon.GetStartDateOfYear();
-                if (Calendar.ToString("yyyy-MM-dd") == "1900-01-01")
+                DateTime YearStartDate = objCommon.GetStartDateOfYear();
+                if (YearStartDate.ToString("yyyy-MM-dd") == "1900-01-01")
                 {
                     if (this.ErrorFlag == true)
                     {
@@ -1794,7 +1792,7 @@ namespace GaldaLia
                 double vWeekDaily = Math.Round(vDailyValue/7,3);
                 double vAnnualEntitle = Math.Round((vWeekDaily * vBaseHour),2);
                 double vAvailHours =Math.Round((vAnnualEntitle - vSpentHour),2);
-                double vAvailHours1 = Math.Round((vActualHour - vSpentHour),2);
+                double vActualAvailHours = Math.Round((vActualHour - vSpentHour),2);
 
                 Leaves.Leave ObjLeave = new Leaves.Leave(vAccountId);
                 DataTable vRuleDetails = ObjLeave.GetLeaveRule();
@@ -1834,13 +1832,13 @@ namespace GaldaLia
                 info.Add("EmpCode", vEmpCode);
                 info.Add("PayRate", Convert.ToString(vPayRate));
                 info.Add("WorkHour", Convert.ToString(vWorkingHour));
-                info.Add("chkAccess", Convert.ToString(vflag));
+                info.Add("chkAccess", vflag);
                 employee.Add("Employee", info);
                 data.Add("AccruedHolStatus", Convert.ToString(accruedholiday));
                 data.Add("ActualHolStatus", Convert.ToString(actualholiday));
                 data.Add("AnnualEntitle", Convert.ToString(vAnnualEntitle));
                 data.Add("ActualHours", Convert.ToString(vActualHour));
-                data.Add("ActualAvailableHours", Convert.ToString(vAvailHours1));
+                data.Add("ActualAvailableHours", Convert.ToString(vActualAvailHours));
                 data.Add("AccruedHours", Convert.ToString(vAccHour));
                 data.Add("SpentHours", Convert.ToString(vSpentHour));
                 data.Add("AvailableHours", Convert.ToString(vAvailHours));
@@ -1854,7 +1852,7 @@ namespace GaldaLia
                 {
                     throw new Exception(this.vErrorLog);
                 }
-                List<Dictionary<string, object>> Data1 = new List<Dictionary<string, object>>();
+                List<Dictionary<string, object>> BookedDatalist = new List<Dictionary<string, object>>();
                 foreach (DataRow dr in vEntitleSpent.Rows)
                 {
                     string vLeaveReqId = Convert.ToString(dr["LeaveReqId"]);
@@ -1883,9 +1881,9 @@ namespace GaldaLia
                         BookedHolidayJson.Add("ToDate", vToDate.ToString("dd/MM/yyyy"));
                         BookedHolidayJson.Add("Days", Convert.ToString(vHour));
                         BookedHolidayJson.Add("Hours", Convert.ToString(vDays));
-                        BookedHolidayJson.Add("LRID", Convert.ToString(vLeaveReqId));
+                        BookedHolidayJson.Add("LRID", vLeaveReqId);
                         BookedHolidayJson.Add("Notes", vRemarks);
-                        Data1.Add(BookedHolidayJson);
+                        BookedDatalist.Add(BookedHolidayJson);
                     }
                     else
                     {
@@ -1894,13 +1892,13 @@ namespace GaldaLia
                         SpentHolidayJson.Add("ToDate", vToDate.ToString("dd/MM/yyyy"));
                         SpentHolidayJson.Add("Days", Convert.ToString(vHour));
                         SpentHolidayJson.Add("Hours", Convert.ToString(vDays));
-                        SpentHolidayJson.Add("LRID", Convert.ToString(vLeaveReqId));
+                        SpentHolidayJson.Add("LRID", vLeaveReqId);
                         SpentHolidayJson.Add("Notes", vRemarks);
                         DataDetails.Add(SpentHolidayJson);
                     }
                 }
                 employee.Add("SpentHoliday", DataDetails);
-                employee.Add("BookedHoliday", Data1);
+                employee.Add("BookedHoliday", BookedDatalist);
                 return giveJson(employee);
             }
             catch (Exception ex)
@@ -2112,8 +2110,8 @@ namespace GaldaLia
                 Dictionary<string, string> data2;
 
                 data2 = new Dictionary<string, string>();
-                data2.Add("MonthName", Convert.ToDateTime(vFromDate).ToString("MMMM"));
-                data2.Add("Year1", Convert.ToDateTime(vFromDate).ToString("yyyy"));
+                data2.Add("MonthName", vFromDate.ToString("MMMM"));
+                data2.Add("Year1", vFromDate.ToString("yyyy"));
 
                 HeadInfo.Add("Headers", data2);
 
@@ -2127,7 +2125,7 @@ namespace GaldaLia
                 Day.Add("Day7", "Sat");
                 DayList.Add(Day);
 
-                MonthName.Add("MonthName", Convert.ToDateTime(vFromDate).ToString("MMMM yyyy"));
+                MonthName.Add("MonthName", vFromDate.ToString("MMMM yyyy"));
                 MonthName.Add("Order", "1");
                 MonthName.Add("Days", DayList);
 
@@ -2236,24 +2234,24 @@ namespace GaldaLia
                                     DateTime dHourstypeFrom = Convert.ToDateTime(row["FromDate"]);
                                     DateTime dHourstypeTo = Convert.ToDateTime(row["ToDate"]);
 
-                                    data2.Add("Date", Convert.ToDateTime(ititrDate).ToString("dd-MM-yyyy"));
-                                    data2.Add("DateVal", Convert.ToDateTime(ititrDate).ToString("dd"));
-                                    data2.Add("LeaveId", Convert.ToString(row["LeaveId"].ToString()));
-                                    data2.Add("LeaveName", Convert.ToString(row["LeaveName"].ToString()));
-                                    data2.Add("LeaveCode", Convert.ToString(row["LeaveCode"].ToString()));
-                                    data2.Add("ColorCode", Convert.ToString(row["ColorCode"].ToString()));
+                                    data2.Add("Date", ititrDate.ToString("dd-MM-yyyy"));
+                                    data2.Add("DateVal", ititrDate.ToString("dd"));
+                                    data2.Add("LeaveId", row["LeaveId"].ToString());
+                                    data2.Add("LeaveName", row["LeaveName"].ToString());
+                                    data2.Add("LeaveCode", row["LeaveCode"].ToString());
+                                    data2.Add("ColorCode", row["ColorCode"].ToString());
                                 }
 
                             }
                             else
                             {
                                 data2 = new Dictionary<string, string>();
-                                data2.Add("Date", Convert.ToDateTime(ititrDate).ToString("dd-MM-yyyy"));
-                                data2.Add("DateVal", Convert.ToDateTime(ititrDate).ToString("dd"));
-                                data2.Add("LeaveId", Convert.ToString(""));
-                                data2.Add("LeaveName", Convert.ToString(""));
-                                data2.Add("LeaveCode", Convert.ToString(""));
-                                data2.Add("ColorCode", Convert.ToString(""));
+                                data2.Add("Date", ititrDate.ToString("dd-MM-yyyy"));
+                                data2.Add("DateVal", ititrDate.ToString("dd"));
+                                data2.Add("LeaveId", "");
+                                data2.Add("LeaveName", "");
+                                data2.Add("LeaveCode", "");
+                                data2.Add("ColorCode", "");
                             }
 
                         }
@@ -2265,7 +2263,7 @@ namespace GaldaLia
                     Week.Add("Day", DaysList);
                     WeeklList.Add(Week);
 
-                    Month.Add("MonthName", Convert.ToDateTime(vFromDate).ToString("MMMM yyyy"));
+                    Month.Add("MonthName", vFromDate.ToString("MMMM yyyy"));
                     Month.Add("Order", "1");
                     Month.Add("Days", DayList);
                     Month.Add("Week", WeeklList);
@@ -2551,8 +2549,8 @@ namespace GaldaLia
                     vRemarks = ObjLeave1.GetAllRemarks(vLReqId);
                     employee.Add("LReqId", Convert.ToString(vLReqId));
                     employee.Add("EmpId", Convert.ToString(vEmpId));
-                    employee.Add("EmpName", Convert.ToString(vEmpName));
-                    employee.Add("EmpCode", Convert.ToString(vEmpCode));
+                    employee.Add("EmpName", vEmpName);
+                    employee.Add("EmpCode", vEmpCode);
                     employee.Add("LeaveId", Convert.ToString(vLeaveId));
                     employee.Add("LeaveName", vLeaveName);
                     employee.Add("LeaveCode", vLeaveCode);
