@@ -75,7 +75,7 @@ namespace GaldaLia
                 {
                     throw new Exception(vErrorLog);
                 }
-                DateTime vCurDate = Convert.ToDateTime(vStartDate);
+                DateTime vWeekStartDate = Convert.ToDateTime(vStartDate);
                 Dictionary<string, object> WGList = new Dictionary<string, object>();
                 foreach (DataRow dr in dtbl.Rows)
                 {
@@ -110,15 +110,15 @@ namespace GaldaLia
                         Param.Add("PeriodType", "month");
                         if (DatePeriodType == 1)
                         {
-                            Param.Add("FromDate", vCurDate.AddDays(-21).ToString("dd-MM-yyyy"));
-                            Param.Add("ToDate", (vCurDate.AddDays(+6).ToString("dd-MM-yyyy")));
+                            Param.Add("FromDate", vWeekStartDate.AddDays(-21).ToString("dd-MM-yyyy"));
+                            Param.Add("ToDate", (vWeekStartDate.AddDays(+6).ToString("dd-MM-yyyy")));
 
                         }
                         else if (DatePeriodType == 2)
                         {
 
-                            Param.Add("FromDate", vCurDate.AddMonths(-1).ToString("dd-MM-yyyy"));
-                            Param.Add("ToDate", (vCurDate.AddMonths(-1).AddDays(+27).ToString("dd-MM-yyyy")));
+                            Param.Add("FromDate", vWeekStartDate.AddMonths(-1).ToString("dd-MM-yyyy"));
+                            Param.Add("ToDate", (vWeekStartDate.AddMonths(-1).AddDays(+27).ToString("dd-MM-yyyy")));
                         }
                     }
                     else if (dr["Name"].ToString() == "Notification")
@@ -144,15 +144,15 @@ namespace GaldaLia
                         Param.Add("PeriodType", "both");
                         if (DatePeriodType == 1)
                         {
-                            Param.Add("FromDate", vCurDate.ToString("dd-MM-yyyy"));
-                            Param.Add("ToDate", (vCurDate.AddDays(+6).ToString("dd-MM-yyyy")));
+                            Param.Add("FromDate", vWeekStartDate.ToString("dd-MM-yyyy"));
+                            Param.Add("ToDate", (vWeekStartDate.AddDays(+6).ToString("dd-MM-yyyy")));
 
                         }
                         else if (DatePeriodType == 2)
                         {
 
-                            Param.Add("FromDate", vCurDate.AddDays(-21).ToString("dd-MM-yyyy"));
-                            Param.Add("ToDate", (vCurDate.AddDays(+6).ToString("dd-MM-yyyy")));
+                            Param.Add("FromDate", vWeekStartDate.AddDays(-21).ToString("dd-MM-yyyy"));
+                            Param.Add("ToDate", (vWeekStartDate.AddDays(+6).ToString("dd-MM-yyyy")));
                         }
                         else
                         {
@@ -181,15 +181,15 @@ namespace GaldaLia
                         Param.Add("PeriodType", "both");
                         if (DatePeriodType == 1)
                         {
-                            Param.Add("FromDate", vCurDate.ToString("dd-MM-yyyy"));
-                            Param.Add("ToDate", (vCurDate.AddDays(+6).ToString("dd-MM-yyyy")));
+                            Param.Add("FromDate", vWeekStartDate.ToString("dd-MM-yyyy"));
+                            Param.Add("ToDate", (vWeekStartDate.AddDays(+6).ToString("dd-MM-yyyy")));
 
                         }
                         else if (DatePeriodType == 2)
                         {
 
-                            Param.Add("FromDate", vCurDate.AddDays(-21).ToString("dd-MM-yyyy"));
-                            Param.Add("ToDate", (vCurDate.AddDays(+6).ToString("dd-MM-yyyy")));
+                            Param.Add("FromDate", vWeekStartDate.AddDays(-21).ToString("dd-MM-yyyy"));
+                            Param.Add("ToDate", (vWeekStartDate.AddDays(+6).ToString("dd-MM-yyyy")));
                         }
                     }
                     else if (dr["Name"].ToString() == "Attendance Overview")
@@ -210,13 +210,13 @@ namespace GaldaLia
                         Param.Add("PeriodType", "week");
                         if (DatePeriodType == 1)
                         {
-                            Param.Add("FromDate", vCurDate.ToString("dd-MM-yyyy"));
-                            Param.Add("ToDate", (vCurDate.AddDays(+6).ToString("dd-MM-yyyy")));
+                            Param.Add("FromDate", vWeekStartDate.ToString("dd-MM-yyyy"));
+                            Param.Add("ToDate", (vWeekStartDate.AddDays(+6).ToString("dd-MM-yyyy")));
                         }
                         else if (DatePeriodType == 2)
                         {
-                            Param.Add("FromDate", vCurDate.AddDays(-7).ToString("dd-MM-yyyy"));
-                            Param.Add("ToDate", (vCurDate.AddDays(-1).ToString("dd-MM-yyyy")));
+                            Param.Add("FromDate", vWeekStartDate.AddDays(-7).ToString("dd-MM-yyyy"));
+                            Param.Add("ToDate", (vWeekStartDate.AddDays(-1).ToString("dd-MM-yyyy")));
                         }
                         else
                         {
