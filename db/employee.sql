@@ -278,7 +278,7 @@ BEGIN
 END //
 
 -- ---------------------------------------------------------------- Employees.Compliance
--- read by GaldaLia.CreateJsonDataHelper.GetComplianceByEmpIdDt (quamenodev-OBVORO-DWCF)
+-- read by GaldaLia.CreateJsonDataHelper.GetComplianceByEmpIdDt
 CREATE PROCEDURE spGetEmpRightToWorkInfo(IN EmpId BIGINT)
 BEGIN
   SELECT c.Id, IFNULL(c.DOC, TIMESTAMP('1900-01-01')) AS DOC, c.CheckType,

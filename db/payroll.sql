@@ -497,7 +497,7 @@ BEGIN
   GROUP BY h.WorkDate ORDER BY h.WorkDate;
 END //
 
--- daily hours of a day (CreateJsonDataHelper.Add)
+-- daily hours of a day (CreateJsonDataHelper.AddDayHours)
 CREATE PROCEDURE spAddDayHoursNew(IN EmpId INT, IN FromDate DATETIME, IN BranchId INT, IN Hours DECIMAL(18,2), IN UserId INT, IN Flag INT)
 BEGIN
   DELETE FROM tblEmpDailyHours WHERE tblEmpDailyHours.EmpId = EmpId AND DATE(WorkDate) = DATE(FromDate);
