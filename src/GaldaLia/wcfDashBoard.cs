@@ -43,7 +43,7 @@ namespace GaldaLia
                 {
                     return ocVerification.GetEncryptedJson("Invalid Session");
                 }
-                ocVerification = new Varification(Convert.ToInt32(SAccountId));
+                ocVerification = new Varification(SAccountId);
                 Dictionary<string, string> DashBoardData = new Dictionary<string, string>();
                 string JsonData = string.Empty;
                 string DecryptedJSON = ocVerification.DecryptCipherText(ObjMLR.Encryptedjson);
@@ -147,7 +147,7 @@ namespace GaldaLia
                 /// Get Dashbaord Settings
                 DashboardClass oDashBoard = new DashboardClass(SAccountId);
                 string GetEmpDashBoardInfo = oDashBoard.GenerateWeeklyAttendanceChart(SAccountId,
-                    Convert.ToDateTime(ocVerification.FromDate), Convert.ToInt32(ocVerification.BranchId), Convert.ToInt32(ocVerification.WGId));
+                    ocVerification.FromDate, ocVerification.BranchId, ocVerification.WGId);
                 if (GetEmpDashBoardInfo == string.Empty)
                 {
                     if (oDashBoard.ErrorFlag) { throw new Exception("GenerateWeeklyAttendanceChart" + oDashBoard.ErrorLog); }
@@ -174,7 +174,7 @@ namespace GaldaLia
                 /// Get Dashbaord Settings
                 DashboardClass oDashBoard = new DashboardClass(SAccountId);
                 string GetEmpDashBoardInfo = oDashBoard.GenerateEmpAttPieChart(SAccountId, SUserId,
-                    Convert.ToDateTime(ocVerification.FromDate), Convert.ToDateTime(ocVerification.ToDate), Convert.ToInt32(ocVerification.WGId));
+                    ocVerification.FromDate, ocVerification.ToDate, ocVerification.WGId);
                 if (GetEmpDashBoardInfo == string.Empty)
                 {
                     if (oDashBoard.ErrorFlag) { throw new Exception("GenerateEmpAttPieChart" + oDashBoard.ErrorLog); }
@@ -225,7 +225,7 @@ namespace GaldaLia
             try
             {
                 DashBoard oDashBoard = new DashBoard(SAccountId);
-                bool oRes = oDashBoard.DeleteEmployeeDashBoards(SUserId, Convert.ToInt32(ocVerification.WGId));
+                bool oRes = oDashBoard.DeleteEmployeeDashBoards(SUserId, ocVerification.WGId);
                 if (oRes == false)
                 {
                     throw new Exception(oDashBoard.ErrorLog);

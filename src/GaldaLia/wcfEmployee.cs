@@ -54,7 +54,7 @@ namespace GaldaLia
                 SUserId = Convert.ToInt32(System.Web.HttpContext.Current.Session["Emp_Id"]);
                 SRoleId = Convert.ToInt32(System.Web.HttpContext.Current.Session["Role_Id"]);
 
-                ocVerification = new Varification(Convert.ToInt32(SAccountId));
+                ocVerification = new Varification(SAccountId);
 
                 Dictionary<string, string> dictInfo = new Dictionary<string, string>();
                 String pinfo = string.Empty;
@@ -290,7 +290,7 @@ namespace GaldaLia
 
                 CreateJsonClass ocCreateJsonClass = new CreateJsonClass(SAccountId);
 
-                String Json = ocCreateJsonClass.GetEmpPersonalDetails(Convert.ToInt32(SUserId));
+                String Json = ocCreateJsonClass.GetEmpPersonalDetails(SUserId);
                 if (Json == string.Empty)
                 {
                     if (ocCreateJsonClass.ErrorFlag)
@@ -326,7 +326,7 @@ namespace GaldaLia
                 String JsonString = string.Empty;
 
                 var ocCreateJsonClass = new CreateJsonClass(SAccountId);
-                string JsonExport = ocCreateJsonClass.GetEmpDesignationJson(SAccountId, Convert.ToInt32(SUserId));
+                string JsonExport = ocCreateJsonClass.GetEmpDesignationJson(SAccountId, SUserId);
                 if (JsonExport == string.Empty)
                 {
                     if (ocCreateJsonClass.ErrorFlag)
@@ -361,8 +361,8 @@ namespace GaldaLia
             {
                 Dictionary<string, string> dictInfo = new Dictionary<string, string>();
                 String JsonString = string.Empty;
-                EmpAuxBranch.MultiBranch MBJ = new MultiBranch(Convert.ToInt32(SAccountId));
-                String Data = MBJ.GetEmployeeMultiBranchJson(Convert.ToInt32(SUserId));
+                EmpAuxBranch.MultiBranch MBJ = new MultiBranch(SAccountId);
+                String Data = MBJ.GetEmployeeMultiBranchJson(SUserId);
                 if (Data == string.Empty)
                 {
                     if (MBJ.ErrorFlag)
@@ -400,7 +400,7 @@ namespace GaldaLia
 
                 CreateJsonClass ocCreateJsonClass = new CreateJsonClass(SAccountId);
 
-                String Json = ocCreateJsonClass.GetEmpImmigrationDetails(Convert.ToInt32(SUserId), SAccountId);
+                String Json = ocCreateJsonClass.GetEmpImmigrationDetails(SUserId, SAccountId);
                 if (Json == string.Empty)
                 {
                     if (ocCreateJsonClass.ErrorFlag)
@@ -438,7 +438,7 @@ namespace GaldaLia
 
                 CreateJsonClass ocCreateJsonClass = new CreateJsonClass(SAccountId);
 
-                String Json = ocCreateJsonClass.GetDeviceInfoJson(Convert.ToInt32(SUserId));
+                String Json = ocCreateJsonClass.GetDeviceInfoJson(SUserId);
                 if (Json == string.Empty)
                 {
                     if (ocCreateJsonClass.ErrorFlag)
@@ -474,8 +474,8 @@ namespace GaldaLia
                 Dictionary<string, string> dictInfo = new Dictionary<string, string>();
                 String JsonString = string.Empty;
 
-                Employee ocEmployee = new Employee(Convert.ToInt32(SAccountId));
-                String TransferJson = ocEmployee.GetEmployeeTransferJson(Convert.ToInt32(SUserId));
+                Employee ocEmployee = new Employee(SAccountId);
+                String TransferJson = ocEmployee.GetEmployeeTransferJson(SUserId);
                 if (TransferJson == string.Empty)
                 {
                     if (ocEmployee.ErrorFlag)
@@ -508,7 +508,7 @@ namespace GaldaLia
                 String JsonString = string.Empty;
 
                 var ocCreateJsonClass = new CreateJsonClass(SAccountId);
-                string JsonExport = ocCreateJsonClass.PopulateLeaveRequestGrid(Convert.ToInt32(SUserId), ocVerification.ReqStatus, ocVerification.LRId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol);
+                string JsonExport = ocCreateJsonClass.PopulateLeaveRequestGrid(SUserId, ocVerification.ReqStatus, ocVerification.LRId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol);
                 if (JsonExport == string.Empty)
                 {
                     if (ocCreateJsonClass.ErrorFlag)
@@ -594,7 +594,7 @@ namespace GaldaLia
                 String JsonString = string.Empty;
 
                 LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
-                string Json = ocLeaveJson.GetEmpLeaveXMLNew(SAccountId, (Convert.ToInt32(SUserId)), Convert.ToInt32(SUserId), 1);
+                string Json = ocLeaveJson.GetEmpLeaveXMLNew(SAccountId, SUserId, SUserId, 1);
                 if (Json == string.Empty)
                 {
                     if (ocLeaveJson.ErrorFlag)
@@ -628,8 +628,8 @@ namespace GaldaLia
             {
                 Dictionary<string, string> dictInfo = new Dictionary<string, string>();
                 String JsonString = String.Empty;
-                Systems.System JRHstatus = new Systems.System(Convert.ToInt32(SAccountId));
-                int Result = JRHstatus.getJRLeaveDayHourStatus(Convert.ToInt32(SUserId));
+                Systems.System JRHstatus = new Systems.System(SAccountId);
+                int Result = JRHstatus.getJRLeaveDayHourStatus(SUserId);
                 if (Result == 0)
                 {
                     if (JRHstatus.ErrorFlag)
@@ -669,7 +669,7 @@ namespace GaldaLia
                 Dictionary<string, string> dictInfo = new Dictionary<string, string>();
                 String JsonString = string.Empty;
 
-                CreateJsonClass ocJsonClass = new CreateJsonClass(Convert.ToInt32(SAccountId));
+                CreateJsonClass ocJsonClass = new CreateJsonClass(SAccountId);
                 String Json = ocJsonClass.GetLeaveSpentAndBookSpent(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, SRoleId, ocVerification.ModuleId);
                 if (Json == "")
                 {
@@ -712,8 +712,8 @@ namespace GaldaLia
                 Dictionary<string, string> dictInfo = new Dictionary<string, string>();
                 String JsonString = string.Empty;
 
-                CreateJsonClass ocJsonClass = new CreateJsonClass(Convert.ToInt32(SAccountId));
-                String Json = ocJsonClass.GetHolidayHoursJson(Convert.ToInt32(SUserId), SAccountId);
+                CreateJsonClass ocJsonClass = new CreateJsonClass(SAccountId);
+                String Json = ocJsonClass.GetHolidayHoursJson(SUserId, SAccountId);
                 if (Json == "")
                 {
                     if (ocJsonClass.ErrorFlag)
@@ -797,7 +797,7 @@ namespace GaldaLia
                 String JsonString = string.Empty;
 
                 CreateJsonClass ocCreateJsonClass = new CreateJsonClass(SAccountId);
-                string Json = ocCreateJsonClass.LoadSchMonthDataForMySch(ocVerification.IsFirst, SAccountId, SUserId, ocVerification.FromDate.ToString("yyyy-MM-dd"), ocVerification.OffSet, "SFirst", "", ocVerification.ModuleId, Convert.ToString("0"), SRoleId, "Function", SUserId, 1, 0, 1, 0, 1, 0, "");
+                string Json = ocCreateJsonClass.LoadSchMonthDataForMySch(ocVerification.IsFirst, SAccountId, SUserId, ocVerification.FromDate.ToString("yyyy-MM-dd"), ocVerification.OffSet, "SFirst", "", ocVerification.ModuleId, "0", SRoleId, "Function", SUserId, 1, 0, 1, 0, 1, 0, "");
 
                 if (Json == "")
                 {
@@ -832,7 +832,7 @@ namespace GaldaLia
             try
             {
                 ocAtt = new Att(SAccountId);
-                string JsonString = ocAtt.MyAttendanceJson(Convert.ToInt32(SUserId), ocVerification.FromDate, ocVerification.ToDate);
+                string JsonString = ocAtt.MyAttendanceJson(SUserId, ocVerification.FromDate, ocVerification.ToDate);
                 if (JsonString == string.Empty)
                 {
                     throw new Exception(ocAtt.ErrorLog);
@@ -860,8 +860,8 @@ namespace GaldaLia
                 Dictionary<string, string> dictInfo = new Dictionary<string, string>();
                 String JsonString = string.Empty;
 
-                CreateJsonClass ocCreateJsonClass = new CreateJsonClass(Convert.ToInt32(SAccountId));
-                String Json = ocCreateJsonClass.GetEmpPayslipGridDataXMLWithHeader(Convert.ToInt32(SUserId));
+                CreateJsonClass ocCreateJsonClass = new CreateJsonClass(SAccountId);
+                String Json = ocCreateJsonClass.GetEmpPayslipGridDataXMLWithHeader(SUserId);
                 if (Json == "")
                 {
                     if (ocCreateJsonClass.ErrorFlag)
@@ -899,8 +899,8 @@ namespace GaldaLia
                 String JsonString = string.Empty;
 
 
-                CreateJsonClass ocCreateJsonClass = new CreateJsonClass(Convert.ToInt32(SAccountId));
-                String Json = ocCreateJsonClass.DownLoadPaySlip(Convert.ToInt32(SUserId), ocVerification.FromDate, SAccountId, ocVerification.EmpCode);
+                CreateJsonClass ocCreateJsonClass = new CreateJsonClass(SAccountId);
+                String Json = ocCreateJsonClass.DownLoadPaySlip(SUserId, ocVerification.FromDate, SAccountId, ocVerification.EmpCode);
                 if (Json == "")
                 {
                     if (ocCreateJsonClass.ErrorFlag)
@@ -936,7 +936,7 @@ namespace GaldaLia
                 Dictionary<string, string> dictInfo = new Dictionary<string, string>();
                 String JsonString = string.Empty;
                 CheckEmpAccess(ocVerification.EmpId, "View");
-                CreateJsonClass ocCreateJsonClass = new CreateJsonClass(Convert.ToInt32(SAccountId));
+                CreateJsonClass ocCreateJsonClass = new CreateJsonClass(SAccountId);
                 String Json = string.Empty;
                 int flag = 0;
 
@@ -944,15 +944,15 @@ namespace GaldaLia
 
                 if (flag == 1)
                 {
-                    Json = ocCreateJsonClass.GetEmpPayslipGridDataXMLWithHeader_Payroll(Convert.ToInt32(ocVerification.EmpId), Convert.ToInt32(ocVerification.TaxYear));
+                    Json = ocCreateJsonClass.GetEmpPayslipGridDataXMLWithHeader_Payroll(ocVerification.EmpId, ocVerification.TaxYear);
                 }
                 if (flag == 2)
                 {
-                    Json = ocCreateJsonClass.DownLoadP45(Convert.ToInt32(ocVerification.EmpId), Convert.ToInt32(SAccountId));
+                    Json = ocCreateJsonClass.DownLoadP45(ocVerification.EmpId, SAccountId);
                 }
                 if (flag == 3)
                 {
-                    Json = ocCreateJsonClass.DownLoadP60(Convert.ToInt32(ocVerification.EmpId), Convert.ToInt32(SAccountId), SUserId);
+                    Json = ocCreateJsonClass.DownLoadP60(ocVerification.EmpId, SAccountId, SUserId);
                 }
 
 
@@ -995,8 +995,8 @@ namespace GaldaLia
 
 
                 CheckEmpAccess(ocVerification.EmpId, "View");
-                CreateJsonClass ocCreateJsonClass = new CreateJsonClass(Convert.ToInt32(SAccountId));
-                String Json = ocCreateJsonClass.DownLoadPayrollPaySlip(Convert.ToInt32(ocVerification.EmpId), Convert.ToInt32(ocVerification.PeriodId), SAccountId);
+                CreateJsonClass ocCreateJsonClass = new CreateJsonClass(SAccountId);
+                String Json = ocCreateJsonClass.DownLoadPayrollPaySlip(ocVerification.EmpId, ocVerification.PeriodId, SAccountId);
                 if (Json == "")
                 {
                     if (ocCreateJsonClass.ErrorFlag)
@@ -1034,7 +1034,7 @@ namespace GaldaLia
 
                 CreateJsonClass ocCreateJsonClass = new CreateJsonClass(SAccountId);
 
-                String Json = ocCreateJsonClass.GetEmpComplianceJson(Convert.ToInt32(SUserId), SAccountId);
+                String Json = ocCreateJsonClass.GetEmpComplianceJson(SUserId, SAccountId);
                 if (Json == string.Empty)
                 {
                     if (ocCreateJsonClass.ErrorFlag)
@@ -1109,7 +1109,7 @@ namespace GaldaLia
 
 
                 CreateJsonClass ocJsonClass = new CreateJsonClass(SAccountId);
-                String Json = ocJsonClass.GetBranchTHDateWiseXML(SAccountId, ocVerification.FromDate, ocVerification.ToDate, ocVerification.BranchId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, Convert.ToInt32(SUserId), ocVerification.IsFirst);
+                String Json = ocJsonClass.GetBranchTHDateWiseXML(SAccountId, ocVerification.FromDate, ocVerification.ToDate, ocVerification.BranchId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, SUserId, ocVerification.IsFirst);
                 if (Json == "")
                 {
                     if (ocJsonClass.ErrorFlag)
@@ -1230,7 +1230,7 @@ namespace GaldaLia
                 String JsonString = string.Empty;
 
                 CreateJsonClass ocJsonClass = new CreateJsonClass(SAccountId);
-                String Json = ocJsonClass.AttendanceLoadFirstWeekData(SAccountId, ocVerification.FromDate.ToString("yyyy-MM-dd"), "Sunday", 1, ocVerification.EmpId, "", ocVerification.EmpName, "SFirst", ocVerification.BranchId, "Function", Convert.ToInt32(SUserId));
+                String Json = ocJsonClass.AttendanceLoadFirstWeekData(SAccountId, ocVerification.FromDate.ToString("yyyy-MM-dd"), "Sunday", 1, ocVerification.EmpId, "", ocVerification.EmpName, "SFirst", ocVerification.BranchId, "Function", SUserId);
                 if (Json == string.Empty)
                 {
                     if (ocJsonClass.ErrorFlag)
@@ -1267,7 +1267,7 @@ namespace GaldaLia
                 String JsonString = string.Empty;
 
                 CreateJsonClass ocJsonClass = new CreateJsonClass(SAccountId);
-                String Json = ocJsonClass.GetTotalHoursForAtt(SAccountId, ocVerification.FromDate, ocVerification.BranchId, ocVerification.LastRecId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, Convert.ToInt32(SUserId), "Weekly Adjustment", ocVerification.ModuleId, ocVerification.FunctionId.ToString(), SRoleId, "", 0, 0, ocVerification.EmpId, ocVerification.ToDate, ocVerification.AttMOde);
+                String Json = ocJsonClass.GetTotalHoursForAtt(SAccountId, ocVerification.FromDate, ocVerification.BranchId, ocVerification.LastRecId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, SUserId, "Weekly Adjustment", ocVerification.ModuleId, ocVerification.FunctionId.ToString(), SRoleId, "", 0, 0, ocVerification.EmpId, ocVerification.ToDate, ocVerification.AttMOde);
                 if (Json == string.Empty)
                 {
                     if (ocJsonClass.ErrorFlag)
@@ -1303,7 +1303,7 @@ namespace GaldaLia
                 String JsonString = string.Empty;
 
                 Att objAtt = new Att(SAccountId);
-                string Result = objAtt.SaveAttendanceWithShiftJBForMobile(ocVerification.Shift,Convert.ToInt32(SUserId),SRoleId);
+                string Result = objAtt.SaveAttendanceWithShiftJBForMobile(ocVerification.Shift,SUserId,SRoleId);
 
                 if (Result == string.Empty)
                 {
@@ -1380,7 +1380,7 @@ namespace GaldaLia
         {
             string JsonString = "";
 
-            DataTable tblBranchName = FillDDBranchName(Convert.ToString(ocVerification.SearchString));
+            DataTable tblBranchName = FillDDBranchName(ocVerification.SearchString);
 
             object[] objstoreit = CreateObjforBranchName(tblBranchName);
             JsonString += giveJson(objstoreit);
@@ -1391,7 +1391,7 @@ namespace GaldaLia
         {
             string JsonString = "";
 
-            DataTable tblEmpName = FillDDEmpName(Convert.ToString(ocVerification.SearchString), Convert.ToInt32(ocVerification.BranchId));
+            DataTable tblEmpName = FillDDEmpName(ocVerification.SearchString, ocVerification.BranchId);
 
             object[] objstoreit = CreateObjforEmpName(tblEmpName);
             JsonString += giveJson(objstoreit);
@@ -1424,7 +1424,7 @@ namespace GaldaLia
             DataTable dtblEmpName = new DataTable();
             try
             {
-                ocDataHelper = new CreateJsonDataHelper(Convert.ToInt32(SAccountId));
+                ocDataHelper = new CreateJsonDataHelper(SAccountId);
                 dtblEmpName = ocDataHelper.GetSEmplManAtt(pBranchId, SUserId, vEmpName);
 
 
@@ -1530,7 +1530,7 @@ namespace GaldaLia
 
                 CreateJsonClass ocCreateJsonClass = new CreateJsonClass(SAccountId);
 
-                String Json = ocCreateJsonClass.GetEmployees(Convert.ToInt32(SUserId));
+                String Json = ocCreateJsonClass.GetEmployees(SUserId);
                 if (Json == string.Empty)
                 {
                     if (ocCreateJsonClass.ErrorFlag)

@@ -211,7 +211,7 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpMn.AddFuelItemsDetails(ocVerification.CurrentJson, ocVerification.EmpId, Convert.ToInt32(SUserId));
+                string result = ocExpMn.AddFuelItemsDetails(ocVerification.CurrentJson, ocVerification.EmpId, SUserId);
                 if (result == string.Empty)
                 {
                     throw new Exception(ocExpMn.ErrorLog);
@@ -251,7 +251,7 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpMn.AddCreditCard(ocVerification.CurrentJson, ocVerification.EmpId, Convert.ToInt32(SUserId), "", "", Convert.ToInt32(ocVerification.ReqType),1);
+                string result = ocExpMn.AddCreditCard(ocVerification.CurrentJson, ocVerification.EmpId, SUserId, "", "", ocVerification.ReqType,1);
                 if (result == string.Empty)
                 {
                     throw new Exception(ocExpMn.ErrorLog);
@@ -271,7 +271,7 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpFuel.GetEmpCreditCardDetails(ocVerification.CreditCardId, Convert.ToInt32(SUserId), ocVerification.Mode, ocVerification.EmpId, ocVerification.Status, ocVerification.ExpId);
+                string result = ocExpFuel.GetEmpCreditCardDetails(ocVerification.CreditCardId, SUserId, ocVerification.Mode, ocVerification.EmpId, ocVerification.Status, ocVerification.ExpId);
                 if (result == string.Empty)
                 {
                     throw new Exception(ocExpFuel.ErrorLog);
@@ -291,7 +291,7 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpMn.GetExpApprovalFlag(ocVerification.EmpId, Convert.ToInt32(SUserId), Convert.ToInt32(ocVerification.ReqType));
+                string result = ocExpMn.GetExpApprovalFlag(ocVerification.EmpId, SUserId, ocVerification.ReqType);
                 if (result == string.Empty)
                 {
                     throw new Exception(ocExpMn.ErrorLog);
@@ -311,7 +311,7 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpFuel.GetBPNoReq(ocVerification.Status, Convert.ToInt32(SUserId));
+                string result = ocExpFuel.GetBPNoReq(ocVerification.Status, SUserId);
                 objWEL.GetErrorMessage("vGetBPNoReq  : " + result, "ExpenseApp");
                 if (result == string.Empty)
                 {
@@ -372,7 +372,7 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpMn.AddBPNumber(ocVerification.CurrentJson, Convert.ToInt32(SUserId), ocVerification.EmpId);
+                string result = ocExpMn.AddBPNumber(ocVerification.CurrentJson, SUserId, ocVerification.EmpId);
                 if (result == string.Empty)
                 {
                     throw new Exception(ocExpMn.ErrorLog);
@@ -470,7 +470,7 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpMn.AddExpItemDetails(ocVerification.CurrentJson, Convert.ToInt32(SUserId), ocVerification.ExpId);
+                string result = ocExpMn.AddExpItemDetails(ocVerification.CurrentJson, SUserId, ocVerification.ExpId);
                 if (result == string.Empty)
                 {
                     throw new Exception(ocExpMn.ErrorLog);
@@ -492,7 +492,7 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpMn.AddCarDetails(ocVerification.CurrentJson, Convert.ToInt32(SUserId), ocVerification.EmpId, "", "", ocVerification.ModuleId);
+                string result = ocExpMn.AddCarDetails(ocVerification.CurrentJson, SUserId, ocVerification.EmpId, "", "", ocVerification.ModuleId);
                 if (result == string.Empty)
                 {
                     throw new Exception(ocExpMn.ErrorLog);
@@ -514,7 +514,7 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpFuel.AddExpense(ocVerification.CurrentJson, Convert.ToInt32(SUserId) , ocVerification.EmpId,ocVerification.ModuleId,Convert.ToInt32(ocVerification.ReqType));
+                string result = ocExpFuel.AddExpense(ocVerification.CurrentJson, SUserId , ocVerification.EmpId,ocVerification.ModuleId,ocVerification.ReqType);
                 if (result == string.Empty)
                 {
                     throw new Exception(ocExpFuel.ErrorLog);
@@ -534,7 +534,7 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpMn.AddFuel(ocVerification.CurrentJson, Convert.ToInt32(SUserId), ocVerification.EmpId, "", "", ocVerification.ModuleId,1);
+                string result = ocExpMn.AddFuel(ocVerification.CurrentJson, SUserId, ocVerification.EmpId, "", "", ocVerification.ModuleId,1);
                 if (result == string.Empty)
                 {
                     throw new Exception(ocExpMn.ErrorLog);
@@ -633,7 +633,7 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpFuel.GetEmpFuelDetailsJson(ocVerification.FuelId, Convert.ToInt32(SUserId),ocVerification.EmpId);
+                string result = ocExpFuel.GetEmpFuelDetailsJson(ocVerification.FuelId, SUserId,ocVerification.EmpId);
                 if (result == string.Empty)
                 {
                     if (ocExpFuel.ErrorFlag)
@@ -660,7 +660,7 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpFuel.GetExpenseGridsJson(ocVerification.Limit,ocVerification.PageNo, ocVerification.Status, Convert.ToInt32(SUserId), ocVerification.SearchString, ocVerification.Mode);
+                string result = ocExpFuel.GetExpenseGridsJson(ocVerification.Limit,ocVerification.PageNo, ocVerification.Status, SUserId, ocVerification.SearchString, ocVerification.Mode);
                 if (result == string.Empty)
                 {
                     if (ocExpFuel.ErrorFlag)
@@ -687,7 +687,7 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpFuel.GetFuelGridsJson(ocVerification.Limit,ocVerification.PageNo, ocVerification.Status, Convert.ToInt32(SUserId), ocVerification.SearchString, ocVerification.Mode);
+                string result = ocExpFuel.GetFuelGridsJson(ocVerification.Limit,ocVerification.PageNo, ocVerification.Status, SUserId, ocVerification.SearchString, ocVerification.Mode);
                 if (result == string.Empty)
                 {
                     if (ocExpFuel.ErrorFlag)
@@ -797,7 +797,7 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpFuel.GetEmpExpFuelTotalJson(ocVerification.EmpId,ocVerification.Limit,ocVerification.PageNo, Convert.ToInt32(SUserId), ocVerification.SearchString, ocVerification.Mode);
+                string result = ocExpFuel.GetEmpExpFuelTotalJson(ocVerification.EmpId,ocVerification.Limit,ocVerification.PageNo, SUserId, ocVerification.SearchString, ocVerification.Mode);
                 if (result == string.Empty)
                 {
                     if (ocExpFuel.ErrorFlag)
@@ -857,15 +857,15 @@ namespace GaldaLia
 
                 if (ocVerification.Status == 0)
                 {
-                    result = ocExpFuel.GetPendingExpenseFuelGrids(ocVerification.Limit,ocVerification.PageNo, ocVerification.Status,Convert.ToInt32(this.SUserId), ocVerification.SearchString, ocVerification.Mode);
+                    result = ocExpFuel.GetPendingExpenseFuelGrids(ocVerification.Limit,ocVerification.PageNo, ocVerification.Status,this.SUserId, ocVerification.SearchString, ocVerification.Mode);
                 }
                 else if (ocVerification.Status == 1)
                 {
-                    result = ocExpFuel.GetApprovalExpenseFuelGrids(ocVerification.Limit,ocVerification.PageNo, ocVerification.Status,Convert.ToInt32(this.SUserId), ocVerification.SearchString, ocVerification.Mode);
+                    result = ocExpFuel.GetApprovalExpenseFuelGrids(ocVerification.Limit,ocVerification.PageNo, ocVerification.Status,this.SUserId, ocVerification.SearchString, ocVerification.Mode);
                 }
                 else
                 {
-                    result = ocExpFuel.GetExpenseFuelGridsJson(ocVerification.Limit, ocVerification.PageNo, ocVerification.Status, Convert.ToInt32(this.SUserId), ocVerification.SearchString, ocVerification.Mode);
+                    result = ocExpFuel.GetExpenseFuelGridsJson(ocVerification.Limit, ocVerification.PageNo, ocVerification.Status, this.SUserId, ocVerification.SearchString, ocVerification.Mode);
                 }
 
                 if (result == string.Empty)
@@ -895,7 +895,7 @@ namespace GaldaLia
         {
             try
             {
-                bool result = ocExpFuel.StoreExpFuelCorrection(ocVerification.CurrentJson, Convert.ToInt32(SUserId));
+                bool result = ocExpFuel.StoreExpFuelCorrection(ocVerification.CurrentJson, SUserId);
                 if (result == false)
                 {
                     throw new Exception(ocExpFuel.ErrorLog);
@@ -1028,7 +1028,7 @@ namespace GaldaLia
         {
             try
             {
-                string result = ocExpFuel.StoreExpFuelDoc(ocVerification.EmpId, ocVerification.ExpId, ocVerification.ReqType, Convert.ToInt32(SUserId),ocVerification.FileType, ocVerification.DocName,ocVerification.IdString, ocVerification.ImagePart,ocVerification.BaseImage,vImgPath);
+                string result = ocExpFuel.StoreExpFuelDoc(ocVerification.EmpId, ocVerification.ExpId, ocVerification.ReqType, SUserId,ocVerification.FileType, ocVerification.DocName,ocVerification.IdString, ocVerification.ImagePart,ocVerification.BaseImage,vImgPath);
                 if (result == string.Empty)
                 {
                     if (ocExpFuel.ErrorFlag)

@@ -33,7 +33,7 @@ namespace GaldaLia
                     return ocVerification.GetEncryptedJson("Invalid Session");
                 }
 
-                ocVerification = new Varification(Convert.ToInt32(SAccountId));
+                ocVerification = new Varification(SAccountId);
                 Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
                 string ResultRetVal;
                 string deccharyptedResult = ocVerification.DecryptCipherText(ObjMLR.Encryptedjson);
@@ -167,7 +167,7 @@ namespace GaldaLia
             try
             {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                String strLeaveJson = ocLeave.GetLeaveSpentJson(Convert.ToInt32(ObjMLR.vUserId), Convert.ToInt32(ObjMLR.LeaveId));
+                String strLeaveJson = ocLeave.GetLeaveSpentJson(Convert.ToInt32(ObjMLR.vUserId), ObjMLR.LeaveId);
 
                 if (strLeaveJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strLeaveJson;
@@ -242,7 +242,7 @@ namespace GaldaLia
             try
             {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strLeaveJson = ocLeave.GetEmpLeaveReqCountJson(Convert.ToInt32(ObjMLR.BranchId), Convert.ToInt32(ObjMLR.EmpId), Convert.ToInt32(ObjMLR.Limit), ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, Convert.ToInt32(ObjMLR.vUserId));
+                string strLeaveJson = ocLeave.GetEmpLeaveReqCountJson(Convert.ToInt32(ObjMLR.BranchId), ObjMLR.EmpId, ObjMLR.Limit, ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, Convert.ToInt32(ObjMLR.vUserId));
                 if (strLeaveJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
 
                 return strLeaveJson;
@@ -259,7 +259,7 @@ namespace GaldaLia
             try
             {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strTeamLeaveRequestJson = ocLeave.GetEmpPenddingRequest(Convert.ToInt32(ObjMLR.EmpId));
+                string strTeamLeaveRequestJson = ocLeave.GetEmpPenddingRequest(ObjMLR.EmpId);
 
                 if (strTeamLeaveRequestJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strTeamLeaveRequestJson;
@@ -309,7 +309,7 @@ namespace GaldaLia
         {
             try {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strEmployeeSpentLeave = ocLeave.GetAllSpentLeaveJson(Convert.ToInt32(ObjMLR.EmpId));
+                string strEmployeeSpentLeave = ocLeave.GetAllSpentLeaveJson(ObjMLR.EmpId);
 
                 if (strEmployeeSpentLeave == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strEmployeeSpentLeave;
@@ -324,7 +324,7 @@ namespace GaldaLia
             try
             {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strEmployeeSpentLeave = ocLeave.GetEmpSpentLeaveByLId(Convert.ToInt32(ObjMLR.EmpId), Convert.ToInt32(ObjMLR.LeaveId));
+                string strEmployeeSpentLeave = ocLeave.GetEmpSpentLeaveByLId(ObjMLR.EmpId, ObjMLR.LeaveId);
 
                 if (strEmployeeSpentLeave == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strEmployeeSpentLeave;
@@ -341,7 +341,7 @@ namespace GaldaLia
             try
             {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strTeamLeaveRequestJson = ocLeave.GetTeamLeaveReqStatusJson(Convert.ToInt32(ObjMLR.vUserId), ObjMLR.LRId, Convert.ToInt32(ObjMLR.Limit), ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, "Pending");
+                string strTeamLeaveRequestJson = ocLeave.GetTeamLeaveReqStatusJson(Convert.ToInt32(ObjMLR.vUserId), ObjMLR.LRId, ObjMLR.Limit, ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, "Pending");
                 if (strTeamLeaveRequestJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strTeamLeaveRequestJson;
             }
@@ -358,7 +358,7 @@ namespace GaldaLia
         {
             try {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strTeamLeaveReqStatusJson = ocLeave.GetTeamLeaveReqStatusJson(Convert.ToInt32(ObjMLR.vUserId), ObjMLR.LRId, Convert.ToInt32(ObjMLR.Limit), ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, ObjMLR.Status);
+                string strTeamLeaveReqStatusJson = ocLeave.GetTeamLeaveReqStatusJson(Convert.ToInt32(ObjMLR.vUserId), ObjMLR.LRId, ObjMLR.Limit, ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, ObjMLR.Status);
                 if (strTeamLeaveReqStatusJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strTeamLeaveReqStatusJson;
             } catch (Exception ex) {
@@ -392,7 +392,7 @@ namespace GaldaLia
             {
                 HolidayHours ocLeave = new HolidayHours(Convert.ToInt32(ObjMLR.AccountId));
 
-                string strRequestDetailForHolidayJson = ocLeave.RequestDetailForHolidayJson(ObjMLR.LRId, Convert.ToInt32(ObjMLR.EmpId));
+                string strRequestDetailForHolidayJson = ocLeave.RequestDetailForHolidayJson(ObjMLR.LRId, ObjMLR.EmpId);
                 if (strRequestDetailForHolidayJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strRequestDetailForHolidayJson; ;
             }
@@ -480,7 +480,7 @@ namespace GaldaLia
             try
             {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                bool retval = ocLeave.DeleteAllocatedHoliday(Convert.ToInt32(ObjMLR.LeaveId), ObjMLR.LRId, Convert.ToInt32(ObjMLR.EmpId), Convert.ToInt32(ObjMLR.vUserId), Convert.ToInt32(ObjMLR.ModuleId), Convert.ToInt32(ObjMLR.RoleId), Convert.ToDouble(ObjMLR.Days));
+                bool retval = ocLeave.DeleteAllocatedHoliday(ObjMLR.LeaveId, ObjMLR.LRId, ObjMLR.EmpId, Convert.ToInt32(ObjMLR.vUserId), ObjMLR.ModuleId, ObjMLR.RoleId, ObjMLR.Days);
                 if (!retval) { throw new Exception(ocLeave.ErrorLog); }
                 return true;
             }
@@ -497,7 +497,7 @@ namespace GaldaLia
             {
                 string strResult = string.Empty; string strRetval;
                 LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.GetLeaveRequestXML(SAccountId, SUserId, ocVerification.LeaveId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, Convert.ToInt32(ocVerification.ReqStatus));
+                strRetval = var.GetLeaveRequestXML(SAccountId, SUserId, ocVerification.LeaveId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, ocVerification.ReqStatus);
                 if (strRetval == string.Empty)
                 {
                     if (var.ErrorFlag)
@@ -561,7 +561,7 @@ namespace GaldaLia
 
 
                 }
-                strRetval = var.ActLeaveReq(SAccountId, ocVerification.Status, ocVerification.LRId, ocVerification.EmpId, SUserId, ocVerification.Remark, Convert.ToDateTime(ocVerification.FromDate), Convert.ToDateTime(ocVerification.ToDate), ocVerification.Days, ocVerification.LeaveId, SUserId, ocVerification.AdminStatus, 0);
+                strRetval = var.ActLeaveReq(SAccountId, ocVerification.Status, ocVerification.LRId, ocVerification.EmpId, SUserId, ocVerification.Remark, ocVerification.FromDate, ocVerification.ToDate, ocVerification.Days, ocVerification.LeaveId, SUserId, ocVerification.AdminStatus, 0);
                 if (strRetval == string.Empty)
                 {
                     if (var.ErrorFlag)
@@ -624,7 +624,7 @@ namespace GaldaLia
                 string strResult = string.Empty; string strRetval;
                 LeaveJson var = new LeaveJson(SAccountId);
 
-                strRetval = var.GetEmployeesLeaveXml(SAccountId, Convert.ToInt32(ocVerification.Status), ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, SUserId, ocVerification.LeaveId, ocVerification.PageNo, SRoleId);
+                strRetval = var.GetEmployeesLeaveXml(SAccountId, ocVerification.Status, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, SUserId, ocVerification.LeaveId, ocVerification.PageNo, SRoleId);
                 if (strRetval == string.Empty)
                 {
                     if (var.ErrorFlag)
@@ -741,7 +741,7 @@ namespace GaldaLia
                 string strResult = string.Empty; string strRetval;
 
                 LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.validateEmpLeaveHours(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, ocVerification.Hours, Convert.ToDateTime(ocVerification.FromDate), Convert.ToDateTime(ocVerification.ToDate));
+                strRetval = var.validateEmpLeaveHours(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, ocVerification.Hours, ocVerification.FromDate, ocVerification.ToDate);
 
                 if (strRetval == string.Empty)
                 {
@@ -812,7 +812,7 @@ namespace GaldaLia
                 if (SAccountId == 239 || SAccountId == 2390)
                 {
                     DateTime TotalDays = DateTime.Now; TotalDays = TotalDays.Date; vDate = TotalDays.AddDays(20);
-                    if (Convert.ToDateTime(ocVerification.FromDate) < vDate)
+                    if (ocVerification.FromDate < vDate)
                     {
                         resultjson.Add("Result", "Enter Valid Date");
                         strResult = giveJson(resultjson);
@@ -868,7 +868,7 @@ namespace GaldaLia
             {
                 string strResult = string.Empty;
                 Systems.System var = new Systems.System(SAccountId);
-                int retvaal = var.getJRLeaveDayHourStatus(Convert.ToInt32(ocVerification.EmpId));
+                int retvaal = var.getJRLeaveDayHourStatus(ocVerification.EmpId);
                 if (retvaal == 0)
                 {
                     if (var.ErrorFlag)

@@ -41,7 +41,7 @@ namespace GaldaLia
             try
             {
                 string result = string.Empty;
-                ocVerification = new Varification(Convert.ToInt32(SAccountId));
+                ocVerification = new Varification(SAccountId);
                 Dictionary<string, string> objResult = new Dictionary<string, string>();
                 string strFuntionName = string.Empty;
                 string DecrypJson = ocVerification.DecryptCipherText(objUser.Encryptedjson);
@@ -660,7 +660,7 @@ namespace GaldaLia
             {
                 Dictionary<string, string> Dr = new Dictionary<string, string>();
                 string JsonResult = string.Empty;
-                Logins.Login obj = new Logins.Login(Convert.ToInt32(ocVerification.AccountId));
+                Logins.Login obj = new Logins.Login(ocVerification.AccountId);
                 bool res = obj.CheckPinGenerated(Convert.ToInt32(ocVerification.UserId));
                 if (res == false)
                 {
@@ -698,7 +698,7 @@ namespace GaldaLia
                 Dictionary<string, string> Dr = new Dictionary<string, string>();
                 string JsonResult = string.Empty;
                 CheckSessionUser(ocVerification.AccountId, Convert.ToInt32(ocVerification.UserId));
-                Logins.Login obj = new Logins.Login(Convert.ToInt32(ocVerification.AccountId));
+                Logins.Login obj = new Logins.Login(ocVerification.AccountId);
                 bool res = obj.AddUserPin(Convert.ToInt32(ocVerification.UserId), Convert.ToInt32(ocVerification.Pin));
 
                 if (res == false)
@@ -733,7 +733,7 @@ namespace GaldaLia
                 Dictionary<string, object> Dr = null;
                 List<Dictionary<string, object>> Rows = new List<Dictionary<string, object>>();
                 string JsonResult = string.Empty;
-                Logins.Login obj = new Logins.Login(Convert.ToInt32(ocVerification.AccountId));
+                Logins.Login obj = new Logins.Login(ocVerification.AccountId);
                 bool res = obj.CheckUserPinValid(Convert.ToInt32(ocVerification.UserId), Convert.ToInt32(ocVerification.Pin));
                 if (res == false)
                 {
@@ -793,7 +793,7 @@ namespace GaldaLia
                 SUserId = Convert.ToInt32(HttpContext.Current.Session["Emp_Id"]);
                 SRoleId = Convert.ToInt32(HttpContext.Current.Session["Role_Id"]);
                 CheckSessionUser(ocVerification.AccountId, Convert.ToInt32(ocVerification.UserId));
-                Logins.Login obj = new Logins.Login(Convert.ToInt32(ocVerification.AccountId));
+                Logins.Login obj = new Logins.Login(ocVerification.AccountId);
                 bool res = obj.UpdatePin(Convert.ToInt32(ocVerification.UserId), Convert.ToInt32(ocVerification.Pin));
                 if (res == false)
                 {
@@ -825,7 +825,7 @@ namespace GaldaLia
             {
                 Dictionary<string, string> Dr = new Dictionary<string, string>();
                 string JsonResult = string.Empty;
-                Logins.Login obj = new Logins.Login(Convert.ToInt32(ocVerification.AccountId));
+                Logins.Login obj = new Logins.Login(ocVerification.AccountId);
                 bool res = obj.ForgetPasswordReset(ocVerification.UserName, ocVerification.IpAddress);
                 if (res == false)
                 {
@@ -860,7 +860,7 @@ namespace GaldaLia
                 string JsonResult = string.Empty;
                 SAccountId = Convert.ToInt32(HttpContext.Current.Session["AccountId"]);
                 SRoleId = Convert.ToInt32(HttpContext.Current.Session["Role_Id"]);
-                ShowTime.cShowTime obj = new ShowTime.cShowTime(Convert.ToInt32(SAccountId));
+                ShowTime.cShowTime obj = new ShowTime.cShowTime(SAccountId);
                 string[] Result = new string[ocVerification.FunctionArr.Split(',', ']').Length];
                 string Arr = ocVerification.FunctionArr;
                 int cnt = 0;

@@ -25,7 +25,7 @@ namespace GaldaLia
                 SAccountId = Convert.ToInt32(System.Web.HttpContext.Current.Session["AccountId"]);
                 SUserId = Convert.ToInt32(System.Web.HttpContext.Current.Session["Emp_Id"]);
                 SRoleId = Convert.ToInt32(System.Web.HttpContext.Current.Session["Role_Id"]);
-                ocVerification = new Varification(Convert.ToInt32(SAccountId));
+                ocVerification = new Varification(SAccountId);
 
                 Dictionary<string, string> dict = new Dictionary<string, string>();
                 string vKey = string.Empty;
@@ -258,8 +258,8 @@ namespace GaldaLia
 
                 Dictionary<string, object> vHash2Header = new Dictionary<string, object>();
                 vHash2Header.Add("EmpId", Convert.ToString(iEmpId));
-                vHash2Header.Add("EmpName", Convert.ToString(sEmpName));
-                vHash2Header.Add("EmpCode", Convert.ToString(sEmpCode));
+                vHash2Header.Add("EmpName", sEmpName);
+                vHash2Header.Add("EmpCode", sEmpCode);
 
                 vHash2Header.Add("Notification", NotificationlistNodeHeader);
 

@@ -24,7 +24,7 @@ namespace GaldaLia
             try
             {
                 string vResult = string.Empty;
-                ocVerification = new Varification(Convert.ToInt32(20));
+                ocVerification = new Varification(20);
               
                 
 
@@ -133,7 +133,7 @@ namespace GaldaLia
                 string vResult = string.Empty;
                 QuickProcess_Json QuickProcess_JsonObj = new QuickProcess_Json(SAccountId);
                 int taxYear=0;
-                taxYear = Convert.ToInt32(ocVerification.TaxYear);
+                taxYear = ocVerification.TaxYear;
                 string vEmpOtd = QuickProcess_JsonObj.SavePayDeduction(ocVerification.CurrentJson, ocVerification.EmpId,ocVerification.PeriodId,SUserId,ocVerification.HrAmt,ocVerification.MWFlag,taxYear,ocVerification.Process);
                 if (vEmpOtd == string.Empty)
                 {
