@@ -42,7 +42,6 @@ namespace GaldaLia
                 ocVerification = new Varification(SAccountId);
                 ocExpFuel = new ObvoroExpense.ExpFualJson(SAccountId);
                 ocExpMn = new ObvoroExpense.Exp_Manager(SAccountId);
-                ocVerification = new Varification(Convert.ToInt32(SAccountId));
                 Dictionary<string, string> myDictionary = new Dictionary<string, string>();
                 string myfinalResult = string.Empty;
                 string decryptedToekn = ocVerification.DecryptCipherText(objER.encryptedJson);

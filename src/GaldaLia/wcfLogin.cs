@@ -545,10 +545,8 @@ namespace GaldaLia
                             context.Session.Add("Emp_Id", dt.Rows[0]["Emp_Id"].ToString());
                             context.Session.Add("Role_Id", dt.Rows[0]["Role_Id"].ToString());
                             int EmpId = Convert.ToInt32(dt.Rows[0]["Emp_Id"].ToString());
-                            string HdnEmpId = Convert.ToString(HttpContext.Current.Session["LocaleId"]);
                             result = dt.Rows[0]["Emp_Id"].ToString() + "_" + dt.Rows[0]["Role_Id"].ToString();
                             int AccId = ocVerification.AccountId;
-                            int UserId = Convert.ToInt32(dt.Rows[0]["Emp_Id"].ToString());
                             string EmpName = dt.Rows[0]["EmpName"].ToString();
                             string EmpCode = dt.Rows[0]["EmpCode"].ToString();
                             if (dt.Rows[0]["Forgot_flag"].ToString() == "0")
@@ -618,7 +616,6 @@ namespace GaldaLia
                 string JsonResult = string.Empty;
                 Dictionary<string, object> Dr = new Dictionary<string, object>();
                 Systems.System ocSystem = new Systems.System(ocVerification.AccountId);
-                Logins.Login ocLogins = new Logins.Login(ocVerification.AccountId);
                 CheckSessionUser(ocVerification.AccountId, Convert.ToInt32(ocVerification.UserId));
                 bool Check = ocSystem.UpdateEmpPassword(Convert.ToInt32(ocVerification.UserId), ocVerification.Password);
                 if (Check == false)
@@ -754,7 +751,6 @@ namespace GaldaLia
                 SAccountId = Convert.ToInt32(HttpContext.Current.Session["AccountId"]);
                 SUserId = Convert.ToInt32(HttpContext.Current.Session["Emp_Id"]);
                 SRoleId = Convert.ToInt32(HttpContext.Current.Session["Role_Id"]);
-                string strSessionId = HttpContext.Current.Session.SessionID;
                 CreateJsonClass objres = new CreateJsonClass(SAccountId);
                 string Result1 = objres.GetModuleListXML(SRoleId, SAccountId);
                 if (Result1 == "")
@@ -873,7 +869,6 @@ namespace GaldaLia
                         {
                             if (Arr[i].ToString() != ",")
                             {
-                                string a = Arr[i].ToString();
                                 s = s + Arr[i].ToString();
                             }
                             else
@@ -939,7 +934,6 @@ namespace GaldaLia
                 SAccountId = Convert.ToInt32(System.Web.HttpContext.Current.Session["AccountId"]);
                 SUserId = Convert.ToInt32(System.Web.HttpContext.Current.Session["Emp_Id"]);
                 SRoleId = Convert.ToInt32(System.Web.HttpContext.Current.Session["Role_Id"]);
-                string strSessionId = System.Web.HttpContext.Current.Session.SessionID;
                 CreateJsonClass objres = new CreateJsonClass(SAccountId);
                 string Result1 = objres.GetModuleListXML(SRoleId, SAccountId);
                 if (Result1 == "")

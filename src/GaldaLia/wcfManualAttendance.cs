@@ -33,7 +33,6 @@ namespace GaldaLia
                 SUserId = Convert.ToInt32 (System.Web.HttpContext.Current.Session["Emp_Id"]);
                 SRoleId= Convert.ToInt32(System.Web.HttpContext.Current.Session["Role_Id"]);
                 ocVerification = new Varification(SAccountId);
-                ocVerification = new Varification(Convert.ToInt32(SAccountId));
 
                 Dictionary<string, string> dict = new Dictionary<string, string>();
                 string vKey = string.Empty;

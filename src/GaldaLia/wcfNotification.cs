@@ -323,9 +323,6 @@ namespace GaldaLia
             {
                
                 objWEL.GetErrorMessage("objWEL :- " + en.Message, SAccountId.ToString());
-                System.Collections.Generic.Dictionary<string, string> vUSDict = new System.Collections.Generic.Dictionary<string, string>();
-                vUSDict.Add("vResult", "UnSuccess");
-                vUSDict.Add("vPath", en.Message);
                 return null;
             }
         }

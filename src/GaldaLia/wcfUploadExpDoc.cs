@@ -51,7 +51,7 @@ namespace GaldaLia
                         }
                         string ImgFileName = Path.Combine(ImgLocName, vc.PropertyName);
                         string ImgFileNameDB = vc.PropertyName;
-                        String mm = ocExpMng.UpdateExpItemDetFileName(ExpItemDetId, ImgFileNameDB);
+                        ocExpMng.UpdateExpItemDetFileName(ExpItemDetId, ImgFileNameDB);
                         System.IO.File.WriteAllBytes(ImgFileName, vc.Data);
                         ImgFileName = "https://sys1.files.example/Expense//" + AccountId + "//" + EmpId + "//" + ImgFileNameDB;
                         ocEtStatement.Add("FileName", ImgFileName);
@@ -101,7 +101,7 @@ namespace GaldaLia
                         }
                         string ImgFileName = Path.Combine(ImgLocName, vc.PropertyName);
                         string ImgFileNameDB = vc.PropertyName;
-                        String mm = ocExpMng.UpdateFuelFileName(FuelId, ImgFileNameDB);
+                        ocExpMng.UpdateFuelFileName(FuelId, ImgFileNameDB);
                         System.IO.File.WriteAllBytes(ImgFileName, vc.Data);
                         ImgFileName = "https://sys1.files.example/Fuel//" + AccountId + "//" + EmpId + "//" + ImgFileNameDB;
                         ocEtStatement.Add("FileName", ImgFileName);
@@ -151,7 +151,7 @@ namespace GaldaLia
                         }
                         string ImgFileName = Path.Combine(ImgLocName, vc.PropertyName);
                         string ImgFileNameDB = vc.PropertyName;
-                        bool Flag = ocExpDBH.UpdateFileNameById(CreditCard, ImgFileNameDB);
+                        ocExpDBH.UpdateFileNameById(CreditCard, ImgFileNameDB);
                         System.IO.File.WriteAllBytes(ImgFileName, vc.Data);
                         ImgFileName = "https://sys1.files.example/CreditCard//" + AccountId + "//" + EmpId + "//" + ImgFileNameDB;
                         ocEtStatement.Add("FileName", ImgFileName);
