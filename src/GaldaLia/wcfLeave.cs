@@ -36,15 +36,15 @@ namespace GaldaLia
                 ocVerification = new Varification(SAccountId);
                 Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
                 string ResultRetVal;
-                string deccharyptedResult = ocVerification.DecryptCipherText(ObjMLR.Encryptedjson);
-                if (deccharyptedResult == null)
+                string decryptedJson = ocVerification.DecryptCipherText(ObjMLR.Encryptedjson);
+                if (decryptedJson == null)
                 {
                     if (ocVerification.ErrorFlag)
                     { throw new Exception("DecryptCipherText" + ocVerification.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetEncryptedJson"); }
                 }
-                bool retval = ocVerification.CheckAndValidateJson(deccharyptedResult);
+                bool retval = ocVerification.CheckAndValidateJson(decryptedJson);
                 if (!retval)
                 {
                     if (ocVerification.ErrorFlag)
@@ -183,9 +183,9 @@ namespace GaldaLia
         public string MyRequestJson(MyLeaveRecords ObjMLR)
         {
             try {
-                CreateJsonClass ocCmj = new CreateJsonClass(Convert.ToInt32(ObjMLR.AccountId));
-                string strMyRequestJson = ocCmj.PopulateLeaveRequestGrid(Convert.ToInt32(ObjMLR.vUserId), 1, 0, 20, "First", "", "");
-                if (strMyRequestJson == string.Empty) { if (ocCmj.ErrorFlag) { throw new Exception(ocCmj.ErrorLog); } }
+                CreateJsonClass ocCreateJsonClass = new CreateJsonClass(Convert.ToInt32(ObjMLR.AccountId));
+                string strMyRequestJson = ocCreateJsonClass.PopulateLeaveRequestGrid(Convert.ToInt32(ObjMLR.vUserId), 1, 0, 20, "First", "", "");
+                if (strMyRequestJson == string.Empty) { if (ocCreateJsonClass.ErrorFlag) { throw new Exception(ocCreateJsonClass.ErrorLog); } }
                 return strMyRequestJson;
             } catch (Exception ex) {
                 objWEL.GetErrorMessage("MyRequestJson :" + ex.Message, "");
@@ -496,12 +496,12 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.GetLeaveRequestXML(SAccountId, SUserId, ocVerification.LeaveId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, ocVerification.ReqStatus);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.GetLeaveRequestXML(SAccountId, SUserId, ocVerification.LeaveId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, ocVerification.ReqStatus);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetLeaveRequestXML" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetLeaveRequestXML" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetLeaveRequestXML"); }
                 }
@@ -524,12 +524,12 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.GetLeaveRequestForEmployee(SAccountId, ocVerification.LRId, SUserId);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.GetLeaveRequestForEmployee(SAccountId, ocVerification.LRId, SUserId);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetLeaveRequestForEmployee" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetLeaveRequestForEmployee" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetLeaveRequestForEmployee"); }
                 }
@@ -552,7 +552,7 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
                 if (ocVerification.FromDate == Convert.ToDateTime("01-01-0001") || ocVerification.ToDate == Convert.ToDateTime("01-01-0001"))
                 {
                     ocVerification.FromDate = new DateTime(1900, 01, 01);
@@ -561,11 +561,11 @@ namespace GaldaLia
 
 
                 }
-                strRetval = var.ActLeaveReq(SAccountId, ocVerification.Status, ocVerification.LRId, ocVerification.EmpId, SUserId, ocVerification.Remark, ocVerification.FromDate, ocVerification.ToDate, ocVerification.Days, ocVerification.LeaveId, SUserId, ocVerification.AdminStatus, 0);
+                strRetval = ocLeaveJson.ActLeaveReq(SAccountId, ocVerification.Status, ocVerification.LRId, ocVerification.EmpId, SUserId, ocVerification.Remark, ocVerification.FromDate, ocVerification.ToDate, ocVerification.Days, ocVerification.LeaveId, SUserId, ocVerification.AdminStatus, 0);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("ActLeaveReq" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("ActLeaveReq" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in ActLeaveReq"); }
                 }
@@ -590,12 +590,12 @@ namespace GaldaLia
             {
 
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.FillLeaveDDHeader(SAccountId);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.FillLeaveDDHeader(SAccountId);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("FillLeaveDDHeader" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("FillLeaveDDHeader" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in FillLeaveDDHeader"); }
                 }
@@ -622,13 +622,13 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
 
-                strRetval = var.GetEmployeesLeaveXml(SAccountId, ocVerification.Status, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, SUserId, ocVerification.LeaveId, ocVerification.PageNo, SRoleId);
+                strRetval = ocLeaveJson.GetEmployeesLeaveXml(SAccountId, ocVerification.Status, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, SUserId, ocVerification.LeaveId, ocVerification.PageNo, SRoleId);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetEmployeesLeaveXml" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetEmployeesLeaveXml" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetEmployeesLeaveXml"); }
                 }
@@ -651,13 +651,13 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.GetEmpLeaveXMLNew(SAccountId, ocVerification.EmpId, SUserId, 0);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.GetEmpLeaveXMLNew(SAccountId, ocVerification.EmpId, SUserId, 0);
 
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetEmpLeaveXMLNew" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetEmpLeaveXMLNew" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetEmpLeaveXMLNew"); }
                 }
@@ -680,13 +680,13 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
 
-                strRetval = var.GetAccesibleFunctionsByFuncNameMore(SRoleId, ocVerification.ModuleId, ocVerification.EmployeeHolidayTab);
+                strRetval = ocLeaveJson.GetAccesibleFunctionsByFuncNameMore(SRoleId, ocVerification.ModuleId, ocVerification.EmployeeHolidayTab);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetAccesibleFunctionsByFuncNameMore" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetAccesibleFunctionsByFuncNameMore" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetAccesibleFunctionsByFuncNameMore"); }
                 }
@@ -710,13 +710,13 @@ namespace GaldaLia
             {
                 string strResult = string.Empty; string strRetval;
 
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.FillLeaveDD(SAccountId, ocVerification.EmpId, ocVerification.Flag);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.FillLeaveDD(SAccountId, ocVerification.EmpId, ocVerification.Flag);
 
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("FillLeaveDD" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("FillLeaveDD" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in FillLeaveDD"); }
                 }
@@ -740,13 +740,13 @@ namespace GaldaLia
             {
                 string strResult = string.Empty; string strRetval;
 
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.validateEmpLeaveHours(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, ocVerification.Hours, ocVerification.FromDate, ocVerification.ToDate);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.validateEmpLeaveHours(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, ocVerification.Hours, ocVerification.FromDate, ocVerification.ToDate);
 
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("validateEmpLeaveHours" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("validateEmpLeaveHours" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in validateEmpLeaveHours"); }
                 }
@@ -769,13 +769,13 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.validateEmpLeaveDays(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, ocVerification.Hours);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.validateEmpLeaveDays(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, ocVerification.Hours);
 
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("validateEmpLeaveDays" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("validateEmpLeaveDays" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in validateEmpLeaveDays"); }
                 }
@@ -811,7 +811,7 @@ namespace GaldaLia
                 string strRetval = string.Empty;
                 if (SAccountId == 239 || SAccountId == 2390)
                 {
-                    DateTime TotalDays = DateTime.Now; TotalDays = TotalDays.Date; vDate = TotalDays.AddDays(20);
+                    DateTime Today = DateTime.Now; Today = Today.Date; vDate = Today.AddDays(20);
                     if (ocVerification.FromDate < vDate)
                     {
                         resultjson.Add("Result", "Enter Valid Date");
@@ -867,17 +867,17 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty;
-                Systems.System var = new Systems.System(SAccountId);
-                int retvaal = var.getJRLeaveDayHourStatus(ocVerification.EmpId);
-                if (retvaal == 0)
+                Systems.System ocSystem = new Systems.System(SAccountId);
+                int retval = ocSystem.getJRLeaveDayHourStatus(ocVerification.EmpId);
+                if (retval == 0)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("getJRLeaveDayHourStatus" + var.ErrorLog); }
+                    if (ocSystem.ErrorFlag)
+                    { throw new Exception("getJRLeaveDayHourStatus" + ocSystem.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in getJRLeaveDayHourStatus"); }
                 }
                 Dictionary<string, object> resultjson = new Dictionary<string, object>();
-                resultjson.Add("Result", retvaal.ToString());
+                resultjson.Add("Result", retval.ToString());
                 resultjson.Add("ErrorMessage", "");
                 strResult = giveJson(resultjson);
                 return strResult;
@@ -896,13 +896,13 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
 
-                strRetval = var.GetLeaveSpentJson(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, SRoleId, ocVerification.ModuleId);
+                strRetval = ocLeaveJson.GetLeaveSpentJson(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, SRoleId, ocVerification.ModuleId);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetLeaveSpentJson" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetLeaveSpentJson" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetLeaveSpentJson"); }
                 }
@@ -925,12 +925,12 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.DeleteAllocatedHoliday(SAccountId, ocVerification.LeaveId, ocVerification.LRId, ocVerification.EmpId, SUserId, ocVerification.ModuleId, SRoleId, ocVerification.Days);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.DeleteAllocatedHoliday(SAccountId, ocVerification.LeaveId, ocVerification.LRId, ocVerification.EmpId, SUserId, ocVerification.ModuleId, SRoleId, ocVerification.Days);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("DeleteAllocatedHoliday" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("DeleteAllocatedHoliday" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in DeleteAllocatedHoliday"); }
                 }
@@ -954,12 +954,12 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.GetEnTitleHolidayHours(SAccountId, ocVerification.EmpId, SRoleId, ocVerification.ModuleId);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.GetEnTitleHolidayHours(SAccountId, ocVerification.EmpId, SRoleId, ocVerification.ModuleId);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetEnTitleHolidayHours" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetEnTitleHolidayHours" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetEnTitleHolidayHours"); }
                 }
@@ -983,12 +983,12 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.CheckUserPass(SAccountId.ToString(), SUserId, ocVerification.Password);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.CheckUserPass(SAccountId.ToString(), SUserId, ocVerification.Password);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("CheckUserPass" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("CheckUserPass" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in CheckUserPass"); }
                 }
@@ -1012,12 +1012,12 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.GetCalenderJson(SAccountId, ocVerification.EmpId, ocVerification.Month, ocVerification.Year, ocVerification.Flag);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.GetCalenderJson(SAccountId, ocVerification.EmpId, ocVerification.Month, ocVerification.Year, ocVerification.Flag);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetCalenderJson" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetCalenderJson" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetCalenderJson"); }
                 }
@@ -1040,12 +1040,12 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.GetEmpLeaveHistoryJson(SAccountId, ocVerification.EmpId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, ocVerification.HistoryId);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.GetEmpLeaveHistoryJson(SAccountId, ocVerification.EmpId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, ocVerification.HistoryId);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetEmpLeaveHistoryJson" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetEmpLeaveHistoryJson" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetEmpLeaveHistoryJson"); }
                 }
@@ -1078,11 +1078,11 @@ namespace GaldaLia
             DataTable dtblResult = new DataTable();
             try
             {
-                Employees.Employee var = new Employees.Employee(SAccountId);
-                dtblResult = var.GetEmpCodeFromName(vLike, SUserId);
+                Employees.Employee ocEmployee = new Employees.Employee(SAccountId);
+                dtblResult = ocEmployee.GetEmpCodeFromName(vLike, SUserId);
                 if (dtblResult == null)
                 {
-                    throw new Exception(var.ErrorLog);
+                    throw new Exception(ocEmployee.ErrorLog);
                 }
                 else
                 {
@@ -1101,10 +1101,10 @@ namespace GaldaLia
             int count = 0;
             foreach (DataRow dr in tblEmpName.Rows)
             {
-                Dictionary<string, string> objresult2 = new Dictionary<string, string>();
-                objresult2.Add("value", dr["EmpId"].ToString() + "_" + dr["EmpCode"].ToString() + "_" + dr["EmpName"].ToString());
-                objresult2.Add("label", dr["EmpName"].ToString());
-                objresult[count] = objresult2;
+                Dictionary<string, string> dict = new Dictionary<string, string>();
+                dict.Add("value", dr["EmpId"].ToString() + "_" + dr["EmpCode"].ToString() + "_" + dr["EmpName"].ToString());
+                dict.Add("label", dr["EmpName"].ToString());
+                objresult[count] = dict;
                 count++;
             }
             return objresult;
