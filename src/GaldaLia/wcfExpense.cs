@@ -44,8 +44,8 @@ namespace GaldaLia
                 ocExpMn = new ObvoroExpense.Exp_Manager(SAccountId);
                 Dictionary<string, string> myDictionary = new Dictionary<string, string>();
                 string myfinalResult = string.Empty;
-                string decryptedToekn = ocVerification.DecryptCipherText(objER.encryptedJson);
-                if (decryptedToekn == null)
+                string decryptedJson = ocVerification.DecryptCipherText(objER.encryptedJson);
+                if (decryptedJson == null)
                 {
                     if (ocVerification.ErrorFlag)
                     {
@@ -58,7 +58,7 @@ namespace GaldaLia
                 }
 
 
-                bool IsJsonObject = ocVerification.CheckAndValidateJson(decryptedToekn);
+                bool IsJsonObject = ocVerification.CheckAndValidateJson(decryptedJson);
                 if (!IsJsonObject)
                 {
                     if (ocVerification.ErrorFlag)
@@ -1053,8 +1053,8 @@ namespace GaldaLia
 
         private string giveJson(object convertme)
         {
-            string abc = Jayrock.Json.Conversion.JsonConvert.ExportToString(convertme);
-            return abc;
+            string result = Jayrock.Json.Conversion.JsonConvert.ExportToString(convertme);
+            return result;
         }
         
         
