@@ -92,8 +92,8 @@ namespace GaldaLia
             {
                 string vResult = string.Empty;
                 Man_Att_Json Man_Att_JsonObj = new Man_Att_Json(SAccountId);
-                string vEmpOtd = Man_Att_JsonObj.GetEmpsForManAtt(ocVerification.FromDate, ocVerification.Mode,ocVerification.BranchId,ocVerification.ModuleId,ocVerification.FunctionId,ocVerification.Limit,ocVerification.PageNo,ocVerification.SearchString,SUserId.ToString());
-                if (vEmpOtd == string.Empty)
+                string vEmpJson = Man_Att_JsonObj.GetEmpsForManAtt(ocVerification.FromDate, ocVerification.Mode,ocVerification.BranchId,ocVerification.ModuleId,ocVerification.FunctionId,ocVerification.Limit,ocVerification.PageNo,ocVerification.SearchString,SUserId.ToString());
+                if (vEmpJson == string.Empty)
                 {
                     if (Man_Att_JsonObj.ErrorFlag)
                     {
@@ -101,7 +101,7 @@ namespace GaldaLia
                     }
                     throw new Exception("Unknown Exception in GetEmpsForManAtt");
                 }
-                vResult = vEmpOtd;
+                vResult = vEmpJson;
                 return vResult;
             }
             catch (Exception e)
@@ -120,8 +120,8 @@ namespace GaldaLia
                 Man_Att_Json Man_Att_JsonObj = new Man_Att_Json(SAccountId);
                 if (ocVerification.FlagHrs == 1 || ocVerification.FlagHrs == 2)
                 {
-                    string vEmpOtd2 = Man_Att_JsonObj.GetEmpDetManAtt(ocVerification.EmpId, ocVerification.FromDate, ocVerification.ToDate, ocVerification.BranchId, SUserId.ToString(), ocVerification.FlagHrs);
-                    if (vEmpOtd2 == string.Empty)
+                    string vEmpHrsJson = Man_Att_JsonObj.GetEmpDetManAtt(ocVerification.EmpId, ocVerification.FromDate, ocVerification.ToDate, ocVerification.BranchId, SUserId.ToString(), ocVerification.FlagHrs);
+                    if (vEmpHrsJson == string.Empty)
                     {
                         if (Man_Att_JsonObj.ErrorFlag)
                         {
@@ -129,13 +129,13 @@ namespace GaldaLia
                         }
                         throw new Exception("Unknown Exception in GetEmpsForManAtt");
                     }
-                    vResult = vEmpOtd2;
+                    vResult = vEmpHrsJson;
                     return vResult;
                 }
                 else if (ocVerification.FlagHrs == 3)
                 {
-                    string vEmpOtd2 = Man_Att_JsonObj.GetEmpDetManAtt1(ocVerification.EmpId, ocVerification.FromDate, ocVerification.ToDate, ocVerification.BranchId, SUserId.ToString());
-                    if (vEmpOtd2 == string.Empty)
+                    string vEmpHrsJson = Man_Att_JsonObj.GetEmpDetManAtt1(ocVerification.EmpId, ocVerification.FromDate, ocVerification.ToDate, ocVerification.BranchId, SUserId.ToString());
+                    if (vEmpHrsJson == string.Empty)
                     {
                         if (Man_Att_JsonObj.ErrorFlag)
                         {
@@ -143,7 +143,7 @@ namespace GaldaLia
                         }
                         throw new Exception("Unknown Exception in GetEmpsForManAtt");
                     }
-                    vResult = vEmpOtd2;
+                    vResult = vEmpHrsJson;
                     return vResult;
                 }
                 return vResult;
@@ -163,8 +163,8 @@ namespace GaldaLia
             {
                 string vResult = string.Empty;
                 Man_Att_Json Man_Att_JsonObj = new Man_Att_Json(SAccountId);
-                string vEmpOtd = Man_Att_JsonObj.SaveManualAtt(ocVerification.FlagHrs, ocVerification.BranchId,ocVerification.ModuleId,ocVerification.FunctionId,SUserId,ocVerification.JobroleId,ocVerification.MAData);
-                if (vEmpOtd == string.Empty)
+                string vSaveResult = Man_Att_JsonObj.SaveManualAtt(ocVerification.FlagHrs, ocVerification.BranchId,ocVerification.ModuleId,ocVerification.FunctionId,SUserId,ocVerification.JobroleId,ocVerification.MAData);
+                if (vSaveResult == string.Empty)
                 {
                     if (Man_Att_JsonObj.ErrorFlag)
                     {
@@ -172,7 +172,7 @@ namespace GaldaLia
                     }
                     throw new Exception("Unknown Exception in SaveManAtt");
                 }
-                vResult = vEmpOtd;
+                vResult = vSaveResult;
                 return vResult;
             }
             catch (Exception e)

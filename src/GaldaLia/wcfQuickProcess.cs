@@ -103,9 +103,9 @@ namespace GaldaLia
                 objWEL.GetErrorMessage("In LoadQuickPaymentPeriod : ", SAccountId.ToString());
                 string vResult = string.Empty;
                 QuickProcess_Json QuickProcess_JsonObj = new QuickProcess_Json(SAccountId);
-                string vEmpOtd = QuickProcess_JsonObj.GetEmpPayrollHoursJson(ocVerification.Status, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, SUserId, ocVerification.BranchId,ocVerification.PeriodId,ocVerification.PageNo,ocVerification.TaxYear);
-                objWEL.GetErrorMessage("In vEMpDes : " + vEmpOtd.ToString(), SAccountId.ToString());
-                if (vEmpOtd == string.Empty)
+                string vEmpPayrollHoursJson = QuickProcess_JsonObj.GetEmpPayrollHoursJson(ocVerification.Status, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, SUserId, ocVerification.BranchId,ocVerification.PeriodId,ocVerification.PageNo,ocVerification.TaxYear);
+                objWEL.GetErrorMessage("In vEMpDes : " + vEmpPayrollHoursJson, SAccountId.ToString());
+                if (vEmpPayrollHoursJson == string.Empty)
                 {
                     if (QuickProcess_JsonObj.ErrorFlag)
                     {
@@ -113,7 +113,7 @@ namespace GaldaLia
                     }
                     throw new Exception("Unknown Exception in GetEmpsForManAtt");
                 }
-                vResult = vEmpOtd;
+                vResult = vEmpPayrollHoursJson;
                 return vResult;
             }
             catch (Exception e)
@@ -133,8 +133,8 @@ namespace GaldaLia
                 QuickProcess_Json QuickProcess_JsonObj = new QuickProcess_Json(SAccountId);
                 int taxYear=0;
                 taxYear = ocVerification.TaxYear;
-                string vEmpOtd = QuickProcess_JsonObj.SavePayDeduction(ocVerification.CurrentJson, ocVerification.EmpId,ocVerification.PeriodId,SUserId,ocVerification.HrAmt,ocVerification.MWFlag,taxYear,ocVerification.Process);
-                if (vEmpOtd == string.Empty)
+                string vSaveResult = QuickProcess_JsonObj.SavePayDeduction(ocVerification.CurrentJson, ocVerification.EmpId,ocVerification.PeriodId,SUserId,ocVerification.HrAmt,ocVerification.MWFlag,taxYear,ocVerification.Process);
+                if (vSaveResult == string.Empty)
                 {
                     if (QuickProcess_JsonObj.ErrorFlag)
                     {
@@ -142,7 +142,7 @@ namespace GaldaLia
                     }
                     throw new Exception("Unknown Exception in SavePayDeduction");
                 }
-                vResult = vEmpOtd;
+                vResult = vSaveResult;
                 return vResult;
             }
             catch (Exception e)
@@ -159,22 +159,22 @@ namespace GaldaLia
             {
                 string vResult = string.Empty;
 
-                QuickProcess_Json vGetWeekMonthJson = new QuickProcess_Json(SAccountId);
+                QuickProcess_Json QuickProcess_JsonObj = new QuickProcess_Json(SAccountId);
 
                 objWEL.GetErrorMessage("taxyear : " + ocVerification.TaxYear, SAccountId.ToString());
 
 
-                string vEmpOtd = vGetWeekMonthJson.GetWeekMonthJsonFromPaycal(ocVerification.MWFlag,ocVerification.TaxYear);
+                string vWeekMonthJson = QuickProcess_JsonObj.GetWeekMonthJsonFromPaycal(ocVerification.MWFlag,ocVerification.TaxYear);
 
-                if (vEmpOtd == string.Empty)
+                if (vWeekMonthJson == string.Empty)
                 {
-                    if (vGetWeekMonthJson.ErrorFlag)
+                    if (QuickProcess_JsonObj.ErrorFlag)
                     {
-                        throw new Exception("GetEmpsForManAtt" + vGetWeekMonthJson.ErrorLog);
+                        throw new Exception("GetEmpsForManAtt" + QuickProcess_JsonObj.ErrorLog);
                     }
                     throw new Exception("Unknown Exception in GetEmpsForManAtt");
                 }
-                vResult = vEmpOtd;
+                vResult = vWeekMonthJson;
                 return vResult;
             }
             catch (Exception e)
@@ -191,18 +191,18 @@ namespace GaldaLia
             {
                 string vResult = string.Empty;
 
-                QuickProcess_Json vGetPaymentJson = new QuickProcess_Json(SAccountId);
+                QuickProcess_Json QuickProcess_JsonObj = new QuickProcess_Json(SAccountId);
                 objWEL.GetErrorMessage("EmpId:- " + ocVerification.EmpId, ocVerification.AccountId.ToString());
                 objWEL.GetErrorMessage("PeriodId:- " + ocVerification.PeriodId, ocVerification.AccountId.ToString());
 
-                string vEmpPayDeductionJson = vGetPaymentJson.GetEmpPaymentsJsonNew(ocVerification.EmpId, ocVerification.PeriodId,0,0);
+                string vEmpPayDeductionJson = QuickProcess_JsonObj.GetEmpPaymentsJsonNew(ocVerification.EmpId, ocVerification.PeriodId,0,0);
      
                 objWEL.GetErrorMessage("GetEmpPaymentsJsonNew:- " + vEmpPayDeductionJson, ocVerification.AccountId.ToString());
                 if (vEmpPayDeductionJson == string.Empty)
                 {
-                    if (vGetPaymentJson.ErrorFlag)
+                    if (QuickProcess_JsonObj.ErrorFlag)
                     {
-                        throw new Exception("GetEmpPaymentsXML" + vGetPaymentJson.ErrorLog);
+                        throw new Exception("GetEmpPaymentsXML" + QuickProcess_JsonObj.ErrorLog);
                     }
                     throw new Exception("Unknown Exception in GetEmpPaymentsXML");
                 }
@@ -222,14 +222,14 @@ namespace GaldaLia
             try
             {
                 string vResult = string.Empty;
-                QuickProcess_Json vGetTaxYearJson = new QuickProcess_Json(SAccountId);
+                QuickProcess_Json QuickProcess_JsonObj = new QuickProcess_Json(SAccountId);
               
-                string vTaxYearJson = vGetTaxYearJson.GetTaxYearJson();
+                string vTaxYearJson = QuickProcess_JsonObj.GetTaxYearJson();
                 if (vTaxYearJson == string.Empty)
                 {
-                    if (vGetTaxYearJson.ErrorFlag)
+                    if (QuickProcess_JsonObj.ErrorFlag)
                     {
-                        throw new Exception("GetTaxYearJson" + vGetTaxYearJson.ErrorLog);
+                        throw new Exception("GetTaxYearJson" + QuickProcess_JsonObj.ErrorLog);
                     }
                     throw new Exception("Unknown Exception in GetTaxYearJson");
                 }
