@@ -8,34 +8,34 @@ namespace GaldaLia
     {
         [OperationContract]
         [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json, BodyStyle = WebMessageBodyStyle.Bare, UriTemplate = "/DashBoard")]
-        string DashBoard(EmpLiveAttendence ObjMLR);
+        string DashBoard(EmpLiveAttendence objEmpLiveAttendance);
 
         [OperationContract]
         [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json, BodyStyle = WebMessageBodyStyle.Bare, UriTemplate = "/GetDashBoard")]
-        string GetDashBoard(EmpLiveAttendence ObjMLR);
+        string GetDashBoard(EmpLiveAttendence objEmpLiveAttendance);
 
         [OperationContract]
         [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json, BodyStyle = WebMessageBodyStyle.Bare, UriTemplate = "/GenerateWeeklyAttendance")]
-        string GenerateWeeklyAttendance(EmpLiveAttendence ObjMLR);
+        string GenerateWeeklyAttendance(EmpLiveAttendence objEmpLiveAttendance);
 
         [OperationContract]
         [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json, BodyStyle = WebMessageBodyStyle.Bare, UriTemplate = "/GenerateEmpPieChart")]
-        string GenerateEmpPieChart(EmpLiveAttendence ObjMLR);
+        string GenerateEmpPieChart(EmpLiveAttendence objEmpLiveAttendance);
 
         [OperationContract]
         [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json, BodyStyle = WebMessageBodyStyle.Bare, UriTemplate = "/GetLABranchJson")]
-        string GetLABranchJson(EmpLiveAttendence ObjMLR);
+        string GetLABranchJson(EmpLiveAttendence objEmpLiveAttendance);
 
         [OperationContract]
         [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json, BodyStyle = WebMessageBodyStyle.Bare, UriTemplate = "/DeleteEmpWidget")]
-        string DeleteEmpWidget(EmpLiveAttendence ObjMLR);
+        string DeleteEmpWidget(EmpLiveAttendence objEmpLiveAttendance);
 
         [OperationContract]
         [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json, BodyStyle = WebMessageBodyStyle.Bare, UriTemplate = "/AddLASettingsFromJson")]
-        string AddLASettingsFromJson(EmpLiveAttendence ObjMLR);
+        string AddLASettingsFromJson(EmpLiveAttendence objEmpLiveAttendance);
 
         [OperationContract]
         [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json, BodyStyle = WebMessageBodyStyle.Bare, UriTemplate = "/GetStartDateOfWeek")]
-        string GetStartDateOfWeek(EmpLiveAttendence ObjMLR);
+        string GetStartDateOfWeek(EmpLiveAttendence objEmpLiveAttendance);
     }
 }

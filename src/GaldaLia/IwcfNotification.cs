@@ -8,7 +8,7 @@ namespace GaldaLia
     {
         [OperationContract]
         [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json, BodyStyle = WebMessageBodyStyle.Bare, UriTemplate = "/GetNotification")]
-        string GetNotification(MyNotificationRec objEmpLiveAttendance);
+        string GetNotification(MyNotificationRec objMNR);
 
         [OperationContract]
         [WebInvoke(Method = "POST", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json, BodyStyle = WebMessageBodyStyle.Bare, UriTemplate = "/PopulateNotification")]

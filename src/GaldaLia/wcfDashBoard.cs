@@ -16,14 +16,14 @@ namespace GaldaLia
         int SRoleId = 0;
         private Varification ocVerification;
         #region Dashboard
-        public string DashBoard(EmpLiveAttendence ObjMLR)
+        public string DashBoard(EmpLiveAttendence objEmpLiveAttendance)
         {
             /// This Function inputs Current User, Account Id, Role 
             try
             {
                 string JsonString = string.Empty;
                 ///Generate Verification Class and Decrypt Cipher Text                
-                ocVerification = new Varification(Convert.ToInt32(ObjMLR.AccountId));
+                ocVerification = new Varification(Convert.ToInt32(objEmpLiveAttendance.AccountId));
                 ///Session Check
                 if ((HttpContext.Current.Session["AccountId"] != null) && (HttpContext.Current.Session["Emp_Id"] != null) && (HttpContext.Current.Session["Role_Id"] != null))
                 {
@@ -46,7 +46,7 @@ namespace GaldaLia
                 ocVerification = new Varification(SAccountId);
                 Dictionary<string, string> DashBoardData = new Dictionary<string, string>();
                 string JsonData = string.Empty;
-                string DecryptedJSON = ocVerification.DecryptCipherText(ObjMLR.Encryptedjson);
+                string DecryptedJSON = ocVerification.DecryptCipherText(objEmpLiveAttendance.Encryptedjson);
                 if (DecryptedJSON == null)
                 {
                     if (ocVerification.ErrorFlag) { throw new Exception("DecryptCipherText" + ocVerification.ErrorLog); }
@@ -61,41 +61,41 @@ namespace GaldaLia
                 switch (ocVerification.Func)
                 {
                     case "GetDashBoard":
-                        JsonString = GetDashBoard(ObjMLR);
+                        JsonString = GetDashBoard(objEmpLiveAttendance);
                         break;
                     case "GenerateWeeklyAttendance":
-                        JsonString = GenerateWeeklyAttendance(ObjMLR);
+                        JsonString = GenerateWeeklyAttendance(objEmpLiveAttendance);
                         break;
                     case "GenerateEmpPieChart":
-                        JsonString = GenerateEmpPieChart(ObjMLR);
+                        JsonString = GenerateEmpPieChart(objEmpLiveAttendance);
                         break;
                     case "GetLABranchJson":
-                        JsonString = GetLABranchJson(ObjMLR);
+                        JsonString = GetLABranchJson(objEmpLiveAttendance);
                         break;
                     case "DeleteEmpWidget":
-                        JsonString = DeleteEmpWidget(ObjMLR);
+                        JsonString = DeleteEmpWidget(objEmpLiveAttendance);
                         break;
                     case "AddLASettingsFromJson":
-                        JsonString = AddLASettingsFromJson(ObjMLR);
+                        JsonString = AddLASettingsFromJson(objEmpLiveAttendance);
                         break;
                     case "StartDateOFWeek":
-                        JsonString = GetStartDateOfWeek(ObjMLR);
+                        JsonString = GetStartDateOfWeek(objEmpLiveAttendance);
                         break;
 
                 }
-                string DashBoardIndex = ocVerification.GetEncryptedJson(JsonString);
-                if (DashBoardIndex == null)
+                string EncryptedJson = ocVerification.GetEncryptedJson(JsonString);
+                if (EncryptedJson == null)
                 {
                     if (ocVerification.ErrorFlag) { throw new Exception("GetEncryptedJson" + ocVerification.ErrorLog); }
                     else { throw new Exception("Unknown Exception in GetEncryptedJson"); }
                 }
-                return DashBoardIndex;
+                return EncryptedJson;
 
 
             }
             catch (Exception g_Exception)
             {
-                Dictionary<string, string> DashBoardTblError = new Dictionary<string, string>();
+                Dictionary<string, string> DashBoardResult = new Dictionary<string, string>();
                 string errorJsonString = string.Empty;
                 errorJsonString = giveJson(g_Exception.Message);
 
@@ -111,26 +111,26 @@ namespace GaldaLia
         }
 
 
-        public string GetDashBoard(EmpLiveAttendence ObjMLR)
+        public string GetDashBoard(EmpLiveAttendence objEmpLiveAttendance)
         {
             try
             {
                 string JsonData = string.Empty;
                 /// Get Dashbaord Settings
                 DashboardClass oDashBoard = new DashboardClass(SAccountId);
-                string GetDashBoardSettings = oDashBoard.GetEmpDashBoardInfo(SAccountId, SUserId);
-                if (GetDashBoardSettings == string.Empty)
+                string DashBoardSettings = oDashBoard.GetEmpDashBoardInfo(SAccountId, SUserId);
+                if (DashBoardSettings == string.Empty)
                 {
                     if (oDashBoard.ErrorFlag) { throw new Exception("GetEmpDashBoardInfo" + oDashBoard.ErrorLog); }
                     else { throw new Exception("Unknown Exception in GetEmpDashBoardInfo"); }
                 }
-                JsonData = GetDashBoardSettings;
+                JsonData = DashBoardSettings;
 
                 return JsonData;
             }
             catch (Exception g_Exception)
             {
-                Dictionary<string, string> DashBoardTblError = new Dictionary<string, string>();
+                Dictionary<string, string> DashBoardResult = new Dictionary<string, string>();
                 string errorJsonString = string.Empty;
                 errorJsonString = giveJson(g_Exception.Message);
                 return errorJsonString;
@@ -139,80 +139,80 @@ namespace GaldaLia
 
 
 
-        public string GenerateWeeklyAttendance(EmpLiveAttendence ObjMLR)
+        public string GenerateWeeklyAttendance(EmpLiveAttendence objEmpLiveAttendance)
         {
             try
             {
                 string JsonString = string.Empty;
                 /// Get Dashbaord Settings
                 DashboardClass oDashBoard = new DashboardClass(SAccountId);
-                string GetEmpDashBoardInfo = oDashBoard.GenerateWeeklyAttendanceChart(SAccountId,
+                string WeeklyAttendanceJson = oDashBoard.GenerateWeeklyAttendanceChart(SAccountId,
                     ocVerification.FromDate, ocVerification.BranchId, ocVerification.WGId);
-                if (GetEmpDashBoardInfo == string.Empty)
+                if (WeeklyAttendanceJson == string.Empty)
                 {
                     if (oDashBoard.ErrorFlag) { throw new Exception("GenerateWeeklyAttendanceChart" + oDashBoard.ErrorLog); }
                     else { throw new Exception("Unknown Exception in GenerateWeeklyAttendanceChart"); }
                 }
-                JsonString = GetEmpDashBoardInfo;
+                JsonString = WeeklyAttendanceJson;
 
                 return JsonString;
             }
             catch (Exception g_Exception)
             {
-                Dictionary<string, string> DashBoardTblError = new Dictionary<string, string>();
+                Dictionary<string, string> DashBoardResult = new Dictionary<string, string>();
                 string errorJsonString = string.Empty;
                 errorJsonString = giveJson(g_Exception.Message);
                 return errorJsonString;
             }
         }
 
-        public string GenerateEmpPieChart(EmpLiveAttendence ObjMLR)
+        public string GenerateEmpPieChart(EmpLiveAttendence objEmpLiveAttendance)
         {
             try
             {
                 string JsonString = string.Empty;
                 /// Get Dashbaord Settings
                 DashboardClass oDashBoard = new DashboardClass(SAccountId);
-                string GetEmpDashBoardInfo = oDashBoard.GenerateEmpAttPieChart(SAccountId, SUserId,
+                string PieChartJson = oDashBoard.GenerateEmpAttPieChart(SAccountId, SUserId,
                     ocVerification.FromDate, ocVerification.ToDate, ocVerification.WGId);
-                if (GetEmpDashBoardInfo == string.Empty)
+                if (PieChartJson == string.Empty)
                 {
                     if (oDashBoard.ErrorFlag) { throw new Exception("GenerateEmpAttPieChart" + oDashBoard.ErrorLog); }
                     else { throw new Exception("Unknown Exception in GenerateEmpAttPieChart"); }
                 }
-                JsonString = GetEmpDashBoardInfo;
+                JsonString = PieChartJson;
 
                 return JsonString;
             }
             catch (Exception g_Exception)
             {
-                Dictionary<string, string> DashBoardTblError = new Dictionary<string, string>();
+                Dictionary<string, string> DashBoardResult = new Dictionary<string, string>();
                 string errorJsonString = string.Empty;
                 errorJsonString = giveJson(g_Exception.Message);
                 return errorJsonString;
             }
         }
 
-        public string GetLABranchJson(EmpLiveAttendence ObjMLR)
+        public string GetLABranchJson(EmpLiveAttendence objEmpLiveAttendance)
         {
             try
             {
                 string JsonString = string.Empty;
                 /// Get Dashbaord Settings
                 DashBoard oDashBoard = new DashBoard(SAccountId);
-                string GetEmpDashBoardInfo = oDashBoard.GetEmpLABranchJson(SUserId);
-                if (GetEmpDashBoardInfo == string.Empty)
+                string LABranchJson = oDashBoard.GetEmpLABranchJson(SUserId);
+                if (LABranchJson == string.Empty)
                 {
                     if (oDashBoard.ErrorFlag) { throw new Exception("GetEmpLABranchJson" + oDashBoard.ErrorLog); }
                     else { throw new Exception("Unknown Exception in GetEmpLABranchJson"); }
                 }
-                JsonString = GetEmpDashBoardInfo;
+                JsonString = LABranchJson;
 
                 return JsonString;
             }
             catch (Exception g_Exception)
             {
-                Dictionary<string, string> DashBoardTblError = new Dictionary<string, string>();
+                Dictionary<string, string> DashBoardResult = new Dictionary<string, string>();
                 string errorJsonString = string.Empty;
                 errorJsonString = giveJson(g_Exception.Message);
                 return errorJsonString;
@@ -220,7 +220,7 @@ namespace GaldaLia
         }
 
 
-        public string DeleteEmpWidget(EmpLiveAttendence ObjMLR)
+        public string DeleteEmpWidget(EmpLiveAttendence objEmpLiveAttendance)
         {
             try
             {
@@ -231,27 +231,27 @@ namespace GaldaLia
                     throw new Exception(oDashBoard.ErrorLog);
                 }
 
-                Dictionary<string, string> DashBoardTblError = new Dictionary<string, string>();
-                DashBoardTblError.Add("Result", "True");
-                DashBoardTblError.Add("Error", "");
+                Dictionary<string, string> DashBoardResult = new Dictionary<string, string>();
+                DashBoardResult.Add("Result", "True");
+                DashBoardResult.Add("Error", "");
 
-                return giveJson(DashBoardTblError);
+                return giveJson(DashBoardResult);
 
             }
             catch (Exception g_Exception)
             {
-                Dictionary<string, string> DashBoardTblError = new Dictionary<string, string>();
-                DashBoardTblError.Add("Result", "False");
-                DashBoardTblError.Add("Error", g_Exception.Message);
+                Dictionary<string, string> DashBoardResult = new Dictionary<string, string>();
+                DashBoardResult.Add("Result", "False");
+                DashBoardResult.Add("Error", g_Exception.Message);
 
-                return giveJson(DashBoardTblError);
+                return giveJson(DashBoardResult);
             }
 
         }
 
 
 
-        public string AddLASettingsFromJson(EmpLiveAttendence ObjMLR)
+        public string AddLASettingsFromJson(EmpLiveAttendence objEmpLiveAttendance)
         {
             try
             {
@@ -262,25 +262,25 @@ namespace GaldaLia
                     throw new Exception(oDashBoard.ErrorLog);
                 }
 
-                Dictionary<string, string> DashBoardTblError = new Dictionary<string, string>();
-                DashBoardTblError.Add("Result", "True");
-                DashBoardTblError.Add("Error", "");
+                Dictionary<string, string> DashBoardResult = new Dictionary<string, string>();
+                DashBoardResult.Add("Result", "True");
+                DashBoardResult.Add("Error", "");
 
-                return giveJson(DashBoardTblError);
+                return giveJson(DashBoardResult);
 
             }
             catch (Exception g_Exception)
             {
-                Dictionary<string, string> DashBoardTblError = new Dictionary<string, string>();
-                DashBoardTblError.Add("Result", "False");
-                DashBoardTblError.Add("Error", g_Exception.Message);
+                Dictionary<string, string> DashBoardResult = new Dictionary<string, string>();
+                DashBoardResult.Add("Result", "False");
+                DashBoardResult.Add("Error", g_Exception.Message);
 
-                return giveJson(DashBoardTblError);
+                return giveJson(DashBoardResult);
             }
 
         }
 
-        public string GetStartDateOfWeek(EmpLiveAttendence ObjMLR)
+        public string GetStartDateOfWeek(EmpLiveAttendence objEmpLiveAttendance)
         {
             try
             {
@@ -291,23 +291,23 @@ namespace GaldaLia
                     if (oDashBoard.ErrorFlag) { throw new Exception(oDashBoard.ErrorLog); }
                 }
 
-                Dictionary<string, string> DashBoardTblError = new Dictionary<string, string>();
-                DashBoardTblError.Add("Result", "1");
-                DashBoardTblError.Add("Data", oRes);
+                Dictionary<string, string> DashBoardResult = new Dictionary<string, string>();
+                DashBoardResult.Add("Result", "1");
+                DashBoardResult.Add("Data", oRes);
                 clsComman ocomman = new clsComman(SAccountId);
                 DateTime stdate = ocomman.StoreDate(oRes);
-                DashBoardTblError.Add("StData", stdate.ToString("yyyy-MM-dd"));
-                return giveJson(DashBoardTblError);
+                DashBoardResult.Add("StData", stdate.ToString("yyyy-MM-dd"));
+                return giveJson(DashBoardResult);
 
             }
             catch (Exception g_Exception)
             {
-                Dictionary<string, string> DashBoardTblError = new Dictionary<string, string>();
-                DashBoardTblError.Add("Result", "0");
-                DashBoardTblError.Add("Data", "GetStartDateOfWeek :" + g_Exception.Message);
-                DashBoardTblError.Add("StData", "");
+                Dictionary<string, string> DashBoardResult = new Dictionary<string, string>();
+                DashBoardResult.Add("Result", "0");
+                DashBoardResult.Add("Data", "GetStartDateOfWeek :" + g_Exception.Message);
+                DashBoardResult.Add("StData", "");
 
-                return giveJson(DashBoardTblError);
+                return giveJson(DashBoardResult);
             }
 
         }

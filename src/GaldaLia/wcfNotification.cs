@@ -12,12 +12,12 @@ namespace GaldaLia
     public class wcfNotification : IwcfNotification
     {
         private Varification ocVerification;
-        public string GetNotification(MyNotificationRec objEmpLiveAttendance)
+        public string GetNotification(MyNotificationRec objMNR)
         {
             try
             {
                 string vResult = string.Empty;
-                ocVerification = new Varification(Convert.ToInt32(objEmpLiveAttendance.AccountId));
+                ocVerification = new Varification(Convert.ToInt32(objMNR.AccountId));
                 if (!(System.Web.HttpContext.Current.Session["AccountId"] != null && System.Web.HttpContext.Current.Session["Emp_Id"] != null && System.Web.HttpContext.Current.Session["Role_Id"] != null && System.Web.HttpContext.Current.Session["Role_Id"] != null))
                 {
                     return ocVerification.GetEncryptedJson("Invalid Session");
@@ -29,7 +29,7 @@ namespace GaldaLia
 
                 Dictionary<string, string> dict = new Dictionary<string, string>();
                 string vKey = string.Empty;
-                string decryptedJson = ocVerification.DecryptCipherText(objEmpLiveAttendance.Encryptedjson);
+                string decryptedJson = ocVerification.DecryptCipherText(objMNR.Encryptedjson);
                 if (decryptedJson == null)
                 {
                     if (ocVerification.ErrorFlag)
@@ -50,16 +50,16 @@ namespace GaldaLia
                 switch (ocVerification.Func)
                 {
                     case "GetEmployeeNotificationJson":
-                        vResult = GetEmployeeNotificationJson(objEmpLiveAttendance);
+                        vResult = GetEmployeeNotificationJson(objMNR);
                         break;
                     case "GetNotificationCount":
-                        vResult = GetNotificationCount(objEmpLiveAttendance);
+                        vResult = GetNotificationCount(objMNR);
                         break;
                     case "DismissNotification":
-                        vResult = DismissNotification(objEmpLiveAttendance);
+                        vResult = DismissNotification(objMNR);
                         break;
                     case "ClearAll":
-                        vResult = ClearAll(objEmpLiveAttendance);
+                        vResult = ClearAll(objMNR);
                         break;
 
                 }
