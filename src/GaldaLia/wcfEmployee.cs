@@ -628,24 +628,24 @@ namespace GaldaLia
             {
                 Dictionary<string, string> dictInfo = new Dictionary<string, string>();
                 String JsonString = String.Empty;
-                Systems.System JRHstatus = new Systems.System(SAccountId);
-                int Result = JRHstatus.getJRLeaveDayHourStatus(SUserId);
+                Systems.System ocSystem = new Systems.System(SAccountId);
+                int Result = ocSystem.getJRLeaveDayHourStatus(SUserId);
                 if (Result == 0)
                 {
-                    if (JRHstatus.ErrorFlag)
+                    if (ocSystem.ErrorFlag)
                     {
-                        throw new Exception("getJRLeaveDayHourStatus" + JRHstatus.ErrorLog);
+                        throw new Exception("getJRLeaveDayHourStatus" + ocSystem.ErrorLog);
                     }
                     else
                     {
                         throw new Exception("Unknown Exception in getJRLeaveDayHourStatus");
                     }
                 }
-                Dictionary<string, object> dictInfoAA = new Dictionary<string, object>();
+                Dictionary<string, object> dictResult = new Dictionary<string, object>();
 
-                dictInfoAA.Add("Result", Result.ToString());
-                dictInfoAA.Add("ErrorMessage", "");
-                JsonString = giveJson(dictInfoAA);
+                dictResult.Add("Result", Result.ToString());
+                dictResult.Add("ErrorMessage", "");
+                JsonString = giveJson(dictResult);
 
 
                 return JsonString;
@@ -684,11 +684,11 @@ namespace GaldaLia
 
                 }
 
-                Dictionary<string, object> dictInfoAA = new Dictionary<string, object>();
+                Dictionary<string, object> dictResult = new Dictionary<string, object>();
 
-                dictInfoAA.Add("Result", Json);
-                dictInfoAA.Add("ErrorMessage", "");
-                JsonString = giveJson(dictInfoAA);
+                dictResult.Add("Result", Json);
+                dictResult.Add("ErrorMessage", "");
+                JsonString = giveJson(dictResult);
 
 
                 return JsonString;
@@ -727,11 +727,11 @@ namespace GaldaLia
 
                 }
 
-                Dictionary<string, object> dictInfoAA = new Dictionary<string, object>();
+                Dictionary<string, object> dictResult = new Dictionary<string, object>();
 
-                dictInfoAA.Add("Result", Json);
-                dictInfoAA.Add("ErrorMessage", "");
-                JsonString = giveJson(dictInfoAA);
+                dictResult.Add("Result", Json);
+                dictResult.Add("ErrorMessage", "");
+                JsonString = giveJson(dictResult);
 
 
                 return JsonString;
@@ -769,10 +769,10 @@ namespace GaldaLia
                     }
 
                 }
-                Dictionary<string, object> dictInfoAA = new Dictionary<string, object>();
-                dictInfoAA.Add("Result", Json);
-                dictInfoAA.Add("ErrorMessage", "");
-                JsonString = giveJson(dictInfoAA);
+                Dictionary<string, object> dictResult = new Dictionary<string, object>();
+                dictResult.Add("Result", Json);
+                dictResult.Add("ErrorMessage", "");
+                JsonString = giveJson(dictResult);
 
                 return JsonString;
 
@@ -875,7 +875,7 @@ namespace GaldaLia
 
                 }
 
-                Dictionary<string, object> dictInfoAA = new Dictionary<string, object>();
+                Dictionary<string, object> dictResult = new Dictionary<string, object>();
                 JsonString = Json;
                 return JsonString;
 
@@ -969,7 +969,7 @@ namespace GaldaLia
 
                 }
 
-                Dictionary<string, object> dictInfoAA = new Dictionary<string, object>();
+                Dictionary<string, object> dictResult = new Dictionary<string, object>();
                 JsonString = Json;
 
                 return JsonString;
@@ -1123,7 +1123,7 @@ namespace GaldaLia
 
                 }
 
-                Dictionary<string, object> dictInfoAA = new Dictionary<string, object>();
+                Dictionary<string, object> dictResult = new Dictionary<string, object>();
 
                 JsonString = Json;
 
@@ -1165,7 +1165,7 @@ namespace GaldaLia
 
                 }
 
-                Dictionary<string, object> dictInfoAA = new Dictionary<string, object>();
+                Dictionary<string, object> dictResult = new Dictionary<string, object>();
 
                 JsonString = Json;
 
@@ -1841,9 +1841,9 @@ namespace GaldaLia
                     paydetails = results["PayDetails"].ToString();
                 
 
-                JsonObject results1 = JsonConvert.Import<JsonObject>(basicdetails);
-                JsonObject results2 = JsonConvert.Import<JsonObject>(bankdetails);
-                JsonObject results3 = JsonConvert.Import<JsonObject>(paydetails);
+                JsonObject objBasicDetails = JsonConvert.Import<JsonObject>(basicdetails);
+                JsonObject objBankDetails = JsonConvert.Import<JsonObject>(bankdetails);
+                JsonObject objPayDetails = JsonConvert.Import<JsonObject>(paydetails);
 
 
                 string HomeAddress = string.Empty;
@@ -1856,17 +1856,17 @@ namespace GaldaLia
                 int PayFre = 0;
 
 
-                if (results1.Contains("HomeAddress"))
-                    HomeAddress = Convert.ToString(results1["HomeAddress"]);
+                if (objBasicDetails.Contains("HomeAddress"))
+                    HomeAddress = Convert.ToString(objBasicDetails["HomeAddress"]);
 
-                if (results1.Contains("Email"))
-                    Email = Convert.ToString(results1["Email"]);
+                if (objBasicDetails.Contains("Email"))
+                    Email = Convert.ToString(objBasicDetails["Email"]);
 
-                if (results1.Contains("Mobile"))
-                    Mobile = Convert.ToString(results1["Mobile"]);
+                if (objBasicDetails.Contains("Mobile"))
+                    Mobile = Convert.ToString(objBasicDetails["Mobile"]);
 
-                if (results1.Contains("Dob"))
-                    Dob = results1["Dob"].ToString() == "" ? new DateTime(1900, 01, 01) : Convert.ToDateTime(results1["Dob"].ToString());
+                if (objBasicDetails.Contains("Dob"))
+                    Dob = objBasicDetails["Dob"].ToString() == "" ? new DateTime(1900, 01, 01) : Convert.ToDateTime(objBasicDetails["Dob"].ToString());
               
 
                 bool basic = ocCreateJsonClass.StoreEmpBasicDetails(empid, Mobile, Dob, Email, HomeAddress);
@@ -1876,14 +1876,14 @@ namespace GaldaLia
                 }
 
                    
-                if (results2.Contains("AccNo"))
-                    AccNumber = Convert.ToString(results2["AccNo"]);
+                if (objBankDetails.Contains("AccNo"))
+                    AccNumber = Convert.ToString(objBankDetails["AccNo"]);
 
-                if (results2.Contains("AccName"))
-                    AccName = Convert.ToString(results2["AccName"]);
+                if (objBankDetails.Contains("AccName"))
+                    AccName = Convert.ToString(objBankDetails["AccName"]);
 
-                if (results2.Contains("SortCode"))
-                    SortCode = Convert.ToString(results2["SortCode"]);
+                if (objBankDetails.Contains("SortCode"))
+                    SortCode = Convert.ToString(objBankDetails["SortCode"]);
 
                 bool bank = ocCreateJsonClass.StoreEmpBankDetails(empid, AccNumber, SortCode, AccName);
                 if (!bank)
@@ -1892,8 +1892,8 @@ namespace GaldaLia
                 }
                 
 
-                if (results3.Contains("PayFrequency"))
-                    PayFre = Convert.ToInt32(results3["PayFrequency"]);
+                if (objPayDetails.Contains("PayFrequency"))
+                    PayFre = Convert.ToInt32(objPayDetails["PayFrequency"]);
 
                 return "Success";
 

@@ -752,8 +752,8 @@ namespace GaldaLia
                 SUserId = Convert.ToInt32(HttpContext.Current.Session["Emp_Id"]);
                 SRoleId = Convert.ToInt32(HttpContext.Current.Session["Role_Id"]);
                 CreateJsonClass objres = new CreateJsonClass(SAccountId);
-                string Result1 = objres.GetModuleListXML(SRoleId, SAccountId);
-                if (Result1 == "")
+                string ModuleList = objres.GetModuleListXML(SRoleId, SAccountId);
+                if (ModuleList == "")
                 {
                     if (objres.ErrorFlag)
                     {
@@ -764,7 +764,7 @@ namespace GaldaLia
                         throw (new Exception("Unknown Exception in GetModuleListXML"));
                     }
                 }
-                return Result1;
+                return ModuleList;
 
             }
             catch (Exception ex)
@@ -935,8 +935,8 @@ namespace GaldaLia
                 SUserId = Convert.ToInt32(System.Web.HttpContext.Current.Session["Emp_Id"]);
                 SRoleId = Convert.ToInt32(System.Web.HttpContext.Current.Session["Role_Id"]);
                 CreateJsonClass objres = new CreateJsonClass(SAccountId);
-                string Result1 = objres.GetModuleListXML(SRoleId, SAccountId);
-                if (Result1 == "")
+                string ModuleList = objres.GetModuleListXML(SRoleId, SAccountId);
+                if (ModuleList == "")
                 {
                     if (objres.ErrorFlag)
                     {
@@ -947,7 +947,7 @@ namespace GaldaLia
                         throw (new Exception("Unknown Exception in GetModuleListXML"));
                     }
                 }
-                return Result1;
+                return ModuleList;
 
             }
             catch (Exception ex)
