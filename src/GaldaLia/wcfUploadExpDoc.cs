@@ -33,7 +33,7 @@ namespace GaldaLia
                 Dictionary<string, string> ocEtStatement = null;
                 // Read the message body into a byte array
                 MyParser parser = new MyParser(stream);
-                string ImgUYPath = @"C:\tmo\SYSTARAS\\Expense/";
+                string ImgRootPath = @"C:\tmo\SYSTARAS\\Expense/";
                 ocEtStatement = new Dictionary<string, string>();
 
                 ocEtStatement.Add("Success", "1");
@@ -43,7 +43,7 @@ namespace GaldaLia
                     foreach (MyParser.MyContent vc in parser.MyContents)
                     {
                         ocEtStatement = new Dictionary<string, string>();
-                        string ImgLocName = ImgUYPath + "//" + AccountId + "//" + EmpId;
+                        string ImgLocName = ImgRootPath + "//" + AccountId + "//" + EmpId;
                         //Create Directory if it doesn't exist
                         if (!Directory.Exists(ImgLocName))
                         {
@@ -83,7 +83,7 @@ namespace GaldaLia
                 Dictionary<string, string> ocEtStatement = null;
                 // Read the message body into a byte array
                 MyParser parser = new MyParser(stream);
-                string ImgUYPath = @"C:\tmo\SYSTARAS\Fuel\";
+                string ImgRootPath = @"C:\tmo\SYSTARAS\Fuel\";
                 ocEtStatement = new Dictionary<string, string>();
 
                 ocEtStatement.Add("Success", "1");
@@ -93,7 +93,7 @@ namespace GaldaLia
                     foreach (MyParser.MyContent vc in parser.MyContents)
                     {
                         ocEtStatement = new Dictionary<string, string>();
-                        string ImgLocName = ImgUYPath + "//" + AccountId + "//" + EmpId;
+                        string ImgLocName = ImgRootPath + "//" + AccountId + "//" + EmpId;
                         //Create Directory if it doesn't exist
                         if (!Directory.Exists(ImgLocName))
                         {
@@ -133,7 +133,7 @@ namespace GaldaLia
                 Dictionary<string, string> ocEtStatement = null;
                 // Read the message body into a byte array
                 MyParser parser = new MyParser(stream);
-                string ImgUYPath = @"C:\tmo\SYSTARAS\CreditCard\";
+                string ImgRootPath = @"C:\tmo\SYSTARAS\CreditCard\";
                 ocEtStatement = new Dictionary<string, string>();
 
                 ocEtStatement.Add("Success", "1");
@@ -143,7 +143,7 @@ namespace GaldaLia
                     foreach (MyParser.MyContent vc in parser.MyContents)
                     {
                         ocEtStatement = new Dictionary<string, string>();
-                        string ImgLocName = ImgUYPath + "//" + AccountId + "//" + EmpId;
+                        string ImgLocName = ImgRootPath + "//" + AccountId + "//" + EmpId;
                         //Create Directory if it doesn't exist
                         if (!Directory.Exists(ImgLocName))
                         {
@@ -349,15 +349,15 @@ namespace GaldaLia
                 }
                 if (File.Exists(filepath))
                 {
-                    StreamWriter awser = File.AppendText(filepath);
-                    awser.WriteLine(message + "  " + DateTime.Now.ToString());
-                    awser.Close();
+                    StreamWriter writer = File.AppendText(filepath);
+                    writer.WriteLine(message + "  " + DateTime.Now.ToString());
+                    writer.Close();
                 }
                 else
                 {
-                    StreamWriter awser = File.CreateText(filepath);
-                    awser.WriteLine(message + "  " + DateTime.Now.ToString());
-                    awser.Close();
+                    StreamWriter writer = File.CreateText(filepath);
+                    writer.WriteLine(message + "  " + DateTime.Now.ToString());
+                    writer.Close();
                 }
 
             }
