@@ -553,7 +553,7 @@ namespace GaldaLia
             {
                 string strResult = string.Empty; string strRetval;
                 LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
-                if (ocVerification.FromDate == Convert.ToDateTime("01-01-0001") || ocVerification.ToDate == Convert.ToDateTime("01-01-0001"))
+                if (ocVerification.FromDate == DateTime.MinValue || ocVerification.ToDate == DateTime.MinValue)
                 {
                     ocVerification.FromDate = new DateTime(1900, 01, 01);
                     ocVerification.ToDate = new DateTime(1900, 01, 01);
