@@ -41,7 +41,7 @@ namespace GaldaLia
             try
             {
                 string result = string.Empty;
-                ocVerification = new Varification(Convert.ToInt32(SAccountId));
+                ocVerification = new Varification(SAccountId);
                 Dictionary<string, string> objResult = new Dictionary<string, string>();
                 string strFuntionName = string.Empty;
                 string DecrypJson = ocVerification.DecryptCipherText(objUser.Encryptedjson);
@@ -545,10 +545,8 @@ namespace GaldaLia
                             context.Session.Add("Emp_Id", dt.Rows[0]["Emp_Id"].ToString());
                             context.Session.Add("Role_Id", dt.Rows[0]["Role_Id"].ToString());
                             int EmpId = Convert.ToInt32(dt.Rows[0]["Emp_Id"].ToString());
-                            string HdnEmpId = Convert.ToString(HttpContext.Current.Session["LocaleId"]);
                             result = dt.Rows[0]["Emp_Id"].ToString() + "_" + dt.Rows[0]["Role_Id"].ToString();
                             int AccId = ocVerification.AccountId;
-                            int UserId = Convert.ToInt32(dt.Rows[0]["Emp_Id"].ToString());
                             string EmpName = dt.Rows[0]["EmpName"].ToString();
                             string EmpCode = dt.Rows[0]["EmpCode"].ToString();
                             if (dt.Rows[0]["Forgot_flag"].ToString() == "0")
@@ -618,7 +616,6 @@ namespace GaldaLia
                 string JsonResult = string.Empty;
                 Dictionary<string, object> Dr = new Dictionary<string, object>();
                 Systems.System ocSystem = new Systems.System(ocVerification.AccountId);
-                Logins.Login ocLogins = new Logins.Login(ocVerification.AccountId);
                 CheckSessionUser(ocVerification.AccountId, Convert.ToInt32(ocVerification.UserId));
                 bool Check = ocSystem.UpdateEmpPassword(Convert.ToInt32(ocVerification.UserId), ocVerification.Password);
                 if (Check == false)
@@ -660,7 +657,7 @@ namespace GaldaLia
             {
                 Dictionary<string, string> Dr = new Dictionary<string, string>();
                 string JsonResult = string.Empty;
-                Logins.Login obj = new Logins.Login(Convert.ToInt32(ocVerification.AccountId));
+                Logins.Login obj = new Logins.Login(ocVerification.AccountId);
                 bool res = obj.CheckPinGenerated(Convert.ToInt32(ocVerification.UserId));
                 if (res == false)
                 {
@@ -698,7 +695,7 @@ namespace GaldaLia
                 Dictionary<string, string> Dr = new Dictionary<string, string>();
                 string JsonResult = string.Empty;
                 CheckSessionUser(ocVerification.AccountId, Convert.ToInt32(ocVerification.UserId));
-                Logins.Login obj = new Logins.Login(Convert.ToInt32(ocVerification.AccountId));
+                Logins.Login obj = new Logins.Login(ocVerification.AccountId);
                 bool res = obj.AddUserPin(Convert.ToInt32(ocVerification.UserId), Convert.ToInt32(ocVerification.Pin));
 
                 if (res == false)
@@ -733,7 +730,7 @@ namespace GaldaLia
                 Dictionary<string, object> Dr = null;
                 List<Dictionary<string, object>> Rows = new List<Dictionary<string, object>>();
                 string JsonResult = string.Empty;
-                Logins.Login obj = new Logins.Login(Convert.ToInt32(ocVerification.AccountId));
+                Logins.Login obj = new Logins.Login(ocVerification.AccountId);
                 bool res = obj.CheckUserPinValid(Convert.ToInt32(ocVerification.UserId), Convert.ToInt32(ocVerification.Pin));
                 if (res == false)
                 {
@@ -754,10 +751,9 @@ namespace GaldaLia
                 SAccountId = Convert.ToInt32(HttpContext.Current.Session["AccountId"]);
                 SUserId = Convert.ToInt32(HttpContext.Current.Session["Emp_Id"]);
                 SRoleId = Convert.ToInt32(HttpContext.Current.Session["Role_Id"]);
-                string strSessionId = HttpContext.Current.Session.SessionID;
                 CreateJsonClass objres = new CreateJsonClass(SAccountId);
-                string Result1 = objres.GetModuleListXML(SRoleId, SAccountId);
-                if (Result1 == "")
+                string ModuleList = objres.GetModuleListXML(SRoleId, SAccountId);
+                if (ModuleList == "")
                 {
                     if (objres.ErrorFlag)
                     {
@@ -768,7 +764,7 @@ namespace GaldaLia
                         throw (new Exception("Unknown Exception in GetModuleListXML"));
                     }
                 }
-                return Result1;
+                return ModuleList;
 
             }
             catch (Exception ex)
@@ -793,7 +789,7 @@ namespace GaldaLia
                 SUserId = Convert.ToInt32(HttpContext.Current.Session["Emp_Id"]);
                 SRoleId = Convert.ToInt32(HttpContext.Current.Session["Role_Id"]);
                 CheckSessionUser(ocVerification.AccountId, Convert.ToInt32(ocVerification.UserId));
-                Logins.Login obj = new Logins.Login(Convert.ToInt32(ocVerification.AccountId));
+                Logins.Login obj = new Logins.Login(ocVerification.AccountId);
                 bool res = obj.UpdatePin(Convert.ToInt32(ocVerification.UserId), Convert.ToInt32(ocVerification.Pin));
                 if (res == false)
                 {
@@ -825,7 +821,7 @@ namespace GaldaLia
             {
                 Dictionary<string, string> Dr = new Dictionary<string, string>();
                 string JsonResult = string.Empty;
-                Logins.Login obj = new Logins.Login(Convert.ToInt32(ocVerification.AccountId));
+                Logins.Login obj = new Logins.Login(ocVerification.AccountId);
                 bool res = obj.ForgetPasswordReset(ocVerification.UserName, ocVerification.IpAddress);
                 if (res == false)
                 {
@@ -860,7 +856,7 @@ namespace GaldaLia
                 string JsonResult = string.Empty;
                 SAccountId = Convert.ToInt32(HttpContext.Current.Session["AccountId"]);
                 SRoleId = Convert.ToInt32(HttpContext.Current.Session["Role_Id"]);
-                ShowTime.cShowTime obj = new ShowTime.cShowTime(Convert.ToInt32(SAccountId));
+                ShowTime.cShowTime obj = new ShowTime.cShowTime(SAccountId);
                 string[] Result = new string[ocVerification.FunctionArr.Split(',', ']').Length];
                 string Arr = ocVerification.FunctionArr;
                 int cnt = 0;
@@ -873,7 +869,6 @@ namespace GaldaLia
                         {
                             if (Arr[i].ToString() != ",")
                             {
-                                string a = Arr[i].ToString();
                                 s = s + Arr[i].ToString();
                             }
                             else
@@ -939,10 +934,9 @@ namespace GaldaLia
                 SAccountId = Convert.ToInt32(System.Web.HttpContext.Current.Session["AccountId"]);
                 SUserId = Convert.ToInt32(System.Web.HttpContext.Current.Session["Emp_Id"]);
                 SRoleId = Convert.ToInt32(System.Web.HttpContext.Current.Session["Role_Id"]);
-                string strSessionId = System.Web.HttpContext.Current.Session.SessionID;
                 CreateJsonClass objres = new CreateJsonClass(SAccountId);
-                string Result1 = objres.GetModuleListXML(SRoleId, SAccountId);
-                if (Result1 == "")
+                string ModuleList = objres.GetModuleListXML(SRoleId, SAccountId);
+                if (ModuleList == "")
                 {
                     if (objres.ErrorFlag)
                     {
@@ -953,7 +947,7 @@ namespace GaldaLia
                         throw (new Exception("Unknown Exception in GetModuleListXML"));
                     }
                 }
-                return Result1;
+                return ModuleList;
 
             }
             catch (Exception ex)

@@ -33,18 +33,18 @@ namespace GaldaLia
                     return ocVerification.GetEncryptedJson("Invalid Session");
                 }
 
-                ocVerification = new Varification(Convert.ToInt32(SAccountId));
+                ocVerification = new Varification(SAccountId);
                 Dictionary<string, string> resultjson = new Dictionary<string, string>(); string result = string.Empty;
                 string ResultRetVal;
-                string deccharyptedResult = ocVerification.DecryptCipherText(ObjMLR.Encryptedjson);
-                if (deccharyptedResult == null)
+                string decryptedJson = ocVerification.DecryptCipherText(ObjMLR.Encryptedjson);
+                if (decryptedJson == null)
                 {
                     if (ocVerification.ErrorFlag)
                     { throw new Exception("DecryptCipherText" + ocVerification.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetEncryptedJson"); }
                 }
-                bool retval = ocVerification.CheckAndValidateJson(deccharyptedResult);
+                bool retval = ocVerification.CheckAndValidateJson(decryptedJson);
                 if (!retval)
                 {
                     if (ocVerification.ErrorFlag)
@@ -167,7 +167,7 @@ namespace GaldaLia
             try
             {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                String strLeaveJson = ocLeave.GetLeaveSpentJson(Convert.ToInt32(ObjMLR.vUserId), Convert.ToInt32(ObjMLR.LeaveId));
+                String strLeaveJson = ocLeave.GetLeaveSpentJson(Convert.ToInt32(ObjMLR.vUserId), ObjMLR.LeaveId);
 
                 if (strLeaveJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strLeaveJson;
@@ -183,9 +183,9 @@ namespace GaldaLia
         public string MyRequestJson(MyLeaveRecords ObjMLR)
         {
             try {
-                CreateJsonClass ocCmj = new CreateJsonClass(Convert.ToInt32(ObjMLR.AccountId));
-                string strMyRequestJson = ocCmj.PopulateLeaveRequestGrid(Convert.ToInt32(ObjMLR.vUserId), 1, 0, 20, "First", "", "");
-                if (strMyRequestJson == string.Empty) { if (ocCmj.ErrorFlag) { throw new Exception(ocCmj.ErrorLog); } }
+                CreateJsonClass ocCreateJsonClass = new CreateJsonClass(Convert.ToInt32(ObjMLR.AccountId));
+                string strMyRequestJson = ocCreateJsonClass.PopulateLeaveRequestGrid(Convert.ToInt32(ObjMLR.vUserId), 1, 0, 20, "First", "", "");
+                if (strMyRequestJson == string.Empty) { if (ocCreateJsonClass.ErrorFlag) { throw new Exception(ocCreateJsonClass.ErrorLog); } }
                 return strMyRequestJson;
             } catch (Exception ex) {
                 objWEL.GetErrorMessage("MyRequestJson :" + ex.Message, "");
@@ -242,7 +242,7 @@ namespace GaldaLia
             try
             {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strLeaveJson = ocLeave.GetEmpLeaveReqCountJson(Convert.ToInt32(ObjMLR.BranchId), Convert.ToInt32(ObjMLR.EmpId), Convert.ToInt32(ObjMLR.Limit), ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, Convert.ToInt32(ObjMLR.vUserId));
+                string strLeaveJson = ocLeave.GetEmpLeaveReqCountJson(Convert.ToInt32(ObjMLR.BranchId), ObjMLR.EmpId, ObjMLR.Limit, ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, Convert.ToInt32(ObjMLR.vUserId));
                 if (strLeaveJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
 
                 return strLeaveJson;
@@ -259,7 +259,7 @@ namespace GaldaLia
             try
             {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strTeamLeaveRequestJson = ocLeave.GetEmpPenddingRequest(Convert.ToInt32(ObjMLR.EmpId));
+                string strTeamLeaveRequestJson = ocLeave.GetEmpPenddingRequest(ObjMLR.EmpId);
 
                 if (strTeamLeaveRequestJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strTeamLeaveRequestJson;
@@ -309,7 +309,7 @@ namespace GaldaLia
         {
             try {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strEmployeeSpentLeave = ocLeave.GetAllSpentLeaveJson(Convert.ToInt32(ObjMLR.EmpId));
+                string strEmployeeSpentLeave = ocLeave.GetAllSpentLeaveJson(ObjMLR.EmpId);
 
                 if (strEmployeeSpentLeave == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strEmployeeSpentLeave;
@@ -324,7 +324,7 @@ namespace GaldaLia
             try
             {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strEmployeeSpentLeave = ocLeave.GetEmpSpentLeaveByLId(Convert.ToInt32(ObjMLR.EmpId), Convert.ToInt32(ObjMLR.LeaveId));
+                string strEmployeeSpentLeave = ocLeave.GetEmpSpentLeaveByLId(ObjMLR.EmpId, ObjMLR.LeaveId);
 
                 if (strEmployeeSpentLeave == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strEmployeeSpentLeave;
@@ -341,7 +341,7 @@ namespace GaldaLia
             try
             {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strTeamLeaveRequestJson = ocLeave.GetTeamLeaveReqStatusJson(Convert.ToInt32(ObjMLR.vUserId), ObjMLR.LRId, Convert.ToInt32(ObjMLR.Limit), ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, "Pending");
+                string strTeamLeaveRequestJson = ocLeave.GetTeamLeaveReqStatusJson(Convert.ToInt32(ObjMLR.vUserId), ObjMLR.LRId, ObjMLR.Limit, ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, "Pending");
                 if (strTeamLeaveRequestJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strTeamLeaveRequestJson;
             }
@@ -358,7 +358,7 @@ namespace GaldaLia
         {
             try {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                string strTeamLeaveReqStatusJson = ocLeave.GetTeamLeaveReqStatusJson(Convert.ToInt32(ObjMLR.vUserId), ObjMLR.LRId, Convert.ToInt32(ObjMLR.Limit), ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, ObjMLR.Status);
+                string strTeamLeaveReqStatusJson = ocLeave.GetTeamLeaveReqStatusJson(Convert.ToInt32(ObjMLR.vUserId), ObjMLR.LRId, ObjMLR.Limit, ObjMLR.Mode, ObjMLR.SearchString, ObjMLR.OrderCol, ObjMLR.Status);
                 if (strTeamLeaveReqStatusJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strTeamLeaveReqStatusJson;
             } catch (Exception ex) {
@@ -392,7 +392,7 @@ namespace GaldaLia
             {
                 HolidayHours ocLeave = new HolidayHours(Convert.ToInt32(ObjMLR.AccountId));
 
-                string strRequestDetailForHolidayJson = ocLeave.RequestDetailForHolidayJson(ObjMLR.LRId, Convert.ToInt32(ObjMLR.EmpId));
+                string strRequestDetailForHolidayJson = ocLeave.RequestDetailForHolidayJson(ObjMLR.LRId, ObjMLR.EmpId);
                 if (strRequestDetailForHolidayJson == string.Empty) { if (ocLeave.ErrorFlag) { throw new Exception(ocLeave.ErrorLog); } }
                 return strRequestDetailForHolidayJson; ;
             }
@@ -480,7 +480,7 @@ namespace GaldaLia
             try
             {
                 Leave ocLeave = new Leave(Convert.ToInt32(ObjMLR.AccountId));
-                bool retval = ocLeave.DeleteAllocatedHoliday(Convert.ToInt32(ObjMLR.LeaveId), ObjMLR.LRId, Convert.ToInt32(ObjMLR.EmpId), Convert.ToInt32(ObjMLR.vUserId), Convert.ToInt32(ObjMLR.ModuleId), Convert.ToInt32(ObjMLR.RoleId), Convert.ToDouble(ObjMLR.Days));
+                bool retval = ocLeave.DeleteAllocatedHoliday(ObjMLR.LeaveId, ObjMLR.LRId, ObjMLR.EmpId, Convert.ToInt32(ObjMLR.vUserId), ObjMLR.ModuleId, ObjMLR.RoleId, ObjMLR.Days);
                 if (!retval) { throw new Exception(ocLeave.ErrorLog); }
                 return true;
             }
@@ -496,12 +496,12 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.GetLeaveRequestXML(SAccountId, SUserId, ocVerification.LeaveId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, Convert.ToInt32(ocVerification.ReqStatus));
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.GetLeaveRequestXML(SAccountId, SUserId, ocVerification.LeaveId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, ocVerification.ReqStatus);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetLeaveRequestXML" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetLeaveRequestXML" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetLeaveRequestXML"); }
                 }
@@ -524,12 +524,12 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.GetLeaveRequestForEmployee(SAccountId, ocVerification.LRId, SUserId);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.GetLeaveRequestForEmployee(SAccountId, ocVerification.LRId, SUserId);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetLeaveRequestForEmployee" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetLeaveRequestForEmployee" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetLeaveRequestForEmployee"); }
                 }
@@ -552,8 +552,8 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                if (ocVerification.FromDate == Convert.ToDateTime("01-01-0001") || ocVerification.ToDate == Convert.ToDateTime("01-01-0001"))
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                if (ocVerification.FromDate == DateTime.MinValue || ocVerification.ToDate == DateTime.MinValue)
                 {
                     ocVerification.FromDate = new DateTime(1900, 01, 01);
                     ocVerification.ToDate = new DateTime(1900, 01, 01);
@@ -561,11 +561,11 @@ namespace GaldaLia
 
 
                 }
-                strRetval = var.ActLeaveReq(SAccountId, ocVerification.Status, ocVerification.LRId, ocVerification.EmpId, SUserId, ocVerification.Remark, Convert.ToDateTime(ocVerification.FromDate), Convert.ToDateTime(ocVerification.ToDate), ocVerification.Days, ocVerification.LeaveId, SUserId, ocVerification.AdminStatus, 0);
+                strRetval = ocLeaveJson.ActLeaveReq(SAccountId, ocVerification.Status, ocVerification.LRId, ocVerification.EmpId, SUserId, ocVerification.Remark, ocVerification.FromDate, ocVerification.ToDate, ocVerification.Days, ocVerification.LeaveId, SUserId, ocVerification.AdminStatus, 0);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("ActLeaveReq" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("ActLeaveReq" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in ActLeaveReq"); }
                 }
@@ -590,12 +590,12 @@ namespace GaldaLia
             {
 
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.FillLeaveDDHeader(SAccountId);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.FillLeaveDDHeader(SAccountId);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("FillLeaveDDHeader" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("FillLeaveDDHeader" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in FillLeaveDDHeader"); }
                 }
@@ -622,13 +622,13 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
 
-                strRetval = var.GetEmployeesLeaveXml(SAccountId, Convert.ToInt32(ocVerification.Status), ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, SUserId, ocVerification.LeaveId, ocVerification.PageNo, SRoleId);
+                strRetval = ocLeaveJson.GetEmployeesLeaveXml(SAccountId, ocVerification.Status, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, SUserId, ocVerification.LeaveId, ocVerification.PageNo, SRoleId);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetEmployeesLeaveXml" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetEmployeesLeaveXml" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetEmployeesLeaveXml"); }
                 }
@@ -651,13 +651,13 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.GetEmpLeaveXMLNew(SAccountId, ocVerification.EmpId, SUserId, 0);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.GetEmpLeaveXMLNew(SAccountId, ocVerification.EmpId, SUserId, 0);
 
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetEmpLeaveXMLNew" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetEmpLeaveXMLNew" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetEmpLeaveXMLNew"); }
                 }
@@ -680,13 +680,13 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
 
-                strRetval = var.GetAccesibleFunctionsByFuncNameMore(SRoleId, ocVerification.ModuleId, ocVerification.EmployeeHolidayTab);
+                strRetval = ocLeaveJson.GetAccesibleFunctionsByFuncNameMore(SRoleId, ocVerification.ModuleId, ocVerification.EmployeeHolidayTab);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetAccesibleFunctionsByFuncNameMore" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetAccesibleFunctionsByFuncNameMore" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetAccesibleFunctionsByFuncNameMore"); }
                 }
@@ -710,13 +710,13 @@ namespace GaldaLia
             {
                 string strResult = string.Empty; string strRetval;
 
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.FillLeaveDD(SAccountId, ocVerification.EmpId, ocVerification.Flag);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.FillLeaveDD(SAccountId, ocVerification.EmpId, ocVerification.Flag);
 
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("FillLeaveDD" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("FillLeaveDD" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in FillLeaveDD"); }
                 }
@@ -740,13 +740,13 @@ namespace GaldaLia
             {
                 string strResult = string.Empty; string strRetval;
 
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.validateEmpLeaveHours(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, ocVerification.Hours, Convert.ToDateTime(ocVerification.FromDate), Convert.ToDateTime(ocVerification.ToDate));
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.validateEmpLeaveHours(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, ocVerification.Hours, ocVerification.FromDate, ocVerification.ToDate);
 
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("validateEmpLeaveHours" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("validateEmpLeaveHours" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in validateEmpLeaveHours"); }
                 }
@@ -769,13 +769,13 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.validateEmpLeaveDays(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, ocVerification.Hours);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.validateEmpLeaveDays(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, ocVerification.Hours);
 
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("validateEmpLeaveDays" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("validateEmpLeaveDays" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in validateEmpLeaveDays"); }
                 }
@@ -811,8 +811,8 @@ namespace GaldaLia
                 string strRetval = string.Empty;
                 if (SAccountId == 239 || SAccountId == 2390)
                 {
-                    DateTime TotalDays = DateTime.Now; TotalDays = TotalDays.Date; vDate = TotalDays.AddDays(20);
-                    if (Convert.ToDateTime(ocVerification.FromDate) < vDate)
+                    DateTime Today = DateTime.Now; Today = Today.Date; vDate = Today.AddDays(20);
+                    if (ocVerification.FromDate < vDate)
                     {
                         resultjson.Add("Result", "Enter Valid Date");
                         strResult = giveJson(resultjson);
@@ -867,17 +867,17 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty;
-                Systems.System var = new Systems.System(SAccountId);
-                int retvaal = var.getJRLeaveDayHourStatus(Convert.ToInt32(ocVerification.EmpId));
-                if (retvaal == 0)
+                Systems.System ocSystem = new Systems.System(SAccountId);
+                int retval = ocSystem.getJRLeaveDayHourStatus(ocVerification.EmpId);
+                if (retval == 0)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("getJRLeaveDayHourStatus" + var.ErrorLog); }
+                    if (ocSystem.ErrorFlag)
+                    { throw new Exception("getJRLeaveDayHourStatus" + ocSystem.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in getJRLeaveDayHourStatus"); }
                 }
                 Dictionary<string, object> resultjson = new Dictionary<string, object>();
-                resultjson.Add("Result", retvaal.ToString());
+                resultjson.Add("Result", retval.ToString());
                 resultjson.Add("ErrorMessage", "");
                 strResult = giveJson(resultjson);
                 return strResult;
@@ -896,13 +896,13 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
 
-                strRetval = var.GetLeaveSpentJson(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, SRoleId, ocVerification.ModuleId);
+                strRetval = ocLeaveJson.GetLeaveSpentJson(SAccountId, ocVerification.EmpId, ocVerification.LeaveId, SRoleId, ocVerification.ModuleId);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetLeaveSpentJson" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetLeaveSpentJson" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetLeaveSpentJson"); }
                 }
@@ -925,12 +925,12 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.DeleteAllocatedHoliday(SAccountId, ocVerification.LeaveId, ocVerification.LRId, ocVerification.EmpId, SUserId, ocVerification.ModuleId, SRoleId, ocVerification.Days);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.DeleteAllocatedHoliday(SAccountId, ocVerification.LeaveId, ocVerification.LRId, ocVerification.EmpId, SUserId, ocVerification.ModuleId, SRoleId, ocVerification.Days);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("DeleteAllocatedHoliday" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("DeleteAllocatedHoliday" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in DeleteAllocatedHoliday"); }
                 }
@@ -954,12 +954,12 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.GetEnTitleHolidayHours(SAccountId, ocVerification.EmpId, SRoleId, ocVerification.ModuleId);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.GetEnTitleHolidayHours(SAccountId, ocVerification.EmpId, SRoleId, ocVerification.ModuleId);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetEnTitleHolidayHours" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetEnTitleHolidayHours" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetEnTitleHolidayHours"); }
                 }
@@ -983,12 +983,12 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.CheckUserPass(SAccountId.ToString(), SUserId, ocVerification.Password);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.CheckUserPass(SAccountId.ToString(), SUserId, ocVerification.Password);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("CheckUserPass" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("CheckUserPass" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in CheckUserPass"); }
                 }
@@ -1012,12 +1012,12 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.GetCalenderJson(SAccountId, ocVerification.EmpId, ocVerification.Month, ocVerification.Year, ocVerification.Flag);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.GetCalenderJson(SAccountId, ocVerification.EmpId, ocVerification.Month, ocVerification.Year, ocVerification.Flag);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetCalenderJson" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetCalenderJson" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetCalenderJson"); }
                 }
@@ -1040,12 +1040,12 @@ namespace GaldaLia
             try
             {
                 string strResult = string.Empty; string strRetval;
-                LeaveJson var = new LeaveJson(SAccountId);
-                strRetval = var.GetEmpLeaveHistoryJson(SAccountId, ocVerification.EmpId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, ocVerification.HistoryId);
+                LeaveJson ocLeaveJson = new LeaveJson(SAccountId);
+                strRetval = ocLeaveJson.GetEmpLeaveHistoryJson(SAccountId, ocVerification.EmpId, ocVerification.Limit, ocVerification.Mode, ocVerification.SearchString, ocVerification.OrderCol, ocVerification.HistoryId);
                 if (strRetval == string.Empty)
                 {
-                    if (var.ErrorFlag)
-                    { throw new Exception("GetEmpLeaveHistoryJson" + var.ErrorLog); }
+                    if (ocLeaveJson.ErrorFlag)
+                    { throw new Exception("GetEmpLeaveHistoryJson" + ocLeaveJson.ErrorLog); }
                     else
                     { throw new Exception("Unknown Exception in GetEmpLeaveHistoryJson"); }
                 }
@@ -1078,11 +1078,11 @@ namespace GaldaLia
             DataTable dtblResult = new DataTable();
             try
             {
-                Employees.Employee var = new Employees.Employee(SAccountId);
-                dtblResult = var.GetEmpCodeFromName(vLike, SUserId);
+                Employees.Employee ocEmployee = new Employees.Employee(SAccountId);
+                dtblResult = ocEmployee.GetEmpCodeFromName(vLike, SUserId);
                 if (dtblResult == null)
                 {
-                    throw new Exception(var.ErrorLog);
+                    throw new Exception(ocEmployee.ErrorLog);
                 }
                 else
                 {
@@ -1101,10 +1101,10 @@ namespace GaldaLia
             int count = 0;
             foreach (DataRow dr in tblEmpName.Rows)
             {
-                Dictionary<string, string> objresult2 = new Dictionary<string, string>();
-                objresult2.Add("value", dr["EmpId"].ToString() + "_" + dr["EmpCode"].ToString() + "_" + dr["EmpName"].ToString());
-                objresult2.Add("label", dr["EmpName"].ToString());
-                objresult[count] = objresult2;
+                Dictionary<string, string> dict = new Dictionary<string, string>();
+                dict.Add("value", dr["EmpId"].ToString() + "_" + dr["EmpCode"].ToString() + "_" + dr["EmpName"].ToString());
+                dict.Add("label", dr["EmpName"].ToString());
+                objresult[count] = dict;
                 count++;
             }
             return objresult;

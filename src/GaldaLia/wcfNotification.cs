@@ -12,12 +12,12 @@ namespace GaldaLia
     public class wcfNotification : IwcfNotification
     {
         private Varification ocVerification;
-        public string GetNotification(MyNotificationRec objEmpLiveAttendance)
+        public string GetNotification(MyNotificationRec objMNR)
         {
             try
             {
                 string vResult = string.Empty;
-                ocVerification = new Varification(Convert.ToInt32(objEmpLiveAttendance.AccountId));
+                ocVerification = new Varification(Convert.ToInt32(objMNR.AccountId));
                 if (!(System.Web.HttpContext.Current.Session["AccountId"] != null && System.Web.HttpContext.Current.Session["Emp_Id"] != null && System.Web.HttpContext.Current.Session["Role_Id"] != null && System.Web.HttpContext.Current.Session["Role_Id"] != null))
                 {
                     return ocVerification.GetEncryptedJson("Invalid Session");
@@ -25,11 +25,11 @@ namespace GaldaLia
                 SAccountId = Convert.ToInt32(System.Web.HttpContext.Current.Session["AccountId"]);
                 SUserId = Convert.ToInt32(System.Web.HttpContext.Current.Session["Emp_Id"]);
                 SRoleId = Convert.ToInt32(System.Web.HttpContext.Current.Session["Role_Id"]);
-                ocVerification = new Varification(Convert.ToInt32(SAccountId));
+                ocVerification = new Varification(SAccountId);
 
                 Dictionary<string, string> dict = new Dictionary<string, string>();
                 string vKey = string.Empty;
-                string decryptedJson = ocVerification.DecryptCipherText(objEmpLiveAttendance.Encryptedjson);
+                string decryptedJson = ocVerification.DecryptCipherText(objMNR.Encryptedjson);
                 if (decryptedJson == null)
                 {
                     if (ocVerification.ErrorFlag)
@@ -50,16 +50,16 @@ namespace GaldaLia
                 switch (ocVerification.Func)
                 {
                     case "GetEmployeeNotificationJson":
-                        vResult = GetEmployeeNotificationJson(objEmpLiveAttendance);
+                        vResult = GetEmployeeNotificationJson(objMNR);
                         break;
                     case "GetNotificationCount":
-                        vResult = GetNotificationCount(objEmpLiveAttendance);
+                        vResult = GetNotificationCount(objMNR);
                         break;
                     case "DismissNotification":
-                        vResult = DismissNotification(objEmpLiveAttendance);
+                        vResult = DismissNotification(objMNR);
                         break;
                     case "ClearAll":
-                        vResult = ClearAll(objEmpLiveAttendance);
+                        vResult = ClearAll(objMNR);
                         break;
 
                 }
@@ -258,8 +258,8 @@ namespace GaldaLia
 
                 Dictionary<string, object> vHash2Header = new Dictionary<string, object>();
                 vHash2Header.Add("EmpId", Convert.ToString(iEmpId));
-                vHash2Header.Add("EmpName", Convert.ToString(sEmpName));
-                vHash2Header.Add("EmpCode", Convert.ToString(sEmpCode));
+                vHash2Header.Add("EmpName", sEmpName);
+                vHash2Header.Add("EmpCode", sEmpCode);
 
                 vHash2Header.Add("Notification", NotificationlistNodeHeader);
 
@@ -323,9 +323,6 @@ namespace GaldaLia
             {
                
                 objWEL.GetErrorMessage("objWEL :- " + en.Message, SAccountId.ToString());
-                System.Collections.Generic.Dictionary<string, string> vUSDict = new System.Collections.Generic.Dictionary<string, string>();
-                vUSDict.Add("vResult", "UnSuccess");
-                vUSDict.Add("vPath", en.Message);
                 return null;
             }
         }

@@ -33,7 +33,7 @@ namespace GaldaLia
                 Dictionary<string, string> ocEtStatement = null;
                 // Read the message body into a byte array
                 MyParser parser = new MyParser(stream);
-                string ImgUYPath = @"C:\tmo\SYSTARAS\\Expense/";
+                string ImgRootPath = @"C:\tmo\SYSTARAS\\Expense/";
                 ocEtStatement = new Dictionary<string, string>();
 
                 ocEtStatement.Add("Success", "1");
@@ -43,7 +43,7 @@ namespace GaldaLia
                     foreach (MyParser.MyContent vc in parser.MyContents)
                     {
                         ocEtStatement = new Dictionary<string, string>();
-                        string ImgLocName = ImgUYPath + "//" + AccountId + "//" + EmpId;
+                        string ImgLocName = ImgRootPath + "//" + AccountId + "//" + EmpId;
                         //Create Directory if it doesn't exist
                         if (!Directory.Exists(ImgLocName))
                         {
@@ -51,7 +51,7 @@ namespace GaldaLia
                         }
                         string ImgFileName = Path.Combine(ImgLocName, vc.PropertyName);
                         string ImgFileNameDB = vc.PropertyName;
-                        String mm = ocExpMng.UpdateExpItemDetFileName(ExpItemDetId, ImgFileNameDB);
+                        ocExpMng.UpdateExpItemDetFileName(ExpItemDetId, ImgFileNameDB);
                         System.IO.File.WriteAllBytes(ImgFileName, vc.Data);
                         ImgFileName = "https://sys1.files.example/Expense//" + AccountId + "//" + EmpId + "//" + ImgFileNameDB;
                         ocEtStatement.Add("FileName", ImgFileName);
@@ -83,7 +83,7 @@ namespace GaldaLia
                 Dictionary<string, string> ocEtStatement = null;
                 // Read the message body into a byte array
                 MyParser parser = new MyParser(stream);
-                string ImgUYPath = @"C:\tmo\SYSTARAS\Fuel\";
+                string ImgRootPath = @"C:\tmo\SYSTARAS\Fuel\";
                 ocEtStatement = new Dictionary<string, string>();
 
                 ocEtStatement.Add("Success", "1");
@@ -93,7 +93,7 @@ namespace GaldaLia
                     foreach (MyParser.MyContent vc in parser.MyContents)
                     {
                         ocEtStatement = new Dictionary<string, string>();
-                        string ImgLocName = ImgUYPath + "//" + AccountId + "//" + EmpId;
+                        string ImgLocName = ImgRootPath + "//" + AccountId + "//" + EmpId;
                         //Create Directory if it doesn't exist
                         if (!Directory.Exists(ImgLocName))
                         {
@@ -101,7 +101,7 @@ namespace GaldaLia
                         }
                         string ImgFileName = Path.Combine(ImgLocName, vc.PropertyName);
                         string ImgFileNameDB = vc.PropertyName;
-                        String mm = ocExpMng.UpdateFuelFileName(FuelId, ImgFileNameDB);
+                        ocExpMng.UpdateFuelFileName(FuelId, ImgFileNameDB);
                         System.IO.File.WriteAllBytes(ImgFileName, vc.Data);
                         ImgFileName = "https://sys1.files.example/Fuel//" + AccountId + "//" + EmpId + "//" + ImgFileNameDB;
                         ocEtStatement.Add("FileName", ImgFileName);
@@ -133,7 +133,7 @@ namespace GaldaLia
                 Dictionary<string, string> ocEtStatement = null;
                 // Read the message body into a byte array
                 MyParser parser = new MyParser(stream);
-                string ImgUYPath = @"C:\tmo\SYSTARAS\CreditCard\";
+                string ImgRootPath = @"C:\tmo\SYSTARAS\CreditCard\";
                 ocEtStatement = new Dictionary<string, string>();
 
                 ocEtStatement.Add("Success", "1");
@@ -143,7 +143,7 @@ namespace GaldaLia
                     foreach (MyParser.MyContent vc in parser.MyContents)
                     {
                         ocEtStatement = new Dictionary<string, string>();
-                        string ImgLocName = ImgUYPath + "//" + AccountId + "//" + EmpId;
+                        string ImgLocName = ImgRootPath + "//" + AccountId + "//" + EmpId;
                         //Create Directory if it doesn't exist
                         if (!Directory.Exists(ImgLocName))
                         {
@@ -151,7 +151,7 @@ namespace GaldaLia
                         }
                         string ImgFileName = Path.Combine(ImgLocName, vc.PropertyName);
                         string ImgFileNameDB = vc.PropertyName;
-                        bool Flag = ocExpDBH.UpdateFileNameById(CreditCard, ImgFileNameDB);
+                        ocExpDBH.UpdateFileNameById(CreditCard, ImgFileNameDB);
                         System.IO.File.WriteAllBytes(ImgFileName, vc.Data);
                         ImgFileName = "https://sys1.files.example/CreditCard//" + AccountId + "//" + EmpId + "//" + ImgFileNameDB;
                         ocEtStatement.Add("FileName", ImgFileName);
@@ -332,38 +332,6 @@ namespace GaldaLia
                 public string PropertyName { get; set; }
 
                 public string StringData { get; set; }
-            }
-        }
-    }
-    public class WriteErrorLog
-    {
-        public void GetErrorMessage(string message, String Accno)
-        {
-            try
-            {
-                string path = @"C:\tmo\TARAS_MAPP\Mapp_New\ErrorLog";
-                string filepath = path + "\\AndroidLog.txt";
-                if (!Directory.Exists(path))
-                {
-                    Directory.CreateDirectory(path);
-                }
-                if (File.Exists(filepath))
-                {
-                    StreamWriter awser = File.AppendText(filepath);
-                    awser.WriteLine(message + "  " + DateTime.Now.ToString());
-                    awser.Close();
-                }
-                else
-                {
-                    StreamWriter awser = File.CreateText(filepath);
-                    awser.WriteLine(message + "  " + DateTime.Now.ToString());
-                    awser.Close();
-                }
-
-            }
-            catch (Exception ex)
-            {
-                throw ex;
             }
         }
     }
