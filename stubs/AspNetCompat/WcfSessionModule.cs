@@ -4,8 +4,6 @@
 // the handler in one that is. The wrapper stays for the whole request: Mono's
 // SessionStateModule saves the session (and releases its lock) on ReleaseRequestState only
 // if the handler is still IRequiresSessionState.
-// Init also turns on WebInvokeOperations (see WebHttpCompatBehavior.cs): it must run before
-// the first ServiceHost is built, and modules are initialised before any handler runs.
 using System.Web;
 using System.Web.SessionState;
 
@@ -15,7 +13,6 @@ namespace AspNetCompat
     {
         public void Init(HttpApplication app)
         {
-            WebInvokeOperations.Register();
             app.PostMapRequestHandler += (s, e) =>
             {
                 var ctx = app.Context;

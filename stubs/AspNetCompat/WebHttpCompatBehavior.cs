@@ -6,20 +6,11 @@
 // - exceptions answered as a plain JSON 500 (404 for an unknown URI): Mono builds SOAP faults
 //   for them, whose writing can throw on a thread pool thread and kill fastcgi-mono-server4.
 //   Every invoker and formatter is wrapped so that any exception takes Mono's path that asks
-//   the IErrorHandlers for the reply (that path only handles TargetInvocationException);
-// - operations with [WebInvoke]/[WebGet] but no [OperationContract] (the Stream uploads):
-//   .NET keeps them in the contract, Mono's contract generator drops them, so they answered 404.
-//   Mono has a hook for exactly this (ContractDescriptionGenerator's OperationContractAttribute
-//   extender, registered by WebScriptServiceHostFactory's constructor); WebInvokeOperations
-//   turns it on, from WcfSessionModule.Init, i.e. before the first ServiceHost is built.
-//   With the operation in the contract Mono's own formatter hands the raw body (any content
-//   type but application/json and application/xml, e.g. multipart/form-data) to the Stream
-//   parameter and the query values to the others.
+//   the IErrorHandlers for the reply (that path only handles TargetInvocationException).
 using System;
 using System.Reflection;
 using System.Runtime.Serialization.Json;
 using System.ServiceModel;
-using System.ServiceModel.Activation;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Configuration;
 using System.ServiceModel.Description;
@@ -53,17 +44,6 @@ namespace AspNetCompat
     {
         public override Type BehaviorType => typeof(WebHttpCompatBehavior);
         protected override object CreateBehavior() => new WebHttpCompatBehavior();
-    }
-
-    public static class WebInvokeOperations
-    {
-        static bool done;
-        public static void Register()
-        {
-            if (done) return;
-            done = true;
-            new WebScriptServiceHostFactory(); // Mono: registers the [WebInvoke]/[WebGet] extender
-        }
     }
 
     class HttpContextInspector : IDispatchMessageInspector
